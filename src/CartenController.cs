@@ -1,0 +1,45 @@
+using UnityEngine;
+
+[ExecuteInEditMode]
+public class CartenController : MonoBehaviour
+{
+
+    [SerializeField]
+    private GameObject[] leftCurtainVerts;
+    [SerializeField]
+    private MeshFilter leftCurtainMesh;
+    [SerializeField]
+    private GameObject[] rightCurtainVerts;
+    [SerializeField]
+    private MeshFilter RightCurtainMesh;
+    [SerializeField]
+    private TopSceneController topCtrl;
+
+
+    void Update()
+    {
+        // Does nothing until the top scene reports that it is loaded; under ExecuteInEditMode this
+        // also runs in the editor.
+        if (!topCtrl.isLoaded)
+        {
+            return;
+        }
+        var verts = this.leftCurtainMesh.mesh.vertices;
+        var verts2 = this.RightCurtainMesh.mesh.vertices;
+        // Only the first four vertices follow their marker objects, so each vertex array needs at
+        // least four entries.
+        for (int i = 0; i < 4; ++i)
+        {
+            verts[i] = this.leftCurtainVerts[i].transform.localPosition;
+            verts2[i] = this.rightCurtainVerts[i].transform.localPosition;
+        }
+
+        this.leftCurtainMesh.mesh.vertices = verts;
+        this.RightCurtainMesh.mesh.vertices = verts2;
+
+        // The bounds are recalculated because the vertices moved, which keeps culling correct.
+        this.leftCurtainMesh.mesh.RecalculateBounds();
+        this.RightCurtainMesh.mesh.RecalculateBounds();
+    }
+
+}

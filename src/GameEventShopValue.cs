@@ -1,0 +1,10 @@
+using UnityEngine;
+
+/// <summary>
+/// Shop state values for event variables: 0 closed, 10 open.
+/// </summary>
+public class GameEventShopValue
+{
+	public const int Closed = 0;
+	public const int Opened = 10;
+}

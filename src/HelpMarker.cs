@@ -1,0 +1,70 @@
+using pellaNo.Manager;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class HelpMarker : MonoBehaviour
+{
+	[SerializeField]
+	private RoomInitializer roomInitializer;
+	public string projectID;
+	
+	void Start()
+	{
+		// Hidden until the mutual-friend lookup answers; it never shows itself again.
+		gameObject.SetActive(false);
+		
+		KwSystemManager.Instance.GetAllMutualUserID(KwGameManager.Instance.PlayerInfo.UId,
+		(obj)=>{
+			bool flag = false;
+			foreach (var item in obj) {
+				// Only acts when the current room owner is a mutual friend of the player.
+				if (item.UId == RoomInitializer.friendID){
+					flag = true;
+					break;
+				}
+			}
+			if(flag)
+			{
+				HudController.GetInstance().HideCurrentShownHud();
+				if(gtProjectManager.Instance.CurrentActiveProject == null)
+				{
+					OnClick();
+				}
+			}
+		}, null, null);
+		
+	}
+
+	public void OnClick()
+	{
+		var flag = false;
+		foreach (var item in gtProjectManager.Instance.ProjectInstances)
+		{
+			if(item.ProjectDefinition.Name == projectID)
+			{
+				flag = true;
+				break;
+			}
+		}				
+		// Starts only if this project is not already running and no help game is marked; otherwise
+		// the marker just hides.
+		if(!flag && gtVariableTable.GetValue("help") == 0)
+		{
+			StartHelpMiniGame();
+		}
+		else
+		{
+			gameObject.SetActive(false);
+		}
+	}
+	
+	private void StartHelpMiniGame()
+	{
+		// Set before starting so later checks of "help" see this game as taken.
+		gtVariableTable.SetValue("help", RoomInitializer.friendID);
+		gtProjectManager.Instance.StartProject(projectID, RoomInitializer.friendID);
+		HudController.GetInstance().GenerateProjectStartScreen();
+		KwGameManager.Instance.reservedShowMiniGameStartEffect = false;
+		gameObject.SetActive(false);
+	}
+}

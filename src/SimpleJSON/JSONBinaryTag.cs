@@ -1,0 +1,16 @@
+namespace SimpleJSON
+{
+	/// <summary>
+	/// Starts at 1, so a tag byte of 0 is not a valid tag.
+	/// </summary>
+	public enum JSONBinaryTag
+	{
+		Array = 1,
+		Class,
+		Value,
+		IntValue,
+		DoubleValue,
+		BoolValue,
+		FloatValue
+	}
+}

@@ -1,0 +1,7 @@
+using pellaNo;
+
+public enum stKwChatEventType
+{
+	Opened,
+	Closed,
+};
