@@ -49,5 +49,7 @@ public enum BlErrorCode
 	kFileNotFound,			// Couldnt find file
 	kBufferBusy,			// Buffer busy from another thread
 	kParameterNotFound,		// Command parameter did not exist in underlying json document
-	kWrongCommandType		// Command was not the type requested
+	kWrongCommandType,		// Command was not the type requested
+	kOk = kSuccess,
+	kErrNoError = kSuccess,
 };

@@ -247,10 +247,10 @@ public class ContactsHudController : HudControllerBase {
 		KwPlayerRelationDataModel dt = _currentLstData [selectedIndex];
 		_giftSendCtrl.Initialize (dt.UId, delegate {
 			_giftSendCtrl.HideUI(0.3f);
-			HudController.GetInstance().WaitForSomeSeconds(0.3f, delegate {
+			StartCoroutine(HudController.GetInstance().WaitForSomeSeconds(0.3f, delegate {
 				Destroy (_giftSendCtrl.gameObject);
 				_giftSendCtrl = null;
-			});
+			}));
 		});
 	}
 

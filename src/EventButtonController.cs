@@ -49,7 +49,7 @@ public class EventButtonController : MonoBehaviour
 		// contact list.
 		if (isDateButton)
 		{
-			HudController.GetInstance().ShowInviteUI(isDateButton ? ContactMode.ContactModeInviteNPC : ContactMode.ContactModeFriend, (contactContent) =>
+			HudController.GetInstance().ShowInviteUI(isDateButton ? ContactMode.ContactModeInviteNPC : ContactMode.ContactModeInviteFriend, (contactContent) =>
 			{
 				// Throws if the date button was initialized without a callback.
 				onClickDateButton(contactContent.ContactData);

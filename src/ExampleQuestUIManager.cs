@@ -4,6 +4,8 @@ using System.Collections.Generic;
 using pellaNo;
 using pellaNo.Objects;
 using pellaNo.Manager;
+using pellaNo.UI;
+using KWProject;
 
 /// <summary>
 /// Singleton that mirrors active quests as a vertical stack of goal panels on the "questUI" canvas

@@ -296,10 +296,10 @@ public class GiftBoxDialogController : PopupBase
             // Destroy waits the same 0.3 s as the hide so the animation can finish. Clearing the
             // field makes the next click build a fresh dialog.
             _giftSendCtrl.HideUI(0.3f);
-            HudController.GetInstance().WaitForSomeSeconds(0.3f, () => {
+            StartCoroutine(HudController.GetInstance().WaitForSomeSeconds(0.3f, () => {
                 Destroy(_giftSendCtrl.gameObject);
                 _giftSendCtrl = null;
-            });
+            }));
         });
     }
 

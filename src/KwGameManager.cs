@@ -222,7 +222,7 @@ public class KwGameManager : gtGameManager
 		return Debug.isDebugBuild ? gtStaticComponent<gtNetworkManager>.Instance.debugServer.hostServer : gtStaticComponent<gtNetworkManager>.Instance.liveServer.hostServer;
 	}
 
-	private TriageResult triageCb(gtMessengerClient client, gtMessage message)
+	private TriageResult triageCb(gtMessengerClient client, pellaNo.Web.gtMessage message)
 	{
 		return TriageResult.Handle;
 	}

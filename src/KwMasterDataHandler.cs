@@ -61,7 +61,7 @@ public class KwMasterDataHandler
         {
             jsonDict = JsonFx.JsonReader.Deserialize<Dictionary<string, object>>(jsonString);
             deserializing = false;
-        }) { Priority = ThreadPriority.Highest }.Start();
+        }) { Priority = System.Threading.ThreadPriority.Highest }.Start();
 
         // Yields until the next frame so the main thread keeps rendering while the worker runs.
         while (deserializing)

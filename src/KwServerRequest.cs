@@ -66,7 +66,7 @@ public class KwServerRequest
 	{
 		get
 		{
-			return "https://api.game-server.example/";
+			return Environment.GetEnvironmentVariable("GAME_SERVER_URL") ?? "https://api.game-server.example/";
 		}
 	}
 
@@ -74,7 +74,7 @@ public class KwServerRequest
 	{
 		get
 		{
-			return "http://assets.image-server.example/assets";
+			return Environment.GetEnvironmentVariable("GAME_IMAGE_SERVER_URL") ?? "http://assets.image-server.example/assets";
 		}
 	}
 
@@ -297,7 +297,7 @@ public class KwServerRequest
 	}
 	
 	[Obsolete("The callback is divided into onSuccess and onError.", false)]
-	public IEnumerator SendRequest(Action<KwServerResponse> callback, Action<Exception> onException)
+	public IEnumerator SendRequest(Action<KwServerResponse> callback, Action<Exception> onException = null)
 	{
 		return SendRequest(callback, callback, onException);
 	}

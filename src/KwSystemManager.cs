@@ -57,9 +57,9 @@ public class KwSystemManager : MonoBehaviour {
 		// The connection is initialised before Authorize, on every call to this method.
 		request.InitConnection();
 		request.Authorize(
-			OnAuthSucess : (session) => { if(OnLoginSuccess != null) OnLoginSuccess(session); },
-			OnAuthCancel: () => { if(OnLoginCancel != null) OnLoginCancel(); },
-			OnAuthError: (err) => { if(OnLoginError != null) OnLoginError(err); }
+			onSuccess : (session) => { if(OnLoginSuccess != null) OnLoginSuccess(session); },
+			onCancel: () => { if(OnLoginCancel != null) OnLoginCancel(); },
+			onError: (err) => { if(OnLoginError != null) OnLoginError(err); }
 		);
 	}
 	
@@ -76,9 +76,9 @@ public class KwSystemManager : MonoBehaviour {
 		// object stops callbacks that have not fired yet.
 		StartCoroutine(
 			request.SendRequest(
-                OnComplete : OnComplete,
-                OnError : OnError,
-                OnException: OnException
+                onSuccess : OnComplete,
+                onError : OnError,
+                onException: OnException
 			)
 		);
 	}

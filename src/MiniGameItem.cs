@@ -137,7 +137,7 @@ public class ItemManagerBase : Dictionary<int, ItemBase>
 	/// Clamps at zero instead of going negative: with 3 owned, adding -5 gives 0 and removes the
 	/// entry. Returns the resulting count, or 0 for a rejected ID.
 	/// </summary>
-	public int ChangeItemCount(int itemID, int addCount) {
+	public int ChangeItemCount(int itemID, int addCount = 1) {
 		if (itemID <= 0) {
 			gtLogger.Log("ChangeItemCount get error itemID:" + itemID);
 			return 0;

@@ -44,7 +44,7 @@ public class ModalDialogController : MonoBehaviour
 	/// Fills text, callbacks and button layout in one pass. The title width and menu height are
 	/// read from the new text, so the text must be set first.
 	/// </summary>
-	public void SetupDialog(string title, string main, string okBtnText, ButtonClicked okBtnCallback, object btnCallbackData, ModalDialogButtonType msgButtonType, string cancelBtnText, ButtonClicked cancelBtnCallback) {
+	public void SetupDialog(string title, string main, string okBtnText, ButtonClicked okBtnCallback, object btnCallbackData, ModalDialogButtonType msgButtonType, string cancelBtnText, ButtonClicked cancelBtnCallback = null) {
 		this.titleText.text = title;
 		this.mainText.text = main;
 

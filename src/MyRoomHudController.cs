@@ -406,7 +406,7 @@ public class MyRoomHudController : MonoBehaviour
 							alreadyFollowButton.SetActive(true);
 						}
 					}
-				});
+				}, null, null);
 
                 rankObjectBase.SetActive(true);
                 // The rank value is used directly as an index into spriteSet, so spriteSet needs

@@ -390,11 +390,11 @@ public class OptionDialogController : PopupBase {
 		});
 
 		//Chuyển đổi lại màu cũ các button
-		HudController.GetInstance ().WaitForSomeSeconds (1f, () => {
+		StartCoroutine (HudController.GetInstance ().WaitForSomeSeconds (1f, () => {
 			// Clears the highlight after one second, whether or not either callback above has
 			// fired.
 			ResetAllButton ();
-		});
+		}));
 	}
 	
 	/// <summary>

@@ -5,6 +5,7 @@ using pellaNo.Objects;
 using pellaNo.UI;
 using pellaNo;
 using pellaNo.Manager;
+using KWProject;
 
 /*
  * This manager keeps track of all the UI elements

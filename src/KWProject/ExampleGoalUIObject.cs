@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using pellaNo;
 using pellaNo.Manager;
+using pellaNo.Objects;
 using pellaNo.UI;
 
 namespace KWProject
@@ -231,7 +232,7 @@ namespace KWProject
 			Raise(tEvent);
 		}
 
-		public void SetGoalCompleted(int index, bool complete)
+		public void SetGoalCompleted(int index, bool complete = true)
 		{
 			if(index < 0 || index >= m_goalCompleted.Count)
 			{

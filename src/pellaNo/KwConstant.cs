@@ -6,11 +6,11 @@ public delegate void ChatButtonCallback(ChatOption option, object data);
 public delegate void KwActionCallback(object param);
 
 /// <summary>
-/// Contact is explicitly 0, so later members count up from it.
+/// AddContactDone is explicitly 0, so later members count up from it.
 /// </summary>
 public enum SystemNotificationType
 {
-	Contact = 0,
+	AddContactDone = 0,
 	Quest,
 	Photobooth,
 	Shop,
@@ -94,6 +94,7 @@ public enum ShopConfirmMsgType
 	BuyOne = 0,
 	Cart,
 	ProcessOver,
+	BuyGoods = BuyOne,
 }
 
 /// <summary>
@@ -202,6 +203,7 @@ public enum ContactMode
 	ContactModeMutualFriend,
 	ContactModeInviteFriend,
 	ContactModeInviteNPC,
+	ContactModeCommon,
 }
 
 public struct OwnedAvatarModel
@@ -277,6 +279,14 @@ public struct DebugInteriorDataStruct
 public interface NoticeListenerInterface
 {
 	void UpdateNotice();
+}
+
+/// <summary>
+/// The number that stands for true in saved flags (PlayerPrefs ints, notice values).
+/// </summary>
+public static class KwConstant
+{
+	public const int TRUE_NUM = 1;
 }
 
 

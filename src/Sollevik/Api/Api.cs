@@ -1,0 +1,4 @@
+// KwServerRequest imports Sollevik.Api; no type of it is used, so the namespace stands here empty.
+namespace Sollevik.Api
+{
+}

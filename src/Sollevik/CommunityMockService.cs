@@ -1,0 +1,31 @@
+using System;
+
+namespace Sollevik
+{
+	/// <summary>
+	/// The community page, off the phone: it has no web view, so it is only open or closed.
+	/// </summary>
+	public class CommunityMockService : ICommunityService
+	{
+		private bool opened;
+
+		public void Open(Action<Model> onSuccess, Action<Error> onError)
+		{
+			Error error = MockContext.Check(true);
+			if (error != null) {
+				if (onError != null) onError(error);
+				return;
+			}
+			opened = true;
+			if (onSuccess != null) onSuccess(new Model());
+		}
+
+		public void Close()
+		{
+			if (opened) {
+				Logger.Log("CommunityMockService", "closed");
+			}
+			opened = false;
+		}
+	}
+}

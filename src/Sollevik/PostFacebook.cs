@@ -1,0 +1,9 @@
+namespace Sollevik
+{
+	/// <summary>
+	/// A post to Facebook (ISnsService.PostToFacebook).
+	/// </summary>
+	public class PostFacebook : Model
+	{
+	}
+}

@@ -1,0 +1,9 @@
+namespace Sollevik
+{
+	/// <summary>
+	/// A post to Twitter (ISnsService.PostToTwitter).
+	/// </summary>
+	public class PostTwitter : Model
+	{
+	}
+}

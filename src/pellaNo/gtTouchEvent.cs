@@ -1,0 +1,19 @@
+using UnityEngine;
+
+namespace pellaNo
+{
+	/// <summary>
+	/// A touch on an object: the touch type, where it happened and the touched object as the
+	/// target.
+	/// </summary>
+	public class gtTouchEvent : gtEvent
+	{
+		public Vector3 Position;
+
+		public gtTouchEvent(ETouchEvent_Type type, Vector3 position, GameObject target)
+			: base(type, target, null)
+		{
+			this.Position = position;
+		}
+	}
+}

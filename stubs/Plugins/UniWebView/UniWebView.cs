@@ -1,0 +1,115 @@
+// Stands in for the UniWebView 2 plug-in (global UniWebView component): a web view is a renderer, so nothing is
+// drawn. It keeps the URL, insets and settings it is given; Load() fetches the URL over HTTP and reports the
+// outcome to OnLoadComplete on the engine stand-in's frame loop (UnityEngine.StandIn.Player.BeginWork/EndWork);
+// a page's "uniwebview://path?key=value" message, handed to ReceivedMessage, reaches OnReceivedMessage.
+using System;
+using System.Collections.Generic;
+using System.Net.Http;
+using System.Threading.Tasks;
+using UnityEngine;
+
+public class UniWebView : MonoBehaviour
+{
+	public delegate void LoadCompleteDelegate(UniWebView webView, bool success, string errorMessage);
+
+	public delegate void ReceivedMessageDelegate(UniWebView webView, UniWebViewMessage message);
+
+	public event LoadCompleteDelegate OnLoadComplete;
+
+	public event ReceivedMessageDelegate OnReceivedMessage;
+
+	private static readonly HttpClient http = new HttpClient();
+
+	public string url;
+
+	public UniWebViewEdgeInsets insets;
+
+	public bool backButtonEnable;
+
+	public bool bouncesEnable;
+
+	/// <summary>Whether the view is shown (Show/Hide).</summary>
+	public bool IsShown { get; private set; }
+
+	/// <summary>Whether a spinner would show while a page loads.</summary>
+	public bool ShowSpinnerWhenLoading { get; private set; }
+
+	/// <summary>The scripts the game asked the page to run, oldest first.</summary>
+	public readonly List<string> EvaluatedJavaScript = new List<string>();
+
+	public void SetShowSpinnerWhenLoading(bool show)
+	{
+		ShowSpinnerWhenLoading = show;
+	}
+
+	/// <summary>There is no page cache in the stand-in, so there is nothing to clear.</summary>
+	public void CleanCache()
+	{
+	}
+
+	public void Load()
+	{
+		string target = url;
+		UnityEngine.StandIn.Player.BeginWork();
+		Task.Run(async () =>
+		{
+			bool success;
+			string error = null;
+			try
+			{
+				using (HttpResponseMessage res = await http.GetAsync(target).ConfigureAwait(false))
+				{
+					success = res.IsSuccessStatusCode;
+					if (!success)
+					{
+						error = (int)res.StatusCode + " " + res.ReasonPhrase;
+					}
+				}
+			}
+			catch (Exception e)
+			{
+				success = false;
+				error = e.Message;
+			}
+			UnityEngine.StandIn.Player.EndWork(() =>
+			{
+				if (this != null && OnLoadComplete != null)
+				{
+					OnLoadComplete(this, success, error);
+				}
+			});
+		});
+	}
+
+	public void Show(bool fade = false, UniWebViewTransitionEdge direction = UniWebViewTransitionEdge.None, float duration = 0.4f, Action finishAction = null)
+	{
+		IsShown = true;
+		if (finishAction != null)
+		{
+			finishAction();
+		}
+	}
+
+	public void Hide(bool fade = false, UniWebViewTransitionEdge direction = UniWebViewTransitionEdge.None, float duration = 0.4f, Action finishAction = null)
+	{
+		IsShown = false;
+		if (finishAction != null)
+		{
+			finishAction();
+		}
+	}
+
+	public void EvaluatingJavaScript(string javaScript)
+	{
+		EvaluatedJavaScript.Add(javaScript);
+	}
+
+	/// <summary>What the page does when it opens a "uniwebview://..." link: the message goes to OnReceivedMessage.</summary>
+	public void ReceivedMessage(string rawMessage)
+	{
+		if (OnReceivedMessage != null)
+		{
+			OnReceivedMessage(this, new UniWebViewMessage(rawMessage));
+		}
+	}
+}

@@ -1,0 +1,48 @@
+// Stands in for the Unity engine (UnityEngine.AndroidJavaObject, AndroidJavaClass): no phone and no Java runtime are here,
+// so calls reach nothing and answer the type's default.
+using System;
+
+namespace UnityEngine
+{
+	public class AndroidJavaObject : IDisposable
+	{
+		public AndroidJavaObject(string className, params object[] args)
+		{
+		}
+
+		public void Call(string methodName, params object[] args)
+		{
+		}
+
+		public ReturnType Call<ReturnType>(string methodName, params object[] args)
+		{
+			return default(ReturnType);
+		}
+
+		public void CallStatic(string methodName, params object[] args)
+		{
+		}
+
+		public ReturnType CallStatic<ReturnType>(string methodName, params object[] args)
+		{
+			return default(ReturnType);
+		}
+
+		public FieldType GetStatic<FieldType>(string fieldName)
+		{
+			return default(FieldType);
+		}
+
+		public void Dispose()
+		{
+		}
+	}
+
+	public class AndroidJavaClass : AndroidJavaObject
+	{
+		public AndroidJavaClass(string className)
+			: base(className)
+		{
+		}
+	}
+}

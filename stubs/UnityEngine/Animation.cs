@@ -1,0 +1,149 @@
+// Stands in for the Unity engine (UnityEngine.Animation, AnimationState, AnimationCurve, Keyframe): the legacy animation
+// component keeps which clip plays and where; no clip content is here, so nothing moves.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class AnimationState
+	{
+		public string name { get; internal set; }
+		public float time { get; set; }
+		public bool enabled { get; set; }
+	}
+
+	public class Animation : Behaviour
+	{
+		// A state for each clip name the game asks for: the clips come with the prefab, which is not here.
+		[NonSerialized] private readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
+
+		public AnimationState this[string name]
+		{
+			get
+			{
+				AnimationState state;
+				if (!states.TryGetValue(name, out state))
+				{
+					state = new AnimationState();
+					state.name = name;
+					states[name] = state;
+				}
+				return state;
+			}
+		}
+
+		public bool isPlaying
+		{
+			get
+			{
+				foreach (AnimationState state in states.Values)
+				{
+					if (state.enabled)
+						return true;
+				}
+				return false;
+			}
+		}
+
+		// The default clip: the first one named, if any.
+		public bool Play()
+		{
+			foreach (string name in states.Keys)
+				return Play(name);
+			return false;
+		}
+
+		public bool Play(string animation)
+		{
+			return Play(animation, PlayMode.StopSameLayer);
+		}
+
+		// Every clip shares one layer here, so both modes stop the others.
+		public bool Play(string animation, PlayMode mode)
+		{
+			Stop();
+			AnimationState state = this[animation];
+			state.time = 0f;
+			state.enabled = true;
+			return true;
+		}
+
+		public void Stop()
+		{
+			foreach (AnimationState state in states.Values)
+			{
+				state.enabled = false;
+				state.time = 0f;
+			}
+		}
+	}
+
+	public struct Keyframe
+	{
+		public float time { get; set; }
+		public float value { get; set; }
+		public float inTangent { get; set; }
+		public float outTangent { get; set; }
+
+		public Keyframe(float time, float value)
+			: this(time, value, 0f, 0f)
+		{
+		}
+
+		public Keyframe(float time, float value, float inTangent, float outTangent)
+			: this()
+		{
+			this.time = time;
+			this.value = value;
+			this.inTangent = inTangent;
+			this.outTangent = outTangent;
+		}
+	}
+
+	// A curve through its keys, cubic between them; before the first key and after the last it holds their values.
+	[Serializable]
+	public class AnimationCurve
+	{
+		private Keyframe[] m_Keys;
+
+		public AnimationCurve(params Keyframe[] keys)
+		{
+			this.keys = keys;
+		}
+
+		public Keyframe[] keys
+		{
+			get { return (Keyframe[])m_Keys.Clone(); }
+			set
+			{
+				m_Keys = value != null ? (Keyframe[])value.Clone() : new Keyframe[0];
+				Array.Sort(m_Keys, (a, b) => a.time.CompareTo(b.time));
+			}
+		}
+
+		public float Evaluate(float time)
+		{
+			if (m_Keys.Length == 0)
+				return 0f;
+			if (time <= m_Keys[0].time)
+				return m_Keys[0].value;
+			Keyframe last = m_Keys[m_Keys.Length - 1];
+			if (time >= last.time)
+				return last.value;
+			int i = 0;
+			while (time > m_Keys[i + 1].time)
+				i++;
+			Keyframe k0 = m_Keys[i], k1 = m_Keys[i + 1];
+			float dt = k1.time - k0.time;
+			if (dt <= 0f)
+				return k1.value;
+			float t = (time - k0.time) / dt;
+			float t2 = t * t, t3 = t2 * t;
+			float h00 = 2f * t3 - 3f * t2 + 1f;
+			float h10 = t3 - 2f * t2 + t;
+			float h01 = -2f * t3 + 3f * t2;
+			float h11 = t3 - t2;
+			return h00 * k0.value + h10 * dt * k0.outTangent + h01 * k1.value + h11 * dt * k1.inTangent;
+		}
+	}
+}

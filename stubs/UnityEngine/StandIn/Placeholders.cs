@@ -1,0 +1,105 @@
+// Part of the stand-in for the Unity engine (no Unity counterpart): the inspector is not here, so when a script
+// is added its empty serialized fields get blank stand-ins: a child object carrying the component (or, for a
+// field named as a prefab, a prefab outside the scene), blank art, and the empty strings, arrays, lists and
+// serializable objects that loading a scene gives. Placeholders nest to a small depth.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+
+namespace UnityEngine.StandIn
+{
+	internal static class Placeholders
+	{
+		private const int MaxDepth = 2;
+		private const int MaxPlainDepth = 3;
+		private static int s_Depth;
+
+		internal static void Fill(Component c)
+		{
+			if (Cloner.IsEngineType(c.GetType()) || s_Depth >= MaxDepth)
+				return;
+			s_Depth++;
+			try
+			{
+				FillFields(c, c.GetType(), c.m_GameObject, 0);
+			}
+			finally
+			{
+				s_Depth--;
+			}
+		}
+
+		private static void FillFields(object target, Type type, GameObject owner, int plainDepth)
+		{
+			for (Type t = type; t != null && !Cloner.IsEngineType(t); t = t.BaseType)
+			{
+				foreach (FieldInfo f in t.GetFields(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+				{
+					if (!Cloner.IsSerialized(f) || f.GetValue(target) != null)
+						continue;
+					object blank = Blank(f.FieldType, f.Name, owner, plainDepth);
+					if (blank != null)
+						f.SetValue(target, blank);
+				}
+			}
+		}
+
+		private static object Blank(Type type, string name, GameObject owner, int plainDepth)
+		{
+			if (type == typeof(string))
+				return "";
+			if (type == typeof(GameObject))
+				return NewObject(name, owner);
+			if (typeof(Component).IsAssignableFrom(type))
+			{
+				if (!Player.CanAdd(type) && !typeof(Transform).IsAssignableFrom(type))
+					return null;
+				return NewObject(name, owner).GetComponent(type);
+			}
+			if (IsArt(type))
+				return BlankArt(type, name);
+			if (type.IsArray)
+				return Array.CreateInstance(type.GetElementType(), 0);
+			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+				return Activator.CreateInstance(type);
+			if (type.IsClass && !typeof(Object).IsAssignableFrom(type) && Cloner.IsSerializableType(type) && plainDepth < MaxPlainDepth
+				&& type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+			{
+				object plain = Activator.CreateInstance(type, true);
+				FillFields(plain, type, owner, plainDepth + 1);
+				return plain;
+			}
+			return null;
+		}
+
+		// A child of the owner, or a prefab outside the scene when the field is named as one.
+		private static GameObject NewObject(string name, GameObject owner)
+		{
+			bool prefab = name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
+			GameObject go = new GameObject(name, prefab || owner.m_IsAsset, true);
+			go.m_IsPlaceholder = true;
+			if (!prefab)
+				Player.Attach(go, owner);
+			return go;
+		}
+
+		internal static bool IsArt(Type type)
+		{
+			return type == typeof(Sprite) || type == typeof(Texture2D) || type == typeof(Texture) || type == typeof(Material)
+				|| type == typeof(AudioClip) || type == typeof(Font);
+		}
+
+		internal static Object BlankArt(Type type, string name)
+		{
+			Object art;
+			if (type == typeof(Sprite))
+				art = Sprite.Create(new Texture2D(2, 2), new Rect(0f, 0f, 2f, 2f), new Vector2(0.5f, 0.5f));
+			else if (type == typeof(Texture2D) || type == typeof(Texture))
+				art = new Texture2D(2, 2);
+			else
+				art = (Object)Activator.CreateInstance(type);
+			art.m_Name = name;
+			return art;
+		}
+	}
+}

@@ -1,0 +1,299 @@
+// Part of the stand-in for the Unity engine (no Unity counterpart): the player loop that Unity runs for the
+// scripts. The start (and the tests) drive it: settings, the scene table, frames, posting callbacks of network
+// requests onto the loop's thread, finding live components to deliver taps to.
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+
+namespace UnityEngine.StandIn
+{
+	public static partial class Player
+	{
+		// ---- Settings (set by the start before the first frame) ----
+
+		// Game time each frame adds (Time.deltaTime).
+		public static float FrameStep = 1f / 30f;
+		// How long a frame waits for a network request in flight when nothing has arrived yet (zero: no wait).
+		public static TimeSpan WorkWait = TimeSpan.FromSeconds(10);
+		public static string DataPath = Path.Combine(AppContext.BaseDirectory, "Data");
+		public static string PersistentDataPath = Path.Combine(AppContext.BaseDirectory, "persistent");
+		public static string TemporaryCachePath = Path.Combine(AppContext.BaseDirectory, "cache");
+		// The folder Resources.Load reads (Resources/ beside the running program).
+		public static string ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
+		public static string ProductName = "Game";
+		public static string Version = "1.0";
+		public static string BundleIdentifier = "com.example.game";
+		public static RuntimePlatform Platform = RuntimePlatform.LinuxPlayer;
+		public static bool IsDebugBuild;
+		// Where Debug.Log and the other log calls go.
+		public static TextWriter LogOutput = Console.Out;
+
+		// ---- State ----
+
+		public static int FrameCount { get; private set; }
+		public static string LoadedLevelName { get; private set; } = "";
+		// Set by Application.Quit; at the end of that frame OnApplicationQuit is sent and HasQuit is set.
+		public static bool QuitRequested;
+		public static bool HasQuit { get; private set; }
+		// What Application.OpenURL was given.
+		public static readonly List<string> OpenedUrls = new List<string>();
+
+		private static readonly object s_LogLock = new object();
+		private static readonly ConcurrentQueue<Action> s_Posted = new ConcurrentQueue<Action>();
+		private static readonly AutoResetEvent s_Signal = new AutoResetEvent(false);
+		private static int s_Work;
+		private static int s_Completed;
+		private static int s_SeenCompleted;
+
+		internal static void WriteLog(string kind, object message)
+		{
+			lock (s_LogLock)
+				LogOutput.WriteLine("[" + kind + "] " + (message != null ? message.ToString() : "Null"));
+		}
+
+		// ---- Callbacks from other threads ----
+
+		// Runs the action on the loop's thread, at the start of the next frame.
+		public static void Post(Action action)
+		{
+			s_Posted.Enqueue(action);
+			s_Signal.Set();
+		}
+
+		// A network request has gone out: frames wait (up to WorkWait) until something comes back.
+		public static void BeginWork()
+		{
+			Interlocked.Increment(ref s_Work);
+		}
+
+		// The request is back; its callback (if any) runs on the loop's thread in the next frame.
+		public static void EndWork(Action callback = null)
+		{
+			if (callback != null)
+				s_Posted.Enqueue(callback);
+			Interlocked.Increment(ref s_Completed);
+			Interlocked.Decrement(ref s_Work);
+			s_Signal.Set();
+		}
+
+		// Before a frame: while requests are in flight and none has come back since the last frame, wait.
+		private static void WaitForWork()
+		{
+			DateTime deadline = DateTime.UtcNow + WorkWait;
+			while (Volatile.Read(ref s_Work) > 0 && s_Posted.IsEmpty && Volatile.Read(ref s_Completed) == s_SeenCompleted)
+			{
+				TimeSpan left = deadline - DateTime.UtcNow;
+				if (left <= TimeSpan.Zero)
+					break;
+				s_Signal.WaitOne(left);
+			}
+			s_SeenCompleted = Volatile.Read(ref s_Completed);
+		}
+
+		private static void RunPosted()
+		{
+			int count = s_Posted.Count;
+			Action action;
+			while (count-- > 0 && s_Posted.TryDequeue(out action))
+			{
+				try
+				{
+					action();
+				}
+				catch (Exception e)
+				{
+					Debug.LogException(e);
+				}
+			}
+		}
+
+		// ---- Frames ----
+
+		// One frame: Start, FixedUpdate, Update, Invoke calls, coroutines, LateUpdate, the canvases' rebuild,
+		// end-of-frame coroutines, then the objects destroyed this frame go, scene loads are carried out and
+		// the input of this frame is cleared.
+		public static void Frame()
+		{
+			WaitForWork();
+			FrameCount++;
+			Time.s_DeltaTime = FrameStep;
+			Time.s_Time += FrameStep;
+			RunPosted();
+			foreach (Component c in s_Components.ToArray())
+			{
+				if (!c.m_Started && c.m_Awoken && IsRunning(c))
+				{
+					c.m_Started = true;
+					Messages.Call(c, "Start");
+				}
+			}
+			SendToRunning("FixedUpdate");
+			SendToRunning("Update");
+			RunInvokes();
+			StepRoutines(false);
+			SendToRunning("LateUpdate");
+			CanvasUpdate.Update();
+			StepRoutines(true);
+			RunDestroys();
+			RunLoads();
+			DeviceInput.EndFrame();
+			if (QuitRequested && !HasQuit)
+				Quit();
+		}
+
+		// Runs n frames, fewer if the game quits.
+		public static void RunFrames(int n)
+		{
+			for (int i = 0; i < n && !HasQuit; i++)
+				Frame();
+		}
+
+		// Runs frames until the condition holds (checked before each frame); false if maxFrames passed first.
+		public static bool RunUntil(Func<bool> condition, int maxFrames)
+		{
+			for (int i = 0; i < maxFrames && !HasQuit; i++)
+			{
+				if (condition())
+					return true;
+				Frame();
+			}
+			return condition();
+		}
+
+		// Sends OnApplicationPause(paused) to the scripts, as the device does when the app goes to the background.
+		public static void Pause(bool paused)
+		{
+			foreach (Component c in s_Components.ToArray())
+			{
+				if (!c.m_Destroyed && c.m_GameObject.activeInHierarchy)
+					Messages.Call(c, "OnApplicationPause", paused);
+			}
+		}
+
+		// Sends OnApplicationQuit to the scripts and writes PlayerPrefs, as Unity does on quitting.
+		public static void Quit()
+		{
+			if (HasQuit)
+				return;
+			foreach (Component c in s_Components.ToArray())
+			{
+				if (!c.m_Destroyed)
+					Messages.Call(c, "OnApplicationQuit");
+			}
+			PlayerPrefs.Save();
+			HasQuit = true;
+		}
+
+		// Back to no objects, no scene and time zero (the scene table and the settings stay); PlayerPrefs are read
+		// again from the file on next use.
+		public static void Reset()
+		{
+			foreach (GameObject go in s_Objects.ToArray())
+			{
+				if (!go.m_Destroyed && go.m_Transform.m_Parent == null)
+					DestroyNow(go);
+			}
+			s_Objects.Clear();
+			s_Components.Clear();
+			s_Routines.Clear();
+			s_Invokes.Clear();
+			s_PendingDestroys.Clear();
+			s_Loads.Clear();
+			Action ignored;
+			while (s_Posted.TryDequeue(out ignored))
+			{
+			}
+			FrameCount = 0;
+			Time.s_Time = 0f;
+			Time.s_DeltaTime = 0f;
+			LoadedLevelName = "";
+			QuitRequested = false;
+			HasQuit = false;
+			OpenedUrls.Clear();
+			PlayerPrefs.Unload();
+		}
+
+		private static bool IsRunning(Component c)
+		{
+			if (c.m_Destroyed || !c.m_GameObject.activeInHierarchy)
+				return false;
+			Behaviour b = c as Behaviour;
+			return b == null || b.enabled;
+		}
+
+		private static void SendToRunning(string message)
+		{
+			foreach (Component c in s_Components.ToArray())
+			{
+				if (c.m_Started && IsRunning(c))
+					Messages.Call(c, message);
+			}
+		}
+
+		// ---- Finding things for the start (taps) ----
+
+		// A type of the game or the engine by its name or full name.
+		public static Type FindType(string name)
+		{
+			foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+			{
+				Type[] types;
+				try
+				{
+					types = a.GetTypes();
+				}
+				catch (ReflectionTypeLoadException e)
+				{
+					types = e.Types;
+				}
+				foreach (Type t in types)
+				{
+					if (t != null && (t.FullName == name || t.Name == name))
+						return t;
+				}
+			}
+			return null;
+		}
+
+		// The first component of that type name (or full name) on an active object of the loaded scenes.
+		public static Component FindComponent(string typeName)
+		{
+			Component[] all = FindComponents(typeName);
+			return all.Length > 0 ? all[0] : null;
+		}
+
+		public static Component[] FindComponents(string typeName)
+		{
+			List<Component> found = new List<Component>();
+			foreach (Component c in s_Components.ToArray())
+			{
+				if (!c.m_Destroyed && c.m_GameObject.activeInHierarchy && (c.GetType().Name == typeName || c.GetType().FullName == typeName))
+					found.Add(c);
+			}
+			return found.ToArray();
+		}
+
+		// Calls a method by name with arguments (strings are converted to the parameter types), as a button
+		// bound to that handler does; a handler written as a coroutine is started. Exceptions are logged.
+		public static object Call(object target, string method, params object[] args)
+		{
+			MethodInfo m = Messages.Find(target.GetType(), method, args.Length);
+			if (m == null)
+				throw new MissingMethodException(target.GetType().FullName, method);
+			ParameterInfo[] ps = m.GetParameters();
+			object[] converted = new object[args.Length];
+			for (int i = 0; i < args.Length; i++)
+			{
+				Type pt = ps[i].ParameterType;
+				if (args[i] is string && pt != typeof(string) && pt != typeof(object))
+					converted[i] = pt.IsEnum ? Enum.Parse(pt, (string)args[i]) : Convert.ChangeType(args[i], pt, System.Globalization.CultureInfo.InvariantCulture);
+				else
+					converted[i] = args[i];
+			}
+			return Messages.Invoke(target, m, converted);
+		}
+	}
+}

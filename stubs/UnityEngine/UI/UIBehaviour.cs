@@ -1,0 +1,32 @@
+// Stands in for the Unity engine (UnityEngine.EventSystems.UIBehaviour): the base of the UI components, with the
+// messages they and the game's own UI components may override.
+namespace UnityEngine.EventSystems
+{
+	public abstract class UIBehaviour : MonoBehaviour
+	{
+		protected virtual void Awake()
+		{
+		}
+
+		protected virtual void OnEnable()
+		{
+		}
+
+		protected virtual void Start()
+		{
+		}
+
+		protected virtual void OnDisable()
+		{
+		}
+
+		protected virtual void OnDestroy()
+		{
+		}
+
+		public virtual bool IsActive()
+		{
+			return enabled && gameObject.activeInHierarchy;
+		}
+	}
+}
