@@ -182,22 +182,25 @@ namespace GameServer
 					int diamonds = (cash + rate - 1) / rate;
 					if (cash <= 0 || !user.Add("diamond", -diamonds)) return Error(400, 1001, "not enough diamonds");
 					user.Add("cash", cash);
-					return Ok(new JsonObject { ["now_cash"] = user.Cash, ["now_diamond"] = user.Diamond });
+					return Ok(new JsonObject { ["cash"] = cash, ["diamond"] = diamonds, ["now_cash"] = user.Cash, ["now_diamond"] = user.Diamond });
 				}
 				case "POST shop/recharge":
 				case "POST shop/cash":
 				{
 					var item = Table("shop").OfType<JsonObject>().FirstOrDefault(s => (int?)s["id"] == ParseInt(r.Param(0)));
 					if (item == null) return Error(404, 1002, "no such item");
-					int price = (int?)item["price"] ?? 0;
+					// A currency pack (type "energy" or "cash") costs "diamond" and gives "amount" of its type.
+					if ((string)item["type"] != (r.Action == "recharge" ? "energy" : "cash")) return Error(404, 1002, "no such item");
+					int price = (int?)item["diamond"] ?? 0;
 					if (!user.Add("diamond", -price)) return Error(400, 1001, "not enough diamonds");
-					int energy = (int?)item["energy"] ?? 0, cash = (int?)item["cash"] ?? 0;
+					int amount = (int?)item["amount"] ?? 0;
+					int energy = r.Action == "recharge" ? amount : 0, cash = r.Action == "cash" ? amount : 0;
 					user.Add("energy", energy);
 					user.Add("cash", cash);
 					return Ok(new JsonObject { ["diamond"] = price, ["energy"] = energy, ["cash"] = cash, ["now_diamond"] = user.Diamond, ["now_energy"] = user.Energy, ["now_cash"] = user.Cash });
 				}
 				case "GET gacha/can_free":
-					return Ok(new JsonObject { ["can_free"] = !user.Actions.Any(a => (string)a["type"] == "gacha_free" && (string)a["key"] == r.Param(0)) });
+					return Ok(JsonValue.Create(CanDrawFree(user, r.Param(0))));
 				case "POST gacha/purchase":
 					return Gacha(user, r.Param(0));
 				case "GET gift/index":
@@ -249,7 +252,7 @@ namespace GameServer
 				case "GET info/index":
 					return Ok(new JsonObject { ["total_pages"] = 1, ["data"] = new JsonArray(Table("info").Select(n => n.DeepClone()).ToArray()) });
 				case "GET info/num":
-					return Ok(new JsonObject { ["num"] = Table("info").Count(n => (int?)n["id"] > ParseInt(r.Param(0))) });
+					return Ok(JsonValue.Create(Table("info").Count(n => (int?)n["id"] > ParseInt(r.Param(0)))));
 				case "POST promotion/serial":
 					return Error(404, 1003, "unknown serial code");
 				case "GET photobooth/usable":
@@ -336,8 +339,10 @@ namespace GameServer
 				var item = Table("shop").OfType<JsonObject>().FirstOrDefault(s => s["id"]?.ToString() == f.Key);
 				int count = ParseInt(f.Value);
 				if (item == null || count <= 0) continue;
-				if ((string)item["currency"] == "diamond") diamondCost += ((int?)item["price"] ?? 0) * count;
-				else cashCost += ((int?)item["price"] ?? 0) * count;
+				if ((string)item["type"] != "avatar" && (string)item["type"] != "interior") continue;
+				int diamond = (int?)item["diamond"] ?? 0;
+				if (diamond > 0) diamondCost += diamond * count;
+				else cashCost += ((int?)item["cash"] ?? 0) * count;
 				bought.Add((item, count));
 			}
 			if (bought.Count == 0) return Error(400, 1005, "nothing to buy");
@@ -355,21 +360,53 @@ namespace GameServer
 			return Ok(new JsonObject { ["now_cash"] = user.Cash, ["now_diamond"] = user.Diamond, ["bought_items"] = list });
 		}
 
-		Reply Gacha(User user, string key)
+		/// <summary>A gacha whose params say "free" gives each player one draw without diamonds.</summary>
+		bool CanDrawFree(User user, string key)
 		{
 			var feature = Table("feature").OfType<JsonObject>().FirstOrDefault(f => (string)f["key"] == key);
-			var pool = (feature?["params"]?["items"] as JsonArray ?? Table("gacha")).OfType<JsonObject>().ToList();
+			bool free = feature?["params"]?["free"] is JsonValue v && v.TryGetValue(out bool b) && b;
+			return free && !user.Actions.Any(a => (string)a["type"] == "gacha_free" && (string)a["key"] == key);
+		}
+
+		Reply Gacha(User user, string key)
+		{
+			// "first" is the tutorial draw, free, from the "gacha" table; any other key is a gacha feature,
+			// priced in its params' "diamond".
+			var feature = Table("feature").OfType<JsonObject>().FirstOrDefault(f => (string)f["key"] == key && (string)f["type"] == "gacha");
+			if (key != "first" && feature == null) return Error(404, 1004, "no such gacha");
+			var pool = (key == "first" ? Table("gacha") : feature["params"]?["items"] as JsonArray ?? new JsonArray()).OfType<JsonObject>().ToList();
+			if (pool.Count == 0) return Error(404, 1004, "no such gacha");
 			if (key != "first")
 			{
-				int price = (int?)feature?["params"]?["price"] ?? 0;
-				if (!user.Add("diamond", -price)) return Error(400, 1001, "not enough diamonds");
+				if (CanDrawFree(user, key))
+				{
+					user.Actions.Add(new JsonObject { ["type"] = "gacha_free", ["key"] = key });
+				}
+				else
+				{
+					int price = (int?)feature["params"]?["diamond"] ?? 0;
+					if (!user.Add("diamond", -price)) return Error(400, 1001, "not enough diamonds");
+				}
 			}
-			if (pool.Count == 0) return Error(404, 1004, "no such gacha");
 			var pick = pool[new Random().Next(pool.Count)];
 			int id = (int)pick["id"];
-			var items = (string)pick["type"] == "interior" ? user.Interiors : user.Closet;
-			items[id] = (items.TryGetValue(id, out int q) ? q : 0) + 1;
-			return Ok(new JsonObject { ["type"] = (string)pick["type"] ?? "avatar", ["id"] = id, ["rarity"] = (int?)pick["rarity"] ?? 1, ["now_diamond"] = user.Diamond });
+			string type = (string)pick["type"] ?? "avatar";
+			// A package gives what its "package" row lists.
+			var package = Table("package").OfType<JsonObject>().FirstOrDefault(p => (int?)p["id"] == id);
+			var contents = type == "package" && package != null
+				? (package["params"] as JsonArray ?? new JsonArray()).OfType<JsonObject>().Select(c => ((string)c["type"], (int?)c["id"] ?? 0, (int?)c["amount"] ?? 1)).ToList()
+				: new List<(string, int, int)> { (type, id, 1) };
+			foreach (var (itemType, itemId, amount) in contents)
+			{
+				if (itemType != "avatar" && itemType != "interior")
+				{
+					user.Add(itemType, amount);
+					continue;
+				}
+				var items = itemType == "interior" ? user.Interiors : user.Closet;
+				items[itemId] = (items.TryGetValue(itemId, out int q) ? q : 0) + amount;
+			}
+			return Ok(new JsonObject { ["type"] = type, ["id"] = id, ["rarity"] = pick["rarity"]?.ToString() ?? "normal", ["now_diamond"] = user.Diamond });
 		}
 
 		Reply SendGift(User user, Request r)

@@ -106,6 +106,16 @@ namespace GameServer
 					}
 					Write(ctx.Response, reply.Status, "application/json", Encoding.UTF8.GetBytes(reply.Body.ToJsonString()));
 				}
+				else if (parts.Count > 1 && parts[0] == "sollevik")
+				{
+					var req = new Request(ctx.Request, parts.Skip(1).ToList());
+					Reply reply;
+					lock (gate)
+					{
+						reply = PlatformApi(req, ctx.Request.Headers["x-sollevik-session-id"]);
+					}
+					Write(ctx.Response, reply.Status, "application/json", Encoding.UTF8.GetBytes(reply.Body.ToJsonString()));
+				}
 				else
 				{
 					ServeAsset(ctx, parts);

@@ -42,7 +42,23 @@ namespace UnityEngine
 	{
 	}
 
+	// A downloaded bundle. The engine's bundle format cannot be read here, so a bundle holds no assets: the game
+	// finds none in it and loads from its own resources instead.
 	public class AssetBundle : Object
 	{
+		public bool Contains(string name)
+		{
+			return false;
+		}
+
+		public T LoadAsset<T>(string name) where T : Object
+		{
+			return null;
+		}
+
+		// It holds nothing, so nothing loaded from it is left to destroy.
+		public void Unload(bool unloadAllLoadedObjects)
+		{
+		}
 	}
 }

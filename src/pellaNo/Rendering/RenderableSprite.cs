@@ -86,8 +86,8 @@ namespace pellaNo.Rendering
 		}
 
 		/// <summary>
-		/// Takes the parts and, when all were found, keeps them stored in the atlas while the sprite
-		/// lives.
+		/// Takes the parts, sets the bounds around them and, when all were found, keeps them stored
+		/// in the atlas while the sprite lives.
 		/// </summary>
 		internal void SetSprites(LocalSprite[] newSprites, TextureAtlas atlas)
 		{
@@ -95,6 +95,21 @@ namespace pellaNo.Rendering
 
 			sprites = newSprites;
 			spriteAtlas = atlas;
+
+			// The bounds take in every part found, each spanning down from the origin.
+			Rect spriteBounds = new Rect(0.0f, 0.0f, 0.0f, 0.0f);
+			for (int i = 0; i < sprites.Length; ++i)
+			{
+				if (sprites[i] != null && sprites[i].sprite != null)
+				{
+					Rect partBounds = sprites[i].sprite.GetBound();
+					spriteBounds.xMin = Mathf.Min(spriteBounds.xMin, partBounds.xMin);
+					spriteBounds.yMin = Mathf.Min(spriteBounds.yMin, partBounds.yMin);
+					spriteBounds.xMax = Mathf.Max(spriteBounds.xMax, partBounds.xMax);
+					spriteBounds.yMax = Mathf.Max(spriteBounds.yMax, partBounds.yMax);
+				}
+			}
+			Bounds = spriteBounds;
 
 			if (spriteAtlas != null && HasAllParts())
 			{

@@ -1,7 +1,7 @@
 // Part of the stand-in for the Unity engine (no Unity counterpart): the inspector is not here, so when a script
 // is added its empty serialized fields get blank stand-ins: a child object carrying the component (or, for a
-// field named as a prefab, a prefab outside the scene), blank art, and the empty strings, arrays, lists and
-// serializable objects that loading a scene gives. Placeholders nest to a small depth.
+// field named as a prefab, a prefab outside the scene), blank art (and the engine's other assets), and the empty
+// strings, arrays, lists and serializable objects that loading a scene gives. Placeholders nest to a small depth.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -10,7 +10,7 @@ namespace UnityEngine.StandIn
 {
 	internal static class Placeholders
 	{
-		private const int MaxDepth = 2;
+		private const int MaxDepth = 4;
 		private const int MaxPlainDepth = 3;
 		private static int s_Depth;
 
@@ -83,10 +83,14 @@ namespace UnityEngine.StandIn
 			return go;
 		}
 
+		// The engine's assets (Sprite, Texture2D, Material, AudioClip, Font, Mesh, AudioMixer, ...), not scene objects.
 		internal static bool IsArt(Type type)
 		{
-			return type == typeof(Sprite) || type == typeof(Texture2D) || type == typeof(Texture) || type == typeof(Material)
-				|| type == typeof(AudioClip) || type == typeof(Font);
+			if (type == typeof(Sprite) || type == typeof(Texture2D) || type == typeof(Texture))
+				return true;
+			return typeof(Object).IsAssignableFrom(type) && Cloner.IsEngineType(type) && !type.IsAbstract
+				&& type != typeof(Object) && type != typeof(ScriptableObject) && type != typeof(GameObject) && !typeof(Component).IsAssignableFrom(type)
+				&& type.GetConstructor(Type.EmptyTypes) != null;
 		}
 
 		internal static Object BlankArt(Type type, string name)

@@ -10,8 +10,13 @@ namespace UnityEngine.StandIn
 		// Loads in the order asked; one held by allowSceneActivation = false holds those after it, as in Unity.
 		private static readonly List<AsyncOperation> s_Loads = new List<AsyncOperation>();
 
+		// The scenes in the build, in the order registered (the first is the one the game starts with).
+		internal static readonly List<string> SceneNames = new List<string>();
+
 		public static void RegisterScene(string sceneName, params SceneObject[] roots)
 		{
+			if (!s_Scenes.ContainsKey(sceneName))
+				SceneNames.Add(sceneName);
 			s_Scenes[sceneName] = roots;
 		}
 

@@ -1,0 +1,40 @@
+// The start's scene table: the scenes are not here, so each scene name the code loads maps to its root objects,
+// with the names the code looks up and the game's components on each. Content that is not written (prefabs,
+// art) comes from the engine stand-in's placeholders.
+using UnityEngine.StandIn;
+
+namespace Start
+{
+	public static class SceneTable
+	{
+		static SceneObject O(string name, params System.Type[] components)
+		{
+			return new SceneObject(name, components);
+		}
+
+		public static void Register()
+		{
+			Player.RegisterScene("loadscene",
+				O("GameManager", typeof(KwGameManager)),
+				O("SystemManager", typeof(KwSystemManager)),
+				O("AppInitializer", typeof(AppInitializer), typeof(KwProjectLoadScene)));
+			Player.RegisterScene("AudioManager",
+				O("AudioManager", typeof(KwAudioManager)));
+			Player.RegisterScene("HudScene",
+				O("HudController", typeof(HudController)),
+				O("questUI", typeof(pellaNo.UI.gtCanvas), typeof(QuestUIManager)),
+				O("hintUI", typeof(pellaNo.UI.gtCanvas), typeof(HintUIManager)),
+				O("twitterUI", typeof(pellaNo.UI.gtCanvas), typeof(TwitterUIManager)));
+			Player.RegisterScene("TopScene",
+				O("TopScene", typeof(TopSceneController)));
+			Player.RegisterScene("customizeScreen",
+				O("customizeScreen", typeof(CustomizationSceneController)));
+			Player.RegisterScene("shopScene",
+				O("shopScene", typeof(ShopSceneController)));
+			Player.RegisterScene("Shibuya_Building_3",
+				O("Room", typeof(RoomInitializer)));
+			Player.RegisterScene("TutMyRoom",
+				O("Room", typeof(RoomInitializer)));
+		}
+	}
+}

@@ -1,0 +1,90 @@
+// Stands in for the platform SDK's REST API (under /sollevik, the Url of Resources/sollevik-web), beside the game's
+// server: device sign-in gives a session per device, and the wallet keeps a balance that spends. It is billing:
+// a deposit needs a paid purchase, and no purchase is ever paid here, so a deposit is refused.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json.Nodes;
+
+namespace GameServer
+{
+	public partial class Server
+	{
+		public class Account
+		{
+			public string Guid;
+			public string Credential;
+			public int Free, Paid;
+		}
+
+		public Dictionary<string, Account> Accounts = new Dictionary<string, Account>();   // credential -> account
+		readonly Dictionary<string, Account> sessions = new Dictionary<string, Account>();  // session id -> account
+
+		Reply PlatformError(int status, int code, string message)
+		{
+			return new Reply { Status = status, Body = new JsonObject { ["Code"] = code, ["Message"] = message, ["Payload"] = new JsonObject() } };
+		}
+
+		Reply PlatformOk(JsonObject body)
+		{
+			return new Reply { Status = 200, Body = body };
+		}
+
+		JsonObject BalanceOf(Account a)
+		{
+			return new JsonObject { ["Guid"] = a.Guid, ["AppId"] = "", ["Currency"] = a.Free + a.Paid, ["PaidCurrency"] = a.Paid, ["FreeCurrency"] = a.Free };
+		}
+
+		Reply PlatformApi(Request r, string sessionId)
+		{
+			string route = r.Method + " " + string.Join("/", r.Path);
+			if (route == "POST authorize/device")
+			{
+				string credential = r.Field("credential");
+				if (string.IsNullOrEmpty(credential)) return PlatformError(401, 10001, "no credential");
+				Account account;
+				if (!Accounts.TryGetValue(credential, out account))
+				{
+					account = new Account { Guid = System.Guid.NewGuid().ToString("N"), Credential = credential };
+					Accounts[credential] = account;
+				}
+				string session = System.Guid.NewGuid().ToString("N");
+				sessions[session] = account;
+				return PlatformOk(new JsonObject { ["SessionId"] = session, ["Guid"] = account.Guid, ["ExpDate"] = DateTimeOffset.UtcNow.AddDays(1).ToUnixTimeSeconds() });
+			}
+			if (route == "POST authorize/code" || route == "POST authorize/reset")
+			{
+				return PlatformError(401, 10001, "unknown code");
+			}
+			Account me;
+			if (sessionId == null || !sessions.TryGetValue(sessionId, out me)) return PlatformError(401, sessionId == null ? 10201 : 10002, "invalid session");
+			switch (route)
+			{
+				case "GET wallet/balance":
+					return PlatformOk(BalanceOf(me));
+				case "POST wallet/deposit":
+					return PlatformError(402, 10401, "not paid");
+				case "POST wallet/withdraw":
+				{
+					int amount = r.IntField("amount");
+					if (amount <= 0 || me.Free + me.Paid < amount) return PlatformError(400, 10000, "not enough currency");
+					int free = Math.Min(me.Free, amount), paid = amount - free;
+					me.Free -= free;
+					me.Paid -= paid;
+					return PlatformOk(new JsonObject
+					{
+						["Operation"] = "withdraw",
+						["Currency"] = new JsonObject { ["FreeQuantity"] = free, ["PaidQuantity"] = paid },
+						["Payment"] = new JsonObject { ["FreeQuantity"] = free, ["PaidQuantity"] = paid },
+						["Balance"] = BalanceOf(me),
+					});
+				}
+				case "DELETE user":
+					Accounts.Remove(me.Credential);
+					foreach (var s in sessions.Where(s => s.Value == me).Select(s => s.Key).ToList()) sessions.Remove(s);
+					return PlatformOk(new JsonObject());
+			}
+			return PlatformError(404, 10000, "unknown route " + route);
+		}
+	}
+}
