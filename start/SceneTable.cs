@@ -12,10 +12,27 @@ namespace Start
 			return new SceneObject(name, components);
 		}
 
+		// Each scene has its own main camera.
+		static SceneObject Camera()
+		{
+			return new SceneObject("Main Camera", typeof(UnityEngine.Camera)) { Tag = "MainCamera" };
+		}
+
+		// The atlases the game manager lists in its inspector: the scene's and the UI's.
+		static void Atlases(UnityEngine.GameObject go)
+		{
+			go.GetComponent<pellaNo.Manager.gtGameManager>().textureAtlases = new[]
+			{
+				new pellaNo.Rendering.TextureAtlasInfo { atlasName = "SceneAtlas" },
+				new pellaNo.Rendering.TextureAtlasInfo { atlasName = "uiAtlas" },
+			};
+		}
+
 		public static void Register()
 		{
 			Player.RegisterScene("loadscene",
-				O("GameManager", typeof(KwGameManager)),
+				Camera(),
+				new SceneObject("GameManager", typeof(KwGameManager)) { Setup = Atlases },
 				O("SystemManager", typeof(KwSystemManager)),
 				O("AppInitializer", typeof(AppInitializer), typeof(KwProjectLoadScene)));
 			Player.RegisterScene("AudioManager",
@@ -24,7 +41,8 @@ namespace Start
 				O("HudController", typeof(HudController)),
 				O("questUI", typeof(pellaNo.UI.gtCanvas), typeof(QuestUIManager)),
 				O("hintUI", typeof(pellaNo.UI.gtCanvas), typeof(HintUIManager)),
-				O("twitterUI", typeof(pellaNo.UI.gtCanvas), typeof(TwitterUIManager)));
+				O("twitterUI", typeof(pellaNo.UI.gtCanvas), typeof(TwitterUIManager)),
+				O("snsUI", typeof(pellaNo.UI.gtCanvas), typeof(SnsUIManager)));
 			Player.RegisterScene("TopScene",
 				O("TopScene", typeof(TopSceneController)));
 			Player.RegisterScene("customizeScreen",

@@ -87,6 +87,15 @@ namespace UnityEngine
 		{
 			if (ReferenceEquals(parent, m_Parent))
 				return;
+			// A transform cannot become a child of itself or of its own children.
+			for (Transform t = parent; t != null; t = t.m_Parent)
+			{
+				if (ReferenceEquals(t, this))
+				{
+					Debug.LogError("Cannot make " + name + " a child of " + parent.name + ": it would be its own parent.");
+					return;
+				}
+			}
 			Vector3 worldPosition = position;
 			Quaternion worldRotation = rotation;
 			Vector3 worldScale = LossyScale;
