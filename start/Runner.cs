@@ -22,6 +22,14 @@ namespace Start
 			Player.TemporaryCachePath = Path.Combine(dataDir, "cache");
 			Directory.CreateDirectory(Player.PersistentDataPath);
 			Directory.CreateDirectory(Player.TemporaryCachePath);
+			// The platform SDK's setting (Resources/sollevik-web) names the server's port: a copy of Resources
+			// points it at this server.
+			string resources = Path.Combine(dataDir, "Resources");
+			Directory.CreateDirectory(resources);
+			foreach (string file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Resources")))
+				File.Copy(file, Path.Combine(resources, Path.GetFileName(file)), true);
+			File.WriteAllText(Path.Combine(resources, "sollevik-web.json"), "{\"Url\": \"" + serverUrl.TrimEnd('/') + "/sollevik\"}");
+			Player.ResourcesPath = resources;
 		}
 
 		/// <summary>Registers the scene table and loads the first scene, as the player does on launch.</summary>
