@@ -173,9 +173,9 @@ public class RefundCanvasController : MonoBehaviour {
 		string paybackPage = string.Empty;
 		platform = "android";
 		// uri
-		uri = "https://api.refund-service.example/v1/transition/token/payback?app_id=YOUR_APP_ID&platform="+platform+"&sdkrev=1.20.5";
+		uri = (System.Environment.GetEnvironmentVariable("GAME_REFUND_API_URL") ?? "https://api.refund-service.example") + "/v1/transition/token/payback?app_id=YOUR_APP_ID&platform="+platform+"&sdkrev=1.20.5";
 		// paybackPage
-		paybackPage = "https://payback.refund-service.example";
+		paybackPage = System.Environment.GetEnvironmentVariable("GAME_REFUND_PAGE_URL") ?? "https://payback.refund-service.example";
 		// headers
 		var headers = new Dictionary<string, string>();
 		headers.Add("SOLLEVIK_APIKEY", Sollevik.ConfigUtility.GetSdk().ApiKey);

@@ -18,6 +18,9 @@ namespace Start
 		{
 			Environment.SetEnvironmentVariable("GAME_SERVER_URL", serverUrl.TrimEnd('/') + "/");
 			Environment.SetEnvironmentVariable("GAME_IMAGE_SERVER_URL", serverUrl.TrimEnd('/') + "/assets");
+			// The platform's refund service (RefundCanvasController) and its page.
+			Environment.SetEnvironmentVariable("GAME_REFUND_API_URL", serverUrl.TrimEnd('/') + "/sollevik/refund");
+			Environment.SetEnvironmentVariable("GAME_REFUND_PAGE_URL", serverUrl.TrimEnd('/') + "/sollevik/refund");
 			Player.PersistentDataPath = Path.Combine(dataDir, "persistent");
 			Player.TemporaryCachePath = Path.Combine(dataDir, "cache");
 			Directory.CreateDirectory(Player.PersistentDataPath);

@@ -1,6 +1,7 @@
 // The start's scene table: the scenes are not here, so each scene name the code loads maps to its root objects,
 // with the names the code looks up and the game's components on each. Content that is not written (prefabs,
 // art) comes from the engine stand-in's placeholders.
+using System.Linq;
 using UnityEngine.StandIn;
 
 namespace Start
@@ -18,6 +19,98 @@ namespace Start
 			return new SceneObject("Main Camera", typeof(UnityEngine.Camera)) { Tag = "MainCamera" };
 		}
 
+		// The static components the game manager makes from its prefabs (its inspector's "managers" list): prefabs,
+		// so that only the copies it makes run.
+		static void Managers(UnityEngine.GameObject go)
+		{
+			var manager = go.GetComponent<KwGameManager>();
+			var prefabs = go.transform.Find("managers");
+			foreach (string field in new[] { "networkManager", "audioManager", "serializationManager", "analyticsManager", "questImporter", "taskManager", "projectManager" })
+			{
+				var f = typeof(pellaNo.Manager.gtGameManager).GetField(field);
+				f.SetValue(manager, prefabs.Find(field).GetComponent(f.FieldType));
+			}
+			// The currencies (costs and rewards) and the reward manager's pickup for each.
+			manager.currencyTypes = new[] { "cash", "diamond", "xp", "energy", "project" };
+			var rewards = prefabs.Find("rewardManager").GetComponent<ExampleRewardManager>();
+			var pickup = prefabs.Find("rewardObject").GetComponent<ExampleRewardObject>();
+			pickup.graphicSizes = new[] { new pellaNo.Rendering.RewardObject.RewardSizeGraphic { spriteName = "item_icon_coin" } };
+			rewards.rewardObjectPrefabs = manager.currencyTypes.Select(c => (pellaNo.Rendering.RewardObject)pickup).ToArray();
+			manager.additionalComponents = new pellaNo.Objects.gtComponent[] { rewards };
+		}
+
+		// The avatars' own chat bubble (a visitor's greeting) is no chat anchor of a scene: the scene's chats show
+		// at their anchors (AvatarSpot).
+		static void AvatarBubbles(UnityEngine.GameObject go)
+		{
+			var manager = go.GetComponent<KwGameManager>();
+			foreach (var avatar in new[] { manager.Player_AvatarPrefab, manager.Female_AvatarPrefab, manager.Male_AvatarPrefab })
+				avatar.GetComponentInChildren<KwChatWindow>(true).AnchorName = "avatar";
+		}
+
+		// A place on the map: its camera (the travel menu pans it), the Location the game manager and the quests
+		// read with the scene's picture (named as the scene), the travel menu (under the parent that holds its button; off until "<scene>_Travel" is set) that
+		// lists the map's connections, and the scene's own objects.
+		static SceneObject[] Town(string scene, params SceneObject[] objects)
+		{
+			var roots = new System.Collections.Generic.List<SceneObject>
+			{
+				new SceneObject("Main Camera", typeof(UnityEngine.Camera), typeof(pellaNo.Objects.SceneCamera)) { Tag = "MainCamera" },
+				O("Location", typeof(pellaNo.GameSystems.Location)),
+				O(scene, typeof(pellaNo.Rendering.FlashScene)),
+				O("travel").With(new SceneObject("MoveUI", typeof(MoveUIController))
+				{
+					Setup = go => Set(go.GetComponent<MoveUIController>(), "targetLocationSceneName", new System.Collections.Generic.List<string> { scene }),
+				}),
+			};
+			roots.AddRange(objects);
+			return roots.ToArray();
+		}
+
+		// A spot where the scene's chats place an avatar (a name the chats' anchors match: "npc01", "player01");
+		// a chat anchor also holds the chat bubble of that spot in that scene.
+		static SceneObject AvatarSpot(string scene, string anchor, bool chat)
+		{
+			var spot = new SceneObject(anchor, typeof(KwAvatarMarkerComponent)) { Setup = go => go.GetComponent<KwAvatarMarkerComponent>().isRandomNPCMarker = false };
+			if (chat)
+			{
+				spot.Components.Add(typeof(KwChatWindow));
+				spot.Setup += go =>
+				{
+					go.GetComponent<KwChatWindow>().AnchorName = anchor;
+					go.GetComponent<KwChatWindow>().LocationName = scene;
+				};
+			}
+			return spot;
+		}
+
+		// A walkway to other places (a navigation button under its parent, with the entrance menu it opens when
+		// it leads to several, and the button prefab it makes its button from).
+		static SceneObject Entrance(string name, params string[] targets)
+		{
+			return O(name).With(new SceneObject("navButton", typeof(pellaNo.GameSystems.NavigationButton))
+			{
+				Setup = go =>
+				{
+					var nav = go.GetComponent<pellaNo.GameSystems.NavigationButton>();
+					nav.normalButton = nav.lockedButton = nav.multipleOptionsButton = nav.projectButton = go.transform.parent.Find("button").GetComponent<pellaNo.UI.gtButton>();
+					nav.targetLocationNames = targets;
+					nav.entranceUI = go.GetComponentInChildren<MoveUIController>(true);
+					nav.entranceUI.isEntranceUI = true;
+					Set(nav.entranceUI, "targetLocationSceneName", new System.Collections.Generic.List<string>(targets));
+				},
+			}.With(new SceneObject("entranceUI", typeof(MoveUIController)) { Placeholder = false }), new SceneObject("button", typeof(pellaNo.UI.gtButton)) { Asset = true });
+		}
+
+		// A scene task at its anchor (the task's object name), with the task bubble it shows.
+		static SceneObject TaskSpot(string anchor)
+		{
+			return new SceneObject(anchor, typeof(pellaNo.GameSystems.Task))
+			{
+				Setup = go => go.GetComponent<pellaNo.GameSystems.Task>().UIObject = go.GetComponentInChildren<KwTaskUIObject>(true),
+			}.With(new SceneObject("taskUI", typeof(KwTaskUIObject)) { Asset = true });
+		}
+
 		// The atlases the game manager lists in its inspector: the scene's and the UI's.
 		static void Atlases(UnityEngine.GameObject go)
 		{
@@ -28,31 +121,322 @@ namespace Start
 			};
 		}
 
+		// A serialized private field, as the scene file sets it.
+		static void Set(object target, string field, object value)
+		{
+			target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).SetValue(target, value);
+		}
+
+		// The top scene's own references: the curtain animation (its events reach the controller), the curtain
+		// meshes (four corners a side, each following a marker; off until the intro turns them on) and the
+		// character maker in the cloth-change view (off until shown).
+		static void TopScene(UnityEngine.GameObject go)
+		{
+			var top = go.GetComponent<TopSceneController>();
+			var maker = go.GetComponentInChildren<TopSceneCharacterMakerController>(true);
+			var curtain = go.GetComponentInChildren<CartenController>(true);
+			maker.topCtrl = top;
+			go.GetComponentInChildren<CartenEventReceive>(true).topCtr = top;
+			Set(top, "cartenAnime", go.GetComponentInChildren<UnityEngine.Animation>(true));
+			Set(top, "cartenCtrl", curtain);
+			Set(top, "clothChangeObject", maker.gameObject);
+			Set(curtain, "topCtrl", top);
+			curtain.enabled = false;
+			foreach (string side in new[] { "left", "right" })
+			{
+				var corners = new UnityEngine.GameObject[4];
+				for (int i = 0; i < 4; i++)
+				{
+					corners[i] = new UnityEngine.GameObject(side + "Corner" + i);
+					corners[i].transform.SetParent(curtain.transform);
+				}
+				var mesh = new UnityEngine.GameObject(side + "Curtain").AddComponent<UnityEngine.MeshFilter>();
+				mesh.transform.SetParent(curtain.transform);
+				mesh.mesh.vertices = new UnityEngine.Vector3[4];
+				Set(curtain, side + "CurtainVerts", corners);
+				Set(curtain, side == "left" ? "leftCurtainMesh" : "RightCurtainMesh", mesh);
+			}
+		}
+
+		// The HUD's two shops: the coin and energy shop with its tabs (cash, energy; a label under each) and, in each
+		// tab's content, six pack slots and pictures, and the diamond shop with six pack pictures, as their inspectors
+		// list them.
+		static void HudShops(UnityEngine.GameObject go)
+		{
+			var shop = go.GetComponentInChildren<GameCurrencyShopHudController>(true);
+			var iap = go.GetComponentInChildren<IAPHudController>(true);
+			Set(go.GetComponent<HudController>(), "gameCurrencyShopHudController", shop);
+			Set(go.GetComponent<HudController>(), "iapHudController", iap);
+			System.Func<string, UnityEngine.GameObject, UnityEngine.GameObject> child = (name, parent) =>
+			{
+				var o = new UnityEngine.GameObject(name);
+				o.transform.SetParent(parent.transform);
+				return o;
+			};
+			System.Func<UnityEngine.Sprite[]> pictures = () => Enumerable.Range(0, 6).Select(i => UnityEngine.Sprite.Create(
+				new UnityEngine.Texture2D(2, 2), new UnityEngine.Rect(0f, 0f, 2f, 2f), new UnityEngine.Vector2(0.5f, 0.5f))).ToArray();
+			shop.tabArray = new[] { "cashTab", "energyTab" }.Select(name =>
+			{
+				var tab = child(name, shop.gameObject);
+				tab.AddComponent<UnityEngine.UI.Image>();
+				tab.AddComponent<UnityEngine.UI.Button>();
+				var label = new UnityEngine.GameObject("label").AddComponent<UnityEngine.UI.Text>();
+				label.transform.SetParent(tab.transform);
+				return tab;
+			}).ToArray();
+			shop.cashContent = child("cashContent", shop.gameObject);
+			shop.energyContent = child("energyContent", shop.gameObject);
+			shop.cashObjArray = Enumerable.Range(0, 6).Select(i => child("cash" + i, shop.cashContent)).ToArray();
+			shop.energyObjArray = Enumerable.Range(0, 6).Select(i => child("energy" + i, shop.energyContent)).ToArray();
+			Set(shop, "cashSpriteArray", pictures());
+			Set(shop, "energySpriteArray", pictures());
+			Set(iap, "iapSpriteArray", pictures());
+		}
+
+		// A field the inspector sets, declared on the object's type or one of its bases.
+		static System.Reflection.FieldInfo Field(System.Type type, string field)
+		{
+			const System.Reflection.BindingFlags all = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.DeclaredOnly;
+			for (; type != null; type = type.BaseType)
+			{
+				var f = type.GetField(field, all);
+				if (f != null) return f;
+			}
+			return null;
+		}
+
+		static object Get(object target, string field)
+		{
+			return Field(target.GetType(), field).GetValue(target);
+		}
+
+		// A scrolling list of the HUD as its prefab holds it: rows kept and shown, the row prefab with its item
+		// script, and the pull bars' scroll view with its content.
+		static void Rows(ListController list, int display, System.Type item)
+		{
+			Field(list.GetType(), "_numDisplay").SetValue(list, display);
+			Field(list.GetType(), "_numCache").SetValue(list, display + 2);
+			((UnityEngine.GameObject)Get(list, "_prefab")).GetComponent(item);
+			foreach (var bar in new[] { list.updateHeaderObject, list.updateBottomObject })
+			{
+				if (bar == null) continue;
+				var view = new UnityEngine.GameObject("scrollView", typeof(UnityEngine.RectTransform), typeof(UnityEngine.UI.Image), typeof(UnityEngine.UI.ScrollRect));
+				view.transform.SetParent(bar.transform);
+				var content = new UnityEngine.GameObject("content", typeof(UnityEngine.RectTransform));
+				content.transform.SetParent(view.transform);
+				view.GetComponent<UnityEngine.UI.ScrollRect>().content = (UnityEngine.RectTransform)content.transform;
+				Field(bar.GetType(), "_scrollRect").SetValue(bar, view.GetComponent<UnityEngine.UI.ScrollRect>());
+				if (Get(bar, "_barObj") == null)
+				{
+					var barObj = new UnityEngine.GameObject("bar");
+					barObj.transform.SetParent(bar.transform);
+					Field(bar.GetType(), "_barObj").SetValue(bar, barObj);
+				}
+			}
+		}
+
+		// The dressing room's two screens (customizing, with its greeting dialog, and the photo booth) and their
+		// way back to the room's controller.
+		static void DressingRoom(UnityEngine.GameObject go)
+		{
+			var room = go.GetComponent<CustomizationSceneController>();
+			var customize = go.GetComponentInChildren<CustomizeScreenController>(true);
+			var booth = go.GetComponentInChildren<PhotoBoothScreenController>(true);
+			Set(room, "customizationScreenController", customize);
+			Set(room, "photoBoothScreenController", booth);
+			customize.customizationSceneController = room;
+			customize.greetingDialogController = go.GetComponentInChildren<GreetingDialogController>(true);
+			booth.customizationSceneController = room;
+		}
+
+		// The photo booth and its shot share one camera-roll object; off the phone its album is the device's cache folder.
+		static void PhotoBooth(UnityEngine.GameObject go)
+		{
+			var booth = go.GetComponent<PhotoBoothScreenController>();
+			var album = (CameraRollAccessObject)Get(booth, "cameraRollAccessObject");
+			((PhotoBGController)Get(booth, "photoBGController")).cameraRollAccessObject = album;
+			album.savePath = UnityEngine.Application.temporaryCachePath;
+		}
+
+		// The shop scene's screen and its confirmation message, which knows the screen.
+		static void Shop(UnityEngine.GameObject go)
+		{
+			var screen = go.GetComponentInChildren<ShopScreenController>(true);
+			Set(go.GetComponent<ShopSceneController>(), "shopScreenController", screen);
+			screen.shopConfirmMessage = go.GetComponentInChildren<ShopConfirmMessage>(true);
+			Set(screen.shopConfirmMessage, "shopScreenController", screen);
+		}
+
+		// The shop's item list, complete as its prefabs hold it: the screen looks for its button script on every
+		// object under the list, where a placeholder would grow one.
+		static void ShopList(UnityEngine.GameObject go)
+		{
+			var screen = go.GetComponent<ShopScreenController>();
+			ItemList(screen, typeof(ShopContentButtonController));
+			var list = screen.contentListController;
+			foreach (var root in new[] { list.gameObject, (UnityEngine.GameObject)Get(list, "_prefab"), screen.buttonPrefab })
+				foreach (var t in root.GetComponentsInChildren<UnityEngine.Transform>(true))
+					Field(typeof(UnityEngine.GameObject), "m_IsPlaceholder").SetValue(t.gameObject, false);
+		}
+
+		// A dressing screen's item categories and their one content list, which the screen also holds.
+		static SceneObject ItemCategory()
+		{
+			return O("itemCategory", typeof(ItemCategoryController)).With(O("contentList", typeof(ItemCategoryContentListController)));
+		}
+
+		static void ItemCategory(UnityEngine.MonoBehaviour screen)
+		{
+			var category = screen.GetComponentInChildren<ItemCategoryController>(true);
+			var list = category.GetComponentInChildren<ItemCategoryContentListController>(true);
+			Set(category, "contentListController", list);
+			Set(screen, "itemCategoryController", category);
+			Set(screen, "contentListController", list);
+		}
+
+		// The item list of a dressing screen as its prefabs hold it: rows of cells, the row prefab, and the cell
+		// prefab with the screen's button script.
+		static void ItemList(UnityEngine.MonoBehaviour screen, System.Type button)
+		{
+			Rows(((ItemCategoryController)Get(screen, "itemCategoryController")).GetContentListController(), 4, typeof(ItemCategoryGroupListItemController));
+			((UnityEngine.GameObject)Get(screen, "buttonPrefab")).GetComponent(button);
+		}
+
+		// The HUD's lists (feed, ...).
+		static void HudLists(UnityEngine.GameObject go)
+		{
+			var feed = (FeedHudController)Get(go.GetComponent<HudController>(), "feedHudController");
+			Rows((ListController)Get(feed, "_feedListCtrl"), 6, typeof(FeedContentController));
+			var timeline = ((UnityEngine.GameObject)Get(feed, "_friendTimelinePrefab")).GetComponent<FeedFriendTimelineController>();
+			Rows((ListController)Get(timeline, "_feedListCtrl"), 6, typeof(FeedContentController));
+			var leaderboard = (LeaderboardController)Get(go.GetComponent<HudController>(), "leaderboardController");
+			Rows((ListController)Get(leaderboard, "leaderboardListCtrl"), 6, typeof(LeaderboardItemController));
+			var option = (OptionDialogController)Get(go.GetComponent<HudController>().topHudController, "optionDialog");
+			var help = ((UnityEngine.GameObject)Get(option, "helpDialogPrefab")).GetComponent<HelpDialogController>();
+			Rows((ListController)Get(help, "_helpListCtrl"), 6, typeof(HelpListItemController));
+			var helpSub = ((UnityEngine.GameObject)Get(help, "helpSubListPrefab")).GetComponent<HelpSubController>();
+			Rows((ListController)Get(helpSub, "_subListCtrl"), 6, typeof(HelpListItemController));
+			var contacts = (ContactsHudController)Get(go.GetComponent<HudController>(), "contactsHudController");
+			Rows((ListController)Get(contacts, "contactListCtrl"), 6, typeof(ContactsContentController));
+			var request = ((UnityEngine.GameObject)Get(contacts, "contactRequestPopupPrefab")).GetComponent<ContactRequestPopupController>();
+			Rows(request, 6, typeof(ContactRequestFriendItemController));
+			var sendGift = ((UnityEngine.GameObject)Get(contacts, "_sendGiftPrefab")).GetComponent<GiftSelectDialogController>();
+			ItemCategory(sendGift);
+			ItemList(sendGift, typeof(GiftSelectContentButtonController));
+		}
+
+		// The mini-game HUD and the clear popup: a sprite set for each kind of project ("normal", "date", "party",
+		// "feature") and five progress icons (each a fifth of the progress) on their backgrounds.
+		static void MiniGames(UnityEngine.GameObject go)
+		{
+			var hud = go.GetComponent<HudController>();
+			var miniGame = (MiniGameHudController)Get(hud, "miniGameHudController");
+			var clear = ((UnityEngine.GameObject)Get(hud, "questClearPopupPrefab")).GetComponent<QuestClearPopupController>();
+			System.Func<UnityEngine.Sprite> sprite = () => UnityEngine.Sprite.Create(
+				new UnityEngine.Texture2D(2, 2), new UnityEngine.Rect(0f, 0f, 2f, 2f), new UnityEngine.Vector2(0.5f, 0.5f));
+			System.Func<UnityEngine.Component, string, UnityEngine.UI.Image[]> icons = (owner, name) => Enumerable.Range(0, 5).Select(i =>
+			{
+				var icon = new UnityEngine.GameObject(name + i);
+				icon.transform.SetParent(owner.transform);
+				icon.AddComponent<UnityEngine.UI.LayoutElement>();
+				return icon.AddComponent<UnityEngine.UI.Image>();
+			}).ToArray();
+			miniGame.spriteStructs = clear.spriteStructs = new[] { "normal", "date", "party", "feature" }.Select(type =>
+				new MiniGameHudController.MiniGameSprites { type = type, icon = sprite(), flat = sprite(), bg = sprite() }).ToArray();
+			miniGame.progressImages = icons(miniGame, "progress");
+			miniGame.bgImages = icons(miniGame, "bg");
+			clear.progressImages = icons(clear, "progress").Select(i => i.gameObject).ToArray();
+		}
+
+		// A holder of a panel prefab (its objectForSnsUI) that hands it to the panel's manager.
+		static SceneObject PanelHolder(System.Type holder, string panel)
+		{
+			return new SceneObject(holder.Name, holder)
+			{
+				Setup = go => Set(go.GetComponent(holder), "objectForSnsUI", go.transform.Find(panel).gameObject),
+			}.With(new SceneObject(panel) { Asset = true });
+		}
+
 		public static void Register()
 		{
 			Player.RegisterScene("loadscene",
 				Camera(),
-				new SceneObject("GameManager", typeof(KwGameManager)) { Setup = Atlases },
+				new SceneObject("GameManager", typeof(KwGameManager)) { Setup = go => { Atlases(go); Managers(go); }, Filled = AvatarBubbles }.With(
+					new SceneObject("managers") { Asset = true }.With(
+						O("networkManager", typeof(pellaNo.Manager.gtNetworkManager)),
+						O("audioManager", typeof(pellaNo.Manager.AudioManager)),
+						O("serializationManager", typeof(pellaNo.Manager.gtSerializationManager)),
+						O("analyticsManager", typeof(pellaNo.Analytics.gtAnalyticsManager)),
+						O("questImporter", typeof(QuestImporter)),
+						O("taskManager", typeof(pellaNo.Manager.gtTaskManager)),
+						O("projectManager", typeof(KwProjectManager)),
+						O("rewardManager", typeof(ExampleRewardManager)),
+						O("rewardObject", typeof(ExampleRewardObject)))),
 				O("SystemManager", typeof(KwSystemManager)),
 				O("AppInitializer", typeof(AppInitializer), typeof(KwProjectLoadScene)));
 			Player.RegisterScene("AudioManager",
 				O("AudioManager", typeof(KwAudioManager)));
 			Player.RegisterScene("HudScene",
-				O("HudController", typeof(HudController)),
+				new SceneObject("HudController", typeof(HudController)) { Setup = HudShops, Filled = go => { HudLists(go); MiniGames(go); } }.With(
+					O("gameCurrencyShopHudController", typeof(GameCurrencyShopHudController)),
+					O("iapHudController", typeof(IAPHudController)),
+					// Kept with the HUD: the tweet panel's canvas and the holders of the SNS panels.
+					O("twitterUI", typeof(pellaNo.UI.gtCanvas), typeof(TwitterUIManager)),
+					PanelHolder(typeof(SnsUIPrefabHolder), "snsPanel"),
+					PanelHolder(typeof(TwitterUIPrefabHolder), "tweetPanel"),
+					// The HUD's sprite sets, kept with it: its screens read them in every scene.
+					O("rankingSprites", typeof(RankingSpriteManager)),
+					O("contactSprites", typeof(ContactSpriteManager)),
+					O("gachaSpriteManager", typeof(GachaSpriteManager))),
 				O("questUI", typeof(pellaNo.UI.gtCanvas), typeof(QuestUIManager)),
 				O("hintUI", typeof(pellaNo.UI.gtCanvas), typeof(HintUIManager)),
-				O("twitterUI", typeof(pellaNo.UI.gtCanvas), typeof(TwitterUIManager)),
 				O("snsUI", typeof(pellaNo.UI.gtCanvas), typeof(SnsUIManager)));
 			Player.RegisterScene("TopScene",
-				O("TopScene", typeof(TopSceneController)));
+				Camera(),
+				new SceneObject("TopScene", typeof(TopSceneController)) { Setup = TopScene }.With(
+					O("curtain", typeof(UnityEngine.Animation), typeof(CartenEventReceive)),
+					O("curtainMesh", typeof(CartenController)),
+					new SceneObject("clothChange", typeof(TopSceneCharacterMakerController))
+					{
+						Active = false,
+						Setup = go => ItemCategory(go.GetComponent<TopSceneCharacterMakerController>()),
+						Filled = go => ItemList(go.GetComponent<TopSceneCharacterMakerController>(), typeof(TopSceneCharacterMakerItemController)),
+					}.With(ItemCategory())));
 			Player.RegisterScene("customizeScreen",
-				O("customizeScreen", typeof(CustomizationSceneController)));
+				Camera(),
+				new SceneObject("customizeScreen", typeof(CustomizationSceneController)) { Setup = DressingRoom }.With(
+					new SceneObject("customize", typeof(CustomizeScreenController))
+					{
+						Setup = go => ItemCategory(go.GetComponent<CustomizeScreenController>()),
+						Filled = go => ItemList(go.GetComponent<CustomizeScreenController>(), typeof(CustomizeContentButtonController)),
+					}.With(O("greetingDialog", typeof(GreetingDialogController)), ItemCategory()),
+					new SceneObject("photoBooth", typeof(PhotoBoothScreenController)) { Filled = PhotoBooth }));
 			Player.RegisterScene("shopScene",
-				O("shopScene", typeof(ShopSceneController)));
-			Player.RegisterScene("Shibuya_Building_3",
-				O("Room", typeof(RoomInitializer)));
-			Player.RegisterScene("TutMyRoom",
-				O("Room", typeof(RoomInitializer)));
+				new SceneObject("Main Camera", typeof(UnityEngine.Camera), typeof(pellaNo.Objects.SceneCamera)) { Tag = "MainCamera" },
+				new SceneObject("shopScene", typeof(ShopSceneController)) { Setup = Shop }.With(
+					new SceneObject("shopScreen", typeof(ShopScreenController))
+					{
+						Setup = go => ItemCategory(go.GetComponent<ShopScreenController>()),
+						Filled = ShopList,
+					}.With(O("shopConfirmMessage", typeof(ShopConfirmMessage)), ItemCategory())));
+			Player.RegisterScene("Shibuya_Building_3", Town("Shibuya_Building_3",
+				O("Room", typeof(RoomInitializer)),
+				AvatarSpot("Shibuya_Building_3", "player01", false),
+				AvatarSpot("Shibuya_Building_3", "npc01", true),
+				TaskSpot("task_watering"),
+				Entrance("toCafe", "Shibuya_Cafe_1")));
+			Player.RegisterScene("TutMyRoom", Town("TutMyRoom",
+				O("Room", typeof(RoomInitializer)),
+				AvatarSpot("TutMyRoom", "player01", false),
+				AvatarSpot("TutMyRoom", "npc01", true),
+				Entrance("toRoom", "Shibuya_Building_3")));
+			Player.RegisterScene("Shibuya_Cafe_1", Town("Shibuya_Cafe_1",
+				AvatarSpot("Shibuya_Cafe_1", "player01", false),
+				AvatarSpot("Shibuya_Cafe_1", "npc01", true),
+				TaskSpot("task_serve"),
+				Entrance("toRoom", "Shibuya_Building_3")));
+			Player.RegisterScene("Seaside_Station_1", Town("Seaside_Station_1",
+				AvatarSpot("Seaside_Station_1", "player01", false)));
 		}
 	}
 }

@@ -1,6 +1,7 @@
 // Stands in for the platform SDK's REST API (under /sollevik, the Url of Resources/sollevik-web), beside the game's
 // server: device sign-in gives a session per device, and the wallet keeps a balance that spends. It is billing:
 // a deposit needs a paid purchase, and no purchase is ever paid here, so a deposit is refused.
+// The refund service (refund/...) gives a player with paid currency the token of the refund page.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -19,6 +20,7 @@ namespace GameServer
 
 		public Dictionary<string, Account> Accounts = new Dictionary<string, Account>();   // credential -> account
 		readonly Dictionary<string, Account> sessions = new Dictionary<string, Account>();  // session id -> account
+		public Dictionary<string, Account> RefundTokens = new Dictionary<string, Account>(); // refund page token -> account
 
 		Reply PlatformError(int status, int code, string message)
 		{
@@ -79,6 +81,12 @@ namespace GameServer
 						["Balance"] = BalanceOf(me),
 					});
 				}
+				case "GET refund/v1/transition/token/payback":
+					// The refund page's token, for a player with paid currency to refund.
+					if (me.Paid <= 0) return PlatformError(400, 10000, "no paid currency");
+					string token = System.Guid.NewGuid().ToString("N");
+					RefundTokens[token] = me;
+					return PlatformOk(new JsonObject { ["token"] = token });
 				case "DELETE user":
 					Accounts.Remove(me.Credential);
 					foreach (var s in sessions.Where(s => s.Value == me).Select(s => s.Key).ToList()) sessions.Remove(s);

@@ -93,13 +93,18 @@ namespace GameServer
 					info["stop_refund"] = StopRefund;
 					return Ok(info, Guid.NewGuid().ToString("N"));
 				case "GET master/all":
-					return Ok(master.DeepClone());
+				{
+					// The serial codes stay on the server.
+					var all = master.DeepClone().AsObject();
+					all.Remove("serial");
+					return Ok(all);
+				}
 				case "POST global/sync":
 					return Ok(new JsonObject { ["variable"] = user.Variables.DeepClone(), ["quest"] = user.Quests.DeepClone(), ["project"] = user.Projects.DeepClone() });
 				case "POST scenario/action":
 					return ScenarioAction(user, r);
 				case "GET feature/status":
-					return FeatureStatus(r.Param(0));
+					return FeatureStatus(user, r.Param(0));
 				case "GET avatar/closet":
 					return Ok(User.Quantities(user.Closet, ItemsOf("avatar", r.Param(0))));
 				case "GET avatar/wearing":
@@ -127,8 +132,9 @@ namespace GameServer
 					}
 					return Ok(new JsonObject { ["thumb_last"] = user.ThumbLast });
 				case "GET account/user":
+					// Several ids come as one path parameter, "3/7" (FeedDetailController) or "3,7".
 					return Ok(new JsonArray(r.Param(0) == null ? new JsonNode[] { user.Info() }
-						: r.Param(0).Split(',').Select(ParseInt).Select(UserById).Where(u => u != null).Select(u => (JsonNode)u.Info()).ToArray()));
+						: string.Join(",", r.Path.Skip(2)).Split(',').Select(ParseInt).Select(UserById).Where(u => u != null).Select(u => (JsonNode)u.Info()).ToArray()));
 				case "GET account/user_name":
 				{
 					var other = UserById(ParseInt(r.Param(0))) ?? user;
@@ -207,25 +213,28 @@ namespace GameServer
 				case "GET gift/":
 				{
 					// Without gifts the data key is left out, as the client's gift handler expects.
-					var open = user.Gifts.Where(g => (string)g["status"] != "received").ToList();
+					var open = user.Gifts.Where(g => (string)g["status"] != "finished").ToList();
 					var o = new JsonObject { ["total_items"] = open.Count };
 					if (open.Count > 0) o["data"] = new JsonArray(open.Select(g => (JsonNode)g.DeepClone()).ToArray());
 					return Ok(o);
 				}
 				case "GET gift/num":
-					return Ok(new JsonObject { ["num"] = user.Gifts.Count(g => (string)g["status"] != "received") });
+					// The client reads the count itself as the content (KwSystemManager.GetTotalGift).
+					return Ok(JsonValue.Create(user.Gifts.Count(g => (string)g["status"] != "finished")));
 				case "PUT gift/":
 				case "PUT gift/index":
-					foreach (var id in (r.Field("gift_ids") ?? "").Split(',').Select(ParseInt))
+					// Receive-all sends the ids space-separated (GiftBoxDialogController.OnClickReceiveAllGift).
+					foreach (var id in (r.Field("gift_ids") ?? "").Split(' ', ',').Select(ParseInt))
 					{
-						var gift = user.Gifts.FirstOrDefault(g => (int)g["id"] == id && (string)g["status"] != "received");
+						var gift = user.Gifts.FirstOrDefault(g => (int)g["id"] == id && (string)g["status"] != "finished");
 						if (gift == null) continue;
-						gift["status"] = "received";
+						// "finished" marks a received gift for the client (GiftBoxDialogController).
+						gift["status"] = "finished";
 						var items = (string)gift["type"] == "interior" ? user.Interiors : user.Closet;
 						int itemId = (int)gift["item_id"];
 						items[itemId] = (items.TryGetValue(itemId, out int q) ? q : 0) + (int)gift["quantity"];
 					}
-					return Ok(new JsonObject { ["total_items"] = user.Gifts.Count(g => (string)g["status"] != "received") });
+					return Ok(new JsonObject { ["total_items"] = user.Gifts.Count(g => (string)g["status"] != "finished") });
 				case "POST gift/":
 				case "POST gift/index":
 					return SendGift(user, r);
@@ -254,7 +263,7 @@ namespace GameServer
 				case "GET info/num":
 					return Ok(JsonValue.Create(Table("info").Count(n => (int?)n["id"] > ParseInt(r.Param(0)))));
 				case "POST promotion/serial":
-					return Error(404, 1003, "unknown serial code");
+					return Serial(user, r.Param(0));
 				case "GET photobooth/usable":
 					return Ok(new JsonArray(Table("photobooth").Select(p => (JsonNode)new JsonObject { ["id"] = (int?)p["id"], ["quantity"] = 1, ["giftable_quantity"] = 0 }).ToArray()));
 			}
@@ -278,6 +287,8 @@ namespace GameServer
 			user.Cash = (int?)start?["initial_cash"] ?? 1000;
 			user.Diamond = (int?)start?["initial_diamond"] ?? 0;
 			user.Energy = (int?)start?["initial_energy"] ?? 30;
+			// The first room: one of each plain ("normal") interior (the client reads an empty interior list as no room and waits).
+			foreach (JsonObject item in Table("interior").OfType<JsonObject>().Where(i => (string)i["type"] == "normal")) user.Interiors[(int)item["id"]] = 1;
 			Users[device] = user;
 			return user;
 		}
@@ -299,18 +310,57 @@ namespace GameServer
 			}).ToArray());
 		}
 
-		Reply FeatureStatus(string key)
+		/// <summary>The player's progress in an event: its EP and each shop's regular points, the level following from the shop's regularness steps.</summary>
+		Reply FeatureStatus(User user, string key)
 		{
 			var feature = Table("feature").OfType<JsonObject>().FirstOrDefault(f => (string)f["key"] == key);
 			if (feature == null) return Error(404, 1004, "no such feature");
-			return Ok(new JsonObject { ["current_ep"] = 0, ["shops"] = new JsonArray() });
+			var shops = new JsonArray();
+			foreach (JsonObject shop in (feature["params"]?["shops"] as JsonArray ?? new JsonArray()).OfType<JsonObject>())
+			{
+				int id = (int)shop["id"];
+				int point = user.FeaturePoints.GetValueOrDefault(key + "/" + id);
+				int lv = (shop["regularness_step"] as JsonArray ?? new JsonArray()).OfType<JsonObject>().Where(s => point >= (int)s["value"]).Select(s => (int)s["regularness"]).DefaultIfEmpty(0).Max();
+				shops.Add(new JsonObject { ["shop_id"] = id, ["regularness_lv"] = lv, ["regularness_point"] = point });
+			}
+			return Ok(new JsonObject { ["current_ep"] = user.FeaturePoints.GetValueOrDefault(key), ["shops"] = shops });
+		}
+
+		/// <summary>
+		/// An event project ("event_..improve..") finished at a shop of the running improve event (the scene of the
+		/// last project start) gives the event its params' add_ep_base in EP and in the shop's regular points.
+		/// </summary>
+		JsonObject FeatureProjectResult(User user, JsonObject finish)
+		{
+			string project = (string)finish["related_id"] ?? "";
+			if (!project.Contains("event_") || !project.Contains("improve")) return null;
+			long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+			var start = user.Actions.LastOrDefault(a => (string)a["type"] == "ps");
+			foreach (JsonObject feature in Table("feature").OfType<JsonObject>().Where(f => (string)f["type"] == "improve" && (long)f["session_from"] <= now && now < (long)f["session_to"]))
+			{
+				var shop = (feature["params"]?["shops"] as JsonArray ?? new JsonArray()).OfType<JsonObject>().FirstOrDefault(s => (string)s["scene_name"] == (string)start?["scene_name"]);
+				if (shop == null) continue;
+				string key = (string)feature["key"];
+				int ep = (int?)feature["params"]["add_ep_base"] ?? 0;
+				user.FeaturePoints[key] = user.FeaturePoints.GetValueOrDefault(key) + ep;
+				user.FeaturePoints[key + "/" + shop["id"]] = user.FeaturePoints.GetValueOrDefault(key + "/" + shop["id"]) + ep;
+				var steps = (shop["regularness_step"] as JsonArray ?? new JsonArray()).OfType<JsonObject>().Select(s => (int)s["value"]).ToList();
+				return new JsonObject
+				{
+					["key"] = key, ["add_ep_base"] = ep, ["regularness_bonus"] = 0, ["boost_bonus"] = 0,
+					["shop_regularness"] = user.FeaturePoints[key + "/" + shop["id"]], ["shop_regularness_max"] = steps.DefaultIfEmpty(0).Max(),
+				};
+			}
+			return null;
 		}
 
 		Reply ScenarioAction(User user, Request r)
 		{
 			var chunk = JsonNode.Parse(r.Field("chunk") ?? "[]") as JsonArray ?? new JsonArray();
+			JsonObject featureResult = null;
 			foreach (JsonObject act in chunk.OfType<JsonObject>())
 			{
+				if ((string)act["type"] == "pf") featureResult = FeatureProjectResult(user, act) ?? featureResult;
 				user.Actions.Add((JsonObject)act.DeepClone());
 				foreach (JsonObject cost in (act["costs"] as JsonArray ?? new JsonArray()).OfType<JsonObject>())
 				{
@@ -320,14 +370,34 @@ namespace GameServer
 				{
 					if (reward["amount"] != null) user.Add((string)reward["name"], (int)(double)reward["amount"]);
 				}
+				if ((string)act["type"] == "co")
+				{
+					// A chat option comes as its chat, the path of the options picked before it and its index: its
+					// costs and rewards are the master's.
+					var node = (Table("chat").OfType<JsonObject>().FirstOrDefault(c => (string)c["id"] == (string)act["related_id"])?["chat_tree"] as JsonArray)?[0] as JsonObject;
+					foreach (JsonNode step in act["path"] as JsonArray ?? new JsonArray())
+						node = (node?["options"] as JsonArray)?[(int)(double)step]?["next_chat"] as JsonObject;
+					var option = (node?["options"] as JsonArray)?.ElementAtOrDefault((int)(double)act["idx"]) as JsonObject;
+					foreach (JsonObject cost in (option?["costs"] as JsonArray ?? new JsonArray()).OfType<JsonObject>())
+						if (!user.Add((string)cost["name"], -(int)(double)cost["amount"])) return Error(400, 1001, "not enough " + (string)cost["name"]);
+					foreach (JsonObject reward in (option?["rewards"] as JsonArray ?? new JsonArray()).OfType<JsonObject>())
+						user.Add((string)reward["name"], (int)(double)reward["amount"]);
+				}
 				if ((string)act["type"] == "mv")
 				{
 					string to = act["related_id"]?.ToString();
 					var map = Table("map").OfType<JsonObject>().FirstOrDefault(m => (string)m["scene_name"] == to || m["id"]?.ToString() == to);
+					// The client sends a move without its cost (gtGameManager.StartSceneTransition) and takes the
+					// balances from this answer: the fare is the coin of the connection from the player's place.
+					int fare = map == null || act["costs"] != null ? 0
+						: (int?)Table("map").OfType<JsonObject>().FirstOrDefault(m => (int?)m["id"] == user.Location)?["connection"]?[map["id"].ToString()] ?? 0;
+					if (!user.Add("cash", -fare)) return Error(400, 1001, "not enough cash");
 					if (map != null) user.Location = (int)map["id"];
 				}
 			}
-			return Ok(new JsonObject { ["cash"] = user.Cash, ["energy"] = user.Energy, ["xp"] = user.Xp, ["location"] = user.Location });
+			var status = new JsonObject { ["cash"] = user.Cash, ["energy"] = user.Energy, ["xp"] = user.Xp, ["location"] = user.Location };
+			if (featureResult != null) status["feature_project_result"] = featureResult;
+			return Ok(status);
 		}
 
 		Reply ShopPurchase(User user, Request r)
@@ -409,6 +479,23 @@ namespace GameServer
 			return Ok(new JsonObject { ["type"] = type, ["id"] = id, ["rarity"] = pick["rarity"]?.ToString() ?? "normal", ["now_diamond"] = user.Diamond });
 		}
 
+		/// <summary>A code of the "serial" table puts its reward into the player's gift box, once per player.</summary>
+		Reply Serial(User user, string code)
+		{
+			var serial = Table("serial").OfType<JsonObject>().FirstOrDefault(s => (string)s["code"] == code);
+			if (serial == null) return Error(404, 1003, "unknown serial code");
+			if (user.Actions.Any(a => (string)a["type"] == "serial" && (string)a["code"] == code)) return Error(400, 1009, "serial code already used");
+			user.Actions.Add(new JsonObject { ["type"] = "serial", ["code"] = code });
+			int id = Users.Values.Sum(u => u.Gifts.Count) + 1;
+			user.Gifts.Add(new JsonObject
+			{
+				["id"] = id, ["from"] = 0, ["to"] = user.Uid, ["sender_name"] = "", ["type"] = (string)serial["type"] ?? "avatar", ["item_id"] = (int?)serial["item_id"] ?? 0,
+				["name"] = (string)serial["name"] ?? "", ["quantity"] = (int?)serial["quantity"] ?? 1, ["route"] = "cs", ["npc_id"] = 0, ["comment"] = (string)serial["comment"] ?? "", ["status"] = "unread",
+				["return_id"] = 0, ["created_at"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds(), ["deleted_at"] = 0, ["thumb_last"] = 0,
+			});
+			return Ok(new JsonObject { ["id"] = id });
+		}
+
 		Reply SendGift(User user, Request r)
 		{
 			var to = UserById(r.IntField("to"));
@@ -422,7 +509,8 @@ namespace GameServer
 			to.Gifts.Add(new JsonObject
 			{
 				["id"] = id, ["from"] = user.Uid, ["to"] = to.Uid, ["sender_name"] = user.Name, ["type"] = type, ["item_id"] = itemId,
-				["name"] = "", ["quantity"] = quantity, ["route"] = "user", ["comment"] = r.Field("comment", ""), ["status"] = "unread",
+				["name"] = (string)Table(type).OfType<JsonObject>().FirstOrDefault(i => (int?)i["id"] == itemId)?["name"] ?? "",
+				["quantity"] = quantity, ["route"] = "user_gift", ["comment"] = r.Field("comment", ""), ["status"] = "unread",
 				["return_id"] = r.IntField("in_return_for"), ["created_at"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds(), ["deleted_at"] = 0, ["thumb_last"] = user.ThumbLast,
 			});
 			return Ok(new JsonObject { ["id"] = id });
@@ -441,14 +529,16 @@ namespace GameServer
 					if (which == "private") posts = posts.Where(p => (int)p["uid"] == user.Uid);
 					else if (which == "user") posts = posts.Where(p => (int)p["uid"] == ParseInt(r.Param(1)));
 					else if (which == "home") posts = posts.Where(p => (int)p["uid"] == user.Uid || user.Followings.Contains((int)p["uid"]));
-					return Ok(new JsonObject { ["data"] = new JsonArray(posts.Reverse().Select(p => (JsonNode)Post(p, user)).ToArray()) });
+					// The client reads an array of entries, each with the post under "data" (KwFeedDataHandler).
+					return Ok(new JsonArray(posts.Reverse().Select(p => (JsonNode)Post(p, user)).ToArray()));
 				}
 				case "POST status":
 				{
 					var post = new JsonObject
 					{
-						["id"] = feed.Count + 1, ["uid"] = user.Uid, ["user_name"] = user.Name, ["text"] = r.Field("text", ""),
+						["id"] = feed.Select(p => (int)p["id"]).DefaultIfEmpty(0).Max() + 1, ["uid"] = user.Uid, ["text"] = r.Field("text", ""),
 						["mentions"] = r.Field("mentions", ""), ["spot_id"] = r.Field("spot") == "on" ? user.Location : 0,
+						["in_reply_to"] = r.Field("re") == "1" ? r.Field("mentions", "") : "",
 						["posted_at"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds(), ["thumb_last"] = user.ThumbLast, ["likes"] = new JsonArray(),
 					};
 					feed.Add(post);
@@ -461,6 +551,7 @@ namespace GameServer
 				{
 					var post = feed.FirstOrDefault(p => (int)p["id"] == ParseInt(r.Param(0)));
 					if (post == null) return Error(404, 1008, "no such post");
+					if ((int)post["uid"] == user.Uid) return Error(400, 1000, "cannot favorite own status");
 					var likes = (JsonArray)post["likes"];
 					if (!likes.Any(l => (int)l == user.Uid)) likes.Add(user.Uid);
 					return Ok(new JsonObject { ["liked_num"] = likes.Count, ["num_you_got_fans"] = 0, ["num_she_got_fans"] = 0, ["num_your_fans"] = user.Fans });
@@ -469,16 +560,55 @@ namespace GameServer
 			return Error(404, 404, "unknown route bleeper/" + r.Action);
 		}
 
-		static JsonObject Post(JsonObject p, User viewer)
+		// The tweet API (twitter/1.1/...): the tweets of each Twitter account, known by the OAuth token the
+		// client signs with; errors in Twitter's shape {errors:[{code,message}]}.
+		public readonly Dictionary<string, List<JsonObject>> Tweets = new Dictionary<string, List<JsonObject>>();
+		public int ShortUrlLengthHttps = 23;
+
+		Reply TwitterApi(Request r, string authorization)
 		{
-			var o = (JsonObject)p.DeepClone();
-			var likes = (JsonArray)o["likes"];
-			o.Remove("likes");
-			o["num_favorited"] = likes.Count;
-			o["is_favorited_by_you"] = likes.Any(l => (int)l == viewer.Uid);
-			o["npc_id"] = 0;
-			o["params"] = new JsonObject();
-			return o;
+			Func<int, int, string, Reply> fail = (status, code, message) => new Reply { Status = status, Body = new JsonObject { ["errors"] = new JsonArray(new JsonObject { ["code"] = code, ["message"] = message }) } };
+			var token = System.Text.RegularExpressions.Regex.Match(authorization ?? "", "oauth_token=\"([^\"]+)\"");
+			switch (r.Method + " " + string.Join("/", r.Path))
+			{
+				case "GET help/configuration.json":
+					return new Reply { Status = 200, Body = new JsonObject { ["short_url_length_https"] = ShortUrlLengthHttps } };
+				case "POST statuses/update.json":
+				case "POST statuses/update_with_media.json":
+				{
+					if (!token.Success) return fail(400, 215, "Bad Authentication data.");
+					string account = Uri.UnescapeDataString(token.Groups[1].Value);
+					bool media = r.Path[1] == "update_with_media.json";
+					string status = r.Field("status", "");
+					if (status.EnumerateRunes().Count() + (media ? ShortUrlLengthHttps : 0) > 140) return fail(403, 186, "Status is over 140 characters.");
+					if (!Tweets.TryGetValue(account, out var tweets)) Tweets[account] = tweets = new List<JsonObject>();
+					if (tweets.Any(t => (string)t["text"] == status)) return fail(403, 187, "Status is a duplicate.");
+					long id = Tweets.Values.Sum(t => t.Count) + 1;
+					var tweet = new JsonObject { ["id"] = id, ["id_str"] = id.ToString(), ["text"] = status, ["created_at"] = DateTimeOffset.UtcNow.ToString("ddd MMM dd HH:mm:ss +0000 yyyy", System.Globalization.CultureInfo.InvariantCulture), ["media_bytes"] = r.Photo?.Length ?? 0 };
+					tweets.Add(tweet);
+					return new Reply { Status = 200, Body = tweet };
+				}
+			}
+			return fail(404, 34, "Sorry, that page does not exist.");
+		}
+
+		JsonObject Post(JsonObject p, User viewer)
+		{
+			var data = (JsonObject)p.DeepClone();
+			var likes = (JsonArray)data["likes"];
+			data.Remove("likes");
+			data.Remove("thumb_last");
+			data["category"] = "status";
+			data["params"] = null;
+			data["created_at"] = DateTimeOffset.FromUnixTimeSeconds((long)data["posted_at"]).UtcDateTime.ToString("yyyy-MM-dd HH:mm:ss");
+			data["deleted_at"] = null;
+			var author = Users.Values.FirstOrDefault(u => u.Uid == (int)p["uid"]);
+			return new JsonObject
+			{
+				["data"] = data, ["posted_at"] = (long)p["posted_at"], ["num_favorited"] = likes.Count,
+				["is_favorited_by_you"] = likes.Any(l => (int)l == viewer.Uid), ["user_name"] = author?.Name ?? "",
+				["thumb_last"] = author?.ThumbLast ?? 0,
+			};
 		}
 	}
 }

@@ -112,7 +112,18 @@ namespace GameServer
 					Reply reply;
 					lock (gate)
 					{
-						reply = PlatformApi(req, ctx.Request.Headers["x-sollevik-session-id"]);
+						reply = PlatformApi(req, ctx.Request.Headers["x-sollevik-session-id"] ?? ctx.Request.Headers["SOLLEVIK_SESSID"]);
+					}
+					Write(ctx.Response, reply.Status, "application/json", Encoding.UTF8.GetBytes(reply.Body.ToJsonString()));
+				}
+				else if (parts.Count > 2 && parts[0] == "twitter" && parts[1] == "1.1")
+				{
+					// The tweet API KwTwitter calls when no "twitter-api" setting points elsewhere.
+					var req = new Request(ctx.Request, parts.Skip(2).ToList());
+					Reply reply;
+					lock (gate)
+					{
+						reply = TwitterApi(req, ctx.Request.Headers["Authorization"]);
 					}
 					Write(ctx.Response, reply.Status, "application/json", Encoding.UTF8.GetBytes(reply.Body.ToJsonString()));
 				}
@@ -235,9 +246,10 @@ namespace GameServer
 					string headers = part.Substring(0, head);
 					string value = part.Substring(head + 4);
 					if (value.EndsWith("\r\n")) value = value.Substring(0, value.Length - 2);
-					int n = headers.IndexOf("name=\"");
-					if (n < 0) continue;
-					string name = headers.Substring(n + 6, headers.IndexOf('"', n + 6) - n - 6);
+					// The name may come quoted or not (HttpClient quotes only names that need it).
+					var n = System.Text.RegularExpressions.Regex.Match(headers, "; *name=(\"([^\"]*)\"|[^;\r\n]*)");
+					if (!n.Success) continue;
+					string name = n.Groups[2].Success ? n.Groups[2].Value : n.Groups[1].Value;
 					if (headers.Contains("filename=")) Photo = Encoding.Latin1.GetBytes(value);
 					else Fields[name] = Encoding.UTF8.GetString(Encoding.Latin1.GetBytes(value));
 				}

@@ -23,6 +23,7 @@ namespace GameServer
 		public JsonObject Variables = new JsonObject();
 		public JsonObject Quests = new JsonObject();
 		public JsonObject Projects = new JsonObject();
+		public Dictionary<string, int> FeaturePoints = new Dictionary<string, int>();   // "<feature key>" -> its EP, "<key>/<shop id>" -> the shop's regular points
 
 		/// <summary>The player info the client reads (KwPlayerDataHandler.ParseUserInfo).</summary>
 		public JsonObject Info()

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Text;
 using Start;
 using UnityEngine.StandIn;
@@ -47,6 +48,15 @@ namespace Game.Tests
 			Log = new StringWriter();
 			Player.LogOutput = Log;
 			Runner.Configure(serverUrl ?? s.BaseUrl, device ?? NewDevice());
+			// A launch is a new process: what the game read once from the device's files (its id, PermData) is read again.
+			const BindingFlags statics = BindingFlags.Static | BindingFlags.NonPublic;
+			typeof(pellaNo.Utilities.PermData).GetField("values", statics).SetValue(null, null);
+			typeof(pellaNo.Utilities.gtDevice).GetField("deviceGUID", statics).SetValue(null, null);
+			// and the services are started again (the Bluetooth manager's object went with the last run's objects).
+			typeof(KwServiceManager).GetField("initialized", statics).SetValue(null, false);
+			typeof(Sollevik.DeviceCredential).GetField("uiid", statics).SetValue(null, null);
+			typeof(KwActionService).GetField("sharedInstance", statics).SetValue(null, null);
+			typeof(pellaNo.Manager.gtGameManager).GetField("isFirstTransition", statics).SetValue(null, true);
 			Runner.Boot();
 			try
 			{

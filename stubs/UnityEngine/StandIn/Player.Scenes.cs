@@ -60,6 +60,11 @@ namespace UnityEngine.StandIn
 				s_DeferredFill = null;
 				foreach (Component c in added)
 					Placeholders.Fill(c);
+				foreach (KeyValuePair<SceneObject, GameObject> p in built)
+				{
+					if (p.Key.Filled != null)
+						p.Key.Filled(p.Value);
+				}
 			}
 			finally
 			{
@@ -73,7 +78,7 @@ namespace UnityEngine.StandIn
 
 		private static GameObject Build(SceneObject so, GameObject parent, List<KeyValuePair<SceneObject, GameObject>> built)
 		{
-			GameObject go = new GameObject(so.Name, false, true);
+			GameObject go = new GameObject(so.Name, so.Asset || (parent != null && parent.m_IsAsset), true);
 			go.m_IsPlaceholder = so.Placeholder;
 			go.m_Tag = so.Tag;
 			go.m_Layer = so.Layer;

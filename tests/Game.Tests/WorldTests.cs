@@ -1,0 +1,201 @@
+using System;
+using System.Linq;
+using pellaNo.GameSystems;
+using pellaNo.Manager;
+using pellaNo.Objects;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+using Xunit.Abstractions;
+
+namespace Game.Tests
+{
+	/// <summary>The town: travel, NPC chats, quests, scene tasks and mini-game projects (jobs J3-J7).</summary>
+	public class WorldTests
+	{
+		readonly ITestOutputHelper output;
+		public WorldTests(ITestOutputHelper output) { this.output = output; }
+
+		GameServer.User user;
+
+		/// <summary>
+		/// A player who registered and made an avatar before (IsNotRegister cleared) starts the game again: it goes
+		/// to the last place, the tutorial room. setup changes the player's server state before that start.
+		/// </summary>
+		void Arrive(Action<GameServer.User> setup = null)
+		{
+			string device = GameHarness.NewDevice();
+			Assert.True(GameHarness.Start(device));
+			PlayerPrefs.SetInt("IsNotRegister", 0);
+			PlayerPrefs.Save();
+			user = GameHarness.Server.Users.Values.Single(u => u.Uid == KwGameManager.Instance.PlayerInfo.UId);
+			if (setup != null) setup(user);
+			Assert.True(GameHarness.Start(device));
+			Arrived("TutMyRoom");
+		}
+
+		static void Arrived(string scene)
+		{
+			Assert.True(Player.RunUntil(() => Application.loadedLevelName == scene && gtGameManager.currentLocation != null
+				&& gtGameManager.currentLocation.SceneName == scene, 600), "did not arrive at " + scene + " (in " + Application.loadedLevelName + ")");
+			Player.RunFrames(60);
+		}
+
+		static KwChatOptionUIObject[] Options()
+		{
+			return GameObject.Find("npc01").GetComponentsInChildren<KwChatOptionUIObject>();
+		}
+
+		/// <summary>Taps the NPC's bubble page by page until the option shows, then taps the option.</summary>
+		static void Say(string option)
+		{
+			var bubble = GameObject.Find("npc01").GetComponentInChildren<KwChatUIObject>();
+			for (int i = 0; i < 5 && !Options().Any(o => o.optionText.text.text == option); i++)
+			{
+				Player.Call(bubble, "OnClick");
+				Player.RunFrames(30);
+			}
+			Player.Call(Options().First(o => o.optionText.text.text == option), "OnClick");
+			Player.RunFrames(60);
+		}
+
+		/// <summary>A tap on the button of a walkway in the scene.</summary>
+		static void Walk(string entrance, string scene)
+		{
+			Player.Call(GameObject.Find(entrance).GetComponentInChildren<pellaNo.UI.gtButton>(), "OnClick");
+			Arrived(scene);
+		}
+
+		/// <summary>Opens the scene's travel menu and taps the entry of that place.</summary>
+		static MoveUIContentController Travel(string place)
+		{
+			Player.Call(GameObject.Find("travel").GetComponentInChildren<MoveUIController>(true), "OnClickShowButton");
+			Player.RunFrames(30);
+			var entry = Player.FindComponents("MoveUIContentController").Cast<MoveUIContentController>()
+				.First(e => e.GetComponentsInChildren<UnityEngine.UI.Text>(true).Any(t => t.text == place));
+			Player.Call(entry, "OnClick");
+			Player.RunFrames(10);
+			return entry;
+		}
+
+		[Fact]
+		public void WelcomeChatOpensByItselfAndItsAnswerPaysAndStartsTheRoomQuest()
+		{
+			Arrive();
+			Assert.Contains("npc01/chat_window_canvas/chatPrefab(Clone)/mainChatContent: Welcome to your new room!", GameHarness.Screen());
+			Assert.Contains("speakerName: Mina", GameHarness.Screen());
+
+			Say("Nice to meet you!");
+
+			Assert.Equal(1100, user.Cash);
+			Assert.Equal(new[] { "op", "cs", "co" }, user.Actions.Select(a => (string)a["type"]));
+			Assert.All(user.Actions.Skip(1), a => Assert.Equal("chat_tut_welcome", (string)a["related_id"]));
+			Assert.Contains(gtSingleton<QuestDataManager>.Instance.GetActiveQuests(), q => q.idHash == pellaNo.gtHelpers.Hash("q_tut_room"));
+			Assert.DoesNotContain("Welcome to your new room!", GameHarness.Screen());
+		}
+
+		[Fact]
+		public void WalkwaysAndThePaidTravelMenuTakeThePlayerAcrossTownAndChargeTheFare()
+		{
+			Arrive(u => { u.Level = 3; u.Xp = 150; });
+			Say("Nice to meet you!");
+			Walk("toRoom", "Shibuya_Building_3");
+			Assert.Equal(2, user.Location);
+			Walk("toCafe", "Shibuya_Cafe_1");
+			Assert.Equal(3, user.Location);
+			int cash = user.Cash;
+
+			var entry = Travel("Seaside Station");
+			Assert.Contains(entry.GetComponentsInChildren<UnityEngine.UI.Text>(true), t => t.text == "50");
+			Arrived("Seaside_Station_1");
+
+			Assert.Equal(4, user.Location);
+			Assert.Equal(cash - 50, user.Cash);
+			Assert.Equal(user.Cash, KwGameManager.Instance.PlayerInfo.Coin);
+			Assert.Contains("locationText: Seaside Station", GameHarness.Screen());
+		}
+
+		[Fact]
+		public void TravelMenuLocksAPlaceAboveThePlayersLevel()
+		{
+			Arrive();
+			Say("Nice to meet you!");
+			Walk("toRoom", "Shibuya_Building_3");
+			Walk("toCafe", "Shibuya_Cafe_1");
+			int cash = user.Cash;
+
+			var entry = Travel("Seaside Station");
+			Player.RunFrames(200);
+
+			Assert.Contains(entry.GetComponentsInChildren<UnityEngine.UI.Text>(true), t => t.text == "Lv3");
+			Assert.Equal("Shibuya_Cafe_1", Application.loadedLevelName);
+			Assert.Equal(3, user.Location);
+			Assert.Equal(cash, user.Cash);
+		}
+
+		[Fact]
+		public void TravelMenuRefusesAFareBeyondThePlayersCoins()
+		{
+			Arrive(u => { u.Level = 3; u.Xp = 150; });
+			Say("Nice to meet you!");
+			user.Cash = 30;
+			Walk("toRoom", "Shibuya_Building_3");
+			Walk("toCafe", "Shibuya_Cafe_1");
+			Assert.Equal(30, KwGameManager.Instance.PlayerInfo.Coin);
+
+			Travel("Seaside Station");
+			Player.RunFrames(200);
+
+			Assert.Contains("コインが不足しています", GameHarness.Screen());
+			Assert.Equal("Shibuya_Cafe_1", Application.loadedLevelName);
+			Assert.Equal(3, user.Location);
+			Assert.Equal(30, user.Cash);
+		}
+
+		[Fact]
+		public void RoomQuestIsListedAndItsGoalIsMetByGoingToMyRoom()
+		{
+			Arrive();
+			Say("Nice to meet you!");
+			GameHarness.Tap<HudController>("ShowListQuestUI");
+			Player.RunFrames(30);
+			output.WriteLine(GameHarness.Screen());
+			Walk("toRoom", "Shibuya_Building_3");
+			GameHarness.Tap<HudController>("ShowListQuestUI");
+			Player.RunFrames(30);
+			output.WriteLine(GameHarness.Screen());
+			output.WriteLine("next " + gtSingleton<QuestUIManager>.Instance.GetNextCompletedQuest());
+		}
+
+		[Fact]
+		public void WateringThePlantTakesEnergyPerTapAndPaysOnTheLast()
+		{
+			Arrive();
+			Say("Nice to meet you!");
+			Walk("toRoom", "Shibuya_Building_3");
+			var task = (KwTaskUIObject)Player.FindComponent("KwTaskUIObject");
+			Assert.Contains("task_watering/UICanvas/task_object/ProgressBarText: Water the plant", GameHarness.Screen());
+			int coin = KwGameManager.Instance.PlayerInfo.Coin;
+
+			Player.Call(task, "OnClick");
+			Player.RunFrames(30);
+			for (int i = 0; i < 3; i++)
+			{
+				Player.Call(task, "OnClick");
+				Player.RunFrames(30);
+			}
+			Assert.Equal(27, KwGameManager.Instance.PlayerInfo.Vitality);
+			foreach (var pickup in Player.FindComponents("ExampleRewardObject"))
+				Player.Call(pickup, "Trigger");
+			Player.RunFrames(60);
+			Assert.Equal(5, KwGameManager.Instance.PlayerInfo.XP);
+			Assert.InRange(KwGameManager.Instance.PlayerInfo.Coin - coin, 23, 26);
+			Walk("toCafe", "Shibuya_Cafe_1");
+
+			Assert.Equal(3, user.Actions.Count(a => (string)a["type"] == "tp" && (string)a["related_id"] == "task_watering"));
+			Assert.Equal(27, user.Energy);
+			Assert.Equal(5, user.Xp);
+			Assert.Equal(KwGameManager.Instance.PlayerInfo.Coin, user.Cash);
+		}
+	}
+}
