@@ -177,7 +177,9 @@ public class BottomHudController : HudControllerBase
 		}
 		if (!isPhoneCallbackAdded)
 		{
-			// The window reports its own closing, which ends the call.
+			// The phone window's bubble is its own HUD object, started by hand (its Start does not make one);
+			// the window reports its own closing, which ends the call.
+			phoneChatWindow.Init(false);
 			phoneChatWindow.AddClosedCallback(OnPhoneChatClosed);
 			isPhoneCallbackAdded = true;
 		}

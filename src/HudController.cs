@@ -263,6 +263,8 @@ public class HudController : MonoBehaviour
 	public void InitTopbarInfo()
 	{
 		topHudController.InitData();
+		// The fan panel shows the player's fans and star rank, and follows them from here on.
+		rankingController.CheckTutorial();
 	}
 
 	/// <summary>
@@ -668,6 +670,31 @@ public class HudController : MonoBehaviour
 				onClickOK();
 			}
 		});
+	}
+
+	/// <summary>
+	/// A quest whose goals are all met waits in the quest panels (QuestUIManager.GetNextCompletedQuest) until
+	/// no popup is up and no one is talking; then its clear popup shows its rewards, and closing it collects them
+	/// (QuestDataManager.CollectQuest reports the quest's end to the server).
+	/// </summary>
+	private void Update()
+	{
+		if (questClearPopup != null || KwGameManager.GetInstance() == null || KwGameManager.GetInstance().IsCharacterTalking || !pellaNo.Objects.gtSingleton<QuestUIManager>.Exists())
+		{
+			return;
+		}
+		ActiveQuest quest = pellaNo.Objects.gtSingleton<QuestUIManager>.Instance.GetNextCompletedQuest();
+		if (quest == null)
+		{
+			return;
+		}
+		List<Dictionary<object, object>> rewards = new List<Dictionary<object, object>>();
+		foreach (QuestRewardData reward in quest.linkedQuest.successOutcome.outcomeRewards)
+		{
+			rewards.Add(new Dictionary<object, object> { { "name", reward.rewardId }, { "amount", reward.rewardAmount } });
+		}
+		SetMinigameClearData(quest.linkedQuest.questName, 0, 1, 1, rewards, "quest");
+		ShowMinigameClearPopup(() => pellaNo.Objects.gtSingleton<QuestDataManager>.Instance.CollectQuest(quest.idHash));
 	}
 
 	/// <summary>

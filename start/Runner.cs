@@ -29,8 +29,13 @@ namespace Start
 			// points it at this server.
 			string resources = Path.Combine(dataDir, "Resources");
 			Directory.CreateDirectory(resources);
-			foreach (string file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Resources")))
-				File.Copy(file, Path.Combine(resources, Path.GetFileName(file)), true);
+			string shipped = Path.Combine(AppContext.BaseDirectory, "Resources");
+			foreach (string file in Directory.GetFiles(shipped, "*", SearchOption.AllDirectories))
+			{
+				string copy = Path.Combine(resources, Path.GetRelativePath(shipped, file));
+				Directory.CreateDirectory(Path.GetDirectoryName(copy));
+				File.Copy(file, copy, true);
+			}
 			File.WriteAllText(Path.Combine(resources, "sollevik-web.json"), "{\"Url\": \"" + serverUrl.TrimEnd('/') + "/sollevik\"}");
 			Player.ResourcesPath = resources;
 		}

@@ -49,8 +49,8 @@ namespace Start
 		}
 
 		// A place on the map: its camera (the travel menu pans it), the Location the game manager and the quests
-		// read with the scene's picture (named as the scene), the travel menu (under the parent that holds its button; off until "<scene>_Travel" is set) that
-		// lists the map's connections, and the scene's own objects.
+		// read with the scene's picture (named as the scene), the travel menu (under the parent that holds its
+		// button; off until "<scene>_Travel" is set) that lists the map's connections, and the scene's own objects.
 		static SceneObject[] Town(string scene, params SceneObject[] objects)
 		{
 			var roots = new System.Collections.Generic.List<SceneObject>
@@ -348,6 +348,30 @@ namespace Start
 			clear.progressImages = icons(clear, "progress").Select(i => i.gameObject).ToArray();
 		}
 
+		// The room HUD's badge pictures, one set for each rank (0 to 5), which it indexes by the owner's rank.
+		static void MyRoomHud(UnityEngine.GameObject go)
+		{
+			var room = (MyRoomHudController)Get(go.GetComponent<HudController>(), "myRoomHudController");
+			System.Func<UnityEngine.Sprite> sprite = () => UnityEngine.Sprite.Create(
+				new UnityEngine.Texture2D(2, 2), new UnityEngine.Rect(0f, 0f, 2f, 2f), new UnityEngine.Vector2(0.5f, 0.5f));
+			room.spriteSet = Enumerable.Range(0, 6).Select(i => new RankSpriteSet { bg = sprite(), text = sprite() }).ToArray();
+		}
+
+		// The player's room (tagged MyRoom where its owner edits it): a slot for each kind of interior, each with its
+		// edit-mode icon and the marker that draws it, named as the room's save keys read them (slot "_icon_flooritem1_2"
+		// draws with "room_flooritem1_2"; wall and floor slots end in "_wall", "_floor").
+		static SceneObject Room(string tag)
+		{
+			var room = new SceneObject("Room", typeof(RoomInitializer)) { Tag = tag };
+			foreach (string slot in new[] { "wall", "floor", "flooritem1_1", "flooritem1_2", "flooritem2_1", "wallitem1_1", "wallitem2_1" })
+			{
+				room.With(O(slot.Contains("_") ? "_icon_" + slot : "room_" + slot, typeof(InteriorSelectorMarker)).With(
+					O("icon", typeof(InteriorIconController)),
+					O("room_" + slot + (slot.Contains("_") ? "" : "_1"), typeof(InteriorMarker), typeof(pellaNo.Objects.Marker))));
+			}
+			return room;
+		}
+
 		// A holder of a panel prefab (its objectForSnsUI) that hands it to the panel's manager.
 		static SceneObject PanelHolder(System.Type holder, string panel)
 		{
@@ -377,7 +401,7 @@ namespace Start
 			Player.RegisterScene("AudioManager",
 				O("AudioManager", typeof(KwAudioManager)));
 			Player.RegisterScene("HudScene",
-				new SceneObject("HudController", typeof(HudController)) { Setup = HudShops, Filled = go => { HudLists(go); MiniGames(go); } }.With(
+				new SceneObject("HudController", typeof(HudController)) { Setup = HudShops, Filled = go => { HudLists(go); MiniGames(go); MyRoomHud(go); } }.With(
 					O("gameCurrencyShopHudController", typeof(GameCurrencyShopHudController)),
 					O("iapHudController", typeof(IAPHudController)),
 					// Kept with the HUD: the tweet panel's canvas and the holders of the SNS panels.
@@ -392,7 +416,8 @@ namespace Start
 				O("hintUI", typeof(pellaNo.UI.gtCanvas), typeof(HintUIManager)),
 				O("snsUI", typeof(pellaNo.UI.gtCanvas), typeof(SnsUIManager)));
 			Player.RegisterScene("TopScene",
-				Camera(),
+				// The avatar shown here is a FlashScene release map: it draws while the scene camera moves.
+				new SceneObject("Main Camera", typeof(UnityEngine.Camera), typeof(pellaNo.Objects.SceneCamera)) { Tag = "MainCamera" },
 				new SceneObject("TopScene", typeof(TopSceneController)) { Setup = TopScene }.With(
 					O("curtain", typeof(UnityEngine.Animation), typeof(CartenEventReceive)),
 					O("curtainMesh", typeof(CartenController)),
@@ -403,7 +428,8 @@ namespace Start
 						Filled = go => ItemList(go.GetComponent<TopSceneCharacterMakerController>(), typeof(TopSceneCharacterMakerItemController)),
 					}.With(ItemCategory())));
 			Player.RegisterScene("customizeScreen",
-				Camera(),
+				// The avatar shown here is a FlashScene release map: it draws while the scene camera moves.
+				new SceneObject("Main Camera", typeof(UnityEngine.Camera), typeof(pellaNo.Objects.SceneCamera)) { Tag = "MainCamera" },
 				new SceneObject("customizeScreen", typeof(CustomizationSceneController)) { Setup = DressingRoom }.With(
 					new SceneObject("customize", typeof(CustomizeScreenController))
 					{
@@ -420,7 +446,7 @@ namespace Start
 						Filled = ShopList,
 					}.With(O("shopConfirmMessage", typeof(ShopConfirmMessage)), ItemCategory())));
 			Player.RegisterScene("Shibuya_Building_3", Town("Shibuya_Building_3",
-				O("Room", typeof(RoomInitializer)),
+				Room("MyRoom"),
 				AvatarSpot("Shibuya_Building_3", "player01", false),
 				AvatarSpot("Shibuya_Building_3", "npc01", true),
 				TaskSpot("task_watering"),

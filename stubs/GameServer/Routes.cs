@@ -395,6 +395,8 @@ namespace GameServer
 					if (map != null) user.Location = (int)map["id"];
 				}
 			}
+			// The player's level follows the xp (the master level table), as the client raises it (TopHudController).
+			user.Level = Table("level").OfType<JsonObject>().Where(l => (int)l["xp"] <= user.Xp).Select(l => (int)l["level"]).Append(user.Level).Max();
 			var status = new JsonObject { ["cash"] = user.Cash, ["energy"] = user.Energy, ["xp"] = user.Xp, ["location"] = user.Location };
 			if (featureResult != null) status["feature_project_result"] = featureResult;
 			return Ok(status);

@@ -57,6 +57,8 @@ namespace Game.Tests
 			typeof(Sollevik.DeviceCredential).GetField("uiid", statics).SetValue(null, null);
 			typeof(KwActionService).GetField("sharedInstance", statics).SetValue(null, null);
 			typeof(pellaNo.Manager.gtGameManager).GetField("isFirstTransition", statics).SetValue(null, true);
+			// The asset downloader (its asset list, its folder on the device) is made again too.
+			typeof(AssetDownloader).GetField("instance", statics).SetValue(null, null);
 			Runner.Boot();
 			try
 			{

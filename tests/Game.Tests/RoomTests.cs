@@ -1,32 +1,344 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using pellaNo.Manager;
+using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
 
 namespace Game.Tests
 {
+	/// <summary>Sending a gift (J17), visiting rooms and following their owners (J19), editing one's own room (J20).</summary>
 	public class RoomTests
 	{
-		[Fact]
-		public void Probe()
+		/// <summary>
+		/// A player who made an avatar before (IsNotRegister cleared) starts the game on that device and arrives in
+		/// the tutorial room; setup changes the player's server state before that start.
+		/// </summary>
+		static GameServer.User Arrive(string device, Action<GameServer.User> setup = null)
 		{
-			string deviceA = GameHarness.NewDevice();
-			Assert.True(GameHarness.Start(deviceA), GameHarness.Log.ToString());
-			Player.RunFrames(300);
-			Console.WriteLine("LEVEL " + UnityEngine.Application.loadedLevelName);
-			Console.WriteLine(GameHarness.Screen());
+			Assert.True(GameHarness.Start(device), GameHarness.Log.ToString());
+			PlayerPrefs.SetInt("IsNotRegister", 0);
+			PlayerPrefs.Save();
+			var user = GameHarness.Server.Users.Values.Single(u => u.Uid == KwGameManager.Instance.PlayerInfo.UId);
+			if (setup != null) setup(user);
+			Assert.True(GameHarness.Start(device), GameHarness.Log.ToString());
+			Arrived("TutMyRoom");
+			return user;
+		}
+
+		static void Arrived(string scene)
+		{
+			Assert.True(Player.RunUntil(() => Application.loadedLevelName == scene && gtGameManager.currentLocation != null
+				&& gtGameManager.currentLocation.SceneName == scene, 600), "did not arrive at " + scene + " (in " + Application.loadedLevelName + ")");
+			Player.RunFrames(60);
+		}
+
+		/// <summary>The contacts opened on that tab and the row of that player selected.</summary>
+		static void SelectContact(string tab, int uid)
+		{
 			HudController.GetInstance().ShowContactsUI();
 			Player.RunFrames(30);
-			Console.WriteLine(GameHarness.Screen());
-			var rows = Player.FindComponents("ContactsContentController").Cast<ContactsContentController>().Where(r => r.name.StartsWith("ContactItem")).ToArray();
-			Console.WriteLine("rows " + rows.Length);
-			Player.Call(rows[0], "OnSelectPlayer");
-			Player.RunFrames(10);
+			GameHarness.Tap<ContactsHudController>(tab);
+			Player.RunFrames(30);
+			var row = Player.FindComponents("ContactsContentController").Cast<ContactsContentController>()
+				.Single(r => r.name.StartsWith("ContactItem") && r.ContactData != null && r.ContactData.UId == uid);
+			Player.Call(row, "OnSelectPlayer");
+			Player.RunFrames(5);
+		}
+
+		static T Field<T>(object target, string name)
+		{
+			return (T)target.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(target);
+		}
+
+		// ---- J17: send a gift ----
+
+		/// <summary>The gift dialog for the selected following, on its first (hair) tab, with that item's button.</summary>
+		static GiftSelectContentButtonController OpenGift(int to, int itemId)
+		{
+			SelectContact("OnClickFollowingTabButton", to);
 			GameHarness.Tap<ContactsHudController>("OnClickGift");
+			Player.RunFrames(30);
+			var dialog = GameHarness.Find<GiftSelectDialogController>();
+			var button = Field<ItemCategoryController>(dialog, "itemCategoryController").GetContentListController().GetButton(itemId);
+			Assert.True(button != null, "no button for item " + itemId);
+			return (GiftSelectContentButtonController)button;
+		}
+
+		static void PickAndSend(GiftSelectContentButtonController button)
+		{
+			Player.Call(button, "OnClickAction");
+			Player.Call(GameHarness.Find<GiftSelectDialogController>(), "OnClickSendButton");
+			Player.RunFrames(20);
+			GameHarness.Tap<SendGiftConfirmPopupController>("OnClickOK");
 			Player.RunFrames(60);
-			Console.WriteLine(GameHarness.Screen());
-			Console.WriteLine(string.Join(",", Player.FindComponents("GiftSelectContentButtonController").Select(c => c.name + ":" + c.gameObject.activeInHierarchy)));
-			Console.WriteLine(GameHarness.Log.ToString());
+		}
+
+		[Fact]
+		public void GiftFromContactsReachesTheFriendAndTheLastOneCannotBeGivenAgain()
+		{
+			var friend = Arrive(GameHarness.NewDevice());
+			var me = Arrive(GameHarness.NewDevice(), u => { u.Followings.Add(friend.Uid); u.Closet[2] = 1; u.Closet[11] = 2; });
+			var button = OpenGift(friend.Uid, 2);
+			Assert.Contains("x1", GameHarness.Screen());
+			Assert.Contains("x2", GameHarness.Screen());
+			PickAndSend(button);
+			Assert.Contains("ギフトを送りました！", GameHarness.Screen());
+			Assert.Equal(0, me.Closet[2]);
+			var gift = friend.Gifts.Single();
+			Assert.Equal(me.Uid, (int)gift["from"]);
+			Assert.Equal(2, (int)gift["item_id"]);
+			Assert.Equal("avatar", (string)gift["type"]);
+			Assert.Null(GameHarness.Find<GiftSelectDialogController>());
+			Player.Call(Field<ModalDialogController>(HudController.GetInstance(), "modalDialog"), "OnClickOKButton");
+
+			// Opened again, the dialog reads the closet back: nothing of that item is left to give.
+			button = OpenGift(friend.Uid, 2);
+			Assert.Contains("x0", GameHarness.Screen());
+			Player.Call(button, "OnClickAction");
+			Player.RunFrames(5);
+			Assert.Contains("このアイテムはギフトできません", GameHarness.Screen());
+			Assert.Null(Field<ItemData>(GameHarness.Find<GiftSelectDialogController>(), "selectedGiftItemData"));
+			Assert.DoesNotContain("[Exception]", GameHarness.Log.ToString());
+		}
+
+		[Fact]
+		public void GiftTheServerRefusesShowsItsReasonAndSendsNothing()
+		{
+			var friend = Arrive(GameHarness.NewDevice());
+			var me = Arrive(GameHarness.NewDevice(), u => { u.Followings.Add(friend.Uid); u.Closet[2] = 1; });
+			var button = OpenGift(friend.Uid, 2);
+			me.Closet[2] = 0;    // given away meanwhile (from another device)
+			PickAndSend(button);
+			Assert.Contains("not enough items", GameHarness.Screen());
+			Assert.Contains("400-1007", GameHarness.Screen());
+			Assert.Empty(friend.Gifts);
+			Assert.False(HudController.GetInstance().LoadingObj.activeSelf);
+			Assert.NotNull(GameHarness.Find<GiftSelectDialogController>());
+		}
+
+		// ---- J19: visit a friend's or a random room, become friends ----
+
+		static RoomInitializer Room()
+		{
+			return GameHarness.Find<RoomInitializer>();
+		}
+
+		static InteriorSelectorMarker Slot(string name)
+		{
+			return GameObject.Find(name).GetComponent<InteriorSelectorMarker>();
+		}
+
+		[Fact]
+		public void VisitFromContactsShowsTheFriendsRoomThenFollowAndTravelOn()
+		{
+			// The friend has a sofa in the room and follows me: I find the friend among my followers.
+			var friend = Arrive(GameHarness.NewDevice(), u =>
+			{
+				u.Name = "Aki";
+				u.Rooms["1"] = new Dictionary<string, string> { ["flooritem1_1"] = "103", ["wall"] = "101" };
+			});
+			var me = Arrive(GameHarness.NewDevice());
+			friend.Followings.Add(me.Uid);
+			SelectContact("OnClickFollowerTabButton", friend.Uid);
+			GameHarness.Tap<ContactsHudController>("OnClickVisit");
+			Arrived("Shibuya_Building_3");
+			Assert.Equal(friend.Uid, RoomInitializer.friendID);
+			Assert.Equal(103, Slot("_icon_flooritem1_1").CurrentData.Id);
+			Assert.Equal(101, Slot("room_wall").CurrentData.Id);
+			Assert.Null(Slot("_icon_flooritem1_2").CurrentData);
+			Assert.True(MyRoomHudController.GetInstance().gameObject.activeSelf);
+			Assert.Contains("myRoomHudController/ownerName: " + friend.Name, GameHarness.Screen());
+
+			GameHarness.Tap<MyRoomHudController>("OnClickFollowButton");
+			Player.RunFrames(30);
+			Assert.Contains("フォローしました", GameHarness.Screen());
+			Assert.Contains(friend.Uid, me.Followings);
+
+			// On to a random player's room: the room scene again, with its owner's layout.
+			var room = Room();
+			GameHarness.Tap<MyRoomHudController>("OnClickTravelButton");
+			Assert.True(Player.RunUntil(() => Room() != null && Room() != room, 600));
+			Arrived("Shibuya_Building_3");
+			Assert.NotEqual(me.Uid, RoomInitializer.friendID);
+			Assert.Contains(GameHarness.Server.Users.Values, u => u.Uid == RoomInitializer.friendID);
+			Assert.DoesNotContain("[Exception]", GameHarness.Log.ToString());
+		}
+
+		[Fact]
+		public void RoomThatCannotBeReadKeepsThePlayerWhereTheyAre()
+		{
+			var friend = Arrive(GameHarness.NewDevice());
+			Arrive(GameHarness.NewDevice(), u => u.Followings.Add(friend.Uid));
+			SelectContact("OnClickFollowingTabButton", friend.Uid);
+			GameHarness.Server.ErrorCodeForAll = 500;
+			try
+			{
+				GameHarness.Tap<ContactsHudController>("OnClickVisit");
+				Player.RunFrames(30);
+			}
+			finally
+			{
+				GameHarness.Server.ErrorCodeForAll = 0;
+			}
+			Assert.Contains("部屋情報の取得に失敗しました", GameHarness.Screen());
+			Player.RunFrames(60);
+			Assert.Equal("TutMyRoom", Application.loadedLevelName);
+			Assert.Equal(string.Empty, RoomInitializer.friendRoomJson);
+		}
+
+		[Fact]
+		public void FollowThatFailsOffersARetryThatFollows()
+		{
+			var friend = Arrive(GameHarness.NewDevice());
+			var me = Arrive(GameHarness.NewDevice());
+			RoomService.GetInstance().TravelToFriendRoom(friend.Uid, "1");
+			Arrived("Shibuya_Building_3");
+			GameHarness.Server.ErrorCodeForAll = 500;
+			try
+			{
+				GameHarness.Tap<MyRoomHudController>("OnClickFollowButton");
+				Player.RunFrames(30);
+			}
+			finally
+			{
+				GameHarness.Server.ErrorCodeForAll = 0;
+			}
+			Assert.Contains("再試行しますか", GameHarness.Screen());
+			Assert.DoesNotContain(friend.Uid, me.Followings);
+			Player.Call(Field<ModalDialogController>(HudController.GetInstance(), "yesNoModalDialog"), "OnClickOKButton");
+			Player.RunFrames(30);
+			Assert.Contains(friend.Uid, me.Followings);
+			Assert.Contains("フォローしました", GameHarness.Screen());
+		}
+
+		[Fact]
+		public void RandomVisitWithNobodyElseSaysEveryoneIsOut()
+		{
+			using (var alone = new GameServer.Server(0))
+			{
+				alone.Start();
+				string device = GameHarness.NewDevice();
+				Assert.True(GameHarness.Start(device, alone.BaseUrl));
+				PlayerPrefs.SetInt("IsNotRegister", 0);
+				PlayerPrefs.Save();
+				Assert.True(GameHarness.Start(device, alone.BaseUrl));
+				Arrived("TutMyRoom");
+				RoomService.GetInstance().TravelRandomUserRoom();
+				Player.RunFrames(30);
+				Assert.Contains("みんなお出かけ中みたい", GameHarness.Screen());
+				Assert.Equal("TutMyRoom", Application.loadedLevelName);
+			}
+		}
+
+		// ---- J20: editing my room ----
+
+		/// <summary>From the tutorial room the player walks into the own room, where the room HUD shows.</summary>
+		static MyRoomHudController EnterMyRoom()
+		{
+			Player.Call(GameObject.Find("toRoom").GetComponentInChildren<pellaNo.UI.gtButton>(), "OnClick");
+			Arrived("Shibuya_Building_3");
+			Assert.Equal(0, RoomInitializer.friendID);
+			var hud = MyRoomHudController.GetInstance();
+			Assert.True(hud.gameObject.activeSelf);
+			return hud;
+		}
+
+		/// <summary>The edit panel of that slot opened with its icon; the panel's buttons by interior id.</summary>
+		static Dictionary<int, InteriorContentController> OpenSlot(MyRoomHudController hud, string slot)
+		{
+			Player.Call(GameObject.Find(slot).GetComponentInChildren<InteriorIconController>(), "OnClickIcon", hud);
+			Player.RunFrames(5);
+			var panel = Field<InteriorEditUIController>(hud, "editUIController");
+			return Field<Transform>(panel, "contentTop").GetComponentsInChildren<InteriorContentController>()
+				.ToDictionary(c => Field<KwInteriorData>(c, "data").Id);
+		}
+
+		static void Tap(InteriorContentController button)
+		{
+			Player.Call(button, "OnClick");
+			Player.RunFrames(10);
+		}
+
+		static void CloseSlot()
+		{
+			GameHarness.Tap<MyRoomHudController>("HideEditUI");
+		}
+
+		[Fact]
+		public void OwnerPlacesASofaAndTheRoomIsSavedAndReadBack()
+		{
+			string device = GameHarness.NewDevice();
+			var me = Arrive(device);
+			var hud = EnterMyRoom();
+			GameHarness.Tap<MyRoomHudController>("OnClickEditButton");
+			var buttons = OpenSlot(hud, "_icon_flooritem1_1");
+			Assert.Contains("床置きアイテムS", GameHarness.Screen());
+			Assert.Equal(new[] { 103 }, buttons.Keys.ToArray());
+			Assert.Equal("1/1", Field<UnityEngine.UI.Text>(buttons[103], "countText").text);
+			Tap(buttons[103]);
+			Assert.Equal("0/1", Field<UnityEngine.UI.Text>(buttons[103], "countText").text);
+			CloseSlot();
+			GameHarness.Tap<MyRoomHudController>("OnClickCompleteButton");
+			Player.RunFrames(30);
+			Assert.Equal("103", me.Rooms["1"]["flooritem1_1"]);
+			Assert.Equal("0", me.Rooms["1"]["flooritem1_2"]);
+			Assert.Equal(1, RoomInitializer.ownedInteriorData[103].put_quantity);
+			Assert.DoesNotContain("[Exception]", GameHarness.Log.ToString());
+
+			// The next start goes back to the room and shows the sofa where it was put.
+			Assert.True(GameHarness.Start(device));
+			Arrived("Shibuya_Building_3");
+			Assert.Equal(103, Slot("_icon_flooritem1_1").CurrentData.Id);
+		}
+
+		[Fact]
+		public void OneSofaGoesInOneSlotTappingItAgainTakesItBackAndTheWallStays()
+		{
+			Arrive(GameHarness.NewDevice());
+			var hud = EnterMyRoom();
+			GameHarness.Tap<MyRoomHudController>("OnClickEditButton");
+			Tap(OpenSlot(hud, "_icon_flooritem1_1")[103]);
+			CloseSlot();
+			// The only sofa is placed: the second sofa slot stays empty.
+			Tap(OpenSlot(hud, "_icon_flooritem1_2")[103]);
+			Assert.Null(Slot("_icon_flooritem1_2").CurrentData);
+			CloseSlot();
+			// Tapped again where it stands, the sofa is taken away and can be placed again.
+			var buttons = OpenSlot(hud, "_icon_flooritem1_1");
+			Tap(buttons[103]);
+			Assert.Null(Slot("_icon_flooritem1_1").CurrentData);
+			Assert.Equal("1/1", Field<UnityEngine.UI.Text>(buttons[103], "countText").text);
+			CloseSlot();
+			// A wall cannot be left bare: tapping the placed wall again keeps it.
+			buttons = OpenSlot(hud, "room_wall");
+			Tap(buttons[101]);
+			Tap(buttons[101]);
+			Assert.Equal(101, Slot("room_wall").CurrentData.Id);
+			Assert.Equal(1, RoomInitializer.ownedInteriorData[101].put_quantity);
+		}
+
+		[Fact]
+		public void SaveThatFailsShowsTheErrorAndKeepsTheServersRoom()
+		{
+			var me = Arrive(GameHarness.NewDevice());
+			var hud = EnterMyRoom();
+			GameHarness.Tap<MyRoomHudController>("OnClickEditButton");
+			Tap(OpenSlot(hud, "_icon_flooritem2_1")[104]);
+			CloseSlot();
+			GameHarness.Server.ErrorCodeForAll = 500;
+			try
+			{
+				GameHarness.Tap<MyRoomHudController>("OnClickCompleteButton");
+				Player.RunFrames(30);
+			}
+			finally
+			{
+				GameHarness.Server.ErrorCodeForAll = 0;
+			}
+			Assert.Contains("部屋の保存に失敗しました", GameHarness.Screen());
+			Assert.False(me.Rooms.ContainsKey("1"));
 		}
 	}
 }

@@ -6,16 +6,12 @@ using pellaNo.Objects;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace Game.Tests
 {
 	/// <summary>The town: travel, NPC chats, quests, scene tasks and mini-game projects (jobs J3-J7).</summary>
 	public class WorldTests
 	{
-		readonly ITestOutputHelper output;
-		public WorldTests(ITestOutputHelper output) { this.output = output; }
-
 		GameServer.User user;
 
 		/// <summary>
@@ -64,6 +60,18 @@ namespace Game.Tests
 		{
 			Player.Call(GameObject.Find(entrance).GetComponentInChildren<pellaNo.UI.gtButton>(), "OnClick");
 			Arrived(scene);
+		}
+
+		/// <summary>
+		/// The clear popup's show animation ends (its animation event, which the engine stand-in does not play:
+		/// OnCompleteShow), then the player taps OK.
+		/// </summary>
+		static void CloseClearPopup()
+		{
+			GameHarness.Tap<QuestClearPopupController>("OnCompleteShow");
+			Player.RunFrames(60);
+			GameHarness.Tap<QuestClearPopupController>("OnClickOK");
+			Player.RunFrames(60);
 		}
 
 		/// <summary>Opens the scene's travel menu and taps the entry of that place.</summary>
@@ -153,18 +161,27 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void RoomQuestIsListedAndItsGoalIsMetByGoingToMyRoom()
+		public void RoomQuestIsListedMetByGoingToMyRoomAndItsClearPopupPaysAndGivesTheNextQuest()
 		{
 			Arrive();
 			Say("Nice to meet you!");
 			GameHarness.Tap<HudController>("ShowListQuestUI");
-			Player.RunFrames(30);
-			output.WriteLine(GameHarness.Screen());
+			Assert.Contains("_txtQuestName: Visit your room", GameHarness.Screen());
+			Assert.Contains("_txtGoalDescription: Go to My Room", GameHarness.Screen());
+			Assert.Contains("_txtProgess: 0/1", GameHarness.Screen());
+			int cash = user.Cash, xp = user.Xp;
+
 			Walk("toRoom", "Shibuya_Building_3");
+			Assert.Contains("\"Visit your room\" をクリアしました", GameHarness.Screen());
+			CloseClearPopup();
+
+			var finish = user.Actions.Single(a => (string)a["type"] == "qf");
+			Assert.Equal("q_tut_room", (string)finish["related_id"]);
+			Assert.Equal(cash + 100, user.Cash);
+			Assert.Equal(xp + 10, user.Xp);
 			GameHarness.Tap<HudController>("ShowListQuestUI");
-			Player.RunFrames(30);
-			output.WriteLine(GameHarness.Screen());
-			output.WriteLine("next " + gtSingleton<QuestUIManager>.Instance.GetNextCompletedQuest());
+			Assert.Contains("_txtQuestName: Buy a new top", GameHarness.Screen());
+			Assert.DoesNotContain("Visit your room", GameHarness.Screen());
 		}
 
 		[Fact]
@@ -174,11 +191,11 @@ namespace Game.Tests
 			Say("Nice to meet you!");
 			Walk("toRoom", "Shibuya_Building_3");
 			var task = (KwTaskUIObject)Player.FindComponent("KwTaskUIObject");
-			Assert.Contains("task_watering/UICanvas/task_object/ProgressBarText: Water the plant", GameHarness.Screen());
 			int coin = KwGameManager.Instance.PlayerInfo.Coin;
 
 			Player.Call(task, "OnClick");
 			Player.RunFrames(30);
+			Assert.Contains("task_watering/UICanvas/task_object/ProgressBarText: Water the plant", GameHarness.Screen());
 			for (int i = 0; i < 3; i++)
 			{
 				Player.Call(task, "OnClick");
@@ -196,6 +213,94 @@ namespace Game.Tests
 			Assert.Equal(27, user.Energy);
 			Assert.Equal(5, user.Xp);
 			Assert.Equal(KwGameManager.Instance.PlayerInfo.Coin, user.Cash);
+		}
+
+		[Fact]
+		public void WateringStopsWhenTheEnergyRunsOutAndOffersMore()
+		{
+			Arrive(u => u.Energy = 2);
+			Say("Nice to meet you!");
+			Walk("toRoom", "Shibuya_Building_3");
+			CloseClearPopup();
+
+			DoTask("task_watering", 3);
+
+			Assert.Contains("体力が不足しています。追加しますか？", GameHarness.Screen());
+			Assert.Equal(0, KwGameManager.Instance.PlayerInfo.Vitality);
+			var task = GameObject.Find("task_watering").GetComponent<Task>();
+			Assert.Equal(2, task.SaveData.totalClicks);
+			Assert.Equal(0u, task.SaveData.cooldownLeft);
+		}
+
+		/// <summary>Taps a task bubble open, then once per progress step, and taps the reward pickups it drops.</summary>
+		static void DoTask(string anchor, int taps)
+		{
+			var task = GameObject.Find(anchor).GetComponentsInChildren<KwTaskUIObject>().Single(t => t.gameObject.activeInHierarchy);
+			Player.Call(task, "OnClick");
+			Player.RunFrames(30);
+			for (int i = 0; i < taps; i++)
+			{
+				Player.Call(task, "OnClick");
+				Player.RunFrames(30);
+			}
+		}
+
+		static void PickUpRewards()
+		{
+			foreach (var pickup in Player.FindComponents("ExampleRewardObject"))
+				Player.Call(pickup, "Trigger");
+			Player.RunFrames(60);
+		}
+
+		[Fact]
+		public void HelpingKenStartsTheCafeShiftAndServingThreeCustomersEndsItWithItsRewards()
+		{
+			Arrive();
+			Say("Nice to meet you!");
+			Walk("toRoom", "Shibuya_Building_3");
+			CloseClearPopup();
+			Walk("toCafe", "Shibuya_Cafe_1");
+			int cash = user.Cash;
+
+			Say("I can help!");
+			Assert.Equal(cash - 20, user.Cash);
+			Assert.Equal("date_cafe", (string)user.Actions.Single(a => (string)a["type"] == "ps")["related_id"]);
+			Assert.Contains("miniGameHudController/title: cafe_serve", GameHarness.Screen());
+
+			DoTask("task_serve", 3);
+			PickUpRewards();
+
+			Assert.Null(gtProjectManager.Instance.CurrentActiveProject);
+			Assert.Contains("\"cafe_serve\" をクリアしました", GameHarness.Screen());
+			var finish = user.Actions.Single(a => (string)a["type"] == "pf");
+			Assert.Equal("date_cafe", (string)finish["related_id"]);
+			int pay = finish["rewards"].AsArray().Where(r => (string)r["name"] == "cash").Sum(r => (int)r["amount"]);
+			Assert.True(pay > 0);
+			Assert.Equal(3, user.Actions.Count(a => (string)a["type"] == "tp" && (string)a["project_id"] == "date_cafe"));
+			Assert.Equal(cash - 20 + 3 * 10 + pay, user.Cash);
+			Assert.Equal(27, user.Energy);
+			CloseClearPopup();
+			Assert.DoesNotContain("cafe_serve", GameHarness.Screen());
+		}
+
+		[Fact]
+		public void KensOfferIsRefusedWithoutTheCoinsItCostsAndNoShiftStarts()
+		{
+			Arrive();
+			Say("Nice to meet you!");
+			Walk("toRoom", "Shibuya_Building_3");
+			CloseClearPopup();
+			user.Cash = 10;
+			Walk("toCafe", "Shibuya_Cafe_1");
+
+			Say("I can help!");
+			Player.RunFrames(60);
+
+			Assert.Contains("coinExchangeModalDialog/mainText: コインが不足しています / ダイヤをコインに交換しますか？", GameHarness.Screen());
+			Assert.Contains("coinExchangeModalDialog/cashNumberText: 10", GameHarness.Screen());
+			Assert.Null(gtProjectManager.Instance.CurrentActiveProject);
+			Assert.DoesNotContain(user.Actions, a => (string)a["type"] == "ps");
+			Assert.Equal(10, user.Cash);
 		}
 	}
 }
