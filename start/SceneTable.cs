@@ -348,6 +348,14 @@ namespace Start
 			clear.progressImages = icons(clear, "progress").Select(i => i.gameObject).ToArray();
 		}
 
+		// The phone call's bubble and the option button prefab it copies, as the phone window's prefab holds them
+		// (deeper than placeholders reach).
+		static void PhoneBubble(UnityEngine.GameObject go)
+		{
+			var phone = (KwPhoneChatWindow)Get(go.GetComponent<HudController>().bottomHudController, "phoneChatWindow");
+			phone.chatPrefab.chatOptionBtnPrefab = go.transform.Find("phoneOptionButton").GetComponent<KwChatOptionUIObject>();
+		}
+
 		// The room HUD's badge pictures, one set for each rank (0 to 5), which it indexes by the owner's rank.
 		static void MyRoomHud(UnityEngine.GameObject go)
 		{
@@ -401,8 +409,9 @@ namespace Start
 			Player.RegisterScene("AudioManager",
 				O("AudioManager", typeof(KwAudioManager)));
 			Player.RegisterScene("HudScene",
-				new SceneObject("HudController", typeof(HudController)) { Setup = HudShops, Filled = go => { HudLists(go); MiniGames(go); MyRoomHud(go); } }.With(
+				new SceneObject("HudController", typeof(HudController)) { Setup = HudShops, Filled = go => { HudLists(go); MiniGames(go); MyRoomHud(go); PhoneBubble(go); } }.With(
 					O("gameCurrencyShopHudController", typeof(GameCurrencyShopHudController)),
+					new SceneObject("phoneOptionButton", typeof(KwChatOptionUIObject)) { Asset = true },
 					O("iapHudController", typeof(IAPHudController)),
 					// Kept with the HUD: the tweet panel's canvas and the holders of the SNS panels.
 					O("twitterUI", typeof(pellaNo.UI.gtCanvas), typeof(TwitterUIManager)),
