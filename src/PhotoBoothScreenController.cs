@@ -1037,10 +1037,9 @@ public class PhotoBoothScreenController : MonoBehaviour {
 					if (PlayerPhotoBoothDataManager.Instance.CheckIsOwn (buyData.DataID)) {
 						continue;
 					}
-					// Items whose unlock level is below the player's level are skipped here, while
-					// GetBuyNeedMoney does not apply this check, so the amount deducted and the
-					// items granted are decided by different rules.
-					if (buyData.UnlockLevel < KwGameManager.Instance.PlayerInfo.Level) {
+					// Items above the player's level are not granted, as GetBuyNeedMoney does not
+					// charge for them.
+					if (buyData.UnlockLevel > KwGameManager.Instance.PlayerInfo.Level) {
 						continue;
 					}
 					PlayerPhotoBoothDataManager.Instance.AddItemCount (buyData.DataID);

@@ -348,12 +348,12 @@ namespace Start
 			clear.progressImages = icons(clear, "progress").Select(i => i.gameObject).ToArray();
 		}
 
-		// The phone call's bubble and the option button prefab it copies, as the phone window's prefab holds them
-		// (deeper than placeholders reach).
+		// The phone window's bubble is a HUD object that the window starts by hand (not a prefab), and stays on while
+		// the call hides the bottom HUD; so the option button prefab it copies is within the placeholders' depth.
 		static void PhoneBubble(UnityEngine.GameObject go)
 		{
 			var phone = (KwPhoneChatWindow)Get(go.GetComponent<HudController>().bottomHudController, "phoneChatWindow");
-			phone.chatPrefab.chatOptionBtnPrefab = go.transform.Find("phoneOptionButton").GetComponent<KwChatOptionUIObject>();
+			phone.chatPrefab = go.transform.Find("phoneBubble").GetComponent<KwChatUIObject>();
 		}
 
 		// The room HUD's badge pictures, one set for each rank (0 to 5), which it indexes by the owner's rank.
@@ -411,7 +411,7 @@ namespace Start
 			Player.RegisterScene("HudScene",
 				new SceneObject("HudController", typeof(HudController)) { Setup = HudShops, Filled = go => { HudLists(go); MiniGames(go); MyRoomHud(go); PhoneBubble(go); } }.With(
 					O("gameCurrencyShopHudController", typeof(GameCurrencyShopHudController)),
-					new SceneObject("phoneOptionButton", typeof(KwChatOptionUIObject)) { Asset = true },
+					O("phoneBubble", typeof(KwChatUIObject)),
 					O("iapHudController", typeof(IAPHudController)),
 					// Kept with the HUD: the tweet panel's canvas and the holders of the SNS panels.
 					O("twitterUI", typeof(pellaNo.UI.gtCanvas), typeof(TwitterUIManager)),

@@ -265,7 +265,7 @@ namespace GameServer
 				case "POST promotion/serial":
 					return Serial(user, r.Param(0));
 				case "GET photobooth/usable":
-					return Ok(new JsonArray(Table("photobooth").Select(p => (JsonNode)new JsonObject { ["id"] = (int?)p["id"], ["quantity"] = 1, ["giftable_quantity"] = 0 }).ToArray()));
+					return Ok(User.Quantities(user.PhotoBooth));
 			}
 			if (r.Category == "bleeper")
 			{

@@ -16,6 +16,7 @@ namespace GameServer
 		public Dictionary<string, int> Wearing = new Dictionary<string, int>();
 		public Dictionary<int, int> Closet = new Dictionary<int, int>();      // avatar item id -> quantity
 		public Dictionary<int, int> Interiors = new Dictionary<int, int>();   // interior id -> quantity
+		public Dictionary<int, int> PhotoBooth = new Dictionary<int, int>();  // photo booth item id -> quantity (buying in the booth is the client's own)
 		public Dictionary<string, Dictionary<string, string>> Rooms = new Dictionary<string, Dictionary<string, string>>();
 		public HashSet<int> Followings = new HashSet<int>();
 		public List<JsonObject> Gifts = new List<JsonObject>();

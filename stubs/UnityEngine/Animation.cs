@@ -32,19 +32,6 @@ namespace UnityEngine
 			}
 		}
 
-		public bool isPlaying
-		{
-			get
-			{
-				foreach (AnimationState state in states.Values)
-				{
-					if (state.enabled)
-						return true;
-				}
-				return false;
-			}
-		}
-
 		// The default clip: the first one named, if any.
 		public bool Play()
 		{

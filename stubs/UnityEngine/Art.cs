@@ -10,7 +10,6 @@ namespace UnityEngine
 
 	public struct CharacterInfo
 	{
-		public int index;
 	}
 
 	public class Font : Object

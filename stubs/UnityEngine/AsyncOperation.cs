@@ -14,8 +14,6 @@ namespace UnityEngine
 		{
 		}
 
-		public bool isDone { get { return m_IsDone; } }
-
 		// A held scene load stops at 0.9 until allowSceneActivation is set.
 		public float progress { get { return m_Progress; } }
 

@@ -133,11 +133,6 @@ namespace UnityEngine
 			return (T)(object)GetComponentInChildren(typeof(T), includeInactive);
 		}
 
-		public Component GetComponentInChildren(Type type)
-		{
-			return GetComponentInChildren(type, false);
-		}
-
 		internal Component GetComponentInChildren(Type type, bool includeInactive)
 		{
 			List<Component> found = new List<Component>();
@@ -164,22 +159,6 @@ namespace UnityEngine
 			return result;
 		}
 
-		public T GetComponentInParent<T>()
-		{
-			for (Transform t = m_Transform; t != null; t = t.m_Parent)
-			{
-				GameObject go = t.m_GameObject;
-				if (!go.ActiveChain)
-					continue;
-				foreach (Component c in go.m_Components)
-				{
-					if (c is T)
-						return (T)(object)c;
-				}
-			}
-			return default(T);
-		}
-
 		// Depth first from this object; inactive objects are skipped unless asked for.
 		private bool Collect(Type type, bool includeInactive, List<Component> found, bool firstOnly)
 		{
@@ -200,11 +179,6 @@ namespace UnityEngine
 					return true;
 			}
 			return false;
-		}
-
-		public void SendMessage(string methodName)
-		{
-			SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
 		}
 
 		public void SendMessage(string methodName, SendMessageOptions options)

@@ -5,16 +5,13 @@ namespace UnityEngine
 {
 	public struct Touch
 	{
-		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
 		public Vector2 deltaPosition { get; set; }
-		public TouchPhase phase { get; set; }
 	}
 
 	public static class Input
 	{
 		internal static Vector3 pointer;
-		internal static readonly bool[] buttonsHeld = new bool[3];
 		internal static readonly bool[] buttonsDown = new bool[3];
 		internal static readonly bool[] buttonsUp = new bool[3];
 		internal static readonly HashSet<KeyCode> keysHeld = new HashSet<KeyCode>();
@@ -50,55 +47,16 @@ namespace UnityEngine
 
 namespace UnityEngine.StandIn
 {
-	// How the start works the stand-in's input: a press, a release, held keys, the touches on the screen, typing into
-	// a text field. EndFrame clears what lasts only one frame; the frame loop calls it after each frame.
+	// How the start works the stand-in's input: held keys. EndFrame clears what lasts only one frame; the frame loop
+	// calls it after each frame.
 	public static class DeviceInput
 	{
-		public static void Press(int button, Vector3 position)
-		{
-			Input.pointer = position;
-			if (!Input.buttonsHeld[button])
-				Input.buttonsDown[button] = true;
-			Input.buttonsHeld[button] = true;
-		}
-
-		public static void Release(int button, Vector3 position)
-		{
-			Input.pointer = position;
-			if (Input.buttonsHeld[button])
-				Input.buttonsUp[button] = true;
-			Input.buttonsHeld[button] = false;
-		}
-
-		public static void MovePointer(Vector3 position)
-		{
-			Input.pointer = position;
-		}
-
 		public static void HoldKey(KeyCode key, bool held)
 		{
 			if (held)
 				Input.keysHeld.Add(key);
 			else
 				Input.keysHeld.Remove(key);
-		}
-
-		public static void SetTouches(params Touch[] current)
-		{
-			Input.touches.Clear();
-			Input.touches.AddRange(current);
-		}
-
-		// Types into the field one character at a time, each passing the field's validator, as a keyboard does.
-		public static void Type(UnityEngine.UI.InputField field, string characters)
-		{
-			field.Type(characters);
-		}
-
-		// Closes the field, as the keyboard's done key does: its end-edit listeners get the text.
-		public static void EndEdit(UnityEngine.UI.InputField field)
-		{
-			field.EndEdit();
 		}
 
 		public static void EndFrame()

@@ -12,13 +12,6 @@ namespace UnityEngine
 
 		public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
 
-		public static implicit operator LayerMask(int intVal)
-		{
-			LayerMask mask;
-			mask.m_Mask = intVal;
-			return mask;
-		}
-
 		public static int NameToLayer(string layerName)
 		{
 			for (int i = 0; i < builtInLayers.Length; i++)
@@ -34,6 +27,5 @@ namespace UnityEngine
 	{
 		public int width { get; set; }
 		public int height { get; set; }
-		public int refreshRate { get; set; }
 	}
 }

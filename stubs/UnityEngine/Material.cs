@@ -28,11 +28,5 @@ namespace UnityEngine
 		{
 			floats[propertyName] = value;
 		}
-
-		public float GetFloat(string propertyName)
-		{
-			float value;
-			return floats.TryGetValue(propertyName, out value) ? value : 0f;
-		}
 	}
 }

@@ -36,8 +36,6 @@ namespace UnityEngine
 			set { SetTriangles(value, 0); }
 		}
 
-		public Bounds bounds { get { return m_Bounds; } }
-
 		public void Clear()
 		{
 			m_Vertices = new Vector3[0];

@@ -33,10 +33,5 @@ namespace UnityEngine
 		{
 			Player.CancelInvokes(this, methodName);
 		}
-
-		public void CancelInvoke()
-		{
-			Player.CancelInvokes(this, null);
-		}
 	}
 }

@@ -48,8 +48,6 @@ namespace UnityEngine
 			return WebUtility.UrlEncode(s);
 		}
 
-		public string url { get { return m_Url; } }
-
 		public bool isDone { get { return m_Done; } }
 
 		public override bool keepWaiting { get { return !m_Done; } }

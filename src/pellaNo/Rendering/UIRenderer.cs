@@ -29,11 +29,6 @@ namespace pellaNo.Rendering
 			set { texture = value; }
 		}
 
-		public override Texture mainTexture
-		{
-			get { return texture; }
-		}
-
 		protected override void OnPopulateMesh(VertexHelper vh)
 		{
 			vh.Clear();

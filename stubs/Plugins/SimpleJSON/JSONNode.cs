@@ -38,15 +38,6 @@ namespace SimpleJSON
 			}
 		}
 
-		public virtual float AsFloat
-		{
-			get
-			{
-				float v;
-				return float.TryParse(Value, NumberStyles.Float, CultureInfo.InvariantCulture, out v) ? v : 0f;
-			}
-		}
-
 		/// <summary>"true"/"false" as written; any other non-empty text counts as true.</summary>
 		public virtual bool AsBool
 		{

@@ -1,6 +1,5 @@
 // Stands in for the unity-webview plug-in (global WebViewObject component): a web view is a renderer, so nothing
-// is drawn. It keeps the URL, margins and visibility it is given and the scripts it is asked to run; a message
-// from the page (what the page's JavaScript would send), handed to CallFromJS, reaches the Init callback.
+// is drawn. It keeps the URL, margins and visibility it is given and the scripts it is asked to run.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -43,14 +42,5 @@ public class WebViewObject : MonoBehaviour
 	public void SetVisibility(bool v)
 	{
 		Visible = v;
-	}
-
-	/// <summary>A message from the page's script: it goes to the callback given to Init.</summary>
-	public void CallFromJS(string message)
-	{
-		if (callFromJS != null)
-		{
-			callFromJS(message);
-		}
 	}
 }

@@ -7,21 +7,18 @@ namespace UnityEngine.EventSystems
 
 	public interface IPointerDownHandler : IEventSystemHandler
 	{
-		void OnPointerDown(PointerEventData eventData);
 	}
 
 	public interface IPointerUpHandler : IEventSystemHandler
 	{
-		void OnPointerUp(PointerEventData eventData);
 	}
 
 	public class BaseEventData
 	{
 	}
 
-	// What a press or release on the screen carries; the start makes one when it delivers a tap.
+	// What a press or release on the screen carries.
 	public class PointerEventData : BaseEventData
 	{
-		public Vector2 position { get; set; }
 	}
 }

@@ -49,15 +49,6 @@ namespace UnityEngine.StandIn
 			return true;
 		}
 
-		internal static bool Call(object target, string name, object arg)
-		{
-			MethodInfo m = Find(target.GetType(), name, 1);
-			if (m == null)
-				return false;
-			Invoke(target, m, new object[] { arg });
-			return true;
-		}
-
 		internal static object Invoke(object target, MethodInfo m, object[] args)
 		{
 			object result;

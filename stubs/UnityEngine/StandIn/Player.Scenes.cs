@@ -20,11 +20,6 @@ namespace UnityEngine.StandIn
 			s_Scenes[sceneName] = roots;
 		}
 
-		public static bool HasScene(string sceneName)
-		{
-			return s_Scenes.ContainsKey(sceneName);
-		}
-
 		// Loads now (the start's first scene): a whole load first destroys what DontDestroyOnLoad does not keep.
 		public static bool LoadScene(string sceneName, bool additive = false)
 		{

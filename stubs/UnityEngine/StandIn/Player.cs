@@ -56,13 +56,6 @@ namespace UnityEngine.StandIn
 
 		// ---- Callbacks from other threads ----
 
-		// Runs the action on the loop's thread, at the start of the next frame.
-		public static void Post(Action action)
-		{
-			s_Posted.Enqueue(action);
-			s_Signal.Set();
-		}
-
 		// A network request has gone out: frames wait (up to WorkWait) until something comes back.
 		public static void BeginWork()
 		{
@@ -161,16 +154,6 @@ namespace UnityEngine.StandIn
 				Frame();
 			}
 			return condition();
-		}
-
-		// Sends OnApplicationPause(paused) to the scripts, as the device does when the app goes to the background.
-		public static void Pause(bool paused)
-		{
-			foreach (Component c in s_Components.ToArray())
-			{
-				if (!c.m_Destroyed && c.m_GameObject.activeInHierarchy)
-					Messages.Call(c, "OnApplicationPause", paused);
-			}
 		}
 
 		// Sends OnApplicationQuit to the scripts and writes PlayerPrefs, as Unity does on quitting.

@@ -11,7 +11,6 @@ namespace UnityEngine.UI
 		private readonly List<int> indices = new List<int>();
 
 		public int currentVertCount { get { return vertices.Count; } }
-		public int currentIndexCount { get { return indices.Count; } }
 
 		public void Clear()
 		{
@@ -67,13 +66,6 @@ namespace UnityEngine.UI
 		}
 
 		public RectTransform rectTransform { get { return transform as RectTransform; } }
-
-		public virtual Material material { get; set; }
-
-		public virtual Texture mainTexture { get { return material != null ? material.mainTexture : null; } }
-
-		// The mesh built at the last canvas update.
-		internal UIVertex[] Mesh { get { return mesh; } }
 
 		public virtual void SetAllDirty()
 		{

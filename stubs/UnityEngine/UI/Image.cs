@@ -81,11 +81,6 @@ namespace UnityEngine.UI
 			}
 		}
 
-		public override Texture mainTexture
-		{
-			get { return overrideSprite != null ? overrideSprite.texture : base.mainTexture; }
-		}
-
 		// The rectangle takes the sprite's size in pixels.
 		public override void SetNativeSize()
 		{
@@ -114,8 +109,6 @@ namespace UnityEngine.UI
 				SetMaterialDirty();
 			}
 		}
-
-		public override Texture mainTexture { get { return m_Texture; } }
 
 		// The rectangle takes the texture's size in pixels.
 		public override void SetNativeSize()

@@ -30,8 +30,6 @@ namespace UnityEngine.UI
 		public SubmitEvent onEndEdit { get { return m_OnEndEdit; } set { m_OnEndEdit = value; } }
 		public OnValidateInput onValidateInput { get { return m_OnValidateInput; } set { m_OnValidateInput = value; } }
 
-		public bool isFocused { get { return m_Focused; } }
-
 		// 0 means no limit; a longer text is cut to it.
 		public int characterLimit
 		{
@@ -63,28 +61,6 @@ namespace UnityEngine.UI
 		public void ActivateInputField()
 		{
 			m_Focused = true;
-		}
-
-		// Each character passes the validator, which may change it or drop it (by answering '\0'), and the limit.
-		internal void Type(string characters)
-		{
-			foreach (char typed in characters)
-			{
-				if (m_CharacterLimit > 0 && m_Text.Length >= m_CharacterLimit)
-					break;
-				char c = m_OnValidateInput != null ? m_OnValidateInput(m_Text, m_Text.Length, typed) : typed;
-				if (c == '\0')
-					continue;
-				m_Text += c;
-				m_OnValueChange.Invoke(m_Text);
-			}
-		}
-
-		// Closes the field, as done or a tap elsewhere does.
-		internal void EndEdit()
-		{
-			m_Focused = false;
-			m_OnEndEdit.Invoke(m_Text);
 		}
 	}
 }

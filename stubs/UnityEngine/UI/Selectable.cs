@@ -9,7 +9,6 @@ namespace UnityEngine.UI
 	[Serializable]
 	public struct SpriteState
 	{
-		public Sprite highlightedSprite { get; set; }
 		public Sprite pressedSprite { get; set; }
 		public Sprite disabledSprite { get; set; }
 	}
@@ -54,11 +53,6 @@ namespace UnityEngine.UI
 		public virtual void Select()
 		{
 			current = this;
-		}
-
-		public virtual bool IsInteractable()
-		{
-			return m_Interactable;
 		}
 	}
 
