@@ -7,27 +7,10 @@ namespace Game.Tests
 {
 	public class AvatarTests
 	{
-		/// <summary>A new player taps the title, sits through the curtain intro and opens the character maker.</summary>
-		static TopSceneCharacterMakerController OpenCharacterMaker()
-		{
-			Assert.True(GameHarness.Start());
-			GameHarness.Tap<KwProjectLoadScene>("OnTapScreen");
-			Assert.True(Player.RunUntil(() => Application.loadedLevelName == "TopScene", 300));
-			Player.RunFrames(90);
-			// The curtain clip's events, at its end.
-			GameHarness.Tap<CartenEventReceive>("OnFinishClose");
-			GameHarness.Tap<CartenEventReceive>("OnFinishOpen");
-			GameHarness.Tap<TopSceneController>("OnClickShowChangeCloth");
-			GameHarness.Tap<CartenEventReceive>("OnFinishClose");
-			GameHarness.Tap<CartenEventReceive>("OnFinishOpen");
-			Player.RunFrames(40);
-			return GameHarness.Find<TopSceneCharacterMakerController>();
-		}
-
 		/// <summary>A tap on the category tab, then the list's button for that item.</summary>
 		static ItemCategoryContentButton Item(MonoBehaviour screen, string tab, int id)
 		{
-			var category = (ItemCategoryController)Field(screen, "itemCategoryController");
+			var category = (ItemCategoryController)GameHarness.Field(screen, "itemCategoryController");
 			Player.Call(category, "OnClickCategoryTab", tab);
 			Player.RunFrames(5);
 			var button = category.GetContentListController().GetButton(id);
@@ -35,28 +18,11 @@ namespace Game.Tests
 			return button;
 		}
 
-		static GameServer.User Me()
-		{
-			return GameHarness.Server.Users.Values.Single(u => u.Uid == KwGameManager.GetInstance().PlayerInfo.UId);
-		}
-
-		static object Field(object target, string name)
-		{
-			for (var t = target.GetType(); t != null; t = t.BaseType)
-			{
-				var f = t.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.DeclaredOnly);
-				if (f != null) return f.GetValue(target);
-			}
-			return null;
-		}
-
 		/// <summary>A new player makes the first avatar (the maker's own pick) and reaches the first room.</summary>
 		static void NewPlayerInTheRoom()
 		{
-			Player.Call(Item(OpenCharacterMaker(), "tops", 8), "OnClickAction");
-			GameHarness.Tap<TopSceneCharacterMakerController>("OnClickButtonStartGame");
-			Assert.True(Player.RunUntil(() => Application.loadedLevelName != "TopScene", 600));
-			Player.RunFrames(60);
+			Player.Call(Item(GameHarness.OpenCharacterMaker(), "tops", 8), "OnClickAction");
+			GameHarness.StartGameFromTheMaker();
 		}
 
 		[Fact]
@@ -64,9 +30,7 @@ namespace Game.Tests
 		{
 			NewPlayerInTheRoom();
 			string room = Application.loadedLevelName;
-			GameHarness.Tap<HudController>("OnClickCustomizationButton");
-			Assert.True(Player.RunUntil(() => Application.loadedLevelName == "customizeScreen", 300));
-			Player.RunFrames(60);
+			GameHarness.OpenDressingRoom();
 			var screen = GameHarness.Find<CustomizeScreenController>();
 
 			GameHarness.Tap<CustomizeScreenController>("OnClickOpenGreetingDialog");
@@ -75,16 +39,16 @@ namespace Game.Tests
 			greeting.inputField.text = "Hello from the park";
 			GameHarness.Tap<GreetingDialogController>("OnClickOKButton");
 			Player.RunFrames(30);
-			Assert.Equal("Hello from the park", Me().Greeting);
+			Assert.Equal("Hello from the park", GameHarness.PlayerOnServer().Greeting);
 
-			Assert.Equal(8, Me().Wearing["tops"]);
+			Assert.Equal(8, GameHarness.PlayerOnServer().Wearing["tops"]);
 			int tops = 7;
 			Player.Call(Item(screen, "tops", tops), "OnClickAction");
 			GameHarness.Tap<CustomizeScreenController>("OnClickDoneButton");
 			Assert.Contains("このコーデにしますか？", GameHarness.Screen());
-			Player.Call(Field(GameHarness.Find<HudController>(), "yesNoModalDialog"), "OnClickOKButton");
+			Player.Call(GameHarness.Field(GameHarness.Find<HudController>(), "yesNoModalDialog"), "OnClickOKButton");
 			Assert.True(Player.RunUntil(() => Application.loadedLevelName != "customizeScreen", 600));
-			Assert.Equal(tops, Me().Wearing["tops"]);
+			Assert.Equal(tops, GameHarness.PlayerOnServer().Wearing["tops"]);
 			Assert.Contains("\"tops\":" + tops, KwGameManager.GetInstance().PlayerInfo.avatarJson);
 			Assert.Equal(room, Application.loadedLevelName);
 		}
@@ -92,7 +56,7 @@ namespace Game.Tests
 		[Fact]
 		public void CharacterMakerRefusesAnItemTheStoryHasNotUnlocked()
 		{
-			var maker = OpenCharacterMaker();
+			var maker = GameHarness.OpenCharacterMaker();
 			object hair = maker.topCtrl.avatarData["hair"];
 			string worn = AvatarService.GetInstance().GetAvatarDataString(maker.topCtrl.player);
 			// Long Wavy Hair (item 11) is not open to the character maker.
@@ -107,9 +71,7 @@ namespace Game.Tests
 		public void PlayerTakesAPhotoInThePhotoBooth()
 		{
 			NewPlayerInTheRoom();
-			GameHarness.Tap<HudController>("OnClickCustomizationButton");
-			Assert.True(Player.RunUntil(() => Application.loadedLevelName == "customizeScreen", 300));
-			Player.RunFrames(60);
+			GameHarness.OpenDressingRoom();
 			GameHarness.Tap<CustomizeScreenController>("OnClickToPhotoBooth");
 			Player.RunFrames(90);
 			Assert.Contains("City Park", GameHarness.Screen());
@@ -124,7 +86,7 @@ namespace Game.Tests
 		[Fact]
 		public void NewPlayerMakesTheFirstAvatarAndTheServerKeepsIt()
 		{
-			var maker = OpenCharacterMaker();
+			var maker = GameHarness.OpenCharacterMaker();
 			var top = maker.topCtrl;
 			Assert.NotNull(top.avatarData);
 
@@ -135,7 +97,7 @@ namespace Game.Tests
 
 			GameHarness.Tap<TopSceneCharacterMakerController>("OnClickButtonStartGame");
 			Player.RunUntil(() => Application.loadedLevelName != "TopScene", 600);
-			var user = Me();
+			var user = GameHarness.PlayerOnServer();
 			Assert.Equal(8, user.Wearing["tops"]);
 			Assert.True(user.Closet.ContainsKey(8));
 			Assert.True(user.ThumbLast > 0);

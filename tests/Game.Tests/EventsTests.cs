@@ -27,17 +27,12 @@ namespace Game.Tests
 		static void NewProcess()
 		{
 			foreach (string field in new[] { "instance", "nowEventImproveManager" })
-				typeof(GameEventManager).GetField(field, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
+				GameHarness.SetStatic(typeof(GameEventManager), field, null);
 		}
 
 		static bool DebugMenuShown()
 		{
 			return Player.FindComponents("DebugMenu").OfType<DebugMenu>().Any(m => m.gameObject.activeInHierarchy);
-		}
-
-		static GameServer.User Me()
-		{
-			return GameHarness.Server.Users.Values.Single(u => u.Uid == KwGameManager.Instance.PlayerInfo.UId);
 		}
 
 		static ModalDialogController Dialog(string title)
@@ -106,7 +101,7 @@ namespace Game.Tests
 			KwActionService.GetInstance().AddProjectFinishAction(project, null);
 			Player.RunFrames(30);
 
-			Assert.Equal(10, Me().FeaturePoints["improve_cafe"]);
+			Assert.Equal(10, GameHarness.PlayerOnServer().FeaturePoints["improve_cafe"]);
 			var popup = GameHarness.Find<EventClearPopupController>();
 			Assert.Equal("improve_cafe", popup.GetEventKey());
 			Assert.Contains("10/50", GameHarness.Screen());
@@ -123,13 +118,13 @@ namespace Game.Tests
 		{
 			EnterGame();
 			pellaNo.gtVariableTable.SetValue("event_improve", 2);
-			Me().FeaturePoints["improve_cafe/1"] = 10;
+			GameHarness.PlayerOnServer().FeaturePoints["improve_cafe/1"] = 10;
 			GameEventManager.ImproveInstance.UpdateStatus();
 			Player.RunFrames(20);
 			Assert.Equal(10, GameEventManager.ImproveInstance.GetShopPoint(1));
 			Assert.False(GameEventManager.Instance.CheckEventSceneEnterable(Shop));
 
-			Me().FeaturePoints["improve_cafe/1"] = 25;
+			GameHarness.PlayerOnServer().FeaturePoints["improve_cafe/1"] = 25;
 			GameEventManager.ImproveInstance.UpdateStatus();
 			Player.RunFrames(20);
 			Assert.Equal(25, GameEventManager.ImproveInstance.GetShopPoint(1));
@@ -141,16 +136,11 @@ namespace Game.Tests
 		public void EventStatusServerErrorShowsTheErrorDialog()
 		{
 			EnterGame();
-			GameHarness.Server.ErrorCodeForAll = 500;
-			try
+			GameHarness.WhileServerFails(() =>
 			{
 				GameEventManager.ImproveInstance.UpdateStatus();
 				Player.RunFrames(20);
-			}
-			finally
-			{
-				GameHarness.Server.ErrorCodeForAll = 0;
-			}
+			});
 			Assert.NotNull(Dialog("エラー"));
 			Assert.Contains("500-500", GameHarness.Screen());
 			Assert.False(HudController.GetInstance().LoadingObj.gameObject.activeSelf);
@@ -203,7 +193,7 @@ namespace Game.Tests
 			var dialog = Dialog("通信障害");
 			Assert.NotNull(dialog);
 			Assert.Contains("shop_counter", PlayerPrefs.GetString("actionQueue"));
-			Assert.DoesNotContain(Me().Actions, a => (string)a["related_id"] == "shop_counter");
+			Assert.DoesNotContain(GameHarness.PlayerOnServer().Actions, a => (string)a["related_id"] == "shop_counter");
 
 			Player.Call(dialog, "OnClickOKButton");
 			Player.RunFrames(300);
@@ -218,11 +208,11 @@ namespace Game.Tests
 		{
 			string device = EnterGame();
 			KwActionService.GetInstance().AddOpenAction("shop_counter");
-			Assert.DoesNotContain(Me().Actions, a => (string)a["related_id"] == "shop_counter");
+			Assert.DoesNotContain(GameHarness.PlayerOnServer().Actions, a => (string)a["related_id"] == "shop_counter");
 
 			NewProcess();
 			Assert.True(GameHarness.Start(device));
-			Assert.Contains(Me().Actions, a => (string)a["type"] == "op" && (string)a["related_id"] == "shop_counter");
+			Assert.Contains(GameHarness.PlayerOnServer().Actions, a => (string)a["type"] == "op" && (string)a["related_id"] == "shop_counter");
 			Assert.Equal("", PlayerPrefs.GetString("actionQueue"));
 		}
 

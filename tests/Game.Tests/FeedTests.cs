@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Net.Http;
 using System.Text.Json.Nodes;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -11,34 +10,17 @@ namespace Game.Tests
 	/// <summary>The feed (J21), ranking (J22), SNS sharing (J23), news (J24) and help (J25).</summary>
 	public class FeedTests
 	{
-		static readonly HttpClient http = new HttpClient();
-
-		/// <summary>A call to the stand-in server as another device (another player).</summary>
-		static JsonNode Api(string device, string method, string path)
-		{
-			var req = new HttpRequestMessage(new HttpMethod(method), GameHarness.Server.BaseUrl + "/v1_5_1/" + path);
-			req.Headers.Add("x-enishapp-deviceid", device);
-			return JsonNode.Parse(http.Send(req).Content.ReadAsStringAsync().Result)["content"];
-		}
-
 		/// <summary>Registers another player with that name and lets them post; their uid.</summary>
 		static int OtherPlayerPosts(string name, string text)
 		{
-			string device = System.Guid.NewGuid().ToString("N");
-			int uid = (int)Api(device, "PUT", "register")["uid"];
-			Api(device, "PUT", "account/user_name?name=" + name);
-			Api(device, "POST", "bleeper/status?spot=off&text=" + System.Uri.EscapeDataString(text));
-			return uid;
-		}
-
-		static GameServer.User Me()
-		{
-			return GameHarness.Server.Users.Values.Single(u => u.Uid == KwGameManager.Instance.PlayerInfo.UId);
+			var other = GameHarness.OtherPlayer(name);
+			GameHarness.Api(other.Device, "POST", "bleeper/status?spot=off&text=" + System.Uri.EscapeDataString(text));
+			return other.Uid;
 		}
 
 		static JsonArray MyPosts()
 		{
-			return Api(Me().Device, "GET", "bleeper/timeline/private").AsArray();
+			return GameHarness.Api(GameHarness.PlayerOnServer().Device, "GET", "bleeper/timeline/private").AsArray();
 		}
 
 		static void OpenFeed()
@@ -51,7 +33,7 @@ namespace Game.Tests
 		static void Bleep(string text)
 		{
 			var bleep = GameHarness.Find<BleepUIController>();
-			((InputField)typeof(BleepUIController).GetField("inputField", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(bleep)).text = text;
+			GameHarness.Field<InputField>(bleep, "inputField").text = text;
 			GameHarness.Tap<BleepUIController>("OnClickBleepButton");
 			Player.RunFrames(30);
 		}
@@ -74,7 +56,7 @@ namespace Game.Tests
 		{
 			Assert.True(GameHarness.Start());
 			int friend = OtherPlayerPosts("Ann", "Ann says hi");
-			Me().Followings.Add(friend);
+			GameHarness.PlayerOnServer().Followings.Add(friend);
 			OpenFeed();
 			Assert.Contains("Ann says hi", GameHarness.Screen());
 
@@ -84,7 +66,7 @@ namespace Game.Tests
 			Assert.Contains("Hello feed", GameHarness.Screen());
 
 			TapRow("Ann says hi", "OnClickLikeButton");
-			Assert.Equal(1, (int)Api(Me().Device, "GET", "bleeper/timeline/user/" + friend)[0]["num_favorited"]);
+			Assert.Equal(1, (int)GameHarness.Api(GameHarness.PlayerOnServer().Device, "GET", "bleeper/timeline/user/" + friend)[0]["num_favorited"]);
 			Assert.Contains(Row("Ann says hi").GetComponentsInChildren<Text>(), t => t.text == "1");
 
 			TapRow("Ann says hi", "OnClickFriend");
@@ -104,7 +86,7 @@ namespace Game.Tests
 		public void LikingOwnPostIsRefused()
 		{
 			Assert.True(GameHarness.Start());
-			Api(Me().Device, "POST", "bleeper/status?spot=off&text=mine");
+			GameHarness.Api(GameHarness.PlayerOnServer().Device, "POST", "bleeper/status?spot=off&text=mine");
 			OpenFeed();
 			TapRow("mine", "OnClickLikeButton");
 			Assert.Contains("自分のつぶやきにイイネ！はできません", GameHarness.Screen());
@@ -116,7 +98,7 @@ namespace Game.Tests
 		{
 			Assert.True(GameHarness.Start());
 			int friend = OtherPlayerPosts("Bo", "Bo asks");
-			Me().Followings.Add(friend);
+			GameHarness.PlayerOnServer().Followings.Add(friend);
 			OpenFeed();
 			TapRow("Bo asks", "OnClickReplyButton");
 			Bleep("Bo answered");
@@ -188,15 +170,7 @@ namespace Game.Tests
 		public void FeedServerErrorShowsTheErrorDialog()
 		{
 			Assert.True(GameHarness.Start());
-			GameHarness.Server.ErrorCodeForAll = 500;
-			try
-			{
-				OpenFeed();
-			}
-			finally
-			{
-				GameHarness.Server.ErrorCodeForAll = 0;
-			}
+			GameHarness.WhileServerFails(OpenFeed);
 			Assert.Contains("server error", GameHarness.Screen());
 			Assert.Contains("500", GameHarness.Screen());
 		}

@@ -1,8 +1,13 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Net.Http;
 using System.Reflection;
 using System.Text;
+using System.Text.Json.Nodes;
+using pellaNo.Manager;
 using Start;
+using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
 
@@ -49,16 +54,15 @@ namespace Game.Tests
 			Player.LogOutput = Log;
 			Runner.Configure(serverUrl ?? s.BaseUrl, device ?? NewDevice());
 			// A launch is a new process: what the game read once from the device's files (its id, PermData) is read again.
-			const BindingFlags statics = BindingFlags.Static | BindingFlags.NonPublic;
-			typeof(pellaNo.Utilities.PermData).GetField("values", statics).SetValue(null, null);
-			typeof(pellaNo.Utilities.gtDevice).GetField("deviceGUID", statics).SetValue(null, null);
+			SetStatic(typeof(pellaNo.Utilities.PermData), "values", null);
+			SetStatic(typeof(pellaNo.Utilities.gtDevice), "deviceGUID", null);
 			// and the services are started again (the Bluetooth manager's object went with the last run's objects).
-			typeof(KwServiceManager).GetField("initialized", statics).SetValue(null, false);
-			typeof(Sollevik.DeviceCredential).GetField("uiid", statics).SetValue(null, null);
-			typeof(KwActionService).GetField("sharedInstance", statics).SetValue(null, null);
-			typeof(pellaNo.Manager.gtGameManager).GetField("isFirstTransition", statics).SetValue(null, true);
+			SetStatic(typeof(KwServiceManager), "initialized", false);
+			SetStatic(typeof(Sollevik.DeviceCredential), "uiid", null);
+			SetStatic(typeof(KwActionService), "sharedInstance", null);
+			SetStatic(typeof(pellaNo.Manager.gtGameManager), "isFirstTransition", true);
 			// The asset downloader (its asset list, its folder on the device) is made again too.
-			typeof(AssetDownloader).GetField("instance", statics).SetValue(null, null);
+			SetStatic(typeof(AssetDownloader), "instance", null);
 			Runner.Boot();
 			try
 			{
@@ -87,6 +91,195 @@ namespace Game.Tests
 		public static string Screen()
 		{
 			return Runner.Screen();
+		}
+
+		// ---- Reflection: fields the tests read or reset ----
+
+		/// <summary>The value of that instance field (of any access, declared on the object's type or a base type); null if there is none.</summary>
+		public static object Field(object target, string name)
+		{
+			for (var t = target.GetType(); t != null; t = t.BaseType)
+			{
+				var f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
+				if (f != null) return f.GetValue(target);
+			}
+			return null;
+		}
+
+		/// <summary>The value of that instance field, as T.</summary>
+		public static T Field<T>(object target, string name)
+		{
+			return (T)Field(target, name);
+		}
+
+		/// <summary>Sets that non-public static field, as a new launch of the game would find it.</summary>
+		public static void SetStatic(Type type, string name, object value)
+		{
+			type.GetField(name, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, value);
+		}
+
+		// ---- The stand-in server ----
+
+		/// <summary>The running player's record on the stand-in server.</summary>
+		public static GameServer.User PlayerOnServer()
+		{
+			return Server.Users.Values.Single(u => u.Uid == KwGameManager.Instance.PlayerInfo.UId);
+		}
+
+		/// <summary>Runs the step while the stand-in server answers every call with a server error (500), then lets it answer again.</summary>
+		public static void WhileServerFails(Action step)
+		{
+			Server.ErrorCodeForAll = 500;
+			try
+			{
+				step();
+			}
+			finally
+			{
+				Server.ErrorCodeForAll = 0;
+			}
+		}
+
+		static readonly HttpClient http = new HttpClient();
+
+		/// <summary>A call to the stand-in server as that device (another player), as the game makes it; the answer's content.</summary>
+		public static JsonNode Api(string device, string method, string path)
+		{
+			var req = new HttpRequestMessage(new HttpMethod(method), Server.BaseUrl + "/v1_5_1/" + path);
+			req.Headers.Add("x-enishapp-deviceid", device);
+			var answer = http.Send(req).EnsureSuccessStatusCode();
+			return JsonNode.Parse(answer.Content.ReadAsStringAsync().Result)["content"];
+		}
+
+		/// <summary>Registers another player (another device, not the game's) with that name; their record on the server.</summary>
+		public static GameServer.User OtherPlayer(string name)
+		{
+			string device = Guid.NewGuid().ToString("N");
+			Api(device, "PUT", "register");
+			Api(device, "PUT", "account/user_name?name=" + name);
+			return Server.Users.Values.Single(u => u.Device == device);
+		}
+
+		// ---- Getting into the game ----
+
+		/// <summary>
+		/// A first start on a new device registers the player; then IsNotRegister is cleared and saved, as making the
+		/// avatar leaves it, so the next start on that device is a returning player's. Gives the device.
+		/// </summary>
+		public static string RegisterOnNewDevice(string serverUrl = null)
+		{
+			string device = NewDevice();
+			Assert.True(Start(device, serverUrl), Log.ToString());
+			PlayerPrefs.SetInt("IsNotRegister", 0);
+			PlayerPrefs.Save();
+			return device;
+		}
+
+		/// <summary>A returning player starts the game again on that device and arrives at the last place, the tutorial room.</summary>
+		public static void StartInTheTutorialRoom(string device, string serverUrl = null)
+		{
+			Assert.True(Start(device, serverUrl), Log.ToString());
+			Arrived("TutMyRoom");
+		}
+
+		/// <summary>
+		/// A player who registered and made an avatar before starts the game again on a new device's second start and
+		/// arrives in the tutorial room; setup changes the player's server state before that start. Gives the player's
+		/// record on the server.
+		/// </summary>
+		public static GameServer.User ReturningPlayer(Action<GameServer.User> setup = null)
+		{
+			string device = RegisterOnNewDevice();
+			var user = PlayerOnServer();
+			if (setup != null) setup(user);
+			StartInTheTutorialRoom(device);
+			return user;
+		}
+
+		/// <summary>
+		/// A new player on that device (a new one by default) taps the title, sits through the curtain intro and opens
+		/// the character maker from the top scene.
+		/// </summary>
+		public static TopSceneCharacterMakerController OpenCharacterMaker(string device = null)
+		{
+			Assert.True(Start(device));
+			Tap<KwProjectLoadScene>("OnTapScreen");
+			Assert.True(Player.RunUntil(() => Application.loadedLevelName == "TopScene", 300));
+			Player.RunFrames(90);
+			// The curtain clip's events, at its end.
+			Tap<CartenEventReceive>("OnFinishClose");
+			Tap<CartenEventReceive>("OnFinishOpen");
+			Tap<TopSceneController>("OnClickShowChangeCloth");
+			Tap<CartenEventReceive>("OnFinishClose");
+			Tap<CartenEventReceive>("OnFinishOpen");
+			Player.RunFrames(40);
+			return Find<TopSceneCharacterMakerController>();
+		}
+
+		/// <summary>The player starts the game from the character maker with the avatar as it is and reaches the first room.</summary>
+		public static void StartGameFromTheMaker()
+		{
+			Tap<TopSceneCharacterMakerController>("OnClickButtonStartGame");
+			Assert.True(Player.RunUntil(() => Application.loadedLevelName != "TopScene", 600));
+			Player.RunFrames(60);
+		}
+
+		// ---- Moving about and talking ----
+
+		/// <summary>Waits until the player is in that scene and it is the current location, then a second more.</summary>
+		public static void Arrived(string scene)
+		{
+			Assert.True(Player.RunUntil(() => Application.loadedLevelName == scene && gtGameManager.currentLocation != null
+				&& gtGameManager.currentLocation.SceneName == scene, 600), "did not arrive at " + scene + " (in " + Application.loadedLevelName + ")");
+			Player.RunFrames(60);
+		}
+
+		/// <summary>A tap on the button of a walkway in the scene, and the arrival in the scene it leads to.</summary>
+		public static void Walk(string entrance, string scene)
+		{
+			Player.Call(GameObject.Find(entrance).GetComponentInChildren<pellaNo.UI.gtButton>(), "OnClick");
+			Arrived(scene);
+		}
+
+		/// <summary>Taps the chat bubble page by page until the option shows, then taps the option.</summary>
+		public static void Say(KwChatUIObject bubble, string option)
+		{
+			Func<KwChatOptionUIObject> find = () => bubble.GetComponentsInChildren<KwChatOptionUIObject>().FirstOrDefault(o => o.optionText.text.text == option);
+			for (int i = 0; i < 5 && find() == null; i++)
+			{
+				Player.Call(bubble, "OnClick");
+				Player.RunFrames(30);
+			}
+			Player.Call(find(), "OnClick");
+			Player.RunFrames(60);
+		}
+
+		/// <summary>
+		/// The quest clear popup's show animation ends (its animation event, which the engine stand-in does not play:
+		/// OnCompleteShow), then the player taps OK.
+		/// </summary>
+		public static void CloseQuestClearPopup()
+		{
+			Tap<QuestClearPopupController>("OnCompleteShow");
+			Player.RunFrames(60);
+			Tap<QuestClearPopupController>("OnClickOK");
+			Player.RunFrames(60);
+		}
+
+		/// <summary>Every reward pickup lying in the scene is picked up, then frames for the rewards to land.</summary>
+		public static void PickUpRewards(int frames = 60)
+		{
+			foreach (var pickup in Player.FindComponents("ExampleRewardObject"))
+				Player.Call(pickup, "Trigger");
+			Player.RunFrames(frames);
+		}
+
+		/// <summary>A tap on the HUD's dressing-room button and the arrival in the dressing room.</summary>
+		public static void OpenDressingRoom()
+		{
+			Tap<HudController>("OnClickCustomizationButton");
+			Assert.True(Player.RunUntil(() => Application.loadedLevelName == "customizeScreen", 300));
+			Player.RunFrames(60);
 		}
 	}
 }

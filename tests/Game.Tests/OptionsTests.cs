@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
@@ -22,11 +21,6 @@ namespace Game.Tests
 			return options;
 		}
 
-		static T Field<T>(object o, string name)
-		{
-			return (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
-		}
-
 		// A tap on a button of the open dialog with that title (OK by default), then frames for its tween.
 		static void TapDialog(string title, string method = "OnClickOKButton")
 		{
@@ -37,11 +31,6 @@ namespace Game.Tests
 			Player.RunFrames(30);
 		}
 
-		static GameServer.User Me()
-		{
-			return GameHarness.Server.Users.Values.Single(u => u.Uid == KwGameManager.Instance.PlayerInfo.UId);
-		}
-
 		[Fact]
 		public void SoundAndBatterySwitchesAreKeptAndTheLegalPagesOpen()
 		{
@@ -49,8 +38,8 @@ namespace Game.Tests
 			Assert.Contains("UID :" + KwGameManager.Instance.PlayerInfo.UId, GameHarness.Screen());
 			Assert.True(KwConfigManager.GetInstance().AudioSetting);
 
-			Player.Call(Field<CommonSwichButton>(options, "audioSwitch"), "OnClickButton");
-			Player.Call(Field<CommonSwichButton>(options, "safeEnergySwitch"), "OnClickButton");
+			Player.Call(GameHarness.Field<CommonSwichButton>(options, "audioSwitch"), "OnClickButton");
+			Player.Call(GameHarness.Field<CommonSwichButton>(options, "safeEnergySwitch"), "OnClickButton");
 			Assert.False(KwConfigManager.GetInstance().AudioSetting);
 			Assert.True(KwConfigManager.GetInstance().BatterySafeMode);
 			Assert.Equal(30, Application.targetFrameRate);
@@ -64,8 +53,8 @@ namespace Game.Tests
 			GameHarness.Tap<OptionDialogController>("OnClickCreadit");
 			Player.RunFrames(60);
 			// The legal and credit pages load from this machine's servers.
-			Assert.StartsWith(GameHarness.Server.BaseUrl, Field<UniWebView>(GameHarness.Find<TokushoDialogController>(), "webView").url);
-			Assert.StartsWith(GameHarness.Server.BaseUrl, Field<UniWebView>(GameHarness.Find<CreaditDialogController>(), "webView").url);
+			Assert.StartsWith(GameHarness.Server.BaseUrl, GameHarness.Field<UniWebView>(GameHarness.Find<TokushoDialogController>(), "webView").url);
+			Assert.StartsWith(GameHarness.Server.BaseUrl, GameHarness.Field<UniWebView>(GameHarness.Find<CreaditDialogController>(), "webView").url);
 		}
 
 		[Fact]
@@ -91,11 +80,11 @@ namespace Game.Tests
 			Player.RunFrames(30);
 			var dialog = GameHarness.Find<InputUserNameDialogController>();
 			Assert.NotNull(dialog);
-			Field<InputField>(dialog, "inputField").text = "  Hanako ";
+			GameHarness.Field<InputField>(dialog, "inputField").text = "  Hanako ";
 			GameHarness.Tap<InputUserNameDialogController>("OnClickOKButton");
 			Player.RunUntil(() => GameHarness.Screen().Contains("名前変更しました"), 300);
 
-			Assert.Equal("Hanako", Me().Name);
+			Assert.Equal("Hanako", GameHarness.PlayerOnServer().Name);
 			Assert.Equal("Hanako", KwGameManager.Instance.PlayerInfo.Name);
 			Assert.True(GameHarness.Screen().Contains("\"Hanako\" になりました"), GameHarness.Screen() + GameHarness.Log);
 		}
@@ -104,15 +93,15 @@ namespace Game.Tests
 		public void EmptyNameIsRefusedBeforeTheServer()
 		{
 			OpenOptions();
-			string before = Me().Name;
+			string before = GameHarness.PlayerOnServer().Name;
 			GameHarness.Tap<OptionDialogController>("OnClickInputPlayerNameButton");
 			Player.RunFrames(30);
 			var dialog = GameHarness.Find<InputUserNameDialogController>();
-			Field<InputField>(dialog, "inputField").text = "   ";
+			GameHarness.Field<InputField>(dialog, "inputField").text = "   ";
 			GameHarness.Tap<InputUserNameDialogController>("OnClickOKButton");
 			Assert.Contains("名前を入力してください", GameHarness.Screen());
 			Assert.DoesNotContain("user_name", GameHarness.Log.ToString());
-			Assert.Equal(before, Me().Name);
+			Assert.Equal(before, GameHarness.PlayerOnServer().Name);
 		}
 	
 
@@ -123,7 +112,7 @@ namespace Game.Tests
 			Player.RunFrames(30);
 			var dialog = GameHarness.Find<InputSerialCodeDialogController>();
 			Assert.NotNull(dialog);
-			Field<InputField>(dialog, "inputField").text = code;
+			GameHarness.Field<InputField>(dialog, "inputField").text = code;
 			GameHarness.Tap<InputSerialCodeDialogController>("OnClickOKButton");
 			Player.RunFrames(60);
 		}
@@ -134,13 +123,13 @@ namespace Game.Tests
 			OpenOptions();
 			EnterSerialCode("SPRING2020");
 			Assert.Contains("シリアルコードを受け付けました", GameHarness.Screen());
-			var gift = Assert.Single(Me().Gifts);
+			var gift = Assert.Single(GameHarness.PlayerOnServer().Gifts);
 			Assert.Equal(15, (int)gift["item_id"]);
 			TapDialog("シリアルコード");
 
 			EnterSerialCode("SPRING2020");
 			Assert.Contains("serial code already used", GameHarness.Screen());
-			Assert.Single(Me().Gifts);
+			Assert.Single(GameHarness.PlayerOnServer().Gifts);
 		}
 
 		[Fact]
@@ -156,7 +145,7 @@ namespace Game.Tests
 
 			EnterSerialCode("NOSUCHCODE");
 			Assert.Contains("unknown serial code", GameHarness.Screen());
-			Assert.Empty(Me().Gifts);
+			Assert.Empty(GameHarness.PlayerOnServer().Gifts);
 		}
 	
 
@@ -164,7 +153,7 @@ namespace Game.Tests
 		public void RefundPageOpensOnlyWithPaidDiamondsAndAtThisMachine()
 		{
 			OpenOptions();
-			var refund = Field<RefundCanvasController>(KwGameManager.Instance, "refundCanvasController");
+			var refund = GameHarness.Field<RefundCanvasController>(KwGameManager.Instance, "refundCanvasController");
 			GameHarness.Tap<OptionDialogController>("OnClickRefundButton");
 			Player.RunFrames(30);
 			Assert.Contains("返金の受付に関して", GameHarness.Screen());
@@ -200,7 +189,7 @@ namespace Game.Tests
 		{
 			OpenOptions();
 			var dialog = OpenInheritance();
-			Field<InputField>(dialog, "_inputGenCodePass").text = "abc123";
+			GameHarness.Field<InputField>(dialog, "_inputGenCodePass").text = "abc123";
 			GameHarness.Tap<InheritDialogController>("OnClickGenCodeByPassword");
 			Player.RunFrames(30);
 			Assert.Contains("引継ぎコードを発行します", GameHarness.Screen());
@@ -209,8 +198,8 @@ namespace Game.Tests
 
 			var detail = GameHarness.Find<InheritDetailCodeDialog>();
 			Assert.NotNull(detail);
-			Assert.Equal(8, Field<Text>(detail, "txtCode").text.Length);
-			Assert.Equal("abc123", Field<Text>(detail, "txtPass").text);
+			Assert.Equal(8, GameHarness.Field<Text>(detail, "txtCode").text.Length);
+			Assert.Equal("abc123", GameHarness.Field<Text>(detail, "txtPass").text);
 		}
 
 		[Fact]
@@ -218,15 +207,15 @@ namespace Game.Tests
 		{
 			OpenOptions();
 			var dialog = OpenInheritance();
-			Field<InputField>(dialog, "_inputGenCodePass").text = "ab-12";
+			GameHarness.Field<InputField>(dialog, "_inputGenCodePass").text = "ab-12";
 			GameHarness.Tap<InheritDialogController>("OnClickGenCodeByPassword");
 			Player.RunFrames(30);
 			Assert.Contains("パスワードは半角６〜１２文字にて", GameHarness.Screen());
 			GameHarness.Tap<InheritPublicCodeAlertDialog>("OnClickClose");
 			Player.RunFrames(30);
 
-			Field<InputField>(dialog, "_inputChangeDeviceCode").text = "NOSUCHCD";
-			Field<InputField>(dialog, "_inputChangeDevicePass").text = "abc123";
+			GameHarness.Field<InputField>(dialog, "_inputChangeDeviceCode").text = "NOSUCHCD";
+			GameHarness.Field<InputField>(dialog, "_inputChangeDevicePass").text = "abc123";
 			GameHarness.Tap<InheritDialogController>("OnClickChangeDevice");
 			Assert.True(Player.RunUntil(() => GameHarness.Screen().Contains("組み合わせが正しくありません"), 300), GameHarness.Screen());
 			Assert.False(Player.HasQuit);
@@ -236,7 +225,7 @@ namespace Game.Tests
 		public void PushSwitchTurnsOnAfterThePushGuide()
 		{
 			var options = OpenOptions();
-			var push = Field<CommonSwichButton>(options, "pushSwitch");
+			var push = GameHarness.Field<CommonSwichButton>(options, "pushSwitch");
 			Assert.False(push.GetIsOn());
 			Player.Call(push, "OnClickButton");
 			Player.RunFrames(30);

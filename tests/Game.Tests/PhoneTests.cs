@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using pellaNo.Manager;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
@@ -18,52 +17,14 @@ namespace Game.Tests
 		/// </summary>
 		void Arrive(Action<GameServer.User> setup = null)
 		{
-			string device = GameHarness.NewDevice();
-			Assert.True(GameHarness.Start(device));
-			PlayerPrefs.SetInt("IsNotRegister", 0);
-			PlayerPrefs.Save();
-			user = GameHarness.Server.Users.Values.Single(u => u.Uid == KwGameManager.Instance.PlayerInfo.UId);
-			if (setup != null) setup(user);
-			Assert.True(GameHarness.Start(device));
-			Assert.True(Player.RunUntil(() => Application.loadedLevelName == "TutMyRoom" && gtGameManager.currentLocation != null, 600));
-			Player.RunFrames(60);
-			Say(GameObject.Find("npc01").GetComponentInChildren<KwChatUIObject>(), "Nice to meet you!");
-		}
-
-		/// <summary>Taps the bubble page by page until the option shows, then taps the option.</summary>
-		static void Say(KwChatUIObject bubble, string option)
-		{
-			Func<KwChatOptionUIObject> find = () => bubble.GetComponentsInChildren<KwChatOptionUIObject>().FirstOrDefault(o => o.optionText.text.text == option);
-			for (int i = 0; i < 5 && find() == null; i++)
-			{
-				Player.Call(bubble, "OnClick");
-				Player.RunFrames(30);
-			}
-			Player.Call(find(), "OnClick");
-			Player.RunFrames(60);
-		}
-
-		static object Field(object target, string name)
-		{
-			for (var t = target.GetType(); t != null; t = t.BaseType)
-			{
-				var f = t.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.DeclaredOnly);
-				if (f != null) return f.GetValue(target);
-			}
-			return null;
+			user = GameHarness.ReturningPlayer(setup);
+			GameHarness.Say(GameObject.Find("npc01").GetComponentInChildren<KwChatUIObject>(), "Nice to meet you!");
 		}
 
 		static void Dialog(string dialog, string button)
 		{
-			Player.Call(Field(GameHarness.Find<HudController>(), dialog), button);
+			Player.Call(GameHarness.Field(GameHarness.Find<HudController>(), dialog), button);
 			Player.RunFrames(30);
-		}
-
-		static void DressingRoom()
-		{
-			GameHarness.Tap<HudController>("OnClickCustomizationButton");
-			Assert.True(Player.RunUntil(() => Application.loadedLevelName == "customizeScreen", 300));
-			Player.RunFrames(60);
 		}
 
 		static string Worn()
@@ -83,7 +44,7 @@ namespace Game.Tests
 			Assert.Contains("phoneBubble/mainChatContent: Hi, it's Yui! Have you been to the Corner Cafe yet?", GameHarness.Screen());
 			Assert.Contains("phoneBubble/speakerName: Yui", GameHarness.Screen());
 
-			Say(GameObject.Find("phoneBubble").GetComponent<KwChatUIObject>(), "Not yet!");
+			GameHarness.Say(GameObject.Find("phoneBubble").GetComponent<KwChatUIObject>(), "Not yet!");
 			Assert.False(bottom.phoneChatOpened);
 			Assert.False(KwGameManager.Instance.IsCharacterTalking);
 			Assert.Equal(1, pellaNo.gtVariableTable.GetValue("yui_called"));
@@ -101,7 +62,7 @@ namespace Game.Tests
 		public void DoneWithoutAChangeLeavesTheDressingRoomWithoutAskingOrSaving()
 		{
 			Arrive(u => { u.Wearing["tops"] = 8; u.Closet[8] = 1; u.Closet[7] = 1; });
-			DressingRoom();
+			GameHarness.OpenDressingRoom();
 
 			GameHarness.Tap<CustomizeScreenController>("OnClickDoneButton");
 
@@ -115,9 +76,9 @@ namespace Game.Tests
 		public void NoToTheNewOutfitPutsTheOldOneBackAndSavesNothing()
 		{
 			Arrive(u => { u.Wearing["tops"] = 8; u.Closet[8] = 1; u.Closet[7] = 1; });
-			DressingRoom();
+			GameHarness.OpenDressingRoom();
 			var screen = GameHarness.Find<CustomizeScreenController>();
-			var category = (ItemCategoryController)Field(screen, "itemCategoryController");
+			var category = (ItemCategoryController)GameHarness.Field(screen, "itemCategoryController");
 			Player.Call(category, "OnClickCategoryTab", "tops");
 			Player.RunFrames(5);
 			Player.Call(category.GetContentListController().GetButton(7), "OnClickAction");
@@ -140,12 +101,12 @@ namespace Game.Tests
 		/// </summary>
 		static int BuyTheBeachAndShoot()
 		{
-			DressingRoom();
+			GameHarness.OpenDressingRoom();
 			GameHarness.Tap<CustomizeScreenController>("OnClickToPhotoBooth");
 			Player.RunFrames(90);
 			int coin = KwGameManager.Instance.PlayerInfo.Coin;
 			var beach = Player.FindComponents("PhotoBoothListButtonController")
-				.First(b => Field(b, "data") != null && ((PhotoBoothData)Field(b, "data")).Name == "Beach at Dusk");
+				.First(b => GameHarness.Field(b, "data") != null && ((PhotoBoothData)GameHarness.Field(b, "data")).Name == "Beach at Dusk");
 			Player.Call(beach, "OnClickButton");
 			GameHarness.Tap<PhotoBoothScreenController>("OnClickStootButton");
 			Assert.Contains("moneyThreeSelectModalDialog/cashNumberText: 500", GameHarness.Screen());

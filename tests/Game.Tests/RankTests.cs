@@ -14,20 +14,17 @@ namespace Game.Tests
 		GameServer.User user;
 
 		/// <summary>A registered player (avatar made before) starts again with that server state and arrives in the tutorial room.</summary>
+		/// <remarks>Given the device of a player who quit, that player starts again (their record found by the device).</remarks>
 		void Arrive(Action<GameServer.User> setup = null, string device = null)
 		{
 			if (device == null)
 			{
-				device = GameHarness.NewDevice();
-				Assert.True(GameHarness.Start(device));
-				PlayerPrefs.SetInt("IsNotRegister", 0);
-				PlayerPrefs.Save();
+				user = GameHarness.ReturningPlayer(setup);
+				return;
 			}
-			user = GameHarness.Server.Users[pellaNo.Utilities.gtDevice.DeviceGUID];
+			user = Me();
 			if (setup != null) setup(user);
-			Assert.True(GameHarness.Start(device));
-			Assert.True(Player.RunUntil(() => Application.loadedLevelName == "TutMyRoom" && gtGameManager.currentLocation != null, 600));
-			Player.RunFrames(60);
+			GameHarness.StartInTheTutorialRoom(device);
 		}
 
 		static string Shown(Component c)
@@ -65,13 +62,8 @@ namespace Game.Tests
 			Assert.True(Player.RunUntil(() => gtGameManager.currentLocation != null && gtGameManager.currentLocation.SceneName == "Shibuya_Building_3", 600));
 			Player.RunFrames(60);
 			// The room quest's clear popup pays 10 xp: 55, past level 2's 50.
-			GameHarness.Tap<QuestClearPopupController>("OnCompleteShow");
-			Player.RunFrames(60);
-			GameHarness.Tap<QuestClearPopupController>("OnClickOK");
-			Player.RunFrames(60);
-			foreach (var pickup in Player.FindComponents("ExampleRewardObject"))
-				Player.Call(pickup, "Trigger");
-			Player.RunFrames(200);
+			GameHarness.CloseQuestClearPopup();
+			GameHarness.PickUpRewards(200);
 
 			Assert.Equal(55, user.Xp);
 			Assert.Equal(2, user.Level);
@@ -86,9 +78,7 @@ namespace Game.Tests
 			GameHarness.Tap<LevelUpPopupController>("OnCompleteExpand");   // the popup clip's event
 			GameHarness.Tap<LevelUpPopupController>("OnClickOK");
 			Player.RunFrames(60);
-			foreach (var pickup in Player.FindComponents("ExampleRewardObject"))
-				Player.Call(pickup, "Trigger");
-			Player.RunFrames(200);
+			GameHarness.PickUpRewards(200);
 			Assert.Equal(diamond + 5, KwGameManager.Instance.PlayerInfo.Diamond);
 			Assert.Null(GameHarness.Find<LevelUpPopupController>());
 			Assert.DoesNotContain("上がりました", GameHarness.Screen());
@@ -115,8 +105,7 @@ namespace Game.Tests
 			Assert.Null(GameHarness.Find<RankUpSNSPopupController>());
 			var tweet = GameHarness.Find<TwitterUIController>();
 			Assert.NotNull(tweet);
-			Assert.StartsWith("【MIRAMIRA】でファンが100人を越えたよ☆", ((InputField)typeof(TwitterUIController).GetField("inputField",
-				System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(tweet)).text);
+			Assert.StartsWith("【MIRAMIRA】でファンが100人を越えたよ☆", GameHarness.Field<InputField>(tweet, "inputField").text);
 		}
 
 		[Fact]
@@ -150,19 +139,10 @@ namespace Game.Tests
 			return System.IO.Path.GetDirectoryName(Application.persistentDataPath);
 		}
 
-		static readonly System.Net.Http.HttpClient http = new System.Net.Http.HttpClient();
-
 		/// <summary>Registers another player (another device) with that name, and gives them that fan count; their uid.</summary>
 		static int OtherPlayer(string name, int fans)
 		{
-			string device = Guid.NewGuid().ToString("N");
-			foreach (var call in new[] { "PUT register", "PUT account/user_name?name=" + name })
-			{
-				var req = new System.Net.Http.HttpRequestMessage(new System.Net.Http.HttpMethod(call.Split(' ')[0]), GameHarness.Server.BaseUrl + "/v1_5_1/" + call.Split(' ')[1]);
-				req.Headers.Add("x-enishapp-deviceid", device);
-				http.Send(req).EnsureSuccessStatusCode();
-			}
-			var other = GameHarness.Server.Users.Values.Single(u => u.Device == device);
+			var other = GameHarness.OtherPlayer(name);
 			other.Fans = fans;
 			return other.Uid;
 		}
@@ -175,7 +155,7 @@ namespace Game.Tests
 
 		static Button RowButton(string name, string button)
 		{
-			return (Button)typeof(LeaderboardItemController).GetField(button, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Row(name));
+			return GameHarness.Field<Button>(Row(name), button);
 		}
 
 		static void TapRow(string name, string button)
@@ -223,15 +203,7 @@ namespace Game.Tests
 			int eve = OtherPlayer("Eve", 700);
 			GameHarness.Tap<HudController>("ShowLeaderboardUI");
 			Player.RunFrames(30);
-			GameHarness.Server.ErrorCodeForAll = 500;
-			try
-			{
-				TapRow("Eve", "_btnFollow");
-			}
-			finally
-			{
-				GameHarness.Server.ErrorCodeForAll = 0;
-			}
+			GameHarness.WhileServerFails(() => TapRow("Eve", "_btnFollow"));
 			Assert.Contains("server error", GameHarness.Screen());
 			Assert.DoesNotContain(eve, Me().Followings);
 			Assert.True(RowButton("Eve", "_btnFollow").gameObject.activeSelf);

@@ -1,7 +1,5 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
-using pellaNo.Manager;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
@@ -11,28 +9,6 @@ namespace Game.Tests
 	/// <summary>Sending a gift (J17), visiting rooms and following their owners (J19), editing one's own room (J20).</summary>
 	public class RoomTests
 	{
-		/// <summary>
-		/// A player who made an avatar before (IsNotRegister cleared) starts the game on that device and arrives in
-		/// the tutorial room; setup changes the player's server state before that start.
-		/// </summary>
-		static GameServer.User Arrive(string device, Action<GameServer.User> setup = null)
-		{
-			Assert.True(GameHarness.Start(device), GameHarness.Log.ToString());
-			PlayerPrefs.SetInt("IsNotRegister", 0);
-			PlayerPrefs.Save();
-			var user = GameHarness.Server.Users.Values.Single(u => u.Uid == KwGameManager.Instance.PlayerInfo.UId);
-			if (setup != null) setup(user);
-			Assert.True(GameHarness.Start(device), GameHarness.Log.ToString());
-			Arrived("TutMyRoom");
-			return user;
-		}
-
-		static void Arrived(string scene)
-		{
-			Assert.True(Player.RunUntil(() => Application.loadedLevelName == scene && gtGameManager.currentLocation != null
-				&& gtGameManager.currentLocation.SceneName == scene, 600), "did not arrive at " + scene + " (in " + Application.loadedLevelName + ")");
-			Player.RunFrames(60);
-		}
 
 		/// <summary>The contacts opened on that tab and the row of that player selected.</summary>
 		static void SelectContact(string tab, int uid)
@@ -47,11 +23,6 @@ namespace Game.Tests
 			Player.RunFrames(5);
 		}
 
-		static T Field<T>(object target, string name)
-		{
-			return (T)target.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(target);
-		}
-
 		// ---- J17: send a gift ----
 
 		/// <summary>The gift dialog for the selected following, on its first (hair) tab, with that item's button.</summary>
@@ -61,7 +32,7 @@ namespace Game.Tests
 			GameHarness.Tap<ContactsHudController>("OnClickGift");
 			Player.RunFrames(30);
 			var dialog = GameHarness.Find<GiftSelectDialogController>();
-			var button = Field<ItemCategoryController>(dialog, "itemCategoryController").GetContentListController().GetButton(itemId);
+			var button = GameHarness.Field<ItemCategoryController>(dialog, "itemCategoryController").GetContentListController().GetButton(itemId);
 			Assert.True(button != null, "no button for item " + itemId);
 			return (GiftSelectContentButtonController)button;
 		}
@@ -78,8 +49,8 @@ namespace Game.Tests
 		[Fact]
 		public void GiftFromContactsReachesTheFriendAndTheLastOneCannotBeGivenAgain()
 		{
-			var friend = Arrive(GameHarness.NewDevice());
-			var me = Arrive(GameHarness.NewDevice(), u => { u.Followings.Add(friend.Uid); u.Closet[2] = 1; u.Closet[11] = 2; });
+			var friend = GameHarness.ReturningPlayer();
+			var me = GameHarness.ReturningPlayer(u => { u.Followings.Add(friend.Uid); u.Closet[2] = 1; u.Closet[11] = 2; });
 			var button = OpenGift(friend.Uid, 2);
 			Assert.Contains("x1", GameHarness.Screen());
 			Assert.Contains("x2", GameHarness.Screen());
@@ -91,7 +62,7 @@ namespace Game.Tests
 			Assert.Equal(2, (int)gift["item_id"]);
 			Assert.Equal("avatar", (string)gift["type"]);
 			Assert.Null(GameHarness.Find<GiftSelectDialogController>());
-			Player.Call(Field<ModalDialogController>(HudController.GetInstance(), "modalDialog"), "OnClickOKButton");
+			Player.Call(GameHarness.Field<ModalDialogController>(HudController.GetInstance(), "modalDialog"), "OnClickOKButton");
 
 			// Opened again, the dialog reads the closet back: nothing of that item is left to give.
 			button = OpenGift(friend.Uid, 2);
@@ -99,15 +70,15 @@ namespace Game.Tests
 			Player.Call(button, "OnClickAction");
 			Player.RunFrames(5);
 			Assert.Contains("このアイテムはギフトできません", GameHarness.Screen());
-			Assert.Null(Field<ItemData>(GameHarness.Find<GiftSelectDialogController>(), "selectedGiftItemData"));
+			Assert.Null(GameHarness.Field<ItemData>(GameHarness.Find<GiftSelectDialogController>(), "selectedGiftItemData"));
 			Assert.DoesNotContain("[Exception]", GameHarness.Log.ToString());
 		}
 
 		[Fact]
 		public void GiftTheServerRefusesShowsItsReasonAndSendsNothing()
 		{
-			var friend = Arrive(GameHarness.NewDevice());
-			var me = Arrive(GameHarness.NewDevice(), u => { u.Followings.Add(friend.Uid); u.Closet[2] = 1; });
+			var friend = GameHarness.ReturningPlayer();
+			var me = GameHarness.ReturningPlayer(u => { u.Followings.Add(friend.Uid); u.Closet[2] = 1; });
 			var button = OpenGift(friend.Uid, 2);
 			me.Closet[2] = 0;    // given away meanwhile (from another device)
 			PickAndSend(button);
@@ -134,16 +105,16 @@ namespace Game.Tests
 		public void VisitFromContactsShowsTheFriendsRoomThenFollowAndTravelOn()
 		{
 			// The friend has a sofa in the room and follows me: I find the friend among my followers.
-			var friend = Arrive(GameHarness.NewDevice(), u =>
+			var friend = GameHarness.ReturningPlayer(u =>
 			{
 				u.Name = "Aki";
 				u.Rooms["1"] = new Dictionary<string, string> { ["flooritem1_1"] = "103", ["wall"] = "101" };
 			});
-			var me = Arrive(GameHarness.NewDevice());
+			var me = GameHarness.ReturningPlayer();
 			friend.Followings.Add(me.Uid);
 			SelectContact("OnClickFollowerTabButton", friend.Uid);
 			GameHarness.Tap<ContactsHudController>("OnClickVisit");
-			Arrived("Shibuya_Building_3");
+			GameHarness.Arrived("Shibuya_Building_3");
 			Assert.Equal(friend.Uid, RoomInitializer.friendID);
 			Assert.Equal(103, Slot("_icon_flooritem1_1").CurrentData.Id);
 			Assert.Equal(101, Slot("room_wall").CurrentData.Id);
@@ -160,7 +131,7 @@ namespace Game.Tests
 			var room = Room();
 			GameHarness.Tap<MyRoomHudController>("OnClickTravelButton");
 			Assert.True(Player.RunUntil(() => Room() != null && Room() != room, 600));
-			Arrived("Shibuya_Building_3");
+			GameHarness.Arrived("Shibuya_Building_3");
 			Assert.NotEqual(me.Uid, RoomInitializer.friendID);
 			Assert.Contains(GameHarness.Server.Users.Values, u => u.Uid == RoomInitializer.friendID);
 			Assert.DoesNotContain("[Exception]", GameHarness.Log.ToString());
@@ -169,19 +140,14 @@ namespace Game.Tests
 		[Fact]
 		public void RoomThatCannotBeReadKeepsThePlayerWhereTheyAre()
 		{
-			var friend = Arrive(GameHarness.NewDevice());
-			Arrive(GameHarness.NewDevice(), u => u.Followings.Add(friend.Uid));
+			var friend = GameHarness.ReturningPlayer();
+			GameHarness.ReturningPlayer(u => u.Followings.Add(friend.Uid));
 			SelectContact("OnClickFollowingTabButton", friend.Uid);
-			GameHarness.Server.ErrorCodeForAll = 500;
-			try
+			GameHarness.WhileServerFails(() =>
 			{
 				GameHarness.Tap<ContactsHudController>("OnClickVisit");
 				Player.RunFrames(30);
-			}
-			finally
-			{
-				GameHarness.Server.ErrorCodeForAll = 0;
-			}
+			});
 			Assert.Contains("部屋情報の取得に失敗しました", GameHarness.Screen());
 			Player.RunFrames(60);
 			Assert.Equal("TutMyRoom", Application.loadedLevelName);
@@ -191,23 +157,18 @@ namespace Game.Tests
 		[Fact]
 		public void FollowThatFailsOffersARetryThatFollows()
 		{
-			var friend = Arrive(GameHarness.NewDevice());
-			var me = Arrive(GameHarness.NewDevice());
+			var friend = GameHarness.ReturningPlayer();
+			var me = GameHarness.ReturningPlayer();
 			RoomService.GetInstance().TravelToFriendRoom(friend.Uid, "1");
-			Arrived("Shibuya_Building_3");
-			GameHarness.Server.ErrorCodeForAll = 500;
-			try
+			GameHarness.Arrived("Shibuya_Building_3");
+			GameHarness.WhileServerFails(() =>
 			{
 				GameHarness.Tap<MyRoomHudController>("OnClickFollowButton");
 				Player.RunFrames(30);
-			}
-			finally
-			{
-				GameHarness.Server.ErrorCodeForAll = 0;
-			}
+			});
 			Assert.Contains("再試行しますか", GameHarness.Screen());
 			Assert.DoesNotContain(friend.Uid, me.Followings);
-			Player.Call(Field<ModalDialogController>(HudController.GetInstance(), "yesNoModalDialog"), "OnClickOKButton");
+			Player.Call(GameHarness.Field<ModalDialogController>(HudController.GetInstance(), "yesNoModalDialog"), "OnClickOKButton");
 			Player.RunFrames(30);
 			Assert.Contains(friend.Uid, me.Followings);
 			Assert.Contains("フォローしました", GameHarness.Screen());
@@ -219,12 +180,8 @@ namespace Game.Tests
 			using (var alone = new GameServer.Server(0))
 			{
 				alone.Start();
-				string device = GameHarness.NewDevice();
-				Assert.True(GameHarness.Start(device, alone.BaseUrl));
-				PlayerPrefs.SetInt("IsNotRegister", 0);
-				PlayerPrefs.Save();
-				Assert.True(GameHarness.Start(device, alone.BaseUrl));
-				Arrived("TutMyRoom");
+				string device = GameHarness.RegisterOnNewDevice(alone.BaseUrl);
+				GameHarness.StartInTheTutorialRoom(device, alone.BaseUrl);
 				RoomService.GetInstance().TravelRandomUserRoom();
 				Player.RunFrames(30);
 				Assert.Contains("みんなお出かけ中みたい", GameHarness.Screen());
@@ -237,8 +194,7 @@ namespace Game.Tests
 		/// <summary>From the tutorial room the player walks into the own room, where the room HUD shows.</summary>
 		static MyRoomHudController EnterMyRoom()
 		{
-			Player.Call(GameObject.Find("toRoom").GetComponentInChildren<pellaNo.UI.gtButton>(), "OnClick");
-			Arrived("Shibuya_Building_3");
+			GameHarness.Walk("toRoom", "Shibuya_Building_3");
 			Assert.Equal(0, RoomInitializer.friendID);
 			var hud = MyRoomHudController.GetInstance();
 			Assert.True(hud.gameObject.activeSelf);
@@ -250,9 +206,9 @@ namespace Game.Tests
 		{
 			Player.Call(GameObject.Find(slot).GetComponentInChildren<InteriorIconController>(), "OnClickIcon", hud);
 			Player.RunFrames(5);
-			var panel = Field<InteriorEditUIController>(hud, "editUIController");
-			return Field<Transform>(panel, "contentTop").GetComponentsInChildren<InteriorContentController>()
-				.ToDictionary(c => Field<KwInteriorData>(c, "data").Id);
+			var panel = GameHarness.Field<InteriorEditUIController>(hud, "editUIController");
+			return GameHarness.Field<Transform>(panel, "contentTop").GetComponentsInChildren<InteriorContentController>()
+				.ToDictionary(c => GameHarness.Field<KwInteriorData>(c, "data").Id);
 		}
 
 		static void Tap(InteriorContentController button)
@@ -269,16 +225,17 @@ namespace Game.Tests
 		[Fact]
 		public void OwnerPlacesASofaAndTheRoomIsSavedAndReadBack()
 		{
-			string device = GameHarness.NewDevice();
-			var me = Arrive(device);
+			string device = GameHarness.RegisterOnNewDevice();
+			var me = GameHarness.PlayerOnServer();
+			GameHarness.StartInTheTutorialRoom(device);
 			var hud = EnterMyRoom();
 			GameHarness.Tap<MyRoomHudController>("OnClickEditButton");
 			var buttons = OpenSlot(hud, "_icon_flooritem1_1");
 			Assert.Contains("床置きアイテムS", GameHarness.Screen());
 			Assert.Equal(new[] { 103 }, buttons.Keys.ToArray());
-			Assert.Equal("1/1", Field<UnityEngine.UI.Text>(buttons[103], "countText").text);
+			Assert.Equal("1/1", GameHarness.Field<UnityEngine.UI.Text>(buttons[103], "countText").text);
 			Tap(buttons[103]);
-			Assert.Equal("0/1", Field<UnityEngine.UI.Text>(buttons[103], "countText").text);
+			Assert.Equal("0/1", GameHarness.Field<UnityEngine.UI.Text>(buttons[103], "countText").text);
 			CloseSlot();
 			GameHarness.Tap<MyRoomHudController>("OnClickCompleteButton");
 			Player.RunFrames(30);
@@ -289,14 +246,14 @@ namespace Game.Tests
 
 			// The next start goes back to the room and shows the sofa where it was put.
 			Assert.True(GameHarness.Start(device));
-			Arrived("Shibuya_Building_3");
+			GameHarness.Arrived("Shibuya_Building_3");
 			Assert.Equal(103, Slot("_icon_flooritem1_1").CurrentData.Id);
 		}
 
 		[Fact]
 		public void OneSofaGoesInOneSlotTappingItAgainTakesItBackAndTheWallStays()
 		{
-			Arrive(GameHarness.NewDevice());
+			GameHarness.ReturningPlayer();
 			var hud = EnterMyRoom();
 			GameHarness.Tap<MyRoomHudController>("OnClickEditButton");
 			Tap(OpenSlot(hud, "_icon_flooritem1_1")[103]);
@@ -309,7 +266,7 @@ namespace Game.Tests
 			var buttons = OpenSlot(hud, "_icon_flooritem1_1");
 			Tap(buttons[103]);
 			Assert.Null(Slot("_icon_flooritem1_1").CurrentData);
-			Assert.Equal("1/1", Field<UnityEngine.UI.Text>(buttons[103], "countText").text);
+			Assert.Equal("1/1", GameHarness.Field<UnityEngine.UI.Text>(buttons[103], "countText").text);
 			CloseSlot();
 			// A wall cannot be left bare: tapping the placed wall again keeps it.
 			buttons = OpenSlot(hud, "room_wall");
@@ -322,21 +279,16 @@ namespace Game.Tests
 		[Fact]
 		public void SaveThatFailsShowsTheErrorAndKeepsTheServersRoom()
 		{
-			var me = Arrive(GameHarness.NewDevice());
+			var me = GameHarness.ReturningPlayer();
 			var hud = EnterMyRoom();
 			GameHarness.Tap<MyRoomHudController>("OnClickEditButton");
 			Tap(OpenSlot(hud, "_icon_flooritem2_1")[104]);
 			CloseSlot();
-			GameHarness.Server.ErrorCodeForAll = 500;
-			try
+			GameHarness.WhileServerFails(() =>
 			{
 				GameHarness.Tap<MyRoomHudController>("OnClickCompleteButton");
 				Player.RunFrames(30);
-			}
-			finally
-			{
-				GameHarness.Server.ErrorCodeForAll = 0;
-			}
+			});
 			Assert.Contains("部屋の保存に失敗しました", GameHarness.Screen());
 			Assert.False(me.Rooms.ContainsKey("1"));
 		}

@@ -24,7 +24,7 @@ namespace Game.Tests
 			// no age registered yet) when the old one is gone.
 			GameHarness.Server.Accounts.Remove(Sollevik.DeviceCredential.Uiid);
 			Assert.True(GameHarness.Start(device));
-			user = GameHarness.Server.Users.Values.Single(u => u.Uid == Info().UId);
+			user = GameHarness.PlayerOnServer();
 			account = GameHarness.Server.Accounts[Sollevik.DeviceCredential.Uiid];
 			if (diamonds >= 0 || cash >= 0)
 			{
@@ -109,16 +109,11 @@ namespace Game.Tests
 			StartPlayer();
 			int diamonds = Info().Diamond, energy = Info().Vitality;
 			OpenEnergyPack(41);
-			GameHarness.Server.ErrorCodeForAll = 500;
-			try
+			GameHarness.WhileServerFails(() =>
 			{
 				GameHarness.Tap<BuyConfirmMessage>("OnClickYes");
 				Player.RunFrames(30);
-			}
-			finally
-			{
-				GameHarness.Server.ErrorCodeForAll = 0;
-			}
+			});
 			Assert.Contains("通信エラーが発生しました", Screen());
 			Assert.Equal(diamonds, Info().Diamond);
 			Assert.Equal(energy, Info().Vitality);
@@ -226,16 +221,11 @@ namespace Game.Tests
 			int cash = user.Cash;
 			OpenShop();
 			GameHarness.Tap<ShopScreenController>("OnClickBuyButton", Item("tops", 1));
-			GameHarness.Server.ErrorCodeForAll = 500;
-			try
+			GameHarness.WhileServerFails(() =>
 			{
 				GameHarness.Tap<ShopConfirmMessage>("OnClickYes");
 				Player.RunFrames(30);
-			}
-			finally
-			{
-				GameHarness.Server.ErrorCodeForAll = 0;
-			}
+			});
 			Assert.Contains("通信エラーが発生しました", Screen());
 			Assert.Equal(cash, user.Cash);
 			Assert.Equal(cash, Info().Coin);

@@ -13,47 +13,24 @@ namespace Game.Tests
 			System.IO.File.WriteAllText("/tmp/tsns/" + name + ".txt", GameHarness.Log.ToString() + "\n" + GameHarness.Screen());
 		}
 
-		static object Field(object target, string name)
-		{
-			for (var t = target.GetType(); t != null; t = t.BaseType)
-			{
-				var f = t.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.DeclaredOnly);
-				if (f != null) return f.GetValue(target);
-			}
-			return null;
-		}
-
 		/// <summary>A new player makes the first avatar and reaches the first room.</summary>
 		static void NewPlayerInTheRoom(string device)
 		{
-			Assert.True(GameHarness.Start(device));
-			GameHarness.Tap<KwProjectLoadScene>("OnTapScreen");
-			Assert.True(Player.RunUntil(() => Application.loadedLevelName == "TopScene", 300));
-			Player.RunFrames(90);
-			GameHarness.Tap<CartenEventReceive>("OnFinishClose");
-			GameHarness.Tap<CartenEventReceive>("OnFinishOpen");
-			GameHarness.Tap<TopSceneController>("OnClickShowChangeCloth");
-			GameHarness.Tap<CartenEventReceive>("OnFinishClose");
-			GameHarness.Tap<CartenEventReceive>("OnFinishOpen");
-			Player.RunFrames(40);
-			GameHarness.Tap<TopSceneCharacterMakerController>("OnClickButtonStartGame");
-			Assert.True(Player.RunUntil(() => Application.loadedLevelName != "TopScene", 600));
-			Player.RunFrames(60);
+			GameHarness.OpenCharacterMaker(device);
+			GameHarness.StartGameFromTheMaker();
 		}
 
 		/// <summary>The player shoots a photo in the booth and takes the offer to share it: the SNS choice opens.</summary>
 		static void ShootAPhotoAndShare()
 		{
-			GameHarness.Tap<HudController>("OnClickCustomizationButton");
-			Assert.True(Player.RunUntil(() => Application.loadedLevelName == "customizeScreen", 300));
-			Player.RunFrames(60);
+			GameHarness.OpenDressingRoom();
 			GameHarness.Tap<CustomizeScreenController>("OnClickToPhotoBooth");
 			Player.RunFrames(90);
 			GameHarness.Tap<PhotoBoothScreenController>("OnClickStootButton");
 			bool shot = Player.RunUntil(() => GameHarness.Screen().Contains("撮影が完了しました"), 300);
 			if (!shot) Dump("noshot");
 			Assert.True(shot);
-			Player.Call(Field(GameHarness.Find<HudController>(), "modalDialog"), "OnClickOKButton");
+			Player.Call(GameHarness.Field(GameHarness.Find<HudController>(), "modalDialog"), "OnClickOKButton");
 			Player.RunFrames(30);
 			if (GameHarness.Find<SnsUIController>() == null) Dump("nosns");
 			Assert.NotNull(GameHarness.Find<SnsUIController>());
@@ -66,14 +43,14 @@ namespace Game.Tests
 			Player.RunFrames(30);
 			var panel = GameHarness.Find<TwitterUIController>();
 			Assert.NotNull(panel);
-			((UnityEngine.UI.InputField)Field(panel, "inputField")).text = text;
+			((UnityEngine.UI.InputField)GameHarness.Field(panel, "inputField")).text = text;
 			GameHarness.Tap<TwitterUIController>("OnClickTweetButton");
 			Player.RunFrames(120);
 		}
 
 		static bool YesEnabled()
 		{
-			return ((UnityEngine.UI.Button)Field(GameHarness.Find<SnsUIController>(), "yesButton")).interactable;
+			return ((UnityEngine.UI.Button)GameHarness.Field(GameHarness.Find<SnsUIController>(), "yesButton")).interactable;
 		}
 
 		static System.Collections.Generic.List<string> Tweets()
@@ -107,12 +84,12 @@ namespace Game.Tests
 			GameHarness.Tap<SnsUIController>("OnClickTwitterButton");
 			Tweet("Same words again");
 			Assert.Contains("投稿しました", GameHarness.Screen());
-			Player.Call(Field(GameHarness.Find<HudController>(), "modalDialog"), "OnClickOKButton");
+			Player.Call(GameHarness.Field(GameHarness.Find<HudController>(), "modalDialog"), "OnClickOKButton");
 			// The booth takes a new shot only two seconds after the last.
 			System.Threading.Thread.Sleep(2100);
 			GameHarness.Tap<PhotoBoothScreenController>("OnClickStootButton");
 			Assert.True(Player.RunUntil(() => GameHarness.Screen().Contains("撮影が完了しました"), 300));
-			Player.Call(Field(GameHarness.Find<HudController>(), "modalDialog"), "OnClickOKButton");
+			Player.Call(GameHarness.Field(GameHarness.Find<HudController>(), "modalDialog"), "OnClickOKButton");
 			Player.RunFrames(30);
 			Tweet("Same words again");
 			Assert.Contains("同じ内容を連続して投稿できません", GameHarness.Screen());
@@ -140,7 +117,7 @@ namespace Game.Tests
 			{
 				GameHarness.Server.ShortUrlLengthHttps = 23;
 				// As a new launch would have it.
-				typeof(KwTwitter).GetField("urlShortenLength", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, 23);
+				GameHarness.SetStatic(typeof(KwTwitter), "urlShortenLength", 23);
 			}
 		}
 	}

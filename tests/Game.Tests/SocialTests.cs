@@ -11,7 +11,7 @@ namespace Game.Tests
 		static GameServer.User StartPlayer(string device)
 		{
 			Assert.True(GameHarness.Start(device), GameHarness.Log.ToString());
-			return GameHarness.Server.Users.Values.Single(u => u.Uid == KwGameManager.Instance.PlayerInfo.UId);
+			return GameHarness.PlayerOnServer();
 		}
 
 		/// <summary>The player on that device sends one of its items to another, as the game's send does.</summary>
@@ -46,7 +46,7 @@ namespace Game.Tests
 			var a = StartPlayer(deviceA);
 			SendGift(deviceB, a, 7);
 			SendGift(deviceB, a, 8);
-			var b = GameHarness.Server.Users.Values.Single(u => u.Uid == KwGameManager.Instance.PlayerInfo.UId);
+			var b = GameHarness.PlayerOnServer();
 			StartPlayer(deviceA);
 			Assert.NotNull(OpenGiftBox());
 			Assert.Equal(2, HudController.GetInstance().topHudController.numGift);
@@ -77,7 +77,7 @@ namespace Game.Tests
 			Player.RunFrames(30);
 			var send = GameHarness.Find<GiftSelectDialogController>();
 			Assert.NotNull(send);
-			Assert.Equal(b.Uid, (int)typeof(GiftSelectDialogController).GetField("_receiverId", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(send));
+			Assert.Equal(b.Uid, GameHarness.Field<int>(send, "_receiverId"));
 			Assert.DoesNotContain("[Exception]", GameHarness.Log.ToString());
 		}
 

@@ -20,58 +20,13 @@ namespace Game.Tests
 		/// </summary>
 		void Arrive(Action<GameServer.User> setup = null)
 		{
-			string device = GameHarness.NewDevice();
-			Assert.True(GameHarness.Start(device));
-			PlayerPrefs.SetInt("IsNotRegister", 0);
-			PlayerPrefs.Save();
-			user = GameHarness.Server.Users.Values.Single(u => u.Uid == KwGameManager.Instance.PlayerInfo.UId);
-			if (setup != null) setup(user);
-			Assert.True(GameHarness.Start(device));
-			Arrived("TutMyRoom");
-		}
-
-		static void Arrived(string scene)
-		{
-			Assert.True(Player.RunUntil(() => Application.loadedLevelName == scene && gtGameManager.currentLocation != null
-				&& gtGameManager.currentLocation.SceneName == scene, 600), "did not arrive at " + scene + " (in " + Application.loadedLevelName + ")");
-			Player.RunFrames(60);
-		}
-
-		static KwChatOptionUIObject[] Options()
-		{
-			return GameObject.Find("npc01").GetComponentsInChildren<KwChatOptionUIObject>();
+			user = GameHarness.ReturningPlayer(setup);
 		}
 
 		/// <summary>Taps the NPC's bubble page by page until the option shows, then taps the option.</summary>
 		static void Say(string option)
 		{
-			var bubble = GameObject.Find("npc01").GetComponentInChildren<KwChatUIObject>();
-			for (int i = 0; i < 5 && !Options().Any(o => o.optionText.text.text == option); i++)
-			{
-				Player.Call(bubble, "OnClick");
-				Player.RunFrames(30);
-			}
-			Player.Call(Options().First(o => o.optionText.text.text == option), "OnClick");
-			Player.RunFrames(60);
-		}
-
-		/// <summary>A tap on the button of a walkway in the scene.</summary>
-		static void Walk(string entrance, string scene)
-		{
-			Player.Call(GameObject.Find(entrance).GetComponentInChildren<pellaNo.UI.gtButton>(), "OnClick");
-			Arrived(scene);
-		}
-
-		/// <summary>
-		/// The clear popup's show animation ends (its animation event, which the engine stand-in does not play:
-		/// OnCompleteShow), then the player taps OK.
-		/// </summary>
-		static void CloseClearPopup()
-		{
-			GameHarness.Tap<QuestClearPopupController>("OnCompleteShow");
-			Player.RunFrames(60);
-			GameHarness.Tap<QuestClearPopupController>("OnClickOK");
-			Player.RunFrames(60);
+			GameHarness.Say(GameObject.Find("npc01").GetComponentInChildren<KwChatUIObject>(), option);
 		}
 
 		/// <summary>Opens the scene's travel menu and taps the entry of that place.</summary>
@@ -107,15 +62,15 @@ namespace Game.Tests
 		{
 			Arrive(u => { u.Level = 3; u.Xp = 150; });
 			Say("Nice to meet you!");
-			Walk("toRoom", "Shibuya_Building_3");
+			GameHarness.Walk("toRoom", "Shibuya_Building_3");
 			Assert.Equal(2, user.Location);
-			Walk("toCafe", "Shibuya_Cafe_1");
+			GameHarness.Walk("toCafe", "Shibuya_Cafe_1");
 			Assert.Equal(3, user.Location);
 			int cash = user.Cash;
 
 			var entry = Travel("Seaside Station");
 			Assert.Contains(entry.GetComponentsInChildren<UnityEngine.UI.Text>(true), t => t.text == "50");
-			Arrived("Seaside_Station_1");
+			GameHarness.Arrived("Seaside_Station_1");
 
 			Assert.Equal(4, user.Location);
 			Assert.Equal(cash - 50, user.Cash);
@@ -128,8 +83,8 @@ namespace Game.Tests
 		{
 			Arrive();
 			Say("Nice to meet you!");
-			Walk("toRoom", "Shibuya_Building_3");
-			Walk("toCafe", "Shibuya_Cafe_1");
+			GameHarness.Walk("toRoom", "Shibuya_Building_3");
+			GameHarness.Walk("toCafe", "Shibuya_Cafe_1");
 			int cash = user.Cash;
 
 			var entry = Travel("Seaside Station");
@@ -147,8 +102,8 @@ namespace Game.Tests
 			Arrive(u => { u.Level = 3; u.Xp = 150; });
 			Say("Nice to meet you!");
 			user.Cash = 30;
-			Walk("toRoom", "Shibuya_Building_3");
-			Walk("toCafe", "Shibuya_Cafe_1");
+			GameHarness.Walk("toRoom", "Shibuya_Building_3");
+			GameHarness.Walk("toCafe", "Shibuya_Cafe_1");
 			Assert.Equal(30, KwGameManager.Instance.PlayerInfo.Coin);
 
 			Travel("Seaside Station");
@@ -171,9 +126,9 @@ namespace Game.Tests
 			Assert.Contains("_txtProgess: 0/1", GameHarness.Screen());
 			int cash = user.Cash, xp = user.Xp;
 
-			Walk("toRoom", "Shibuya_Building_3");
+			GameHarness.Walk("toRoom", "Shibuya_Building_3");
 			Assert.Contains("\"Visit your room\" をクリアしました", GameHarness.Screen());
-			CloseClearPopup();
+			GameHarness.CloseQuestClearPopup();
 
 			var finish = user.Actions.Single(a => (string)a["type"] == "qf");
 			Assert.Equal("q_tut_room", (string)finish["related_id"]);
@@ -189,7 +144,7 @@ namespace Game.Tests
 		{
 			Arrive();
 			Say("Nice to meet you!");
-			Walk("toRoom", "Shibuya_Building_3");
+			GameHarness.Walk("toRoom", "Shibuya_Building_3");
 			var task = (KwTaskUIObject)Player.FindComponent("KwTaskUIObject");
 			int coin = KwGameManager.Instance.PlayerInfo.Coin;
 
@@ -202,12 +157,10 @@ namespace Game.Tests
 				Player.RunFrames(30);
 			}
 			Assert.Equal(27, KwGameManager.Instance.PlayerInfo.Vitality);
-			foreach (var pickup in Player.FindComponents("ExampleRewardObject"))
-				Player.Call(pickup, "Trigger");
-			Player.RunFrames(60);
+			GameHarness.PickUpRewards();
 			Assert.Equal(5, KwGameManager.Instance.PlayerInfo.XP);
 			Assert.InRange(KwGameManager.Instance.PlayerInfo.Coin - coin, 23, 26);
-			Walk("toCafe", "Shibuya_Cafe_1");
+			GameHarness.Walk("toCafe", "Shibuya_Cafe_1");
 
 			Assert.Equal(3, user.Actions.Count(a => (string)a["type"] == "tp" && (string)a["related_id"] == "task_watering"));
 			Assert.Equal(27, user.Energy);
@@ -220,8 +173,8 @@ namespace Game.Tests
 		{
 			Arrive(u => u.Energy = 2);
 			Say("Nice to meet you!");
-			Walk("toRoom", "Shibuya_Building_3");
-			CloseClearPopup();
+			GameHarness.Walk("toRoom", "Shibuya_Building_3");
+			GameHarness.CloseQuestClearPopup();
 
 			DoTask("task_watering", 3);
 
@@ -245,21 +198,14 @@ namespace Game.Tests
 			}
 		}
 
-		static void PickUpRewards()
-		{
-			foreach (var pickup in Player.FindComponents("ExampleRewardObject"))
-				Player.Call(pickup, "Trigger");
-			Player.RunFrames(60);
-		}
-
 		[Fact]
 		public void HelpingKenStartsTheCafeShiftAndServingThreeCustomersEndsItWithItsRewards()
 		{
 			Arrive();
 			Say("Nice to meet you!");
-			Walk("toRoom", "Shibuya_Building_3");
-			CloseClearPopup();
-			Walk("toCafe", "Shibuya_Cafe_1");
+			GameHarness.Walk("toRoom", "Shibuya_Building_3");
+			GameHarness.CloseQuestClearPopup();
+			GameHarness.Walk("toCafe", "Shibuya_Cafe_1");
 			int cash = user.Cash;
 
 			Say("I can help!");
@@ -268,7 +214,7 @@ namespace Game.Tests
 			Assert.Contains("miniGameHudController/title: cafe_serve", GameHarness.Screen());
 
 			DoTask("task_serve", 3);
-			PickUpRewards();
+			GameHarness.PickUpRewards();
 
 			Assert.Null(gtProjectManager.Instance.CurrentActiveProject);
 			Assert.Contains("\"cafe_serve\" をクリアしました", GameHarness.Screen());
@@ -279,7 +225,7 @@ namespace Game.Tests
 			Assert.Equal(3, user.Actions.Count(a => (string)a["type"] == "tp" && (string)a["project_id"] == "date_cafe"));
 			Assert.Equal(cash - 20 + 3 * 10 + pay, user.Cash);
 			Assert.Equal(27, user.Energy);
-			CloseClearPopup();
+			GameHarness.CloseQuestClearPopup();
 			Assert.DoesNotContain("cafe_serve", GameHarness.Screen());
 		}
 
@@ -288,10 +234,10 @@ namespace Game.Tests
 		{
 			Arrive();
 			Say("Nice to meet you!");
-			Walk("toRoom", "Shibuya_Building_3");
-			CloseClearPopup();
+			GameHarness.Walk("toRoom", "Shibuya_Building_3");
+			GameHarness.CloseQuestClearPopup();
 			user.Cash = 10;
-			Walk("toCafe", "Shibuya_Cafe_1");
+			GameHarness.Walk("toCafe", "Shibuya_Cafe_1");
 
 			Say("I can help!");
 			Player.RunFrames(60);
