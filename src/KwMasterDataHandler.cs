@@ -44,12 +44,12 @@ public class KwMasterDataHandler
         int pending = 5;
         SimpleJSON.JSONClass data = null;
         // SimpleJSON parses the full text for the importers, in parallel with the JsonFx parse.
-        // Its decrement and the parse thread's decrement are plain, non-atomic writes to a shared
-        // local.
+        // Its decrement and the parse thread's decrement are atomic, as both threads write the
+        // shared local.
         Thread scenarioThread = new Thread(() =>
         {
             data = SimpleJSON.JSON.Parse(jsonString).AsObject;
-            pending--;
+            Interlocked.Decrement(ref pending);
         });
         scenarioThread.Start();
 
@@ -74,7 +74,7 @@ public class KwMasterDataHandler
             ParseMasterData(jsonDict);
             // Reported at the halfway point of the whole load.
             progress = 0.5f;
-            pending--;
+            Interlocked.Decrement(ref pending);
         });
         parse.Start();
 
@@ -91,17 +91,17 @@ public class KwMasterDataHandler
             // pending is 3, 2 and 1 as the three callbacks fire in turn. So progress becomes 0.7,
             // 0.8 and 0.9.
             progress = 0.7f + (3 - pending) * 0.1f;
-            pending--;
+            Interlocked.Decrement(ref pending);
         });
         gtStaticComponent<gtTaskManager>.Instance.LoadTaskDataByMaster(data, () =>
         {
             progress = 0.7f + (3 - pending) * 0.1f;
-            pending--;
+            Interlocked.Decrement(ref pending);
         });
         gtStaticComponent<gtProjectManager>.Instance.ImportProjectDataByMaster(data, () =>
         {
             progress = 0.7f + (3 - pending) * 0.1f;
-            pending--;
+            Interlocked.Decrement(ref pending);
         });
 
         while (pending > 0)
@@ -124,8 +124,8 @@ public class KwMasterDataHandler
     /// </summary>
     private static void UpdateThreadCount()
     {
-        threadCount--;
-        // The subtraction in threadCount-- is not atomic, but it runs from several threads.
+        // Atomic, as it runs from several threads.
+        Interlocked.Decrement(ref threadCount);
         progress = (float)(maxThreadCount - threadCount) / (float)maxThreadCount;
     }
 

@@ -258,6 +258,36 @@ namespace Start
 			album.savePath = UnityEngine.Application.temporaryCachePath;
 		}
 
+		// The avatar debug tool (debug builds): its controller's avatar (the player's avatar art, as the game
+		// downloaded it), the scene camera, and the three scrollbars that the controller and the touch input share.
+		static void DebugToolAvatar(UnityEngine.GameObject go)
+		{
+			var tool = go.GetComponent<veldeRex.DebugTool.DebugTool_AvatarController>();
+			var input = go.GetComponentInChildren<veldeRex.DebugTool.DebugTool_AvatarInputController>(true);
+			tool.avatar = go.GetComponentInChildren<pellaNo.Rendering.FlashScene>(true);
+			tool.avatar.DataBytes = KwGameManager.GetInstance().Player_AvatarPrefab.GetComponent<pellaNo.Rendering.FlashScene>().DataBytes;
+			tool.sceneCamera = UnityEngine.GameObject.FindWithTag("MainCamera").GetComponent<pellaNo.Objects.SceneCamera>();
+			tool.slotContent = go.GetComponentInChildren<veldeRex.DebugTool.DebugTool_AvatarSlotContent>(true);
+			tool.customizeContent = go.GetComponentInChildren<veldeRex.DebugTool.DebugTool_AvatarCustomizeContent>(true);
+			input.lrScrollBar = tool.lrScrollBar = NewChild<UnityEngine.UI.Scrollbar>(go, "lrScrollBar");
+			input.udScrollBar = tool.udScrollBar = NewChild<UnityEngine.UI.Scrollbar>(go, "udScrollBar");
+			input.zoomScrollBar = tool.zoomScrollBar = NewChild<UnityEngine.UI.Scrollbar>(go, "zoomScrollBar");
+		}
+
+		// The tool's button prefab holds its label on a child (the controller colours the label's parent's image).
+		static void DebugToolButtons(UnityEngine.GameObject go)
+		{
+			foreach (var list in go.GetComponentsInChildren<DeubgTool_AvatarContentBase>(true))
+				NewChild<UnityEngine.UI.Text>(list.buttonPrefab.gameObject, "label");
+		}
+
+		static T NewChild<T>(UnityEngine.GameObject parent, string name) where T : UnityEngine.Component
+		{
+			var o = new UnityEngine.GameObject(name);
+			o.transform.SetParent(parent.transform);
+			return o.AddComponent<T>();
+		}
+
 		// The shop scene's screen and its confirmation message, which knows the screen.
 		static void Shop(UnityEngine.GameObject go)
 		{
@@ -472,6 +502,13 @@ namespace Start
 				Entrance("toRoom", "Shibuya_Building_3")));
 			Player.RegisterScene("Seaside_Station_1", Town("Seaside_Station_1",
 				AvatarSpot("Seaside_Station_1", "player01", false)));
+			Player.RegisterScene("DebugTool_Avatar",
+				new SceneObject("Main Camera", typeof(UnityEngine.Camera), typeof(pellaNo.Objects.SceneCamera)) { Tag = "MainCamera" },
+				new SceneObject("DebugTool_Avatar", typeof(veldeRex.DebugTool.DebugTool_AvatarController)) { Setup = DebugToolAvatar, Filled = DebugToolButtons }.With(
+					O("avatar", typeof(pellaNo.Rendering.FlashScene)),
+					O("slots", typeof(veldeRex.DebugTool.DebugTool_AvatarSlotContent)),
+					O("customizations", typeof(veldeRex.DebugTool.DebugTool_AvatarCustomizeContent)),
+					O("touchArea", typeof(UnityEngine.RectTransform), typeof(veldeRex.DebugTool.DebugTool_AvatarInputController))));
 		}
 	}
 }
