@@ -10,13 +10,6 @@ public static class AssetPath
 	/// </summary>
 	public static string GetItemThumbFolder(string itemType)
 	{
-		switch (itemType)
-		{
-		case "avatar":
-			return "Avatar";
-		case "interior":
-			return "Interior";
-		}
-		return char.ToUpper(itemType[0]) + itemType.Substring(1);
+		return char.ToUpperInvariant(itemType[0]) + itemType.Substring(1);
 	}
 }

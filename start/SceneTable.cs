@@ -13,10 +13,10 @@ namespace Start
 			return new SceneObject(name, components);
 		}
 
-		// Each scene has its own main camera.
-		static SceneObject Camera()
+		// Each scene has its own main camera; a scene that shows FlashScene art has its scene camera on it.
+		static SceneObject Camera(params System.Type[] more)
 		{
-			return new SceneObject("Main Camera", typeof(UnityEngine.Camera)) { Tag = "MainCamera" };
+			return new SceneObject("Main Camera", new[] { typeof(UnityEngine.Camera) }.Concat(more).ToArray()) { Tag = "MainCamera" };
 		}
 
 		// The static components the game manager makes from its prefabs (its inspector's "managers" list): prefabs,
@@ -55,7 +55,7 @@ namespace Start
 		{
 			var roots = new System.Collections.Generic.List<SceneObject>
 			{
-				new SceneObject("Main Camera", typeof(UnityEngine.Camera), typeof(pellaNo.Objects.SceneCamera)) { Tag = "MainCamera" },
+				Camera(typeof(pellaNo.Objects.SceneCamera)),
 				O("Location", typeof(pellaNo.GameSystems.Location)),
 				O(scene, typeof(pellaNo.Rendering.FlashScene)),
 				O("travel").With(new SceneObject("MoveUI", typeof(MoveUIController))
@@ -124,7 +124,7 @@ namespace Start
 		// A serialized private field, as the scene file sets it.
 		static void Set(object target, string field, object value)
 		{
-			target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).SetValue(target, value);
+			Field(target.GetType(), field).SetValue(target, value);
 		}
 
 		// The top scene's own references: the curtain animation (its events reach the controller), the curtain
@@ -144,14 +144,8 @@ namespace Start
 			curtain.enabled = false;
 			foreach (string side in new[] { "left", "right" })
 			{
-				var corners = new UnityEngine.GameObject[4];
-				for (int i = 0; i < 4; i++)
-				{
-					corners[i] = new UnityEngine.GameObject(side + "Corner" + i);
-					corners[i].transform.SetParent(curtain.transform);
-				}
-				var mesh = new UnityEngine.GameObject(side + "Curtain").AddComponent<UnityEngine.MeshFilter>();
-				mesh.transform.SetParent(curtain.transform);
+				var corners = Enumerable.Range(0, 4).Select(i => Child(curtain.gameObject, side + "Corner" + i)).ToArray();
+				var mesh = NewChild<UnityEngine.MeshFilter>(curtain.gameObject, side + "Curtain");
 				mesh.mesh.vertices = new UnityEngine.Vector3[4];
 				Set(curtain, side + "CurtainVerts", corners);
 				Set(curtain, side == "left" ? "leftCurtainMesh" : "RightCurtainMesh", mesh);
@@ -167,27 +161,19 @@ namespace Start
 			var iap = go.GetComponentInChildren<IAPHudController>(true);
 			Set(go.GetComponent<HudController>(), "gameCurrencyShopHudController", shop);
 			Set(go.GetComponent<HudController>(), "iapHudController", iap);
-			System.Func<string, UnityEngine.GameObject, UnityEngine.GameObject> child = (name, parent) =>
-			{
-				var o = new UnityEngine.GameObject(name);
-				o.transform.SetParent(parent.transform);
-				return o;
-			};
-			System.Func<UnityEngine.Sprite[]> pictures = () => Enumerable.Range(0, 6).Select(i => UnityEngine.Sprite.Create(
-				new UnityEngine.Texture2D(2, 2), new UnityEngine.Rect(0f, 0f, 2f, 2f), new UnityEngine.Vector2(0.5f, 0.5f))).ToArray();
+			System.Func<UnityEngine.Sprite[]> pictures = () => Enumerable.Range(0, 6).Select(i => Sprite()).ToArray();
 			shop.tabArray = new[] { "cashTab", "energyTab" }.Select(name =>
 			{
-				var tab = child(name, shop.gameObject);
+				var tab = Child(shop.gameObject, name);
 				tab.AddComponent<UnityEngine.UI.Image>();
 				tab.AddComponent<UnityEngine.UI.Button>();
-				var label = new UnityEngine.GameObject("label").AddComponent<UnityEngine.UI.Text>();
-				label.transform.SetParent(tab.transform);
+				NewChild<UnityEngine.UI.Text>(tab, "label");
 				return tab;
 			}).ToArray();
-			shop.cashContent = child("cashContent", shop.gameObject);
-			shop.energyContent = child("energyContent", shop.gameObject);
-			shop.cashObjArray = Enumerable.Range(0, 6).Select(i => child("cash" + i, shop.cashContent)).ToArray();
-			shop.energyObjArray = Enumerable.Range(0, 6).Select(i => child("energy" + i, shop.energyContent)).ToArray();
+			shop.cashContent = Child(shop.gameObject, "cashContent");
+			shop.energyContent = Child(shop.gameObject, "energyContent");
+			shop.cashObjArray = Enumerable.Range(0, 6).Select(i => Child(shop.cashContent, "cash" + i)).ToArray();
+			shop.energyObjArray = Enumerable.Range(0, 6).Select(i => Child(shop.energyContent, "energy" + i)).ToArray();
 			Set(shop, "cashSpriteArray", pictures());
 			Set(shop, "energySpriteArray", pictures());
 			Set(iap, "iapSpriteArray", pictures());
@@ -214,8 +200,8 @@ namespace Start
 		// script, and the pull bars' scroll view with its content.
 		static void Rows(ListController list, int display, System.Type item)
 		{
-			Field(list.GetType(), "_numDisplay").SetValue(list, display);
-			Field(list.GetType(), "_numCache").SetValue(list, display + 2);
+			Set(list, "_numDisplay", display);
+			Set(list, "_numCache", display + 2);
 			((UnityEngine.GameObject)Get(list, "_prefab")).GetComponent(item);
 			foreach (var bar in new[] { list.updateHeaderObject, list.updateBottomObject })
 			{
@@ -225,13 +211,8 @@ namespace Start
 				var content = new UnityEngine.GameObject("content", typeof(UnityEngine.RectTransform));
 				content.transform.SetParent(view.transform);
 				view.GetComponent<UnityEngine.UI.ScrollRect>().content = (UnityEngine.RectTransform)content.transform;
-				Field(bar.GetType(), "_scrollRect").SetValue(bar, view.GetComponent<UnityEngine.UI.ScrollRect>());
-				if (Get(bar, "_barObj") == null)
-				{
-					var barObj = new UnityEngine.GameObject("bar");
-					barObj.transform.SetParent(bar.transform);
-					Field(bar.GetType(), "_barObj").SetValue(bar, barObj);
-				}
+				Set(bar, "_scrollRect", view.GetComponent<UnityEngine.UI.ScrollRect>());
+				if (Get(bar, "_barObj") == null) Set(bar, "_barObj", Child(bar.gameObject, "bar"));
 			}
 		}
 
@@ -283,9 +264,21 @@ namespace Start
 
 		static T NewChild<T>(UnityEngine.GameObject parent, string name) where T : UnityEngine.Component
 		{
+			return Child(parent, name).AddComponent<T>();
+		}
+
+		// A new empty object under parent, as the prefab holds it.
+		static UnityEngine.GameObject Child(UnityEngine.GameObject parent, string name)
+		{
 			var o = new UnityEngine.GameObject(name);
 			o.transform.SetParent(parent.transform);
-			return o.AddComponent<T>();
+			return o;
+		}
+
+		// A blank picture, where an inspector lists art.
+		static UnityEngine.Sprite Sprite()
+		{
+			return UnityEngine.Sprite.Create(new UnityEngine.Texture2D(2, 2), new UnityEngine.Rect(0f, 0f, 2f, 2f), new UnityEngine.Vector2(0.5f, 0.5f));
 		}
 
 		// The shop scene's screen and its confirmation message, which knows the screen.
@@ -306,7 +299,7 @@ namespace Start
 			var list = screen.contentListController;
 			foreach (var root in new[] { list.gameObject, (UnityEngine.GameObject)Get(list, "_prefab"), screen.buttonPrefab })
 				foreach (var t in root.GetComponentsInChildren<UnityEngine.Transform>(true))
-					Field(typeof(UnityEngine.GameObject), "m_IsPlaceholder").SetValue(t.gameObject, false);
+					Set(t.gameObject, "m_IsPlaceholder", false);
 		}
 
 		// A dressing screen's item categories and their one content list, which the screen also holds.
@@ -362,17 +355,14 @@ namespace Start
 			var hud = go.GetComponent<HudController>();
 			var miniGame = (MiniGameHudController)Get(hud, "miniGameHudController");
 			var clear = ((UnityEngine.GameObject)Get(hud, "questClearPopupPrefab")).GetComponent<QuestClearPopupController>();
-			System.Func<UnityEngine.Sprite> sprite = () => UnityEngine.Sprite.Create(
-				new UnityEngine.Texture2D(2, 2), new UnityEngine.Rect(0f, 0f, 2f, 2f), new UnityEngine.Vector2(0.5f, 0.5f));
 			System.Func<UnityEngine.Component, string, UnityEngine.UI.Image[]> icons = (owner, name) => Enumerable.Range(0, 5).Select(i =>
 			{
-				var icon = new UnityEngine.GameObject(name + i);
-				icon.transform.SetParent(owner.transform);
+				var icon = Child(owner.gameObject, name + i);
 				icon.AddComponent<UnityEngine.UI.LayoutElement>();
 				return icon.AddComponent<UnityEngine.UI.Image>();
 			}).ToArray();
 			miniGame.spriteStructs = clear.spriteStructs = new[] { "normal", "date", "party", "feature" }.Select(type =>
-				new MiniGameHudController.MiniGameSprites { type = type, icon = sprite(), flat = sprite(), bg = sprite() }).ToArray();
+				new MiniGameHudController.MiniGameSprites { type = type, icon = Sprite(), flat = Sprite(), bg = Sprite() }).ToArray();
 			miniGame.progressImages = icons(miniGame, "progress");
 			miniGame.bgImages = icons(miniGame, "bg");
 			clear.progressImages = icons(clear, "progress").Select(i => i.gameObject).ToArray();
@@ -390,9 +380,7 @@ namespace Start
 		static void MyRoomHud(UnityEngine.GameObject go)
 		{
 			var room = (MyRoomHudController)Get(go.GetComponent<HudController>(), "myRoomHudController");
-			System.Func<UnityEngine.Sprite> sprite = () => UnityEngine.Sprite.Create(
-				new UnityEngine.Texture2D(2, 2), new UnityEngine.Rect(0f, 0f, 2f, 2f), new UnityEngine.Vector2(0.5f, 0.5f));
-			room.spriteSet = Enumerable.Range(0, 6).Select(i => new RankSpriteSet { bg = sprite(), text = sprite() }).ToArray();
+			room.spriteSet = Enumerable.Range(0, 6).Select(i => new RankSpriteSet { bg = Sprite(), text = Sprite() }).ToArray();
 		}
 
 		// The player's room (tagged MyRoom where its owner edits it): a slot for each kind of interior, each with its
@@ -456,7 +444,7 @@ namespace Start
 				O("snsUI", typeof(pellaNo.UI.gtCanvas), typeof(SnsUIManager)));
 			Player.RegisterScene("TopScene",
 				// The avatar shown here is a FlashScene release map: it draws while the scene camera moves.
-				new SceneObject("Main Camera", typeof(UnityEngine.Camera), typeof(pellaNo.Objects.SceneCamera)) { Tag = "MainCamera" },
+				Camera(typeof(pellaNo.Objects.SceneCamera)),
 				new SceneObject("TopScene", typeof(TopSceneController)) { Setup = TopScene }.With(
 					O("curtain", typeof(UnityEngine.Animation), typeof(CartenEventReceive)),
 					O("curtainMesh", typeof(CartenController)),
@@ -468,7 +456,7 @@ namespace Start
 					}.With(ItemCategory())));
 			Player.RegisterScene("customizeScreen",
 				// The avatar shown here is a FlashScene release map: it draws while the scene camera moves.
-				new SceneObject("Main Camera", typeof(UnityEngine.Camera), typeof(pellaNo.Objects.SceneCamera)) { Tag = "MainCamera" },
+				Camera(typeof(pellaNo.Objects.SceneCamera)),
 				new SceneObject("customizeScreen", typeof(CustomizationSceneController)) { Setup = DressingRoom }.With(
 					new SceneObject("customize", typeof(CustomizeScreenController))
 					{
@@ -477,7 +465,7 @@ namespace Start
 					}.With(O("greetingDialog", typeof(GreetingDialogController)), ItemCategory()),
 					new SceneObject("photoBooth", typeof(PhotoBoothScreenController)) { Filled = PhotoBooth }));
 			Player.RegisterScene("shopScene",
-				new SceneObject("Main Camera", typeof(UnityEngine.Camera), typeof(pellaNo.Objects.SceneCamera)) { Tag = "MainCamera" },
+				Camera(typeof(pellaNo.Objects.SceneCamera)),
 				new SceneObject("shopScene", typeof(ShopSceneController)) { Setup = Shop }.With(
 					new SceneObject("shopScreen", typeof(ShopScreenController))
 					{
@@ -503,7 +491,7 @@ namespace Start
 			Player.RegisterScene("Seaside_Station_1", Town("Seaside_Station_1",
 				AvatarSpot("Seaside_Station_1", "player01", false)));
 			Player.RegisterScene("DebugTool_Avatar",
-				new SceneObject("Main Camera", typeof(UnityEngine.Camera), typeof(pellaNo.Objects.SceneCamera)) { Tag = "MainCamera" },
+				Camera(typeof(pellaNo.Objects.SceneCamera)),
 				new SceneObject("DebugTool_Avatar", typeof(veldeRex.DebugTool.DebugTool_AvatarController)) { Setup = DebugToolAvatar, Filled = DebugToolButtons }.With(
 					O("avatar", typeof(pellaNo.Rendering.FlashScene)),
 					O("slots", typeof(veldeRex.DebugTool.DebugTool_AvatarSlotContent)),

@@ -9,9 +9,7 @@ namespace Sollevik
 	{
 		public void DeleteUser(Action onSuccess, Action<Error> onError)
 		{
-			Error error = MockContext.Check(true);
-			if (error != null) {
-				if (onError != null) onError(error);
+			if (MockContext.Fails(true, onError)) {
 				return;
 			}
 			string guid = MockContext.CurrentGuid();

@@ -20,9 +20,7 @@ namespace Sollevik
 
 		public void Verify(Action<AgeVerification> onVerified, Action onNotVerified, Action<Error> onError)
 		{
-			Error error = MockContext.Check(true);
-			if (error != null) {
-				if (onError != null) onError(error);
+			if (MockContext.Fails(true, onError)) {
 				return;
 			}
 			AgeVerification verification = Find(MockContext.CurrentGuid());
@@ -35,9 +33,7 @@ namespace Sollevik
 
 		public void Register(string birthmonth, Action<AgeVerification> onSuccess, Action<Error> onError)
 		{
-			Error error = MockContext.Check(true);
-			if (error != null) {
-				if (onError != null) onError(error);
+			if (MockContext.Fails(true, onError)) {
 				return;
 			}
 			string guid = MockContext.CurrentGuid();

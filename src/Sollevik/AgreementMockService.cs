@@ -50,9 +50,7 @@ namespace Sollevik
 
 		private void Get(string type, Action<Agreement> onSuccess, Action<Error> onError)
 		{
-			Error error = MockContext.Check(false);
-			if (error != null) {
-				if (onError != null) onError(error);
+			if (MockContext.Fails(false, onError)) {
 				return;
 			}
 			if (onSuccess != null) onSuccess(new Agreement() { Type = type });
@@ -60,9 +58,7 @@ namespace Sollevik
 
 		private void Show(string type, Action<Model> onClose, Action<Error> onError)
 		{
-			Error error = MockContext.Check(false);
-			if (error != null) {
-				if (onError != null) onError(error);
+			if (MockContext.Fails(false, onError)) {
 				return;
 			}
 			Logger.Log("AgreementMockService", "show " + type);

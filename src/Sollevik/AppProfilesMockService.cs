@@ -13,9 +13,7 @@ namespace Sollevik
 
 		public void Get(string guid, string appId, Action<AppProfile> onSuccess, Action<Error> onError)
 		{
-			Error error = MockContext.Check(true);
-			if (error != null) {
-				if (onError != null) onError(error);
+			if (MockContext.Fails(true, onError)) {
 				return;
 			}
 			AppProfile profile;
@@ -31,9 +29,7 @@ namespace Sollevik
 		/// </summary>
 		public void GetList(string[] guids, string appId, Action<ModelList<AppProfile>> onSuccess, Action<Error> onError)
 		{
-			Error error = MockContext.Check(true);
-			if (error != null) {
-				if (onError != null) onError(error);
+			if (MockContext.Fails(true, onError)) {
 				return;
 			}
 			List<AppProfile> found = new List<AppProfile>();
@@ -51,9 +47,7 @@ namespace Sollevik
 			List<AppProfileModel.Param> paramList,
 			Action<AppProfile> onSuccess, Action<Error> onError)
 		{
-			Error error = MockContext.Check(true);
-			if (error != null) {
-				if (onError != null) onError(error);
+			if (MockContext.Fails(true, onError)) {
 				return;
 			}
 			string guid = MockContext.CurrentGuid();

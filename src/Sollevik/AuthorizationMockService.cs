@@ -14,9 +14,7 @@ namespace Sollevik
 
 		public void AuthorizeWithDevice(string lang, Action<Session> onSuccess, Action onCancel, Action<Error> onError)
 		{
-			Error error = MockContext.Check(false);
-			if (error != null) {
-				if (onError != null) onError(error);
+			if (MockContext.Fails(false, onError)) {
 				return;
 			}
 			SignIn(DeviceUser(), lang, onSuccess);
@@ -35,9 +33,7 @@ namespace Sollevik
 		/// </summary>
 		public void AuthorizeWithCode(string code, string password, string lang, Action<Session> onSuccess, Action onCancel, Action<Error> onError)
 		{
-			Error error = MockContext.Check(false);
-			if (error != null) {
-				if (onError != null) onError(error);
+			if (MockContext.Fails(false, onError)) {
 				return;
 			}
 			string guid = InheritCodeMockService.Redeem(code, password);
@@ -77,9 +73,7 @@ namespace Sollevik
 		/// </summary>
 		public void AccountSetting(Action onSuccess, Action onCancel, Action<Error> onError)
 		{
-			Error error = MockContext.Check(true);
-			if (error != null) {
-				if (onError != null) onError(error);
+			if (MockContext.Fails(true, onError)) {
 				return;
 			}
 			if (onSuccess != null) onSuccess();

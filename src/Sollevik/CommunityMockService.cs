@@ -11,9 +11,7 @@ namespace Sollevik
 
 		public void Open(Action<Model> onSuccess, Action<Error> onError)
 		{
-			Error error = MockContext.Check(true);
-			if (error != null) {
-				if (onError != null) onError(error);
+			if (MockContext.Fails(true, onError)) {
 				return;
 			}
 			opened = true;

@@ -12,9 +12,7 @@ namespace Sollevik
 
 		public void Add(string friendId, Action<Friend> onSuccess, Action<Error> onError)
 		{
-			Error error = MockContext.Check(true);
-			if (error != null) {
-				if (onError != null) onError(error);
+			if (MockContext.Fails(true, onError)) {
 				return;
 			}
 			string guid = MockContext.CurrentGuid();
@@ -38,9 +36,7 @@ namespace Sollevik
 
 		public void Get(string friendId, Action<Friend> onSuccess, Action<Error> onError)
 		{
-			Error error = MockContext.Check(true);
-			if (error != null) {
-				if (onError != null) onError(error);
+			if (MockContext.Fails(true, onError)) {
 				return;
 			}
 			Friend friend = Find(MockContext.CurrentGuid(), friendId);
@@ -53,9 +49,7 @@ namespace Sollevik
 
 		public void Remove(string friendId, Action<Delete> onSuccess, Action<Error> onError)
 		{
-			Error error = MockContext.Check(true);
-			if (error != null) {
-				if (onError != null) onError(error);
+			if (MockContext.Fails(true, onError)) {
 				return;
 			}
 			string guid = MockContext.CurrentGuid();
@@ -74,9 +68,7 @@ namespace Sollevik
 		/// </summary>
 		public void GetList(string guid, int limit, int offset, string filter, Action<ModelList<Friend>> onSuccess, Action<Error> onError)
 		{
-			Error error = MockContext.Check(true);
-			if (error != null) {
-				if (onError != null) onError(error);
+			if (MockContext.Fails(true, onError)) {
 				return;
 			}
 			List<Friend> all = Friends(guid ?? MockContext.CurrentGuid());

@@ -14,9 +14,7 @@ namespace Sollevik
 
 		public void CreateWithPassword(string password, Action<InheritCode> onSuccess, Action<Error> onError)
 		{
-			Error error = MockContext.Check(true);
-			if (error != null) {
-				if (onError != null) onError(error);
+			if (MockContext.Fails(true, onError)) {
 				return;
 			}
 			if (string.IsNullOrEmpty(password)) {
@@ -47,9 +45,7 @@ namespace Sollevik
 
 		public void UpdatePassword(string inhertCode, string password, Action<InheritCode> onSuccess, Action<Error> onError)
 		{
-			Error error = MockContext.Check(true);
-			if (error != null) {
-				if (onError != null) onError(error);
+			if (MockContext.Fails(true, onError)) {
 				return;
 			}
 			InheritCode inheritCode;

@@ -1,3 +1,4 @@
+using System;
 using UnityEngine;
 
 namespace Sollevik
@@ -18,22 +19,22 @@ namespace Sollevik
 		}
 
 		/// <summary>
-		/// The error a mock call answers instead of its result, or null: first a failure drawn by the
-		/// mock settings (sollevik-mock), then, for a call on the user's own data, NotAuthenticated
-		/// when no one is signed in.
+		/// True when a mock call answers an error instead of its result; the error then goes to onError.
+		/// The error is first a failure drawn by the mock settings (sollevik-mock), then, for a call on
+		/// the user's own data, NotAuthenticated when no one is signed in.
 		/// </summary>
-		public static Error Check(bool needsUser)
+		public static bool Fails(bool needsUser, Action<Error> onError)
 		{
 			Error error = Generator.GetMockError();
-			if (error != null)
+			if (error == null && needsUser && CurrentGuid() == null)
 			{
-				return error;
+				error = new Error(ErrorType.NotAuthenticated, "Not signed in");
 			}
-			if (needsUser && CurrentGuid() == null)
+			if (error != null && onError != null)
 			{
-				return new Error(ErrorType.NotAuthenticated, "Not signed in");
+				onError(error);
 			}
-			return null;
+			return error != null;
 		}
 
 		public static string AppId()

@@ -5,14 +5,14 @@ namespace Sollevik
 {
 	/// <summary>
 	/// The platform off the phone, for the mock services: it keeps the session that
-	/// AuthorizationMockService signs in with.
+	/// AuthorizationMockService signs in with. PlatformWeb keeps its session the same way.
 	/// </summary>
 	public class PlatformMock : IPlatform
 	{
 		private Session session;
 		private string language = "ja";
 
-		public void Init()
+		public virtual void Init()
 		{
 			Logger.Log("PlatformMock", "device " + DeviceCredential.Uiid);
 		}

@@ -24,9 +24,7 @@ namespace Sollevik
 
 		public void GetProductList(Action<ModelList<Product>> onSuccess, Action<Error> onError)
 		{
-			Error error = MockContext.Check(true);
-			if (error != null) {
-				if (onError != null) onError(error);
+			if (MockContext.Fails(true, onError)) {
 				return;
 			}
 			AgeVerification verification = AgeVerificationMockService.Find(MockContext.CurrentGuid());
@@ -39,9 +37,7 @@ namespace Sollevik
 
 		public void GetAllProductList(Action<ModelList<Product>> onSuccess, Action<Error> onError)
 		{
-			Error error = MockContext.Check(false);
-			if (error != null) {
-				if (onError != null) onError(error);
+			if (MockContext.Fails(false, onError)) {
 				return;
 			}
 			if (onSuccess != null) onSuccess(ToList(new List<Product>(Products())));
@@ -49,9 +45,7 @@ namespace Sollevik
 
 		public void Create(string productId, Action<CurrencyInfo> onSuccess, Action<Error> onError)
 		{
-			Error error = MockContext.Check(true);
-			if (error != null) {
-				if (onError != null) onError(error);
+			if (MockContext.Fails(true, onError)) {
 				return;
 			}
 			string guid = MockContext.CurrentGuid();

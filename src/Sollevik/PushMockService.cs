@@ -18,9 +18,7 @@ namespace Sollevik
 		                     Action<string, Hashtable> onLaunchFromRemoteNotification,
 		                     Action<string, Hashtable> onReceiveRemoteNotification)
 		{
-			Error error = MockContext.Check(true);
-			if (error != null) {
-				if (onError != null) onError(error);
+			if (MockContext.Fails(true, onError)) {
 				return;
 			}
 			string uiid = DeviceCredential.Uiid;

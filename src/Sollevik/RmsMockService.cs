@@ -14,9 +14,7 @@ namespace Sollevik
 
 		public void JoinTo(string channel, Action<RmsResult> onSuccess, Action<Error> onError)
 		{
-			Error error = MockContext.Check(true);
-			if (error != null) {
-				if (onError != null) onError(error);
+			if (MockContext.Fails(true, onError)) {
 				return;
 			}
 			if (string.IsNullOrEmpty(channel)) {
@@ -29,9 +27,7 @@ namespace Sollevik
 
 		public void LeaveFrom(string channel, Action<RmsResult> onSuccess, Action<Error> onError)
 		{
-			Error error = MockContext.Check(true);
-			if (error != null) {
-				if (onError != null) onError(error);
+			if (MockContext.Fails(true, onError)) {
 				return;
 			}
 			if (channel == null || !joined.Remove(channel)) {
@@ -43,9 +39,7 @@ namespace Sollevik
 
 		public void RegisterEvent(string channel, string eventName, Action<RmsResult> onSuccess, Action<Error> onError, Action<Hashtable> callback)
 		{
-			Error error = MockContext.Check(true);
-			if (error != null) {
-				if (onError != null) onError(error);
+			if (MockContext.Fails(true, onError)) {
 				return;
 			}
 			if (channel == null || !joined.Contains(channel)) {

@@ -16,9 +16,7 @@ namespace Sollevik
 
 		public void ConnectedProviders(Action<ModelList<UserSNS>> onSuccess, Action<Error> onError)
 		{
-			Error error = MockContext.Check(true);
-			if (error != null) {
-				if (onError != null) onError(error);
+			if (MockContext.Fails(true, onError)) {
 				return;
 			}
 			List<UserSNS> connected = Connected(MockContext.CurrentGuid());
@@ -77,9 +75,7 @@ namespace Sollevik
 
 		private void Connect(string provider, Action<Model> onSuccess, Action<Error> onError)
 		{
-			Error error = MockContext.Check(true);
-			if (error != null) {
-				if (onError != null) onError(error);
+			if (MockContext.Fails(true, onError)) {
 				return;
 			}
 			string guid = MockContext.CurrentGuid();
@@ -101,9 +97,7 @@ namespace Sollevik
 
 		private void Disconnect(string provider, Action<Delete> onSuccess, Action<Error> onError)
 		{
-			Error error = MockContext.Check(true);
-			if (error != null) {
-				if (onError != null) onError(error);
+			if (MockContext.Fails(true, onError)) {
 				return;
 			}
 			string guid = MockContext.CurrentGuid();
@@ -121,9 +115,7 @@ namespace Sollevik
 		/// </summary>
 		private void GetInfo(string provider, Action<UserSNS> onSuccess, Action<Error> onError)
 		{
-			Error error = MockContext.Check(true);
-			if (error != null) {
-				if (onError != null) onError(error);
+			if (MockContext.Fails(true, onError)) {
 				return;
 			}
 			UserSNS account = Find(MockContext.CurrentGuid(), provider);
@@ -136,9 +128,7 @@ namespace Sollevik
 
 		private void Post(string provider, Action<Model> onSuccess, Action<Error> onError)
 		{
-			Error error = MockContext.Check(true);
-			if (error != null) {
-				if (onError != null) onError(error);
+			if (MockContext.Fails(true, onError)) {
 				return;
 			}
 			if (Find(MockContext.CurrentGuid(), provider) == null) {

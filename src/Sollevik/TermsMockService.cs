@@ -12,9 +12,7 @@ namespace Sollevik
 
 		public void GetStatus(Action<Terms> onSuccess, Action<Error> onError)
 		{
-			Error error = MockContext.Check(true);
-			if (error != null) {
-				if (onError != null) onError(error);
+			if (MockContext.Fails(true, onError)) {
 				return;
 			}
 			if (onSuccess != null) onSuccess(new Terms() { App = agreed.Contains(MockContext.CurrentGuid()) });
@@ -22,9 +20,7 @@ namespace Sollevik
 
 		public void Agree(Action<Terms> onSuccess, Action<Error> onError)
 		{
-			Error error = MockContext.Check(true);
-			if (error != null) {
-				if (onError != null) onError(error);
+			if (MockContext.Fails(true, onError)) {
 				return;
 			}
 			agreed.Add(MockContext.CurrentGuid());

@@ -12,9 +12,7 @@ namespace Sollevik
 
 		public void Get(string guid, Action<User> onSuccess, Action<Error> onError)
 		{
-			Error error = MockContext.Check(true);
-			if (error != null) {
-				if (onError != null) onError(error);
+			if (MockContext.Fails(true, onError)) {
 				return;
 			}
 			User user = Find(guid);
@@ -30,9 +28,7 @@ namespace Sollevik
 		/// </summary>
 		public void GetList(string[] guids, Action<ModelList<User>> onSuccess, Action<Error> onError)
 		{
-			Error error = MockContext.Check(true);
-			if (error != null) {
-				if (onError != null) onError(error);
+			if (MockContext.Fails(true, onError)) {
 				return;
 			}
 			List<User> found = new List<User>();

@@ -13,9 +13,7 @@ namespace Sollevik
 
 		public void Balance(Action<Balance> onSuccess, Action<Error> onError)
 		{
-			Error error = MockContext.Check(true);
-			if (error != null) {
-				if (onError != null) onError(error);
+			if (MockContext.Fails(true, onError)) {
 				return;
 			}
 			if (onSuccess != null) onSuccess(Copy(Find(MockContext.CurrentGuid())));
@@ -23,9 +21,7 @@ namespace Sollevik
 
 		public void Deposit(string itemId, Action<CurrencyInfo> onSuccess, Action<Error> onError)
 		{
-			Error error = MockContext.Check(true);
-			if (error != null) {
-				if (onError != null) onError(error);
+			if (MockContext.Fails(true, onError)) {
 				return;
 			}
 			Product product = PurchaseMockService.FindProduct(itemId);
@@ -47,9 +43,7 @@ namespace Sollevik
 
 		public void Withdraw(int amount, string productName, string orderId, Action<CurrencyInfo> onSuccess, Action<Error> onError)
 		{
-			Error error = MockContext.Check(true);
-			if (error != null) {
-				if (onError != null) onError(error);
+			if (MockContext.Fails(true, onError)) {
 				return;
 			}
 			if (amount <= 0) {

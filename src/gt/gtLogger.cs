@@ -67,7 +67,7 @@ namespace gt
 			string text = error.ToString();
 			if (!string.IsNullOrEmpty(format))
 			{
-				text += ": " + ((args == null || args.Length == 0) ? format : string.Format(format, args));
+				text += ": " + Compose(null, format, args);
 			}
 
 			Debug.LogError(Compose(category, text, null));

@@ -232,7 +232,7 @@ namespace GameServer
 						gift["status"] = "finished";
 						var items = (string)gift["type"] == "interior" ? user.Interiors : user.Closet;
 						int itemId = (int)gift["item_id"];
-						items[itemId] = (items.TryGetValue(itemId, out int q) ? q : 0) + (int)gift["quantity"];
+						items[itemId] = items.GetValueOrDefault(itemId) + (int)gift["quantity"];
 					}
 					return Ok(new JsonObject { ["total_items"] = user.Gifts.Count(g => (string)g["status"] != "finished") });
 				case "POST gift/":
@@ -426,7 +426,7 @@ namespace GameServer
 			{
 				int id = (int?)item["item_id"] ?? (int)item["id"];
 				var items = (string)item["type"] == "interior" ? user.Interiors : user.Closet;
-				items[id] = (items.TryGetValue(id, out int q) ? q : 0) + count;
+				items[id] = items.GetValueOrDefault(id) + count;
 				list.Add(new JsonObject { ["id"] = id, ["quantity"] = items[id] });
 			}
 			return Ok(new JsonObject { ["now_cash"] = user.Cash, ["now_diamond"] = user.Diamond, ["bought_items"] = list });
@@ -476,7 +476,7 @@ namespace GameServer
 					continue;
 				}
 				var items = itemType == "interior" ? user.Interiors : user.Closet;
-				items[itemId] = (items.TryGetValue(itemId, out int q) ? q : 0) + amount;
+				items[itemId] = items.GetValueOrDefault(itemId) + amount;
 			}
 			return Ok(new JsonObject { ["type"] = type, ["id"] = id, ["rarity"] = pick["rarity"]?.ToString() ?? "normal", ["now_diamond"] = user.Diamond });
 		}
@@ -604,7 +604,7 @@ namespace GameServer
 			data["params"] = null;
 			data["created_at"] = DateTimeOffset.FromUnixTimeSeconds((long)data["posted_at"]).UtcDateTime.ToString("yyyy-MM-dd HH:mm:ss");
 			data["deleted_at"] = null;
-			var author = Users.Values.FirstOrDefault(u => u.Uid == (int)p["uid"]);
+			var author = UserById((int)p["uid"]);
 			return new JsonObject
 			{
 				["data"] = data, ["posted_at"] = (long)p["posted_at"], ["num_favorited"] = likes.Count,

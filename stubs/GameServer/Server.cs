@@ -97,35 +97,21 @@ namespace GameServer
 				}
 				if (parts.Count > 1 && parts[0] == ApiVersion)
 				{
-					var req = new Request(ctx.Request, parts.Skip(1).ToList());
-					Reply reply;
-					lock (gate)
+					Answer(ctx, parts.Skip(1), req =>
 					{
-						reply = Api(req);
+						var reply = Api(req);
 						if (req.Method != "GET") SaveState();
-					}
-					Write(ctx.Response, reply.Status, "application/json", Encoding.UTF8.GetBytes(reply.Body.ToJsonString()));
+						return reply;
+					});
 				}
 				else if (parts.Count > 1 && parts[0] == "sollevik")
 				{
-					var req = new Request(ctx.Request, parts.Skip(1).ToList());
-					Reply reply;
-					lock (gate)
-					{
-						reply = PlatformApi(req, ctx.Request.Headers["x-sollevik-session-id"] ?? ctx.Request.Headers["SOLLEVIK_SESSID"]);
-					}
-					Write(ctx.Response, reply.Status, "application/json", Encoding.UTF8.GetBytes(reply.Body.ToJsonString()));
+					Answer(ctx, parts.Skip(1), req => PlatformApi(req, ctx.Request.Headers["x-sollevik-session-id"] ?? ctx.Request.Headers["SOLLEVIK_SESSID"]));
 				}
 				else if (parts.Count > 2 && parts[0] == "twitter" && parts[1] == "1.1")
 				{
 					// The tweet API KwTwitter calls when no "twitter-api" setting points elsewhere.
-					var req = new Request(ctx.Request, parts.Skip(2).ToList());
-					Reply reply;
-					lock (gate)
-					{
-						reply = TwitterApi(req, ctx.Request.Headers["Authorization"]);
-					}
-					Write(ctx.Response, reply.Status, "application/json", Encoding.UTF8.GetBytes(reply.Body.ToJsonString()));
+					Answer(ctx, parts.Skip(2), req => TwitterApi(req, ctx.Request.Headers["Authorization"]));
 				}
 				else
 				{
@@ -138,6 +124,18 @@ namespace GameServer
 				try { Write(ctx.Response, 500, "application/json", Encoding.UTF8.GetBytes(Envelope(null, 500, "server error").ToJsonString())); }
 				catch (Exception) { }
 			}
+		}
+
+		/// <summary>Answers an API request: its route runs under the state's lock, and the reply goes out as JSON.</summary>
+		void Answer(HttpListenerContext ctx, IEnumerable<string> path, Func<Request, Reply> route)
+		{
+			var req = new Request(ctx.Request, path.ToList());
+			Reply reply;
+			lock (gate)
+			{
+				reply = route(req);
+			}
+			Write(ctx.Response, reply.Status, "application/json", Encoding.UTF8.GetBytes(reply.Body.ToJsonString()));
 		}
 
 		static void Write(HttpListenerResponse res, int status, string type, byte[] body)

@@ -33,9 +33,7 @@ namespace UnityEngine
 		internal override bool Intersect(Ray ray, out float distance)
 		{
 			distance = 0f;
-			Vector3 scale = Vector3.one;
-			for (Transform t = transform; t != null; t = t.parent)
-				scale = Vector3.Scale(scale, t.localScale);
+			Vector3 scale = transform.LossyScale;
 			Quaternion toLocal = Quaternion.Inverse(transform.rotation);
 			Vector3 origin = toLocal * (ray.origin - transform.position);
 			Vector3 direction = toLocal * ray.direction;

@@ -207,21 +207,17 @@ namespace UnityEngine.StandIn
 
 		private static void RunDestroys()
 		{
-			bool any = true;
-			while (any)
+			// One pass in order: a destroy asked for during another is added at the end and reached in this pass.
+			for (int i = 0; i < s_PendingDestroys.Count;)
 			{
-				any = false;
-				for (int i = 0; i < s_PendingDestroys.Count; i++)
+				KeyValuePair<Object, float> p = s_PendingDestroys[i];
+				if (p.Value > Time.s_Time)
 				{
-					KeyValuePair<Object, float> p = s_PendingDestroys[i];
-					if (p.Value <= Time.s_Time)
-					{
-						s_PendingDestroys.RemoveAt(i);
-						DestroyNow(p.Key);
-						any = true;
-						break;
-					}
+					i++;
+					continue;
 				}
+				s_PendingDestroys.RemoveAt(i);
+				DestroyNow(p.Key);
 			}
 		}
 
@@ -251,14 +247,8 @@ namespace UnityEngine.StandIn
 					c.m_EnableSent = false;
 					Messages.Call(c, "OnDisable");
 				}
-				if (c.m_Awoken)
-					Messages.Call(c, "OnDestroy");
-				c.m_Destroyed = true;
+				DestroyComponent(c);
 				RemoveRef(c.m_GameObject.m_Components, c);
-				RemoveRef(s_Components, c);
-				MonoBehaviour mb = c as MonoBehaviour;
-				if (mb != null)
-					StopRoutines(mb);
 			}
 			else
 			{
@@ -274,19 +264,24 @@ namespace UnityEngine.StandIn
 		private static void DestroyTree(GameObject go)
 		{
 			foreach (Component c in go.m_Components.ToArray())
-			{
-				if (c.m_Awoken && !c.m_Destroyed && !(c is Transform))
-					Messages.Call(c, "OnDestroy");
-				c.m_Destroyed = true;
-				RemoveRef(s_Components, c);
-				MonoBehaviour mb = c as MonoBehaviour;
-				if (mb != null)
-					StopRoutines(mb);
-			}
+				DestroyComponent(c);
 			foreach (Transform child in go.m_Transform.m_Children.ToArray())
 				DestroyTree(child.m_GameObject);
 			go.m_Destroyed = true;
 			RemoveRef(s_Objects, go);
+		}
+
+		// OnDestroy (for a script that was awake and is not gone yet); the component then counts as null and its
+		// coroutines stop.
+		private static void DestroyComponent(Component c)
+		{
+			if (c.m_Awoken && !c.m_Destroyed && !(c is Transform))
+				Messages.Call(c, "OnDestroy");
+			c.m_Destroyed = true;
+			RemoveRef(s_Components, c);
+			MonoBehaviour mb = c as MonoBehaviour;
+			if (mb != null)
+				StopRoutines(mb);
 		}
 
 		// ---- Finding ----

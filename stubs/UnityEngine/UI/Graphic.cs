@@ -39,8 +39,6 @@ namespace UnityEngine.UI
 			AddTriangle(start, start + 1, start + 2);
 			AddTriangle(start + 2, start + 3, start);
 		}
-
-		internal UIVertex[] Vertices { get { return vertices.ToArray(); } }
 	}
 
 	[RequireComponent(typeof(RectTransform))]
@@ -50,8 +48,6 @@ namespace UnityEngine.UI
 
 		[SerializeField] private Color m_Color = Color.white;
 		[System.NonSerialized] private bool verticesDirty;
-		[System.NonSerialized] private bool materialDirty;
-		[System.NonSerialized] private UIVertex[] mesh = new UIVertex[0];
 
 		public virtual Color color
 		{
@@ -81,7 +77,6 @@ namespace UnityEngine.UI
 
 		public virtual void SetMaterialDirty()
 		{
-			materialDirty = true;
 			Register();
 		}
 
@@ -128,13 +123,8 @@ namespace UnityEngine.UI
 		internal void Rebuild()
 		{
 			if (verticesDirty)
-			{
-				VertexHelper vh = new VertexHelper();
-				OnPopulateMesh(vh);
-				mesh = vh.Vertices;
-			}
+				OnPopulateMesh(new VertexHelper());
 			verticesDirty = false;
-			materialDirty = false;
 		}
 
 		// Rebuilds the dirty graphics that are showing; the others wait until they show.
