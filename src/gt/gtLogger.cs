@@ -10,22 +10,18 @@ namespace gt
 	/// <summary>
 	/// The framework's log, written through UnityEngine.Debug. A category given first is put in
 	/// front of the message as "[category] "; a message with arguments is a string.Format format.
-	/// The game manager holds one logger and makes it the current one with SetAsSingleton; Destroy
-	/// drops it when the application quits. Logging works with or without one.
+	/// The game manager holds one logger and calls SetAsSingleton and Destroy on it; logging is
+	/// static, so neither has anything to do.
 	/// </summary>
 	[Serializable]
 	public class gtLogger
 	{
-		private static gtLogger singleton;
-
 		public void SetAsSingleton()
 		{
-			singleton = this;
 		}
 
 		public static void Destroy()
 		{
-			singleton = null;
 		}
 
 		public static void Log(string message)

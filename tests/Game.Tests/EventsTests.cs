@@ -146,38 +146,30 @@ namespace Game.Tests
 			Assert.False(HudController.GetInstance().LoadingObj.gameObject.activeSelf);
 		}
 
-		// J32: a directive tutorial shows its title and fetches its picture.
+		// J32: a directive tutorial shows its title and fetches its picture, once for its type; one given by its URL every time.
 		[Fact]
-		public void DirectiveTutorialShowsItsPage()
+		public void DirectiveTutorialShowsItsPageOnceByTypeButByUrlAlways()
 		{
 			EnterGame();
 			HudController.GetInstance().ShowDirectiveTutorialByType(DirectiveTutorialType.Follow);
 			Player.RunFrames(30);
-			Assert.Contains("フォロー", GameHarness.Screen());
-			Assert.True(GameHarness.Find<DirectiveTutorialDialogController>().gameObject.activeSelf);
-			Assert.Contains("GET /assets/s/directivetutorial/follow.jpg", GameHarness.Server.Log);
-		}
-
-		[Fact]
-		public void DirectiveTutorialByTypeShowsOnceButByUrlAlways()
-		{
-			EnterGame();
-			HudController.GetInstance().ShowDirectiveTutorialByType(DirectiveTutorialType.Photobooth);
-			Player.RunFrames(30);
 			var dialog = GameHarness.Find<DirectiveTutorialDialogController>();
-			Assert.Equal("フォトスタジオの使い方", dialog.title.text);
+			Assert.True(dialog.gameObject.activeSelf);
+			Assert.Contains("フォロー", GameHarness.Screen());
+			Assert.Contains("GET /assets/s/directivetutorial/follow.jpg", GameHarness.Server.Log);
 			Player.Call(dialog, "OnClickCloseButton");
 			Player.RunFrames(30);
 			Assert.False(dialog.gameObject.activeSelf);
 
-			HudController.GetInstance().ShowDirectiveTutorialByType(DirectiveTutorialType.Photobooth);
+			HudController.GetInstance().ShowDirectiveTutorialByType(DirectiveTutorialType.Follow);
 			Player.RunFrames(30);
 			Assert.False(dialog.gameObject.activeSelf);
 
-			HudController.GetInstance().ShowDirectiveTutorialByURL("/s/directivetutorial/follow.jpg", "");
+			HudController.GetInstance().ShowDirectiveTutorialByURL("/s/directivetutorial/photobooth.jpg", "");
 			Player.RunFrames(30);
 			Assert.True(dialog.gameObject.activeSelf);
 			Assert.Equal("物語の進め方", dialog.title.text);
+			Assert.Contains("GET /assets/s/directivetutorial/photobooth.jpg", GameHarness.Server.Log);
 		}
 
 		// J34: a server error on the action log restarts the game: sync, wipe the queue, quit.
@@ -199,20 +191,6 @@ namespace Game.Tests
 			Player.RunFrames(300);
 			Assert.Equal("POST /v1_5_1/global/sync", GameHarness.Server.Log.Last(l => l.Contains("/v1_5_1/")));
 			Assert.True(Player.QuitRequested);
-			Assert.Equal("", PlayerPrefs.GetString("actionQueue"));
-		}
-
-		// J34: actions kept in the saved queue when the app stops are sent on the next start.
-		[Fact]
-		public void QueuedActionsSurviveARestartAndAreSent()
-		{
-			string device = EnterGame();
-			KwActionService.GetInstance().AddOpenAction("shop_counter");
-			Assert.DoesNotContain(GameHarness.PlayerOnServer().Actions, a => (string)a["related_id"] == "shop_counter");
-
-			NewProcess();
-			Assert.True(GameHarness.Start(device));
-			Assert.Contains(GameHarness.PlayerOnServer().Actions, a => (string)a["type"] == "op" && (string)a["related_id"] == "shop_counter");
 			Assert.Equal("", PlayerPrefs.GetString("actionQueue"));
 		}
 

@@ -142,11 +142,14 @@ namespace Game.Tests
 
 		static readonly HttpClient http = new HttpClient();
 
+		/// <summary>The header the client sends its device id in (KwServerRequest) and the stand-in server knows a player by.</summary>
+		public const string DeviceHeader = "x-enishapp-deviceid";
+
 		/// <summary>A call to the stand-in server as that device (another player), as the game makes it; the answer's content.</summary>
 		public static JsonNode Api(string device, string method, string path)
 		{
 			var req = new HttpRequestMessage(new HttpMethod(method), Server.BaseUrl + "/v1_5_1/" + path);
-			req.Headers.Add("x-enishapp-deviceid", device);
+			req.Headers.Add(DeviceHeader, device);
 			var answer = http.Send(req).EnsureSuccessStatusCode();
 			return JsonNode.Parse(answer.Content.ReadAsStringAsync().Result)["content"];
 		}

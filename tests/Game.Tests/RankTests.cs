@@ -105,7 +105,8 @@ namespace Game.Tests
 			Assert.Null(GameHarness.Find<RankUpSNSPopupController>());
 			var tweet = GameHarness.Find<TwitterUIController>();
 			Assert.NotNull(tweet);
-			Assert.StartsWith("【MIRAMIRA】でファンが100人を越えたよ☆", GameHarness.Field<InputField>(tweet, "inputField").text);
+			string share = string.Format(GameHarness.Field<string>(RankingController.Instance, "twitterSNSShareMsg"), 100);
+			Assert.StartsWith(share, GameHarness.Field<InputField>(tweet, "inputField").text);
 		}
 
 		[Fact]

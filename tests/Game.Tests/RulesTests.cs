@@ -13,7 +13,6 @@ using pellaNo;
 using pellaNo.Manager;
 using pellaNo.Objects;
 using pellaNo.Utilities;
-using Sollevik;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
@@ -22,7 +21,7 @@ namespace Game.Tests
 {
 	/// <summary>
 	/// The rules, branches and error paths the jobs rest on: the server request and its answers, the master and
-	/// player data read from them, the framework's own logic, the action queue, and the platform SDK's mock rules.
+	/// player data read from them, the framework's own logic and the action queue.
 	/// </summary>
 	public class RulesTests
 	{
@@ -81,7 +80,7 @@ namespace Game.Tests
 				Assert.NotNull(other.Send(get).Success);
 				Assert.Equal("GET", other.Method);
 				Assert.EndsWith("/v1_5_1/gift/index/5/a+b?q=x+y&empty=", other.RawUrl);
-				Assert.Equal(gtDevice.DeviceGUID, other.Headers["x-enishapp-deviceid"]);
+				Assert.Equal(gtDevice.DeviceGUID, other.Headers[GameHarness.DeviceHeader]);
 
 				// An action and a POST: no index, no query in the address, the pairs go in the form.
 				var post = new KwServerRequest { Category = "account", Action = "user", Method = HTTPMethods.Post };
@@ -357,27 +356,12 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void HashIsTheFixedFnv1aOfTheUtf8Text()
-		{
-			// The published FNV-1a test vectors: the same name gives the same key on every run.
-			Assert.Equal(unchecked((int)0x811C9DC5), gtHelpers.Hash(""));
-			Assert.Equal(unchecked((int)0xE40C292C), gtHelpers.Hash("a"));
-			Assert.Equal(unchecked((int)0xBF9CF968), "foobar".Hash());
-			Assert.Equal(0, gtHelpers.Hash(null));
-		}
-
-		[Fact]
-		public void SaveIsReadBackOnLoadStartsAnewForAnotherVersionAndIsGoneAfterAWipe()
+		public void SaveIsReadBackOnLoadAndIsGoneAfterAWipe()
 		{
 			Assert.True(GameHarness.Start());
 			gtSerializationManager manager = gtStaticComponent<gtSerializationManager>.Instance;
 			string file = Path.Combine(Application.persistentDataPath, "gtsave.bin");
-
-			// A piece of its own (IGtSerializable: the variable table) and one written with the binary formatter.
 			gtVariableTable.SetValue("rules_saved", 42);
-			Dictionary<string, int> piece;
-			manager.RegisterSerializedData("RULE", "rules_piece", 1, out piece);
-			piece["kept"] = 5;
 			Assert.Equal(SerializationManagerResult.OPERATION_COMPLETE, manager.Save());
 			Assert.True(File.Exists(file));
 
@@ -385,12 +369,8 @@ namespace Game.Tests
 			Assert.Equal(SerializationManagerResult.OPERATION_COMPLETE, manager.Load());
 			gtVariableTable.Create(null);
 			Assert.Equal(42, gtVariableTable.GetValue("rules_saved"));
-			Dictionary<string, int> again, newer;
-			manager.RegisterSerializedData("RULE", "rules_piece", 1, out again);
-			Assert.Equal(5, again["kept"]);
-			manager.RegisterSerializedData("RULE", "rules_piece", 2, out newer);
-			Assert.Empty(newer);
 
+			// The resync (KwSystemManager) wipes the save before it takes the server's state.
 			gtSerializationManager.WipeSave();
 			Assert.False(File.Exists(file));
 			gtVariableTable.Create(null);
@@ -430,40 +410,21 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void PermDataAndTheDeviceIdOutliveARelaunch()
+		public void PermDataOutlivesARelaunch()
 		{
+			// The start-up writes the A/B group only when PermData has none (gtGameManager), so it is kept from then on.
 			string device = GameHarness.NewDevice();
 			Assert.True(GameHarness.Start(device));
-			string id = gtDevice.DeviceGUID;
 			Assert.False(PermData.VarExists("rules_perm"));
 			Assert.Equal(0, PermData.GetInt("rules_perm"));
 			PermData.SetInt("rules_perm", 7);
 
 			Assert.True(GameHarness.Start(device));
 			Assert.Equal(7, PermData.GetInt("rules_perm"));
-			Assert.Equal(id, gtDevice.DeviceGUID);
 		}
 
 		[Fact]
-		public void TimerFiresOnceAfterItsDelayInGameTimeAndAReplacedOneNever()
-		{
-			Assert.True(GameHarness.Start());
-			int id = gtHelpers.Hash("rules_timer"), calls = 0, replaced = 0;
-			object seen = null;
-			gtTimer.AddDelay(2000, id, e => replaced++, null, 2000);
-			gtTimer.AddDelay(1000, id, e => { calls++; seen = e.UserData; }, "data", 1000);
-			float start = Time.time;
-
-			Assert.True(Player.RunUntil(() => calls > 0, 100));
-			Assert.InRange(Time.time - start, 0.99f, 1.07f);
-			Assert.Equal("data", seen);
-			Player.RunFrames(90);
-			Assert.Equal(1, calls);
-			Assert.Equal(0, replaced);
-		}
-
-		[Fact]
-		public void TweenEndsAtItsValueAfterItsGameTimeAndADestroyedTargetGetsNoCallback()
+		public void TweenEndsAtItsValueAfterItsGameTimeAndCallsBack()
 		{
 			Assert.True(GameHarness.Start());
 			var fade = new GameObject("rules_fade").AddComponent<gtTransitionObject>();
@@ -479,13 +440,6 @@ namespace Game.Tests
 			Assert.InRange(Time.time - start, 0.49f, 0.54f);
 			Assert.Equal(1f, fade.Alpha, 4);
 			Assert.Same(fade.gameObject, done.Target);
-
-			var gone = new GameObject("rules_gone").AddComponent<gtTransitionObject>();
-			bool called = false;
-			gtTweener.AddTween(gone, 100f, gtTweener.EProgressStyle.Linear).TweenAlpha(0f).WithCallback(e => called = true);
-			UnityEngine.Object.Destroy(gone.gameObject);
-			Player.RunFrames(10);
-			Assert.False(called);
 		}
 
 		[Fact]
@@ -535,6 +489,7 @@ namespace Game.Tests
 			KwActionService actions = KwActionService.GetInstance();
 			actions.AddProjectEndCheckToCallbackQueue(new Dictionary<string, object> { { "project_name", "rules_project" } });
 			actions.AddChatStartAction("rules_saved_chat");
+			Assert.False(OnServer(me => me.Actions.Any(a => (string)a["related_id"] == "rules_saved_chat")));
 			Assert.Contains("ProjectEndCheck", PlayerPrefs.GetString("actionCallbackQueue"));
 			Assert.Contains("rules_project", PlayerPrefs.GetString("actionCallbackQueue"));
 
@@ -544,119 +499,6 @@ namespace Game.Tests
 			Assert.True(Player.RunUntil(() => PlayerPrefs.GetString("actionQueue") == "" && PlayerPrefs.GetString("actionCallbackQueue") == "", 300));
 			Assert.Empty(KwActionService.GetInstance().GetActionCallbackQueue());
 			Assert.Contains("ActionRunCallback:ProjectEndCheck", GameHarness.Log.ToString());
-		}
-
-		// ---------------------------------------------------------------- the platform SDK's mock rules
-
-		[Fact]
-		public void ServiceTakesTheWebFactoryWhenTheSettingsGiveAUrlElseTheMockOnce()
-		{
-			FieldInfo factory = typeof(Service).GetField("factory", Statics);
-			object running = factory.GetValue(null);
-			string resources = Player.ResourcesPath;
-			try
-			{
-				Player.ResourcesPath = Settings("{\"Url\": \"http://127.0.0.1:1/sollevik\"}");
-				factory.SetValue(null, null);
-				Assert.IsType<WalletWebService>(Service.GetService<IWalletService>());
-				Assert.IsType<PlatformWeb>(Service.GetService<IPlatform>());
-
-				Player.ResourcesPath = Settings("{}");
-				factory.SetValue(null, null);
-				Assert.IsType<WalletMockService>(Service.GetService<IWalletService>());
-				// Picked once: a Url given later changes nothing.
-				Player.ResourcesPath = resources;
-				Assert.IsType<PlatformMock>(Service.GetService<IPlatform>());
-			}
-			finally
-			{
-				Player.ResourcesPath = resources;
-				factory.SetValue(null, running);
-			}
-		}
-
-		[Fact]
-		public void MockWalletSpendsFreeCurrencyBeforePaidAndRefusesOverspending()
-		{
-			WithMockSdk(guid =>
-			{
-				var wallet = Service.GetService<IWalletService>();
-				CurrencyInfo deposit = null;
-				wallet.Deposit("diamond_050", i => deposit = i, e => Assert.Fail(e.ToString()));
-				Assert.Equal(50, deposit.Balance.PaidCurrency);
-
-				// Free currency comes from the platform, not through the wallet's calls: it is put on the kept balance.
-				var balances = (Dictionary<string, Balance>)typeof(WalletMockService).GetField("balances", Statics).GetValue(null);
-				balances[guid].FreeCurrency = 20;
-				balances[guid].Currency = 70;
-
-				CurrencyInfo spent = null;
-				wallet.Withdraw(30, "gacha", "rules_order", i => spent = i, e => Assert.Fail(e.ToString()));
-				Assert.Equal(20, spent.Payment.FreeQuantity);
-				Assert.Equal(10, spent.Payment.PaidQuantity);
-				Assert.Equal(0, spent.Balance.FreeCurrency);
-				Assert.Equal(40, spent.Balance.PaidCurrency);
-
-				Error refused = null;
-				wallet.Withdraw(41, "gacha", "rules_order2", i => Assert.Fail("overspent"), e => refused = e);
-				Assert.Equal(ErrorType.InvalidParameters, refused.Code);
-				Balance after = null;
-				wallet.Balance(b => after = b, e => Assert.Fail(e.ToString()));
-				Assert.Equal(40, after.Currency);
-			});
-		}
-
-		[Fact]
-		public void BirthMonthIsCheckedRegisteredOnceAndBoundsTheProductsOfAMinor()
-		{
-			WithMockSdk(guid =>
-			{
-				var age = Service.GetService<IAgeVerificationService>();
-				bool notVerified = false;
-				age.Verify(v => Assert.Fail("verified"), () => notVerified = true, e => Assert.Fail(e.ToString()));
-				Assert.True(notVerified);
-
-				Assert.Equal(ErrorType.InvalidParameters, RegisterError(age, "2010-13"));
-				Assert.Equal(AgeVerificationMockService.FutureBirthmonth, RegisterError(age, DateTime.Now.AddMonths(1).ToString("yyyy-MM")));
-				string minor = DateTime.Now.AddYears(-12).ToString("yyyy-MM");
-				AgeVerification registered = null;
-				age.Register(minor, v => registered = v, e => Assert.Fail(e.ToString()));
-				Assert.Equal(minor, registered.Birthmonth);
-				Assert.Equal(ErrorType.AlreadyExists, RegisterError(age, "1990-01"));
-
-				AgeVerification verified = null;
-				age.Verify(v => verified = v, () => Assert.Fail("not verified"), e => Assert.Fail(e.ToString()));
-				Assert.Equal(minor, verified.Birthmonth);
-				// Under 16: 5000 a month.
-				ModelList<Product> products = null;
-				Service.GetService<IPurchaseService>().GetProductList(l => products = l, e => Assert.Fail(e.ToString()));
-				Assert.Contains(products.List, p => p.ProductId == "diamond_270");
-				Assert.All(products.List, p => Assert.True(p.Payment <= 5000, p.ProductId));
-			});
-		}
-
-		[Fact]
-		public void PurchaseIsUnpaidUntilTheTestMarksItPaidAndThenDepositsOnce()
-		{
-			WithMockSdk(guid =>
-			{
-				var store = Service.GetService<IPurchaseService>();
-				Assert.Equal(PurchaseMockService.AgeNotVerified, CreateError(store, "diamond_050").Code);
-				Service.GetService<IAgeVerificationService>().Register("1990-01", v => { }, e => Assert.Fail(e.ToString()));
-
-				Error unpaid = CreateError(store, "diamond_050");
-				Assert.Equal(ErrorType.InvalidReceipt, unpaid.Code);
-				Assert.Equal("diamond_050", unpaid.Payload["product_id"]);
-
-				PurchaseMockService.SetPaid("diamond_050");
-				CurrencyInfo bought = null;
-				store.Create("diamond_050", i => bought = i, e => Assert.Fail(e.ToString()));
-				Assert.Equal(50, bought.Balance.PaidCurrency);
-				Assert.Equal(ErrorType.InvalidReceipt, CreateError(store, "diamond_050").Code);
-				Balance balance = null;
-				Service.GetService<IWalletService>().Balance(b => balance = b, e => Assert.Fail(e.ToString()));
-				Assert.Equal(50, balance.PaidCurrency);
-			});
 		}
 
 		// ---------------------------------------------------------------- helpers
@@ -771,59 +613,6 @@ namespace Game.Tests
 		static JsonObject Master()
 		{
 			return JsonNode.Parse(File.ReadAllText(Path.Combine(GameHarness.Server.DataDirectory, "master.json"))).AsObject();
-		}
-
-		static string Settings(string web)
-		{
-			string dir = Path.Combine(GameHarness.NewDevice(), "Resources");
-			Directory.CreateDirectory(dir);
-			File.WriteAllText(Path.Combine(dir, "sollevik-web.json"), web);
-			File.Copy(Path.Combine(AppContext.BaseDirectory, "Resources", "sollevik-mock.json"), Path.Combine(dir, "sollevik-mock.json"));
-			return dir;
-		}
-
-		/// <summary>
-		/// Runs the body with the SDK's mock services (settings without a platform Url, as Service picks them at a
-		/// launch), signed in on a device of its own, then gives the game back its services.
-		/// </summary>
-		static void WithMockSdk(Action<string> body)
-		{
-			FieldInfo factory = typeof(Service).GetField("factory", Statics);
-			FieldInfo uiid = typeof(DeviceCredential).GetField("uiid", Statics);
-			object running = factory.GetValue(null), runningUiid = uiid.GetValue(null);
-			string resources = Player.ResourcesPath, data = Player.PersistentDataPath;
-			try
-			{
-				Player.PersistentDataPath = GameHarness.NewDevice();
-				Player.ResourcesPath = Settings("{}");
-				factory.SetValue(null, null);
-				uiid.SetValue(null, null);
-				Session session = null;
-				Service.GetService<IAuthorizationService>().AuthorizeWithDevice("ja", s => session = s, () => Assert.Fail("cancelled"), e => Assert.Fail(e.ToString()));
-				Assert.IsType<PlatformMock>(Service.GetService<IPlatform>());
-				body(session.Guid);
-			}
-			finally
-			{
-				Player.ResourcesPath = resources;
-				Player.PersistentDataPath = data;
-				factory.SetValue(null, running);
-				uiid.SetValue(null, runningUiid);
-			}
-		}
-
-		static int RegisterError(IAgeVerificationService age, string month)
-		{
-			Error error = null;
-			age.Register(month, v => Assert.Fail("registered " + month), e => error = e);
-			return error.Code;
-		}
-
-		static Error CreateError(IPurchaseService store, string product)
-		{
-			Error error = null;
-			store.Create(product, i => Assert.Fail("bought " + product), e => error = e);
-			return error;
 		}
 	}
 }

@@ -7,12 +7,6 @@ namespace Game.Tests
 {
 	public class SnsTests
 	{
-		static void Dump(string name)
-		{
-			System.IO.Directory.CreateDirectory("/tmp/tsns");
-			System.IO.File.WriteAllText("/tmp/tsns/" + name + ".txt", GameHarness.Log.ToString() + "\n" + GameHarness.Screen());
-		}
-
 		/// <summary>A new player makes the first avatar and reaches the first room.</summary>
 		static void NewPlayerInTheRoom(string device)
 		{
@@ -27,12 +21,9 @@ namespace Game.Tests
 			GameHarness.Tap<CustomizeScreenController>("OnClickToPhotoBooth");
 			Player.RunFrames(90);
 			GameHarness.Tap<PhotoBoothScreenController>("OnClickStootButton");
-			bool shot = Player.RunUntil(() => GameHarness.Screen().Contains("撮影が完了しました"), 300);
-			if (!shot) Dump("noshot");
-			Assert.True(shot);
+			Assert.True(Player.RunUntil(() => GameHarness.Screen().Contains("撮影が完了しました"), 300));
 			Player.Call(GameHarness.Field(GameHarness.Find<HudController>(), "modalDialog"), "OnClickOKButton");
 			Player.RunFrames(30);
-			if (GameHarness.Find<SnsUIController>() == null) Dump("nosns");
 			Assert.NotNull(GameHarness.Find<SnsUIController>());
 		}
 
@@ -68,11 +59,11 @@ namespace Game.Tests
 			GameHarness.Tap<SnsUIController>("OnClickTwitterButton");
 			Assert.True(YesEnabled());
 			int before = Tweets().Count;
-			Tweet("My new look #MIRAMIRA");
+			Tweet("My new look");
 			Assert.Contains("投稿しました", GameHarness.Screen());
 			Assert.Equal(before + 1, Tweets().Count);
 			var tweet = GameHarness.Server.Tweets.Values.SelectMany(t => t).Last();
-			Assert.Equal("My new look #MIRAMIRA", (string)tweet["text"]);
+			Assert.Equal("My new look", (string)tweet["text"]);
 			Assert.True((int)tweet["media_bytes"] > 0);
 		}
 

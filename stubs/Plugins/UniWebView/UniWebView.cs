@@ -3,7 +3,6 @@
 // outcome to OnLoadComplete on the engine stand-in's frame loop (UnityEngine.StandIn.Player.BeginWork/EndWork);
 // a page's "uniwebview://path?key=value" message, handed to ReceivedMessage, reaches OnReceivedMessage.
 using System;
-using System.Collections.Generic;
 using System.Net.Http;
 using System.Threading.Tasks;
 using UnityEngine;
@@ -28,18 +27,8 @@ public class UniWebView : MonoBehaviour
 
 	public bool bouncesEnable;
 
-	/// <summary>Whether the view is shown (Show/Hide).</summary>
-	public bool IsShown { get; private set; }
-
-	/// <summary>Whether a spinner would show while a page loads.</summary>
-	public bool ShowSpinnerWhenLoading { get; private set; }
-
-	/// <summary>The scripts the game asked the page to run, oldest first.</summary>
-	public readonly List<string> EvaluatedJavaScript = new List<string>();
-
 	public void SetShowSpinnerWhenLoading(bool show)
 	{
-		ShowSpinnerWhenLoading = show;
 	}
 
 	/// <summary>There is no page cache in the stand-in, so there is nothing to clear.</summary>
@@ -83,7 +72,6 @@ public class UniWebView : MonoBehaviour
 
 	public void Show(bool fade = false, UniWebViewTransitionEdge direction = UniWebViewTransitionEdge.None, float duration = 0.4f, Action finishAction = null)
 	{
-		IsShown = true;
 		if (finishAction != null)
 		{
 			finishAction();
@@ -92,7 +80,6 @@ public class UniWebView : MonoBehaviour
 
 	public void Hide(bool fade = false, UniWebViewTransitionEdge direction = UniWebViewTransitionEdge.None, float duration = 0.4f, Action finishAction = null)
 	{
-		IsShown = false;
 		if (finishAction != null)
 		{
 			finishAction();
@@ -101,7 +88,6 @@ public class UniWebView : MonoBehaviour
 
 	public void EvaluatingJavaScript(string javaScript)
 	{
-		EvaluatedJavaScript.Add(javaScript);
 	}
 
 	/// <summary>What the page does when it opens a "uniwebview://..." link: the message goes to OnReceivedMessage.</summary>
