@@ -454,6 +454,7 @@ public class KwGameManager : gtGameManager
 		// Runs every frame, including while loading.
 		gtStaticComponent<gtTaskManager>.Instance.Update();
 		gtSingleton<QuestDataManager>.Instance.CheckQuestExpiries();
+		CheckDebugMenuSwitch();
 	}
 
 	public override void MarkForSave(bool forceNextUpdate = false)

@@ -1,7 +1,8 @@
 // The start: does the Unity player's part and no more. It points the game at the stand-in server (started here
 // unless --server names one), registers the scene table, loads the first scene (loadscene), runs frames until
 // the start-up has finished, prints the screen, then reads typed commands, one a line, from standard input or a
-// file:  tap <Component>.<Method> [args]   frames N   screen   quit
+// file (see Runner.Command): tap, type, pause, resume, hold, touches, frames, screen, quit. --debug starts a debug
+// build (Debug.isDebugBuild).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -20,6 +21,7 @@ namespace Start
 			{
 				if (args[i] == "--server") server = args[++i];
 				else if (args[i] == "--data") dataDir = Path.GetFullPath(args[++i]);
+				else if (args[i] == "--debug") Player.IsDebugBuild = true;
 				else script = args[i];
 			}
 			GameServer.Server own = null;

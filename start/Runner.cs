@@ -60,6 +60,8 @@ namespace Start
 			return done;
 		}
 
+		const string Usage = "tap [<object path>] <Component>.<Method> [args] | type <object path> <text> | pause | resume | hold <keys> | touches N | frames N | screen | quit";
+
 		/// <summary>One typed command; false on quit.</summary>
 		public static bool Command(string line, TextWriter output)
 		{
@@ -76,38 +78,129 @@ namespace Start
 					output.WriteLine(Screen());
 					return true;
 				case "tap":
-					Tap(words[1], words.Skip(2).ToArray(), output);
+					Tap(words.Skip(1).ToArray(), output);
+					Player.RunFrames(1);
+					return true;
+				case "type":
+					Type(words.Skip(1).ToArray(), line.Trim().Substring(4).TrimStart(), output);
+					Player.RunFrames(1);
+					return true;
+				case "pause":
+				case "resume":
+					Player.Pause(words[0] == "pause");
+					if (words[0] == "resume") Player.RunFrames(1);
+					return true;
+				case "hold":
+					var keys = new List<KeyCode>();
+					foreach (string name in words.Skip(1))
+					{
+						KeyCode key;
+						if (Enum.TryParse(name, true, out key)) keys.Add(key);
+						else output.WriteLine("[start] no key " + name);
+					}
+					DeviceInput.HoldKeysForFrame(keys.ToArray());
+					Player.RunFrames(1);
+					return true;
+				case "touches":
+					DeviceInput.TouchForFrame(words.Length > 1 ? int.Parse(words[1]) : 1);
 					Player.RunFrames(1);
 					return true;
 				default:
-					output.WriteLine("[start] unknown command: " + words[0] + " (tap <Component>.<Method> [args] | frames N | screen | quit)");
+					output.WriteLine("[start] unknown command: " + words[0] + " (" + Usage + ")");
 					return true;
 			}
 		}
 
-		/// <summary>A tap on a button bound to that handler of a live component.</summary>
-		public static void Tap(string target, string[] args, TextWriter output)
+		/// <summary>
+		/// A tap on a button bound to that handler of a live component: the one on the object at that path (or the
+		/// nearest above it), or without a path the single live one of that type.
+		/// </summary>
+		public static void Tap(string[] words, TextWriter output)
 		{
-			int dot = target.LastIndexOf('.');
-			if (dot < 0)
+			// The handler is the first word naming a component type and a method; the words before it are the path.
+			int at = Array.FindIndex(words, w => w.LastIndexOf('.') > 0 && IsComponentType(w.Substring(0, w.LastIndexOf('.'))));
+			if (at < 0)
 			{
-				output.WriteLine("[start] tap needs <Component>.<Method>");
+				output.WriteLine("[start] tap needs [<object path>] <Component>.<Method> [args]");
 				return;
 			}
-			var component = Player.FindComponent(target.Substring(0, dot));
-			if (component == null)
+			string type = words[at].Substring(0, words[at].LastIndexOf('.')), method = words[at].Substring(type.Length + 1);
+			string[] args = words.Skip(at + 1).ToArray();
+			Component component;
+			if (at > 0)
 			{
-				output.WriteLine("[start] no live " + target.Substring(0, dot));
-				return;
+				string path = string.Join(" ", words.Take(at));
+				var go = Player.FindByPath(path);
+				component = go == null ? null : Near(go, Player.FindType(type));
+				if (component == null)
+				{
+					output.WriteLine("[start] no " + type + " on an active object at " + path);
+					return;
+				}
+			}
+			else
+			{
+				var live = Player.FindComponents(type);
+				if (live.Length != 1)
+				{
+					output.WriteLine("[start] " + (live.Length == 0 ? "no live " + type : live.Length + " live " + type + ", tap one by its path:"));
+					foreach (var c in live) output.WriteLine("  " + Player.PathOf(c.transform));
+					return;
+				}
+				component = live[0];
 			}
 			try
 			{
-				Player.Call(component, target.Substring(dot + 1), args);
+				Player.Call(component, method, args);
 			}
 			catch (MissingMethodException)
 			{
-				output.WriteLine("[start] " + target.Substring(0, dot) + " has no " + target.Substring(dot + 1) + " taking " + args.Length + " argument(s)");
+				output.WriteLine("[start] " + type + " has no " + method + " taking " + args.Length + " argument(s)");
 			}
+			catch (ArgumentException e)
+			{
+				output.WriteLine("[start] " + type + "." + method + ": " + e.Message);
+			}
+		}
+
+		// The component of that type on the object or the nearest object above it (none is added to a placeholder).
+		static Component Near(GameObject go, Type type)
+		{
+			for (var t = go.transform; t != null; t = t.parent)
+			{
+				var c = t.gameObject.GetComponents<Component>().FirstOrDefault(type.IsInstanceOfType);
+				if (c != null) return c;
+			}
+			return null;
+		}
+
+		static bool IsComponentType(string name)
+		{
+			var t = Player.FindType(name);
+			return t != null && typeof(Component).IsAssignableFrom(t);
+		}
+
+		/// <summary>Types the text (spaces kept) into the input field at that path (or the one above or below it).</summary>
+		public static void Type(string[] words, string rest, TextWriter output)
+		{
+			// The path is the shortest run of words naming an active object; the rest of the line is the text.
+			for (int n = 1; n <= words.Length; n++)
+			{
+				string path = string.Join(" ", words.Take(n));
+				var go = Player.FindByPath(path);
+				if (go == null) continue;
+				var field = (InputField)Near(go, typeof(InputField)) ?? go.GetComponentsInChildren<InputField>().FirstOrDefault();
+				if (field == null)
+				{
+					output.WriteLine("[start] no input field at " + path);
+					return;
+				}
+				string text = rest;
+				for (int i = 0; i < n; i++) text = text.TrimStart(' ').Substring(words[i].Length);
+				DeviceInput.Type(field, text.Length > 0 ? text.Substring(1) : text);
+				return;
+			}
+			output.WriteLine("[start] type needs <object path> <text>: no active object at the start of " + rest);
 		}
 
 		/// <summary>The texts on active objects, each with the path of its object: how the screen is looked at here.</summary>
@@ -117,14 +210,9 @@ namespace Start
 			foreach (Text t in Player.FindComponents("Text").OfType<Text>())
 			{
 				if (string.IsNullOrEmpty(t.text)) continue;
-				sb.Append("  ").Append(PathOf(t.transform)).Append(": ").Append(t.text.Replace("\n", " / ")).Append('\n');
+				sb.Append("  ").Append(Player.PathOf(t.transform)).Append(": ").Append(t.text.Replace("\n", " / ")).Append('\n');
 			}
 			return sb.ToString().TrimEnd('\n');
-		}
-
-		static string PathOf(Transform t)
-		{
-			return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
 		}
 	}
 }

@@ -127,7 +127,7 @@ namespace Start
 			Field(target.GetType(), field).SetValue(target, value);
 		}
 
-		// The top scene's own references: the curtain animation (its events reach the controller), the curtain
+		// The top scene's own references: the curtain animation (its clips' end events reach the controller), the curtain
 		// meshes (four corners a side, each following a marker; off until the intro turns them on) and the
 		// character maker in the cloth-change view (off until shown).
 		static void TopScene(UnityEngine.GameObject go)
@@ -137,7 +137,10 @@ namespace Start
 			var curtain = go.GetComponentInChildren<CartenController>(true);
 			maker.topCtrl = top;
 			go.GetComponentInChildren<CartenEventReceive>(true).topCtr = top;
-			Set(top, "cartenAnime", go.GetComponentInChildren<UnityEngine.Animation>(true));
+			var curtainClips = go.GetComponentInChildren<UnityEngine.Animation>(true);
+			Clips.Add(curtainClips, "curtain_close", 1f, false, (1f, "OnFinishClose"));
+			Clips.Add(curtainClips, "curtain_open", 1f, false, (1f, "OnFinishOpen"));
+			Set(top, "cartenAnime", curtainClips);
 			Set(top, "cartenCtrl", curtain);
 			Set(top, "clothChangeObject", maker.gameObject);
 			Set(curtain, "topCtrl", top);
@@ -334,7 +337,7 @@ namespace Start
 			Rows((ListController)Get(timeline, "_feedListCtrl"), 6, typeof(FeedContentController));
 			var leaderboard = (LeaderboardController)Get(go.GetComponent<HudController>(), "leaderboardController");
 			Rows((ListController)Get(leaderboard, "leaderboardListCtrl"), 6, typeof(LeaderboardItemController));
-			var option = (OptionDialogController)Get(go.GetComponent<HudController>().topHudController, "optionDialog");
+			var option = ((UnityEngine.GameObject)Get(go.GetComponent<HudController>().topHudController, "optionPopupPrefab")).GetComponent<OptionDialogController>();
 			var help = ((UnityEngine.GameObject)Get(option, "helpDialogPrefab")).GetComponent<HelpDialogController>();
 			Rows((ListController)Get(help, "_helpListCtrl"), 6, typeof(HelpListItemController));
 			var helpSub = ((UnityEngine.GameObject)Get(help, "helpSubListPrefab")).GetComponent<HelpSubController>();
@@ -346,6 +349,16 @@ namespace Start
 			var sendGift = ((UnityEngine.GameObject)Get(contacts, "_sendGiftPrefab")).GetComponent<GiftSelectDialogController>();
 			ItemCategory(sendGift);
 			ItemList(sendGift, typeof(GiftSelectContentButtonController));
+		}
+
+		// The gacha's draw (its prefab): the effect's clips, the draw and the package draw, each ending the draw
+		// (EndAnimation, where a tap skips to) and then the effect (OnEnd); the draw plays when the prefab is made.
+		static void GachaDraw(UnityEngine.GameObject go)
+		{
+			var draw = ((UnityEngine.GameObject)Get(go.GetComponent<HudController>().gachaHudController, "gachaAnimationPrefab")).GetComponent<GachaController>();
+			var clips = ((GachaAnimationController)Get(draw, "animationController")).GetComponent<UnityEngine.Animation>();
+			Clips.Add(clips, "gacha_anime", 11f, true, (10.25f, "EndAnimation"), (11f, "OnEnd"));
+			Clips.Add(clips, "gacha_Premium", 11f, false, (10.25f, "EndAnimation"), (11f, "OnEnd"));
 		}
 
 		// The mini-game HUD and the clear popup: a sprite set for each kind of project ("normal", "date", "party",
@@ -427,7 +440,7 @@ namespace Start
 			Player.RegisterScene("AudioManager",
 				O("AudioManager", typeof(KwAudioManager)));
 			Player.RegisterScene("HudScene",
-				new SceneObject("HudController", typeof(HudController)) { Setup = HudShops, Filled = go => { HudLists(go); MiniGames(go); MyRoomHud(go); PhoneBubble(go); } }.With(
+				new SceneObject("HudController", typeof(HudController)) { Setup = HudShops, Filled = go => { HudLists(go); MiniGames(go); MyRoomHud(go); PhoneBubble(go); GachaDraw(go); } }.With(
 					O("gameCurrencyShopHudController", typeof(GameCurrencyShopHudController)),
 					O("phoneBubble", typeof(KwChatUIObject)),
 					O("iapHudController", typeof(IAPHudController)),

@@ -1,12 +1,19 @@
 // Stands in for the Unity engine (UnityEngine.Animation, AnimationState, AnimationCurve, Keyframe): the legacy animation
-// component keeps which clip plays and where; no clip content is here, so nothing moves.
+// component keeps which clip plays and where. Nothing moves; a clip the scene table gives (UnityEngine.StandIn.Clips)
+// plays for its length and sends its events to the object's scripts as it passes them, then stops.
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using UnityEngine.StandIn;
 
 namespace UnityEngine
 {
 	public class AnimationState
 	{
+		internal AnimationClip m_Clip;
+		// Counts the plays, so that an event that plays the clip again is not undone when this play ends.
+		internal int m_Plays;
+
 		public string name { get; internal set; }
 		public float time { get; set; }
 		public bool enabled { get; set; }
@@ -14,6 +21,9 @@ namespace UnityEngine
 
 	public class Animation : Behaviour
 	{
+		// The clips the object's animation holds (given by the scene table), and the one it plays on enable.
+		private List<AnimationClip> clips = new List<AnimationClip>();
+		private AnimationClip defaultClip;
 		// A state for each clip name the game asks for: the clips come with the prefab, which is not here.
 		[NonSerialized] private readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
 
@@ -26,15 +36,57 @@ namespace UnityEngine
 				{
 					state = new AnimationState();
 					state.name = name;
+					state.m_Clip = clips.Find(c => c.name == name);
 					states[name] = state;
 				}
 				return state;
 			}
 		}
 
-		// The default clip: the first one named, if any.
+		internal void AddClip(AnimationClip clip, bool playAutomatically)
+		{
+			clips.Add(clip);
+			if (playAutomatically)
+				defaultClip = clip;
+		}
+
+		private void OnEnable()
+		{
+			if (defaultClip != null)
+				Play(defaultClip.name);
+		}
+
+		// The clips playing advance by the frame's time; the events passed are sent, and a clip at its end stops.
+		private void Update()
+		{
+			foreach (AnimationState state in states.Values.ToArray())
+			{
+				if (!state.enabled || state.m_Clip == null)
+					continue;
+				int plays = state.m_Plays;
+				float from = state.time;
+				state.time = from + Time.deltaTime;
+				bool ended = state.time >= state.m_Clip.m_Length;
+				foreach (var e in state.m_Clip.m_Events)
+				{
+					if (e.time >= from && (ended || e.time < state.time))
+						Messages.Send(gameObject, e.function, null);
+					if (state.m_Plays != plays || !state.enabled || m_Destroyed)
+						break;
+				}
+				if (ended && state.m_Plays == plays)
+				{
+					state.enabled = false;
+					state.time = 0f;
+				}
+			}
+		}
+
+		// The default clip: the one played on enable, else the first one named, if any.
 		public bool Play()
 		{
+			if (defaultClip != null)
+				return Play(defaultClip.name);
 			foreach (string name in states.Keys)
 				return Play(name);
 			return false;
@@ -52,6 +104,7 @@ namespace UnityEngine
 			AnimationState state = this[animation];
 			state.time = 0f;
 			state.enabled = true;
+			state.m_Plays++;
 			return true;
 		}
 
@@ -131,6 +184,23 @@ namespace UnityEngine
 			float h01 = -2f * t3 + 3f * t2;
 			float h11 = t3 - t2;
 			return h00 * k0.value + h10 * dt * k0.outTangent + h01 * k1.value + h11 * dt * k1.inTangent;
+		}
+	}
+}
+
+namespace UnityEngine.StandIn
+{
+	// How the start's scene table gives an object's animation a clip, as the clip files are not here: its name, its
+	// length in seconds, its events (a time and the scripts' method it calls), and whether it plays on enable.
+	public static class Clips
+	{
+		public static void Add(Animation animation, string name, float length, bool playAutomatically, params (float time, string function)[] events)
+		{
+			AnimationClip clip = new AnimationClip();
+			clip.m_Name = name;
+			clip.m_Length = length;
+			clip.m_Events = events;
+			animation.AddClip(clip, playAutomatically);
 		}
 	}
 }

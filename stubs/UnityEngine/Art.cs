@@ -33,8 +33,12 @@ namespace UnityEngine
 	{
 	}
 
+	// A clip's length and the events it sends (to the scripts on the animated object, by name, as it plays past
+	// their time); the start's scene table gives them (UnityEngine.StandIn.Clips), as the clip files are not here.
 	public class AnimationClip : Motion
 	{
+		internal float m_Length;
+		internal (float time, string function)[] m_Events = new (float, string)[0];
 	}
 
 	public class RuntimeAnimatorController : Object

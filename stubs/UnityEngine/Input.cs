@@ -47,10 +47,33 @@ namespace UnityEngine
 
 namespace UnityEngine.StandIn
 {
-	// How the start works the stand-in's input: held keys. EndFrame clears what lasts only one frame; the frame loop
-	// calls it after each frame.
+	// How the start works the stand-in's input: held keys, and keys and touches for the next frame only. EndFrame
+	// clears what lasts only one frame; the frame loop calls it after each frame.
 	public static class DeviceInput
 	{
+		private static readonly List<KeyCode> s_KeysForFrame = new List<KeyCode>();
+
+		public static void HoldKeysForFrame(params KeyCode[] keys)
+		{
+			foreach (KeyCode key in keys)
+			{
+				if (Input.keysHeld.Add(key))
+					s_KeysForFrame.Add(key);
+			}
+		}
+
+		public static void Type(UI.InputField field, string text)
+		{
+			field.Type(text);
+		}
+
+		// That many fingers on the screen.
+		public static void TouchForFrame(int count)
+		{
+			for (int i = 0; i < count; i++)
+				Input.touches.Add(new Touch());
+		}
+
 		public static void HoldKey(KeyCode key, bool held)
 		{
 			if (held)
@@ -66,6 +89,10 @@ namespace UnityEngine.StandIn
 				Input.buttonsDown[i] = false;
 				Input.buttonsUp[i] = false;
 			}
+			foreach (KeyCode key in s_KeysForFrame)
+				Input.keysHeld.Remove(key);
+			s_KeysForFrame.Clear();
+			Input.touches.Clear();
 		}
 	}
 }

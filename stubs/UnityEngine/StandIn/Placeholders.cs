@@ -1,7 +1,9 @@
 // Part of the stand-in for the Unity engine (no Unity counterpart): the inspector is not here, so when a script
 // is added its empty serialized fields get blank stand-ins: a child object carrying the component (or, for a
 // field named as a prefab, a prefab outside the scene), blank art (and the engine's other assets), and the empty
-// strings, arrays, lists and serializable objects that loading a scene gives. Placeholders nest to a small depth.
+// strings, arrays, lists and serializable objects that loading a scene gives. Fields the inspector does not show
+// ([HideInInspector], [NonSerialized], non-public without [SerializeField]) get no object. Placeholders nest to a
+// small depth.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -36,6 +38,9 @@ namespace UnityEngine.StandIn
 				foreach (FieldInfo f in t.GetFields(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
 				{
 					if (!Cloner.IsSerialized(f) || f.GetValue(target) != null)
+						continue;
+					// A hidden field is still loaded (its blank value comes), but no inspector sets its object.
+					if (f.IsDefined(typeof(HideInInspector), false) && typeof(Object).IsAssignableFrom(f.FieldType))
 						continue;
 					object blank = Blank(f.FieldType, f.Name, owner, plainDepth);
 					if (blank != null)

@@ -259,8 +259,81 @@ namespace UnityEngine.StandIn
 			return found.ToArray();
 		}
 
-		// Calls a method by name with arguments (strings are converted to the parameter types), as a button
-		// bound to that handler does; a handler written as a coroutine is started. Exceptions are logged.
+		// The path of an object from its root, as the start shows and taps it: names joined by '/', a name shared by
+		// siblings followed by its place among them ("row[2]").
+		public static string PathOf(Transform t)
+		{
+			string name = t.name;
+			List<Transform> siblings = Siblings(t.m_Parent).FindAll(s => s.name == name);
+			if (siblings.Count > 1)
+				name += "[" + (siblings.FindIndex(s => ReferenceEquals(s, t)) + 1) + "]";
+			return t.m_Parent == null ? name : PathOf(t.m_Parent) + "/" + name;
+		}
+
+		private static List<Transform> Siblings(Transform parent)
+		{
+			if (parent != null)
+				return parent.m_Children.FindAll(c => !c.m_Destroyed);
+			List<Transform> roots = new List<Transform>();
+			foreach (GameObject go in s_Objects)
+			{
+				if (!go.m_Destroyed && go.m_Transform.m_Parent == null)
+					roots.Add(go.m_Transform);
+			}
+			return roots;
+		}
+
+		// The object at that path (as PathOf gives it), if it is active in the hierarchy.
+		public static GameObject FindByPath(string path)
+		{
+			Transform t = null;
+			foreach (string part in path.Split('/'))
+			{
+				string name = part;
+				int place = 1;
+				int open = part.LastIndexOf('[');
+				if (open > 0 && part.EndsWith("]") && int.TryParse(part.Substring(open + 1, part.Length - open - 2), out place))
+					name = part.Substring(0, open);
+				List<Transform> named = Siblings(t).FindAll(s => s.name == name);
+				if (place < 1 || place > named.Count)
+					return null;
+				t = named[place - 1];
+			}
+			return t != null && t.m_GameObject.activeInHierarchy ? t.m_GameObject : null;
+		}
+
+		// A typed argument as the parameter's type: an object or live component named by its path or (a single
+		// live one) by its type; otherwise converted from the text. ArgumentException when it does not fit.
+		private static object Convert(string arg, Type type)
+		{
+			if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
+			{
+				GameObject go = FindByPath(arg);
+				object found = go != null ? (type == typeof(GameObject) ? (object)go : FindOwn(go, type)) : null;
+				if (found == null)
+				{
+					Component[] live = Array.FindAll(FindComponents(arg), type.IsInstanceOfType);
+					found = live.Length == 1 ? live[0] : null;
+				}
+				if (found == null)
+					throw new ArgumentException("'" + arg + "' names no object with a " + type.Name + " (an object's path, or the type of a single live one)");
+				return found;
+			}
+			try
+			{
+				if (type.IsEnum)
+					return Enum.Parse(type, arg, true);
+				return System.Convert.ChangeType(arg, type, System.Globalization.CultureInfo.InvariantCulture);
+			}
+			catch (Exception e) when (e is FormatException || e is InvalidCastException || e is OverflowException || e is ArgumentException)
+			{
+				throw new ArgumentException("'" + arg + "' is no " + type.Name);
+			}
+		}
+
+		// Calls a method by name with arguments (strings are converted to the parameter types, see Convert), as a
+		// button bound to that handler does; a handler written as a coroutine is started. Exceptions of the handler
+		// are logged; an argument that does not fit throws ArgumentException before the call.
 		public static object Call(object target, string method, params object[] args)
 		{
 			MethodInfo m = Messages.Find(target.GetType(), method, args.Length);
@@ -272,11 +345,34 @@ namespace UnityEngine.StandIn
 			{
 				Type pt = ps[i].ParameterType;
 				if (args[i] is string && pt != typeof(string) && pt != typeof(object))
-					converted[i] = pt.IsEnum ? Enum.Parse(pt, (string)args[i]) : Convert.ChangeType(args[i], pt, System.Globalization.CultureInfo.InvariantCulture);
+					converted[i] = Convert((string)args[i], pt);
+				else if (args[i] != null && !pt.IsInstanceOfType(args[i]))
+					throw new ArgumentException(args[i] + " is no " + pt.Name);
 				else
 					converted[i] = args[i];
 			}
 			return Messages.Invoke(target, m, converted);
+		}
+
+		// The app goes to the background (paused) or comes back, as the phone tells the player: OnApplicationFocus
+		// and OnApplicationPause to the live scripts.
+		public static void Pause(bool paused)
+		{
+			if (paused)
+				SendToLive("OnApplicationFocus", false);
+			SendToLive("OnApplicationPause", paused);
+			if (!paused)
+				SendToLive("OnApplicationFocus", true);
+		}
+
+		private static void SendToLive(string message, bool value)
+		{
+			foreach (Component c in s_Components.ToArray())
+			{
+				MethodInfo m = Messages.Find(c.GetType(), message, 1);
+				if (m != null && c.m_Awoken && IsRunning(c))
+					Messages.Invoke(c, m, new object[] { value });
+			}
 		}
 	}
 }

@@ -62,5 +62,22 @@ namespace UnityEngine.UI
 		{
 			m_Focused = true;
 		}
+
+		// The player types into the field (the start's typing): it is emptied, each character goes through
+		// onValidateInput and the character limit as it is typed (each change to onValueChange), then the editing
+		// ends (onEndEdit).
+		internal void Type(string typed)
+		{
+			m_Focused = true;
+			text = string.Empty;
+			foreach (char c in typed)
+			{
+				char added = m_OnValidateInput != null ? m_OnValidateInput(m_Text, m_Text.Length, c) : c;
+				if (added != '\0')
+					text = m_Text + added;
+			}
+			m_Focused = false;
+			m_OnEndEdit.Invoke(m_Text);
+		}
 	}
 }
