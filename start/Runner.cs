@@ -149,9 +149,11 @@ namespace Start
 				}
 				component = live[0];
 			}
+			string where = Player.PathOf(component.transform);
 			try
 			{
 				Player.Call(component, method, args);
+				output.WriteLine("[start] tapped " + where + " " + type + "." + method);
 			}
 			catch (MissingMethodException)
 			{

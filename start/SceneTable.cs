@@ -351,14 +351,35 @@ namespace Start
 			ItemList(sendGift, typeof(GiftSelectContentButtonController));
 		}
 
-		// The gacha's draw (its prefab): the effect's clips, the draw and the package draw, each ending the draw
-		// (EndAnimation, where a tap skips to) and then the effect (OnEnd); the draw plays when the prefab is made.
-		static void GachaDraw(UnityEngine.GameObject go)
+		// The clips of the HUD's effects whose events the scripts handle. The gacha's draw (its prefab): the draw
+		// and the package draw, each ending the draw (EndAnimation, where a tap skips to) and then the effect (OnEnd);
+		// the draw plays when the prefab is made. The quest clear popup's show clip (plays when shown); the level-up
+		// popup's clip (played by its script): the ribbon, then the expand. The ranking's star, rank and fan clips
+		// (animator states), their events reaching the ranking through the receiver on each animator's object.
+		static void HudClips(UnityEngine.GameObject go)
 		{
-			var draw = ((UnityEngine.GameObject)Get(go.GetComponent<HudController>().gachaHudController, "gachaAnimationPrefab")).GetComponent<GachaController>();
-			var clips = ((GachaAnimationController)Get(draw, "animationController")).GetComponent<UnityEngine.Animation>();
-			Clips.Add(clips, "gacha_anime", 11f, true, (10.25f, "EndAnimation"), (11f, "OnEnd"));
-			Clips.Add(clips, "gacha_Premium", 11f, false, (10.25f, "EndAnimation"), (11f, "OnEnd"));
+			var hud = go.GetComponent<HudController>();
+			var draw = ((UnityEngine.GameObject)Get(hud.gachaHudController, "gachaAnimationPrefab")).GetComponent<GachaController>();
+			var gacha = ((GachaAnimationController)Get(draw, "animationController")).GetComponent<UnityEngine.Animation>();
+			Clips.Add(gacha, "gacha_anime", 11f, true, (10.25f, "EndAnimation"), (11f, "OnEnd"));
+			Clips.Add(gacha, "gacha_Premium", 11f, false, (10.25f, "EndAnimation"), (11f, "OnEnd"));
+			var clear = ((UnityEngine.GameObject)Get(hud, "questClearPopupPrefab")).GetComponent<UnityEngine.Animation>();
+			Clips.Add(clear, "quest_clear_show", 0.5f, true, (0.5f, "OnCompleteShow"));
+			var levelUp = ((UnityEngine.GameObject)Get(hud.topHudController, "levelPopupPrefab")).GetComponent<UnityEngine.Animation>();
+			Clips.Add(levelUp, "level_up", 2f, false, (0.5f, "DidShowRibbon"), (2f, "OnCompleteExpand"));
+			var ranking = (RankingController)Get(hud, "rankingController");
+			foreach (var (effect, names) in new (UnityEngine.MonoBehaviour, string[])[]
+			{
+				(ranking.starAnimeCtrl, new[] { "Star", "AnimeEventStarUpChangeImageScaleLarge", "", "AnimeEventChangeStarText", "AnimeEventFinishStarUpDown" }),
+				(ranking.rankAnimeCtrl, new[] { "Rank", "AnimeEventRankUpChangeColor", "AnimeEventRankDownChangeColor", "AnimeEventRankChangeText", "AnimeEventRankUpDownFinish" }),
+				(ranking.fanAnimeCtrl, new[] { "Fan", "AnimeEventFanUpChangeColor", "AnimeEventFanDownChangeColor", "AnimeEventFanChangeText", "AnimeEventFanUpDownFinish" }),
+			})
+			{
+				var animator = (UnityEngine.Animator)Get(effect, "_animator");
+				animator.gameObject.AddComponent<AnimationEventReceiver>();
+				foreach (var (clip, colour) in new[] { ("UpAnime", names[1]), ("DownAnime", names[2]) })
+					Clips.Add(animator, names[0] + clip, 1f, new[] { (0.3f, colour), (0.5f, names[3]), (1f, names[4]) }.Where(e => e.Item2 != "").ToArray());
+			}
 		}
 
 		// The mini-game HUD and the clear popup: a sprite set for each kind of project ("normal", "date", "party",
@@ -440,7 +461,7 @@ namespace Start
 			Player.RegisterScene("AudioManager",
 				O("AudioManager", typeof(KwAudioManager)));
 			Player.RegisterScene("HudScene",
-				new SceneObject("HudController", typeof(HudController)) { Setup = HudShops, Filled = go => { HudLists(go); MiniGames(go); MyRoomHud(go); PhoneBubble(go); GachaDraw(go); } }.With(
+				new SceneObject("HudController", typeof(HudController)) { Setup = HudShops, Filled = go => { HudLists(go); MiniGames(go); MyRoomHud(go); PhoneBubble(go); HudClips(go); } }.With(
 					O("gameCurrencyShopHudController", typeof(GameCurrencyShopHudController)),
 					O("phoneBubble", typeof(KwChatUIObject)),
 					O("iapHudController", typeof(IAPHudController)),

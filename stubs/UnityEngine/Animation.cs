@@ -21,9 +21,10 @@ namespace UnityEngine
 
 	public class Animation : Behaviour
 	{
-		// The clips the object's animation holds (given by the scene table), and the one it plays on enable.
+		// The clips the object's animation holds (given by the scene table); the default one (the first) plays on
+		// enable if it plays automatically.
 		private List<AnimationClip> clips = new List<AnimationClip>();
-		private AnimationClip defaultClip;
+		private bool playAutomatically;
 		// A state for each clip name the game asks for: the clips come with the prefab, which is not here.
 		[NonSerialized] private readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
 
@@ -43,17 +44,16 @@ namespace UnityEngine
 			}
 		}
 
-		internal void AddClip(AnimationClip clip, bool playAutomatically)
+		internal void AddClip(AnimationClip clip, bool playsAutomatically)
 		{
 			clips.Add(clip);
-			if (playAutomatically)
-				defaultClip = clip;
+			playAutomatically |= playsAutomatically;
 		}
 
 		private void OnEnable()
 		{
-			if (defaultClip != null)
-				Play(defaultClip.name);
+			if (playAutomatically)
+				Play();
 		}
 
 		// The clips playing advance by the frame's time; the events passed are sent, and a clip at its end stops.
@@ -82,11 +82,11 @@ namespace UnityEngine
 			}
 		}
 
-		// The default clip: the one played on enable, else the first one named, if any.
+		// The default clip, else the first one named, if any.
 		public bool Play()
 		{
-			if (defaultClip != null)
-				return Play(defaultClip.name);
+			if (clips.Count > 0)
+				return Play(clips[0].name);
 			foreach (string name in states.Keys)
 				return Play(name);
 			return false;
@@ -190,17 +190,29 @@ namespace UnityEngine
 
 namespace UnityEngine.StandIn
 {
-	// How the start's scene table gives an object's animation a clip, as the clip files are not here: its name, its
-	// length in seconds, its events (a time and the scripts' method it calls), and whether it plays on enable.
+	// How the start's scene table gives an object's animation (or an animator's state) a clip, as the clip files are
+	// not here: its name, its length in seconds, its events (a time and the scripts' method it calls). The first clip
+	// of an animation is its default clip, which plays on enable if it is added as playing automatically.
 	public static class Clips
 	{
 		public static void Add(Animation animation, string name, float length, bool playAutomatically, params (float time, string function)[] events)
+		{
+			animation.AddClip(Make(name, length, events), playAutomatically);
+		}
+
+		// The clip of the animator controller's state of that name.
+		public static void Add(Animator animator, string state, float length, params (float time, string function)[] events)
+		{
+			animator.AddClip(Make(state, length, events));
+		}
+
+		private static AnimationClip Make(string name, float length, (float time, string function)[] events)
 		{
 			AnimationClip clip = new AnimationClip();
 			clip.m_Name = name;
 			clip.m_Length = length;
 			clip.m_Events = events;
-			animation.AddClip(clip, playAutomatically);
+			return clip;
 		}
 	}
 }

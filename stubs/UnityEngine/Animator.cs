@@ -1,7 +1,8 @@
 // Stands in for the Unity engine (UnityEngine.Animator, AnimatorStateInfo, AnimatorClipInfo, StateMachineBehaviour).
 // No controller asset is here: the animator keeps its parameters and the state last played on its one layer, each
-// state plays a blank clip of the same name for the engine's one-second length of an empty state, and the state
-// machine behaviours it holds are told when a state is entered.
+// state plays a blank clip of the same name for the engine's one-second length of an empty state (or the clip of
+// that name the scene table gives, UnityEngine.StandIn.Clips, sending its events to the object's scripts as it
+// passes them), and the state machine behaviours it holds are told when a state is entered.
 using System;
 using System.Collections.Generic;
 
@@ -61,7 +62,9 @@ namespace UnityEngine
 		internal const string LayerName = "Base Layer";
 		private const float StateLength = 1f;
 
-		// All of it is play state: a copy of the animator starts afresh.
+		// The clips of the controller's states that the scene table gives.
+		private List<AnimationClip> clips = new List<AnimationClip>();
+		// All the rest is play state: a copy of the animator starts afresh.
 		[NonSerialized] private readonly Dictionary<string, int> integers = new Dictionary<string, int>();
 		[NonSerialized] private readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
 		[NonSerialized] private readonly List<StateMachineBehaviour> behaviours = new List<StateMachineBehaviour>();
@@ -71,6 +74,9 @@ namespace UnityEngine
 		[NonSerialized] private AnimationClip stateClip;
 		[NonSerialized] private float enteredAt;
 		[NonSerialized] private float startOffset;
+		// Where in its clip (seconds) the state's events were last sent up to.
+		[NonSerialized] private float eventsFrom;
+		[NonSerialized] private int entered;
 
 		[field: NonSerialized]
 		public float speed { get; set; } = 1f;
@@ -123,10 +129,17 @@ namespace UnityEngine
 			if (noTime && name == stateName)
 				return;
 			stateName = name;
-			stateClip = new AnimationClip();
-			stateClip.name = name;
+			stateClip = clips.Find(c => c.name == name);
+			if (stateClip == null)
+			{
+				stateClip = new AnimationClip();
+				stateClip.name = name;
+				stateClip.m_Length = StateLength;
+			}
 			enteredAt = Time.time;
 			startOffset = noTime ? 0f : normalizedTime;
+			eventsFrom = Math.Max(0f, startOffset) * stateClip.m_Length;
+			entered++;
 			AnimatorStateInfo info = GetCurrentAnimatorStateInfo(0);
 			foreach (StateMachineBehaviour behaviour in behaviours.ToArray())
 				behaviour.OnStateEnter(this, info, 0);
@@ -136,8 +149,31 @@ namespace UnityEngine
 		{
 			if (stateName == null)
 				return new AnimatorStateInfo();
-			float played = (Time.time - enteredAt) * speed / StateLength;
+			float played = (Time.time - enteredAt) * speed / stateClip.m_Length;
 			return new AnimatorStateInfo(stateName, startOffset + played);
+		}
+
+		internal void AddClip(AnimationClip clip)
+		{
+			clips.Add(clip);
+		}
+
+		// The state's clip plays on (once): the events it has passed this frame are sent.
+		private void Update()
+		{
+			if (stateClip == null || float.IsPositiveInfinity(eventsFrom))
+				return;
+			int state = entered;
+			float now = Math.Max(0f, startOffset) * stateClip.m_Length + (Time.time - enteredAt) * speed;
+			bool ended = now >= stateClip.m_Length;
+			foreach (var e in stateClip.m_Events)
+			{
+				if (e.time >= eventsFrom && (ended || e.time < now))
+					StandIn.Messages.Send(gameObject, e.function, null);
+				if (entered != state || m_Destroyed)
+					return;
+			}
+			eventsFrom = ended ? float.PositiveInfinity : now;
 		}
 
 		// Empty until a state has been played.

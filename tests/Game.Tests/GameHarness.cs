@@ -205,14 +205,10 @@ namespace Game.Tests
 			Assert.True(Start(device));
 			Tap<KwProjectLoadScene>("OnTapScreen");
 			Assert.True(Player.RunUntil(() => Application.loadedLevelName == "TopScene", 300));
-			Player.RunFrames(90);
-			// The curtain clip's events, at its end.
-			Tap<CartenEventReceive>("OnFinishClose");
-			Tap<CartenEventReceive>("OnFinishOpen");
+			// The intro waits 2.3 s, then the curtain closes and opens (a second each).
+			Player.RunFrames(150);
 			Tap<TopSceneController>("OnClickShowChangeCloth");
-			Tap<CartenEventReceive>("OnFinishClose");
-			Tap<CartenEventReceive>("OnFinishOpen");
-			Player.RunFrames(40);
+			Player.RunFrames(80);
 			return Find<TopSceneCharacterMakerController>();
 		}
 
@@ -254,13 +250,9 @@ namespace Game.Tests
 			Player.RunFrames(60);
 		}
 
-		/// <summary>
-		/// The quest clear popup's show animation ends (its animation event, which the engine stand-in does not play:
-		/// OnCompleteShow), then the player taps OK.
-		/// </summary>
+		/// <summary>The quest clear popup's show clip ends (its event: OnCompleteShow), then the player taps OK.</summary>
 		public static void CloseQuestClearPopup()
 		{
-			Tap<QuestClearPopupController>("OnCompleteShow");
 			Player.RunFrames(60);
 			Tap<QuestClearPopupController>("OnClickOK");
 			Player.RunFrames(60);

@@ -39,11 +39,10 @@ namespace Game.Tests
 			Player.RunFrames(10);
 		}
 
-		/// <summary>The star clip's end event.</summary>
+		/// <summary>The fan and star clips play to their ends (their end events).</summary>
 		static void StarClipEnds()
 		{
-			Player.Call(RankingController.Instance.starAnimeCtrl, "FinishStarAnime");
-			Player.RunFrames(30);
+			Player.RunFrames(90);
 		}
 
 		[Fact]
@@ -75,7 +74,6 @@ namespace Game.Tests
 			Assert.Contains("_diamondRewardCtrl/_txt: +5", screen);
 
 			int diamond = KwGameManager.Instance.PlayerInfo.Diamond;
-			GameHarness.Tap<LevelUpPopupController>("OnCompleteExpand");   // the popup clip's event
 			GameHarness.Tap<LevelUpPopupController>("OnClickOK");
 			Player.RunFrames(60);
 			GameHarness.PickUpRewards(200);
