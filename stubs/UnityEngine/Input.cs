@@ -47,19 +47,13 @@ namespace UnityEngine
 
 namespace UnityEngine.StandIn
 {
-	// How the start works the stand-in's input: held keys, and keys and touches for the next frame only. EndFrame
-	// clears what lasts only one frame; the frame loop calls it after each frame.
+	// How the start works the stand-in's input: keys held and fingers on the screen for the next frame, text typed
+	// into a field. EndFrame clears what lasts only one frame; the frame loop calls it after each frame.
 	public static class DeviceInput
 	{
-		private static readonly List<KeyCode> s_KeysForFrame = new List<KeyCode>();
-
 		public static void HoldKeysForFrame(params KeyCode[] keys)
 		{
-			foreach (KeyCode key in keys)
-			{
-				if (Input.keysHeld.Add(key))
-					s_KeysForFrame.Add(key);
-			}
+			Input.keysHeld.UnionWith(keys);
 		}
 
 		public static void Type(UI.InputField field, string text)
@@ -74,14 +68,6 @@ namespace UnityEngine.StandIn
 				Input.touches.Add(new Touch());
 		}
 
-		public static void HoldKey(KeyCode key, bool held)
-		{
-			if (held)
-				Input.keysHeld.Add(key);
-			else
-				Input.keysHeld.Remove(key);
-		}
-
 		public static void EndFrame()
 		{
 			for (int i = 0; i < Input.buttonsDown.Length; i++)
@@ -89,9 +75,7 @@ namespace UnityEngine.StandIn
 				Input.buttonsDown[i] = false;
 				Input.buttonsUp[i] = false;
 			}
-			foreach (KeyCode key in s_KeysForFrame)
-				Input.keysHeld.Remove(key);
-			s_KeysForFrame.Clear();
+			Input.keysHeld.Clear();
 			Input.touches.Clear();
 		}
 	}

@@ -238,13 +238,10 @@ namespace Game.Tests
 			Assert.False(DebugMenuShown());
 		}
 
+		// D and B held for a frame (the game manager checks them each frame).
 		static void SwitchWithDB()
 		{
-			DeviceInput.HoldKey(KeyCode.D, true);
-			DeviceInput.HoldKey(KeyCode.B, true);
-			Player.Call(GameHarness.Find<KwGameManager>(), "CheckDebugMenuSwitch");
-			DeviceInput.HoldKey(KeyCode.D, false);
-			DeviceInput.HoldKey(KeyCode.B, false);
+			DeviceInput.HoldKeysForFrame(KeyCode.D, KeyCode.B);
 			Player.RunFrames(2);
 		}
 	}
