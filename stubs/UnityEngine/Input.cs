@@ -47,16 +47,25 @@ namespace UnityEngine
 
 namespace UnityEngine.StandIn
 {
-	// How the start works the stand-in's input: held keys. EndFrame clears what lasts only one frame; the frame loop
-	// calls it after each frame.
+	// How the start works the stand-in's input: keys held and fingers on the screen for the next frame, text typed
+	// into a field. EndFrame clears what lasts only one frame; the frame loop calls it after each frame.
 	public static class DeviceInput
 	{
-		public static void HoldKey(KeyCode key, bool held)
+		public static void HoldKeysForFrame(params KeyCode[] keys)
 		{
-			if (held)
-				Input.keysHeld.Add(key);
-			else
-				Input.keysHeld.Remove(key);
+			Input.keysHeld.UnionWith(keys);
+		}
+
+		public static void Type(UI.InputField field, string text)
+		{
+			field.Type(text);
+		}
+
+		// That many fingers on the screen.
+		public static void TouchForFrame(int count)
+		{
+			for (int i = 0; i < count; i++)
+				Input.touches.Add(new Touch());
 		}
 
 		public static void EndFrame()
@@ -66,6 +75,8 @@ namespace UnityEngine.StandIn
 				Input.buttonsDown[i] = false;
 				Input.buttonsUp[i] = false;
 			}
+			Input.keysHeld.Clear();
+			Input.touches.Clear();
 		}
 	}
 }
