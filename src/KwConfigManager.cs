@@ -81,15 +81,15 @@ public class KwConfigManager
 		// Battery saving defaults to off (0) when nothing is stored.
 		batterySafeMode = (raw_batterySafeMode == 1) ? true : false;
 
+		// プッシュ通知設定
+		// Read before the toggles below, as each of them saves all three settings.
+		int raw_pushAlertSetting = PlayerPrefs.GetInt (PUSH_ALERT_SETTING, 0);
+		pushAlertSetting = (raw_pushAlertSetting == 1) ? true : false;
+
 		// 音の設定を反映
 		ToggleAudio(audioSetting);
 		// バッテリーセーフモードを反映
 		ToggleBatterySafeMode(batterySafeMode);
-
-
-		// プッシュ通知設定
-		int raw_pushAlertSetting = PlayerPrefs.GetInt (PUSH_ALERT_SETTING, 0);
-		pushAlertSetting = (raw_pushAlertSetting == 1) ? true : false;
 		TogglePushAlert (pushAlertSetting);
 
 	}
@@ -103,6 +103,7 @@ public class KwConfigManager
 		// Booleans are stored as 1 or 0, which matches the == 1 checks in LoadSaveData.
 		PlayerPrefs.SetInt(AUDIO_SETTING, (audioSetting ? 1 : 0));
 		PlayerPrefs.SetInt(BATTERY_SETTING, (batterySafeMode ? 1 : 0));
+		PlayerPrefs.SetInt(PUSH_ALERT_SETTING, (pushAlertSetting ? 1 : 0));
 
 		// Flushes to disk right away, so a crash after a toggle keeps the change.
 		PlayerPrefs.Save();
@@ -114,6 +115,8 @@ public class KwConfigManager
 	public void TogglePushAlert (bool status)
 	{
 		pushAlertSetting = status;
+
+		SaveConfig();
 	}
 
 

@@ -134,8 +134,9 @@ public class KwProjectLoadScene : gtLoadScene
 			}
 			else if( string.IsNullOrEmpty( KwGameManager.GetInstance().debugSceneNameCache ) )
 			{
-				// Stays in this branch on later frames until LoadLastSaveLocation returns true.
-				isChangingScenes = gtGameManager.instance.LoadLastSaveLocation();
+				// Stays in this branch on later frames until LoadLastSaveLocation returns true. Once
+				// it has started the transition, a title tap starts none.
+				isTapToStart = isChangingScenes = gtGameManager.instance.LoadLastSaveLocation();
 			}
 			else
 			{

@@ -29,8 +29,8 @@ public class KwSystemManager : MonoBehaviour {
 	public static KwSystemManager Instance {get;set;}                       // Instance
 
 	/// <summary>
-	/// Created lazily by the first StartPostTweet call and then reused, so the message and
-	/// screenshot are set only on that first call.
+	/// Created lazily by the first StartPostTweet call and then reused; each call sets its own
+	/// message and screenshot.
 	/// </summary>
 	private KwTwitter kwTwitter;
 	private KwServerRequest request;	
@@ -890,24 +890,21 @@ public class KwSystemManager : MonoBehaviour {
 		if (OnSucess != null && OnSucess != TwitterSucessCallback) TwitterSucessCallback = OnSucess;
 		if (OnError != null && OnError != TwitterErrorCallback) TwitterErrorCallback = OnError;
 		gtLogger.Log("kwTwitter: " + kwTwitter);
-		// The message and screenshot are set only when kwTwitter is created; later calls keep the
-		// first message and screenshot.
 		if (kwTwitter == null) {
 			try {
 				kwTwitter = new KwTwitter();
-				Debug.Log("message: " + message);
-				kwTwitter.TweetMessage = message;
-				gtLogger.Log("screenshot: " + screenshot);
-				kwTwitter.TweetScreenshot = screenshot;
 				gtLogger.Log("RefreshShotenUrlLength()");
 				StartCoroutine(RefreshTwitterShotenUrlLength());
 			} catch (System.Exception e) {
 				gtLogger.LogError(e.Message);
 			}
 		}
+		Debug.Log("message: " + message);
+		// If creating kwTwitter threw, it stays null and this throws.
+		kwTwitter.TweetMessage = message;
+		gtLogger.Log("screenshot: " + screenshot);
+		kwTwitter.TweetScreenshot = screenshot;
 		gtLogger.Log("PostTweet()");
-		// If creating kwTwitter threw, it stays null and PostTweet will throw when it reads
-		// AccessToken.
 		PostTweet(OnSucess, OnError);
 	}
 

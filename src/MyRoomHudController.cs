@@ -397,7 +397,7 @@ public class MyRoomHudController : MonoBehaviour
                 followButton.SetActive(true);
                 alreadyFollowButton.SetActive(false);
 
-				KwSystemManager.Instance.GetFollwerOfUserId(KwGameManager.Instance.PlayerInfo.UId, obj => {
+				KwSystemManager.Instance.GetFollowingOfUserId(KwGameManager.Instance.PlayerInfo.UId, obj => {
 					foreach (var player in obj)
 					{ 
 						if (player.UId == ownerData.UId)

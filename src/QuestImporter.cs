@@ -341,6 +341,7 @@ public class QuestImporter : gtStaticComponent<QuestImporter>
         option.onSelectOutcome = ParseOutcome(data);
         option.costs = new List<ChatCostItem>();
         option.ownerNode = ownerNode;
+        option.optionIndex = ownerNode.options.Count;
         foreach (JSONNode root in data["costs"].AsArray)
         {
                 option.costs.Add(ParseCost(root.AsObject));

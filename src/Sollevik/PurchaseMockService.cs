@@ -22,6 +22,9 @@ namespace Sollevik
 		// Products the store has been paid for and not yet delivered, as SetPaid marks them.
 		private static List<string> paid = new List<string>();
 
+		// The paid product Deliver is depositing: the only deposit the mock wallet takes.
+		internal static string delivering;
+
 		public void GetProductList(Action<ModelList<Product>> onSuccess, Action<Error> onError)
 		{
 			if (MockContext.Fails(true, onError)) {
@@ -140,13 +143,18 @@ namespace Sollevik
 		/// </summary>
 		private static void Deliver(string guid, Product product, Action<CurrencyInfo> onSuccess, Action<Error> onError)
 		{
-			Service.GetService<IWalletService>().Deposit(product.ProductId, (info) => {
-				AgeVerificationMockService.AddPayment(guid, product.Payment);
-				if (onSuccess != null) onSuccess(info);
-			}, (error) => {
-				paid.Add(product.ProductId);
-				if (onError != null) onError(error);
-			});
+			delivering = product.ProductId;
+			try {
+				Service.GetService<IWalletService>().Deposit(product.ProductId, (info) => {
+					AgeVerificationMockService.AddPayment(guid, product.Payment);
+					if (onSuccess != null) onSuccess(info);
+				}, (error) => {
+					paid.Add(product.ProductId);
+					if (onError != null) onError(error);
+				});
+			} finally {
+				delivering = null;
+			}
 		}
 	}
 }

@@ -4,8 +4,9 @@ using System.Collections.Generic;
 namespace Sollevik
 {
 	/// <summary>
-	/// Each user's wallet, off the phone: paid currency comes in by Deposit (a paid purchase of a product
-	/// of the mock settings), Withdraw spends free currency first, then paid.
+	/// Each user's wallet, off the phone: paid currency comes in by Deposit only for a paid purchase of a
+	/// product of the mock settings (the one PurchaseMockService is delivering after its paid check),
+	/// Withdraw spends free currency first, then paid.
 	/// </summary>
 	public class WalletMockService : IWalletService
 	{
@@ -22,6 +23,10 @@ namespace Sollevik
 		public void Deposit(string itemId, Action<CurrencyInfo> onSuccess, Action<Error> onError)
 		{
 			if (MockContext.Fails(true, onError)) {
+				return;
+			}
+			if (PurchaseMockService.delivering != itemId) {
+				if (onError != null) onError(new Error(ErrorType.InvalidReceipt, "No paid purchase of " + itemId));
 				return;
 			}
 			Product product = PurchaseMockService.FindProduct(itemId);

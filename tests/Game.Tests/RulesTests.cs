@@ -576,17 +576,22 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void MockWalletSpendsFreeCurrencyBeforePaidAndRefusesOverspending()
+		public void MockWalletRefusesAnUnpaidDepositSpendsFreeCurrencyBeforePaidAndRefusesOverspending()
 		{
 			WithMockSdk(guid =>
 			{
 				var wallet = Service.GetService<IWalletService>();
-				CurrencyInfo deposit = null;
-				wallet.Deposit("diamond_050", i => deposit = i, e => Assert.Fail(e.ToString()));
-				Assert.Equal(50, deposit.Balance.PaidCurrency);
+				// No deposit without a paid purchase.
+				Error unpaid = null;
+				wallet.Deposit("diamond_050", i => Assert.Fail("deposited unpaid"), e => unpaid = e);
+				Assert.Equal(ErrorType.InvalidReceipt, unpaid.Code);
+				Balance before = null;
+				wallet.Balance(b => before = b, e => Assert.Fail(e.ToString()));
+				Assert.Equal(0, before.PaidCurrency);
 
-				// Free currency comes from the platform, not through the wallet's calls: it is put on the kept balance.
+				// Paid currency (a paid purchase) and free currency (from the platform) are put on the kept balance.
 				var balances = (Dictionary<string, Balance>)typeof(WalletMockService).GetField("balances", Statics).GetValue(null);
+				balances[guid].PaidCurrency = 50;
 				balances[guid].FreeCurrency = 20;
 				balances[guid].Currency = 70;
 

@@ -198,14 +198,24 @@ namespace Game.Tests
 			}
 		}
 
-		[Fact]
-		public void HelpingKenStartsTheCafeShiftAndServingThreeCustomersEndsItWithItsRewards()
+		/// <summary>
+		/// After the welcome chat and the room quest the player walks into the cafe, where Ken is; setup changes the
+		/// player's server state before that walk.
+		/// </summary>
+		void WalkIntoTheCafe(Action<GameServer.User> setup = null)
 		{
 			Arrive();
 			Say("Nice to meet you!");
 			GameHarness.Walk("toRoom", "Shibuya_Building_3");
 			GameHarness.CloseQuestClearPopup();
+			if (setup != null) setup(user);
 			GameHarness.Walk("toCafe", "Shibuya_Cafe_1");
+		}
+
+		[Fact]
+		public void HelpingKenStartsTheCafeShiftAndServingThreeCustomersEndsItWithItsRewards()
+		{
+			WalkIntoTheCafe();
 			int cash = user.Cash;
 
 			Say("I can help!");
@@ -230,14 +240,31 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void KensFreeOptionCostsNothingAndGoesOnToItsOwnAnswer()
+		{
+			WalkIntoTheCafe();
+			int cash = user.Cash;
+
+			Say("Maybe later.");
+			Assert.Contains("No problem. Come back anytime!", GameHarness.Screen());
+			// The chat drops a pick within a whole second of the last.
+			System.Threading.Thread.Sleep(2100);
+			Say("Bye!");
+			// Leaving sends the picks.
+			GameHarness.Walk("toRoom", "Shibuya_Building_3");
+
+			// The server is told the option picked and the path to it: "Maybe later." is Ken's second option.
+			var picks = user.Actions.Where(a => (string)a["type"] == "co" && (string)a["related_id"] == "chat_cafe_ken").ToList();
+			Assert.Equal(new[] { 1, 0 }, picks.Select(a => (int)a["idx"]));
+			Assert.Equal(new[] { 1 }, picks[1]["path"].AsArray().Select(p => (int)p));
+			Assert.Equal(cash, user.Cash);
+			Assert.Null(gtProjectManager.Instance.CurrentActiveProject);
+		}
+
+		[Fact]
 		public void KensOfferIsRefusedWithoutTheCoinsItCostsAndNoShiftStarts()
 		{
-			Arrive();
-			Say("Nice to meet you!");
-			GameHarness.Walk("toRoom", "Shibuya_Building_3");
-			GameHarness.CloseQuestClearPopup();
-			user.Cash = 10;
-			GameHarness.Walk("toCafe", "Shibuya_Cafe_1");
+			WalkIntoTheCafe(u => u.Cash = 10);
 
 			Say("I can help!");
 			Player.RunFrames(60);
