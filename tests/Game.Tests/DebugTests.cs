@@ -90,5 +90,17 @@ namespace Game.Tests
 			var owned = user.Closet.First();
 			Assert.Contains(string.Format("{0}x{1}", owned.Key, owned.Value), GameHarness.Log.ToString());
 		});
+
+		// A line typed into the debug console (its input field's text, then the end of editing) runs the command
+		// the game registered under its first word, and the answer shows in the console's output.
+		[Fact]
+		public void AConsoleLineRunsItsCommandAndShowsTheAnswer() => InDebugBuild(() =>
+		{
+			GameHarness.ReturningPlayer();
+			var input = GameObject.Find("DebugConsole").GetComponent<UnityEngine.UI.InputField>();
+			input.text = "abgroup";
+			input.onEndEdit.Invoke(input.text);
+			Assert.Contains("[console] > abgroup\n[Log] [DEBUG] Your ABGroup is 0\n[Log] [console] 0", GameHarness.Log.ToString());
+		});
 	}
 }

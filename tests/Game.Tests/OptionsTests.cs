@@ -222,9 +222,10 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void PushSwitchTurnsOnAfterThePushGuide()
+		public void PushSwitchTurnsOnAfterThePushGuideAndStaysOnAfterARestart()
 		{
-			var options = OpenOptions();
+			string device = GameHarness.NewDevice();
+			var options = OpenOptions(device);
 			var push = GameHarness.Field<CommonSwichButton>(options, "pushSwitch");
 			Assert.False(push.GetIsOn());
 			Player.Call(push, "OnClickButton");
@@ -236,6 +237,10 @@ namespace Game.Tests
 			Assert.True(push.GetIsOn());
 			Assert.True(KwConfigManager.GetInstance().PushAlertSetting);
 			Assert.Null(GameHarness.Find<PushDialogController>());
+
+			options = OpenOptions(device);
+			Assert.True(KwConfigManager.GetInstance().PushAlertSetting);
+			Assert.True(GameHarness.Field<CommonSwichButton>(options, "pushSwitch").GetIsOn());
 		}
 	}
 }

@@ -121,11 +121,17 @@ namespace Game.Tests
 			Assert.Null(Slot("_icon_flooritem1_2").CurrentData);
 			Assert.True(MyRoomHudController.GetInstance().gameObject.activeSelf);
 			Assert.Contains("myRoomHudController/ownerName: " + friend.Name, GameHarness.Screen());
+			// A follower I don't follow: the follow button shows, "already following" doesn't.
+			var hud = MyRoomHudController.GetInstance();
+			Assert.True(GameHarness.Field<GameObject>(hud, "followButton").activeSelf);
+			Assert.False(GameHarness.Field<GameObject>(hud, "alreadyFollowButton").activeSelf);
 
 			GameHarness.Tap<MyRoomHudController>("OnClickFollowButton");
 			Player.RunFrames(30);
 			Assert.Contains("フォローしました", GameHarness.Screen());
 			Assert.Contains(friend.Uid, me.Followings);
+			Assert.False(GameHarness.Field<GameObject>(hud, "followButton").activeSelf);
+			Assert.True(GameHarness.Field<GameObject>(hud, "alreadyFollowButton").activeSelf);
 
 			// On to a random player's room: the room scene again, with its owner's layout.
 			var room = Room();

@@ -48,6 +48,18 @@ namespace Game.Tests
 			Player.RunFrames(120);
 		}
 
+		/// <summary>After a tweet the player closes its note, shoots again in the booth and takes the offer to share.</summary>
+		static void ShootAgainAndShare()
+		{
+			Player.Call(GameHarness.Field(GameHarness.Find<HudController>(), "modalDialog"), "OnClickOKButton");
+			// The booth takes a new shot only two seconds after the last.
+			System.Threading.Thread.Sleep(2100);
+			GameHarness.Tap<PhotoBoothScreenController>("OnClickStootButton");
+			Assert.True(Player.RunUntil(() => GameHarness.Screen().Contains("撮影が完了しました"), 300));
+			Player.Call(GameHarness.Field(GameHarness.Find<HudController>(), "modalDialog"), "OnClickOKButton");
+			Player.RunFrames(30);
+		}
+
 		static bool YesEnabled()
 		{
 			return ((UnityEngine.UI.Button)GameHarness.Field(GameHarness.Find<SnsUIController>(), "yesButton")).interactable;
@@ -84,16 +96,24 @@ namespace Game.Tests
 			GameHarness.Tap<SnsUIController>("OnClickTwitterButton");
 			Tweet("Same words again");
 			Assert.Contains("投稿しました", GameHarness.Screen());
-			Player.Call(GameHarness.Field(GameHarness.Find<HudController>(), "modalDialog"), "OnClickOKButton");
-			// The booth takes a new shot only two seconds after the last.
-			System.Threading.Thread.Sleep(2100);
-			GameHarness.Tap<PhotoBoothScreenController>("OnClickStootButton");
-			Assert.True(Player.RunUntil(() => GameHarness.Screen().Contains("撮影が完了しました"), 300));
-			Player.Call(GameHarness.Field(GameHarness.Find<HudController>(), "modalDialog"), "OnClickOKButton");
-			Player.RunFrames(30);
+			ShootAgainAndShare();
 			Tweet("Same words again");
 			Assert.Contains("同じ内容を連続して投稿できません", GameHarness.Screen());
 			Assert.Single(Tweets(), t => t == "Same words again");
+		}
+
+		[Fact]
+		public void TwoDifferentTweetsInOneSessionAreBothPostedWithTheirOwnTexts()
+		{
+			NewPlayerInTheRoom(GameHarness.NewDevice());
+			ShootAPhotoAndShare();
+			GameHarness.Tap<SnsUIController>("OnClickTwitterButton");
+			int before = Tweets().Count;
+			Tweet("First look");
+			ShootAgainAndShare();
+			Tweet("Second look");
+			Assert.Contains("投稿しました", GameHarness.Screen());
+			Assert.Equal(new[] { "First look", "Second look" }, Tweets().Skip(before));
 		}
 
 		[Fact]

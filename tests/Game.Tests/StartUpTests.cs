@@ -21,6 +21,17 @@ namespace Game.Tests
 			Assert.Equal(users + 1, GameHarness.Server.Users.Count);
 		}
 
+		// A returning player is taken on to the last place by the start-up: a tap on the title meanwhile starts nothing.
+		[Fact]
+		public void ReturningPlayersTitleTapLeavesThemOnTheirWayToTheLastPlace()
+		{
+			string device = GameHarness.RegisterOnNewDevice();
+			Assert.True(GameHarness.Start(device));
+			GameHarness.Tap<KwProjectLoadScene>("OnTapScreen");
+			GameHarness.Arrived("TutMyRoom");
+			Assert.DoesNotContain("[Exception]", GameHarness.Log.ToString());
+		}
+
 		[Fact]
 		public void ServerErrorStopsTheStartUpWithItsReason()
 		{
