@@ -1,6 +1,7 @@
 // Stands in for the platform SDK's REST API (under /sollevik, the Url of Resources/sollevik-web), beside the game's
-// server: device sign-in gives a session per device, and the wallet keeps a balance that spends. It is billing:
-// a deposit needs a paid purchase, and no purchase is ever paid here, so a deposit is refused.
+// server: device sign-in gives a session per device, and the wallet holds the player's diamonds, none of them paid,
+// and spends them. It is billing: a deposit needs a paid purchase, and no purchase is ever paid here, so a deposit
+// is refused.
 // The refund service (refund/...) gives a player with paid currency the token of the refund page.
 using System;
 using System.Collections.Generic;
@@ -15,7 +16,7 @@ namespace GameServer
 		{
 			public string Guid;
 			public string Credential;
-			public int Free, Paid;
+			public int Paid;
 		}
 
 		public Dictionary<string, Account> Accounts = new Dictionary<string, Account>();   // credential -> account
@@ -32,9 +33,23 @@ namespace GameServer
 			return new Reply { Status = 200, Body = body };
 		}
 
+		/// <summary>The game's player signed in with the account (the game's requests carry the session); null if none yet.</summary>
+		User PlayerOf(Account a)
+		{
+			return Users.Values.FirstOrDefault(u => u.Guid == a.Guid);
+		}
+
+		void LinkAccount(User user, Request r)
+		{
+			Account account;
+			if (r.PlatformSession != null && sessions.TryGetValue(r.PlatformSession, out account)) user.Guid = account.Guid;
+		}
+
+		/// <summary>The free currency is the player's diamonds; paid currency only a test's own purchase sets.</summary>
 		JsonObject BalanceOf(Account a)
 		{
-			return new JsonObject { ["Guid"] = a.Guid, ["AppId"] = "", ["Currency"] = a.Free + a.Paid, ["PaidCurrency"] = a.Paid, ["FreeCurrency"] = a.Free };
+			int free = PlayerOf(a)?.Diamond ?? 0;
+			return new JsonObject { ["Guid"] = a.Guid, ["AppId"] = "", ["Currency"] = free + a.Paid, ["PaidCurrency"] = a.Paid, ["FreeCurrency"] = free };
 		}
 
 		Reply PlatformApi(Request r, string sessionId)
@@ -69,9 +84,11 @@ namespace GameServer
 				case "POST wallet/withdraw":
 				{
 					int amount = r.IntField("amount");
-					if (amount <= 0 || me.Free + me.Paid < amount) return PlatformError(400, 10000, "not enough currency");
-					int free = Math.Min(me.Free, amount), paid = amount - free;
-					me.Free -= free;
+					var player = PlayerOf(me);
+					int have = player?.Diamond ?? 0;
+					if (amount <= 0 || have + me.Paid < amount) return PlatformError(400, 10000, "not enough currency");
+					int free = Math.Min(have, amount), paid = amount - free;
+					if (player != null) player.Diamond -= free;
 					me.Paid -= paid;
 					return PlatformOk(new JsonObject
 					{

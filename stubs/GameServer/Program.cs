@@ -1,5 +1,5 @@
 // Stands in for the game's API server and asset server (see Server.cs): starts it on 127.0.0.1 and runs until
-// standard input closes or the process is stopped.
+// the process is stopped (Ctrl+C). Its state lives in memory only.
 using System;
 using System.Threading;
 

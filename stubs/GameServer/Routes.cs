@@ -19,21 +19,53 @@ namespace GameServer
 		public string StateFile;
 		static readonly JsonSerializerOptions stateOptions = new JsonSerializerOptions { IncludeFields = true };
 
+		/// <summary>What is kept between runs: the devices, the feed's posts and the platform accounts.</summary>
+		public class State
+		{
+			public List<User> Users = new List<User>();
+			public List<JsonObject> Feed = new List<JsonObject>();
+			public List<Account> Accounts = new List<Account>();
+		}
+
 		void LoadState()
 		{
 			if (StateFile == null || !File.Exists(StateFile)) return;
-			foreach (var user in JsonSerializer.Deserialize<List<User>>(File.ReadAllText(StateFile), stateOptions))
+			var state = JsonSerializer.Deserialize<State>(File.ReadAllText(StateFile), stateOptions);
+			foreach (var user in state.Users)
 			{
 				Users[user.Device] = user;
 				nextUid = Math.Max(nextUid, user.Uid + 1);
 			}
+			feed.AddRange(state.Feed);
+			foreach (var account in state.Accounts) Accounts[account.Credential] = account;
 		}
 
 		void SaveState()
 		{
 			if (StateFile == null) return;
 			Directory.CreateDirectory(Path.GetDirectoryName(StateFile));
-			File.WriteAllText(StateFile, JsonSerializer.Serialize(Users.Values.ToList(), stateOptions));
+			var state = new State { Users = Users.Values.ToList(), Feed = feed, Accounts = Accounts.Values.ToList() };
+			File.WriteAllText(StateFile, JsonSerializer.Serialize(state, stateOptions));
+		}
+
+		/// <summary>
+		/// The operator's settings, beside the state file (server-settings.json), read at each request: "error_code"
+		/// (every API route answers it; 9999 is the update-needed answer), "stop_service" and "stop_refund" (Unix
+		/// seconds), and global/initialize's flags "enable_refund", "stop_payment", "warn_payment",
+		/// "warn_payment_message", "stop_spending", "boot_message".
+		/// </summary>
+		public string SettingsFile { get { return StateFile == null ? null : Path.Combine(Path.GetDirectoryName(StateFile), "server-settings.json"); } }
+
+		void ReadSettings()
+		{
+			settings = SettingsFile != null && File.Exists(SettingsFile) ? JsonNode.Parse(File.ReadAllText(SettingsFile)).AsObject() : new JsonObject();
+		}
+
+		/// <summary>A player's thumbnail: beside the state file, or in a folder of this server's port when it keeps no state.</summary>
+		string ThumbFile(int uid)
+		{
+			string dir = StateFile != null ? Path.GetDirectoryName(StateFile) : Path.Combine(Path.GetTempPath(), "game-server-" + Port);
+			return Path.Combine(dir, "thumbs", uid.ToString());
 		}
 
 		void LoadMaster()
@@ -58,8 +90,9 @@ namespace GameServer
 
 		Reply Api(Request r)
 		{
-			if (ErrorCodeForAll == 9999) return Error(403, 9999, "update required");
-			if (ErrorCodeForAll != 0) return Error(500, ErrorCodeForAll, "server error");
+			int errorCode = (int?)settings["error_code"] ?? ErrorCodeForAll;
+			if (errorCode == 9999) return Error(403, 9999, "update required");
+			if (errorCode != 0) return Error(500, errorCode, "server error");
 
 			User user;
 			Users.TryGetValue(r.Device, out user);
@@ -71,26 +104,29 @@ namespace GameServer
 				{
 					user = NewUser(r.Device);
 				}
+				LinkAccount(user, r);
 				return Ok(user.Info(), Guid.NewGuid().ToString("N"));
 			}
 			if (user == null)
 			{
 				return Error(403, 3000, "not registered");
 			}
+			LinkAccount(user, r);
 
 			switch (route + "/" + r.Action)
 			{
 				case "POST global/initialize":
 					var info = user.Info();
-					info["has_boot_message"] = false;
-					info["boot_message"] = "";
-					info["warn_payment"] = false;
-					info["warn_payment_message"] = "";
-					info["stop_payment"] = false;
-					info["stop_spending"] = false;
-					info["enable_refund"] = false;
-					info["stop_service"] = StopService;
-					info["stop_refund"] = StopRefund;
+					string boot = (string)settings["boot_message"] ?? "";
+					info["has_boot_message"] = boot != "";
+					info["boot_message"] = boot;
+					info["warn_payment"] = (bool?)settings["warn_payment"] ?? false;
+					info["warn_payment_message"] = (string)settings["warn_payment_message"] ?? "";
+					info["stop_payment"] = (bool?)settings["stop_payment"] ?? false;
+					info["stop_spending"] = (bool?)settings["stop_spending"] ?? false;
+					info["enable_refund"] = (bool?)settings["enable_refund"] ?? false;
+					info["stop_service"] = (long?)settings["stop_service"] ?? StopService;
+					info["stop_refund"] = (long?)settings["stop_refund"] ?? StopRefund;
 					return Ok(info, Guid.NewGuid().ToString("N"));
 				case "GET master/all":
 				{
@@ -121,12 +157,14 @@ namespace GameServer
 						// The first avatar, made at registration, gives the player the items it wears.
 						if (r.Field("first") == "1" && id > 0 && !user.Closet.ContainsKey(id)) user.Closet[id] = 1;
 					}
+					// and the default items 1-7, as the character maker gives them (TopSceneCharacterMakerController.SetDefaultAvatar).
+					if (r.Field("first") == "1") for (int id = 1; id <= 7; id++) if (!user.Closet.ContainsKey(id)) user.Closet[id] = 1;
 					return Ok(user.Info()["avatar"].DeepClone());
 				case "POST avatar/thumbnail":
 					user.ThumbLast = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 					if (r.Photo != null)
 					{
-						string thumb = Path.Combine(DataDirectory, "assets", "a", "user", user.Uid.ToString());
+						string thumb = ThumbFile(user.Uid);
 						Directory.CreateDirectory(Path.GetDirectoryName(thumb));
 						File.WriteAllBytes(thumb, r.Photo);
 					}
@@ -165,6 +203,9 @@ namespace GameServer
 				}
 				case "GET room/index":
 				{
+					// An NPC's id (a chat's visit_friend_home) answers the room of its master row.
+					var npc = Table("npc").OfType<JsonObject>().FirstOrDefault(n => (int)n["id"] == r.IntField("uid"));
+					if (UserById(r.IntField("uid")) == null && npc?["room"] != null) return Ok(npc["room"].DeepClone());
 					var owner = UserById(r.IntField("uid")) ?? user;
 					Dictionary<string, string> room;
 					owner.Rooms.TryGetValue(r.Param(0) ?? "1", out room);
@@ -212,10 +253,10 @@ namespace GameServer
 				case "GET gift/index":
 				case "GET gift/":
 				{
+					// Received gifts ("finished") come too, shown as received; the count is of those still to receive.
 					// Without gifts the data key is left out, as the client's gift handler expects.
-					var open = user.Gifts.Where(g => (string)g["status"] != "finished").ToList();
-					var o = new JsonObject { ["total_items"] = open.Count };
-					if (open.Count > 0) o["data"] = new JsonArray(open.Select(g => (JsonNode)g.DeepClone()).ToArray());
+					var o = new JsonObject { ["total_items"] = user.Gifts.Count(g => (string)g["status"] != "finished") };
+					if (user.Gifts.Count > 0) o["data"] = new JsonArray(user.Gifts.Select(g => (JsonNode)g.DeepClone()).ToArray());
 					return Ok(o);
 				}
 				case "GET gift/num":
@@ -249,7 +290,22 @@ namespace GameServer
 					return Ok(Relations(user, Users.Values.Where(u => u.Followings.Contains(owner.Uid))));
 				}
 				case "GET bleeper/contacts":
-					return Ok(Relations(user, Users.Values.Where(u => u != user && (user.Followings.Contains(u.Uid) || u.Followings.Contains(user.Uid)))));
+				{
+					var list = Relations(user, Users.Values.Where(u => u != user && (user.Followings.Contains(u.Uid) || u.Followings.Contains(user.Uid))));
+					// with_npc=1 lists the master's NPCs too, by their npc id.
+					if (r.Field("with_npc") == "1")
+					{
+						foreach (JsonObject npc in Table("npc").OfType<JsonObject>())
+						{
+							list.Add(new JsonObject
+							{
+								["uid"] = (int)npc["id"], ["name"] = (string)npc["name"], ["rank"] = (int?)npc["rank"] ?? 1, ["mutual"] = true,
+								["is_npc"] = true, ["avatar"] = npc["avatar"]?.DeepClone(),
+							});
+						}
+					}
+					return Ok(list);
+				}
 				case "POST bleeper/followings":
 					user.Followings.Add(ParseInt(r.Param(0)));
 					return Ok(new JsonObject { ["uid"] = ParseInt(r.Param(0)) });
@@ -259,7 +315,16 @@ namespace GameServer
 				case "GET leaderboard/fans":
 					return Ok(new JsonArray(Users.Values.OrderByDescending(u => u.Fans).Select(u => (JsonNode)new JsonObject { ["user"] = u.Info(), ["is_followed"] = user.Followings.Contains(u.Uid) }).ToArray()));
 				case "GET info/index":
-					return Ok(new JsonObject { ["total_pages"] = 1, ["data"] = new JsonArray(Table("info").Select(n => n.DeepClone()).ToArray()) });
+				{
+					// Newest first, nine to a page (the news dialog's page size).
+					var news = Table("info").OrderByDescending(n => (int)n["id"]).ToList();
+					int page = Math.Max(1, r.IntField("page", 1));
+					return Ok(new JsonObject
+					{
+						["total_pages"] = Math.Max(1, (news.Count + 8) / 9),
+						["data"] = new JsonArray(news.Skip((page - 1) * 9).Take(9).Select(n => n.DeepClone()).ToArray()),
+					});
+				}
 				case "GET info/num":
 					return Ok(JsonValue.Create(Table("info").Count(n => (int?)n["id"] > ParseInt(r.Param(0)))));
 				case "POST promotion/serial":
@@ -358,10 +423,12 @@ namespace GameServer
 		{
 			var chunk = JsonNode.Parse(r.Field("chunk") ?? "[]") as JsonArray ?? new JsonArray();
 			JsonObject featureResult = null;
+			int level = user.Level;
 			foreach (JsonObject act in chunk.OfType<JsonObject>())
 			{
 				if ((string)act["type"] == "pf") featureResult = FeatureProjectResult(user, act) ?? featureResult;
 				user.Actions.Add((JsonObject)act.DeepClone());
+				Record(user, act);
 				foreach (JsonObject cost in (act["costs"] as JsonArray ?? new JsonArray()).OfType<JsonObject>())
 				{
 					user.Add((string)cost["name"], -(int)(double)cost["amount"]);
@@ -382,6 +449,7 @@ namespace GameServer
 						if (!user.Add((string)cost["name"], -(int)(double)cost["amount"])) return Error(400, 1001, "not enough " + (string)cost["name"]);
 					foreach (JsonObject reward in (option?["rewards"] as JsonArray ?? new JsonArray()).OfType<JsonObject>())
 						user.Add((string)reward["name"], (int)(double)reward["amount"]);
+					Outcome(user, option);
 				}
 				if ((string)act["type"] == "mv")
 				{
@@ -397,9 +465,81 @@ namespace GameServer
 			}
 			// The player's level follows the xp (the master level table), as the client raises it (TopHudController).
 			user.Level = Table("level").OfType<JsonObject>().Where(l => (int)l["xp"] <= user.Xp).Select(l => (int)l["level"]).Append(user.Level).Max();
+			// Each level reached gives its row's energy and diamond, as the level-up popup shows them.
+			foreach (JsonObject row in Table("level").OfType<JsonObject>().Where(l => (int)l["level"] > level && (int)l["level"] <= user.Level))
+			{
+				user.Add("energy", (int?)row["energy"] ?? 0);
+				user.Add("diamond", (int?)row["diamond"] ?? 0);
+			}
 			var status = new JsonObject { ["cash"] = user.Cash, ["energy"] = user.Energy, ["xp"] = user.Xp, ["location"] = user.Location };
 			if (featureResult != null) status["feature_project_result"] = featureResult;
 			return Ok(status);
+		}
+
+		/// <summary>
+		/// What global/sync gives back, kept as the posted actions change it by the master data: a finished quest's
+		/// outcome ("success" or the fail one), projects as they start, progress (a task's "project" reward) and
+		/// finish. A chat option's outcome is kept where its option is found.
+		/// </summary>
+		void Record(User user, JsonObject act)
+		{
+			string id = (string)act["related_id"] ?? "";
+			switch ((string)act["type"])
+			{
+				case "qf":
+					user.Quests.Remove(id);
+					var quest = Table("quest").OfType<JsonObject>().FirstOrDefault(q => (string)q["id"] == id);
+					Outcome(user, quest?[(string)act["status"] == "success" ? "success" : "fail"] as JsonObject);
+					break;
+				case "ps":
+				case "if":
+				{
+					var partner = new JsonArray();
+					if (act["partner"] != null)
+						partner.Add(new JsonObject { ["type"] = (string)act["partner_type"] ?? "n", ["id"] = (int)(double)act["partner"], ["scene_name"] = (string)act["scene_name"] ?? "" });
+					user.Projects[id] = new JsonObject { ["ts"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds(), ["progress"] = 0, ["partner"] = partner };
+					break;
+				}
+				case "tp":
+				{
+					var rewards = (act["rewards"] as JsonArray ?? new JsonArray()).OfType<JsonObject>();
+					var project = user.Projects[(string)act["project_id"] ?? ""] as JsonObject;
+					if (project != null)
+						project["progress"] = (int)project["progress"] + rewards.Where(w => (string)w["name"] == "project").Sum(w => (int)(double)w["amount"]);
+					break;
+				}
+				case "pf":
+					user.Projects.Remove(id);
+					break;
+			}
+		}
+
+		/// <summary>An outcome's var_changes ("set" or "change"), by the variable's hashed name as the client keys them, and the quests its "TODO" events start.</summary>
+		void Outcome(User user, JsonObject outcome)
+		{
+			if (outcome == null) return;
+			foreach (JsonObject change in (outcome["var_changes"] as JsonArray ?? new JsonArray()).OfType<JsonObject>())
+			{
+				string key = VariableKey((string)change["name"]);
+				user.Variables[key] = change["set"] != null ? (int)change["set"] : ((int?)user.Variables[key] ?? 0) + ((int?)change["change"] ?? 0);
+			}
+			foreach (JsonObject ev in (outcome["events"] as JsonArray ?? new JsonArray()).OfType<JsonObject>())
+			{
+				string name = (string)ev["name"], param = (string)(ev["params"] as JsonArray)?.FirstOrDefault();
+				var quest = Table("quest").OfType<JsonObject>().FirstOrDefault(q => (string)q["id"] == param);
+				if (name == "TODO" && quest != null)
+					user.Quests[param] = new JsonObject { ["ts"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds(), ["goals"] = new JsonArray((quest["goals"] as JsonArray ?? new JsonArray()).Select(g => (JsonNode)false).ToArray()) };
+				// The client's own variable of this event (KwQuestEventHandler).
+				if (name == "show_main_ui") user.Variables[VariableKey(name)] = 1;
+			}
+		}
+
+		/// <summary>A variable's key in the client's table: the FNV-1a hash of its name (gtHelpers.Hash).</summary>
+		static string VariableKey(string name)
+		{
+			uint hash = 2166136261;
+			foreach (byte b in System.Text.Encoding.UTF8.GetBytes(name ?? "")) hash = (hash ^ b) * 16777619;
+			return unchecked((int)hash).ToString();
 		}
 
 		Reply ShopPurchase(User user, Request r)
@@ -432,12 +572,17 @@ namespace GameServer
 			return Ok(new JsonObject { ["now_cash"] = user.Cash, ["now_diamond"] = user.Diamond, ["bought_items"] = list });
 		}
 
-		/// <summary>A gacha whose params say "free" gives each player one draw without diamonds.</summary>
+		/// <summary>A gacha whose params say "free" gives each player one draw a day (UTC) without diamonds.</summary>
 		bool CanDrawFree(User user, string key)
 		{
 			var feature = Table("feature").OfType<JsonObject>().FirstOrDefault(f => (string)f["key"] == key);
 			bool free = feature?["params"]?["free"] is JsonValue v && v.TryGetValue(out bool b) && b;
-			return free && !user.Actions.Any(a => (string)a["type"] == "gacha_free" && (string)a["key"] == key);
+			return free && !user.Actions.Any(a => (string)a["type"] == "gacha_free" && (string)a["key"] == key && (long?)a["day"] == Today());
+		}
+
+		static long Today()
+		{
+			return DateTimeOffset.UtcNow.ToUnixTimeSeconds() / 86400;
 		}
 
 		Reply Gacha(User user, string key)
@@ -452,7 +597,7 @@ namespace GameServer
 			{
 				if (CanDrawFree(user, key))
 				{
-					user.Actions.Add(new JsonObject { ["type"] = "gacha_free", ["key"] = key });
+					user.Actions.Add(new JsonObject { ["type"] = "gacha_free", ["key"] = key, ["day"] = Today() });
 				}
 				else
 				{
@@ -555,8 +700,16 @@ namespace GameServer
 					if (post == null) return Error(404, 1008, "no such post");
 					if ((int)post["uid"] == user.Uid) return Error(400, 1000, "cannot favorite own status");
 					var likes = (JsonArray)post["likes"];
-					if (!likes.Any(l => (int)l == user.Uid)) likes.Add(user.Uid);
-					return Ok(new JsonObject { ["liked_num"] = likes.Count, ["num_you_got_fans"] = 0, ["num_she_got_fans"] = 0, ["num_your_fans"] = user.Fans });
+					// A first like of a post gives the one who likes and the post's author the master's "like_fans" each.
+					int fans = 0;
+					if (!likes.Any(l => (int)l == user.Uid))
+					{
+						likes.Add(user.Uid);
+						fans = (int?)master["constant"]?["like_fans"] ?? 0;
+						user.Add("fans", fans);
+						UserById((int)post["uid"])?.Add("fans", fans);
+					}
+					return Ok(new JsonObject { ["liked_num"] = likes.Count, ["num_you_got_fans"] = fans, ["num_she_got_fans"] = fans, ["num_your_fans"] = user.Fans });
 				}
 			}
 			return Error(404, 404, "unknown route bleeper/" + r.Action);
@@ -586,7 +739,7 @@ namespace GameServer
 					if (!Tweets.TryGetValue(account, out var tweets)) Tweets[account] = tweets = new List<JsonObject>();
 					if (tweets.Any(t => (string)t["text"] == status)) return fail(403, 187, "Status is a duplicate.");
 					long id = Tweets.Values.Sum(t => t.Count) + 1;
-					var tweet = new JsonObject { ["id"] = id, ["id_str"] = id.ToString(), ["text"] = status, ["created_at"] = DateTimeOffset.UtcNow.ToString("ddd MMM dd HH:mm:ss +0000 yyyy", System.Globalization.CultureInfo.InvariantCulture), ["media_bytes"] = r.Photo?.Length ?? 0 };
+					var tweet = new JsonObject { ["id"] = id, ["text"] = status, ["created_at"] = DateTimeOffset.UtcNow.ToString("ddd MMM dd HH:mm:ss +0000 yyyy", System.Globalization.CultureInfo.InvariantCulture) };
 					tweets.Add(tweet);
 					return new Reply { Status = 200, Body = tweet };
 				}

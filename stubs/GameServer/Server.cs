@@ -1,7 +1,8 @@
 // Stands in for the game's API server and asset server. It is not the real server: a plain program on
 // 127.0.0.1 that answers the routes the client calls (/v1_5_1/<category>[/<action>][/<params>], as
 // KwServerRequest builds them) in the shape the client parses, from the master data it ships (Data/master.json)
-// and small in-memory state per device, changed by what the client sends. Asset paths are served from Data/assets.
+// and small state per device (kept in a state file when one is given), changed by what the client sends. Asset
+// paths are served from Data/assets.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -28,11 +29,12 @@ namespace GameServer
 		public string BaseUrl { get { return "http://127.0.0.1:" + Port; } }
 		public string DataDirectory { get; set; }
 
-		// What a test or an operator sets on the running server.
+		// What a test or an operator sets on the running server; an operator's settings file (SettingsFile) overrides them.
 		public int MasterVersion = 1;
 		public int ErrorCodeForAll;                  // answered by every API route when not 0 (HTTP 500, or 403 for 9999)
 		public long StopService = DateTimeOffset.UtcNow.AddYears(5).ToUnixTimeSeconds();
 		public long StopRefund = DateTimeOffset.UtcNow.AddYears(6).ToUnixTimeSeconds();
+		JsonObject settings = new JsonObject();
 		public readonly List<string> Log = new List<string>();
 
 		public static int PortFromSetting()
@@ -95,10 +97,16 @@ namespace GameServer
 				{
 					Log.Add(ctx.Request.HttpMethod + " " + path);
 				}
-				if (parts.Count > 1 && parts[0] == ApiVersion)
+				if (parts.Count == 4 && parts[0] == ApiVersion && parts[1] == "web" && parts[2] == "static")
+				{
+					// The server's static pages (the legal notice, web/static/tokusho) are files among the assets.
+					ServeAsset(ctx, new List<string> { "assets", "s", "static", parts[3] + ".html" });
+				}
+				else if (parts.Count > 1 && parts[0] == ApiVersion)
 				{
 					Answer(ctx, parts.Skip(1), req =>
 					{
+						ReadSettings();
 						var reply = Api(req);
 						if (req.Method != "GET") SaveState();
 						return reply;
@@ -106,7 +114,12 @@ namespace GameServer
 				}
 				else if (parts.Count > 1 && parts[0] == "sollevik")
 				{
-					Answer(ctx, parts.Skip(1), req => PlatformApi(req, ctx.Request.Headers["x-sollevik-session-id"] ?? ctx.Request.Headers["SOLLEVIK_SESSID"]));
+					Answer(ctx, parts.Skip(1), req =>
+					{
+						var reply = PlatformApi(req, ctx.Request.Headers["x-sollevik-session-id"] ?? ctx.Request.Headers["SOLLEVIK_SESSID"]);
+						if (req.Method != "GET") SaveState();
+						return reply;
+					});
 				}
 				else if (parts.Count > 2 && parts[0] == "twitter" && parts[1] == "1.1")
 				{
@@ -151,6 +164,14 @@ namespace GameServer
 		{
 			// The image server's paths: <ImageServerUrl>/<path>; the first segment names the asset root.
 			string rel = string.Join("/", parts.Skip(1));
+			if (rel.StartsWith("a/user/"))
+			{
+				// Players' thumbnails are kept with the server's state.
+				string thumb = ThumbFile(ParseInt(rel.Substring(7)));
+				if (File.Exists(thumb)) Write(ctx.Response, 200, "application/octet-stream", File.ReadAllBytes(thumb));
+				else Write(ctx.Response, 404, "text/plain", Encoding.UTF8.GetBytes("not found"));
+				return;
+			}
 			string file = Path.GetFullPath(Path.Combine(DataDirectory, "assets", rel));
 			if (!file.StartsWith(Path.GetFullPath(Path.Combine(DataDirectory, "assets"))) || !File.Exists(file))
 			{
@@ -201,6 +222,7 @@ namespace GameServer
 			public string Method;
 			public List<string> Path;
 			public string Device;
+			public string PlatformSession;
 			public Dictionary<string, string> Fields = new Dictionary<string, string>();
 			public byte[] Photo;
 
@@ -209,6 +231,7 @@ namespace GameServer
 				Method = r.HttpMethod.ToUpperInvariant();
 				Path = path;
 				Device = r.Headers["x-enishapp-deviceid"] ?? r.Headers["x-sollevik-session-id"] ?? "";
+				PlatformSession = r.Headers["x-sollevik-session-id"];
 				foreach (string key in r.QueryString.AllKeys)
 				{
 					if (key != null) Fields[key] = r.QueryString[key];

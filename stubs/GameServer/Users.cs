@@ -1,4 +1,4 @@
-// Stands in for the game's API server (see Server.cs): the small in-memory state of each registered device.
+// Stands in for the game's API server (see Server.cs): the small state of each registered device.
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -9,6 +9,7 @@ namespace GameServer
 	{
 		public int Uid;
 		public string Device;
+		public string Guid = "";                                              // the platform account's, from the session the client sends
 		public string Name = "";
 		public string Greeting = "";
 		public int Cash, Diamond, Energy, Level = 1, Xp, Rank = 1, Fans, Location = 1;
@@ -33,7 +34,7 @@ namespace GameServer
 			foreach (var slot in Wearing) avatar[slot.Key] = slot.Value;
 			return new JsonObject
 			{
-				["uid"] = Uid, ["name"] = Name, ["cash"] = Cash, ["diamond"] = Diamond, ["energy"] = Energy,
+				["uid"] = Uid, ["guid"] = Guid, ["name"] = Name, ["cash"] = Cash, ["diamond"] = Diamond, ["energy"] = Energy,
 				["level"] = Level, ["xp"] = Xp, ["rank"] = Rank, ["fans"] = Fans, ["location"] = Location,
 				["avatar"] = avatar, ["thumb_last"] = ThumbLast,
 			};

@@ -75,12 +75,16 @@ namespace Game.Tests
 		public void EventListOpensByItselfOncePerEvent()
 		{
 			EnterGame();
-			GameHarness.Tap<EventViewController>("OnClickClose");
-			Player.RunFrames(30);
-			Assert.Null(GameHarness.Find<EventViewController>());
-			pellaNo.Manager.gtGameManager.StartSceneTransition("TutMyRoom");
-			Player.RunFrames(100);
-			Assert.Equal("TutMyRoom", Application.loadedLevelName);
+			// The improve event's list, then the vacation event's at the next place.
+			for (int i = 0; i < 2; i++)
+			{
+				GameHarness.Tap<EventViewController>("OnClickClose");
+				Player.RunFrames(30);
+				Assert.Null(GameHarness.Find<EventViewController>());
+				pellaNo.Manager.gtGameManager.StartSceneTransition("TutMyRoom");
+				Player.RunFrames(100);
+				Assert.Equal("TutMyRoom", Application.loadedLevelName);
+			}
 			Assert.Null(GameHarness.Find<EventViewController>());
 		}
 

@@ -328,7 +328,8 @@ namespace Game.Tests
 			KwSystemManager.Instance.GetListGiftData((n, l) => { total = n; gifts = l; }, null, null);
 			Assert.True(Player.RunUntil(() => gifts != null, 300));
 			Assert.Equal(2, total);
-			Assert.Equal(new[] { 1, 2 }, gifts.Select(g => g.Id));
+			// The received gift is listed too (shown as received); the total counts those still to receive.
+			Assert.Equal(new[] { 1, 2, 3 }, gifts.Select(g => g.Id));
 			Assert.Equal("Ken", gifts[0].SenderName);
 			Assert.Equal(777, gifts[0].From);
 			Assert.Equal(8, gifts[0].ItemId);

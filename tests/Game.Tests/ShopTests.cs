@@ -260,7 +260,7 @@ namespace Game.Tests
 			Assert.Contains("ダイヤモンドの購入に失敗しました", Screen());
 			Assert.Equal(diamonds, Info().Diamond);
 			Assert.Equal(diamonds, user.Diamond);
-			Assert.Equal(0, account.Paid + account.Free);
+			Assert.Equal(0, account.Paid);
 			Assert.DoesNotContain("Add Diamond", GameHarness.Log.ToString());
 		}
 
@@ -295,7 +295,7 @@ namespace Game.Tests
 		{
 			StartPlayer();
 			account.Paid = 3;
-			account.Free = 7;
+			user.Diamond = 7;
 			// The top bar, as every location shows it.
 			HudController.GetInstance().ShowTopHud();
 			Player.RunFrames(20);

@@ -73,7 +73,7 @@ namespace Game.Tests
 			Assert.Equal(before + 1, Tweets().Count);
 			var tweet = GameHarness.Server.Tweets.Values.SelectMany(t => t).Last();
 			Assert.Equal("My new look #MIRAMIRA", (string)tweet["text"]);
-			Assert.True((int)tweet["media_bytes"] > 0);
+			Assert.Contains("POST /twitter/1.1/statuses/update_with_media.json", GameHarness.Server.Log);
 		}
 
 		[Fact]

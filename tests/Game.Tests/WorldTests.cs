@@ -224,7 +224,9 @@ namespace Game.Tests
 			Assert.True(pay > 0);
 			Assert.Equal(3, user.Actions.Count(a => (string)a["type"] == "tp" && (string)a["project_id"] == "date_cafe"));
 			Assert.Equal(cash - 20 + 3 * 10 + pay, user.Cash);
-			Assert.Equal(27, user.Energy);
+			// Three serves' energy spent, and level 2's energy given with the level the shift's xp reaches.
+			Assert.Equal(2, user.Level);
+			Assert.Equal(27 + 32, user.Energy);
 			GameHarness.CloseQuestClearPopup();
 			Assert.DoesNotContain("cafe_serve", GameHarness.Screen());
 		}
