@@ -58,6 +58,22 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AfterTheLocalSaveIsLostTheResyncBringsBackTheWelcomeChatsOutcome()
+		{
+			string device = GameHarness.RegisterOnNewDevice();
+			GameHarness.StartInTheTutorialRoom(device);
+			Say("Nice to meet you!");
+			System.IO.File.Delete(System.IO.Path.Combine(Application.persistentDataPath, "gtsave.bin"));
+
+			GameHarness.StartInTheTutorialRoom(device);
+
+			Assert.Contains("global/sync", GameHarness.Log.ToString());
+			Assert.Equal(1, pellaNo.gtVariableTable.GetValue("tut_welcome_done"));
+			Assert.Contains(gtSingleton<QuestDataManager>.Instance.GetActiveQuests(), q => q.idHash == pellaNo.gtHelpers.Hash("q_tut_room"));
+			Assert.DoesNotContain("Welcome to your new room!", GameHarness.Screen());
+		}
+
+		[Fact]
 		public void WalkwaysAndThePaidTravelMenuTakeThePlayerAcrossTownAndChargeTheFare()
 		{
 			Arrive(u => { u.Level = 3; u.Xp = 150; });
