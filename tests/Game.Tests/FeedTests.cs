@@ -68,6 +68,9 @@ namespace Game.Tests
 			TapRow("Ann says hi", "OnClickLikeButton");
 			Assert.Equal(1, (int)GameHarness.Api(GameHarness.PlayerOnServer().Device, "GET", "bleeper/timeline/user/" + friend)[0]["num_favorited"]);
 			Assert.Contains(Row("Ann says hi").GetComponentsInChildren<Text>(), t => t.text == "1");
+			// A first like earns fans, the master's like_fans, to the one who likes and to the author.
+			Assert.Equal(50, KwGameManager.Instance.PlayerInfo.TotalFan);
+			Assert.Equal(50, GameHarness.PlayerOnServer().Fans);
 
 			TapRow("Ann says hi", "OnClickFriend");
 			var timeline = GameHarness.Find<FeedFriendTimelineController>();
@@ -164,6 +167,9 @@ namespace Game.Tests
 			Assert.Contains("How do I change clothes?", GameHarness.Screen());
 			GameHarness.Tap<HelpDialogController>("SendFeedbackMailIdea");
 			Assert.StartsWith("mailto:" + HelpDialogController.mailRecipient + "?subject=", Player.OpenedUrls.Last());
+			// The platform id the server knows from the game's session.
+			Assert.Contains(GameHarness.PlayerOnServer().Guid, Player.OpenedUrls.Last());
+			Assert.NotEqual("", GameHarness.PlayerOnServer().Guid);
 		}
 
 		[Fact]
