@@ -145,8 +145,8 @@ namespace GameServer
 					return Ok(User.Quantities(user.Closet, ItemsOf("avatar", r.Param(0))));
 				case "GET avatar/wearing":
 				{
-					var other = UserById(ParseInt(r.Param(0))) ?? user;
-					return Ok(other.Info()["avatar"].DeepClone());
+					var other = UserById(ParseInt(r.Param(0)));
+					return Ok((other == null ? NpcInfo(ParseInt(r.Param(0))) ?? user.Info() : other.Info())["avatar"].DeepClone());
 				}
 				case "PUT avatar/wearing":
 					foreach (var f in r.Fields.Where(f => f.Key != "first" && f.Key != "uid"))
@@ -172,7 +172,7 @@ namespace GameServer
 				case "GET account/user":
 					// Several ids come as one path parameter, "3/7" (FeedDetailController) or "3,7".
 					return Ok(new JsonArray(r.Param(0) == null ? new JsonNode[] { user.Info() }
-						: string.Join(",", r.Path.Skip(2)).Split(',').Select(ParseInt).Select(UserById).Where(u => u != null).Select(u => (JsonNode)u.Info()).ToArray()));
+						: string.Join(",", r.Path.Skip(2)).Split(',').Select(ParseInt).Select(id => UserById(id)?.Info() ?? NpcInfo(id)).Where(u => u != null).Select(u => (JsonNode)u).ToArray()));
 				case "GET account/user_name":
 				{
 					var other = UserById(ParseInt(r.Param(0))) ?? user;
@@ -204,7 +204,7 @@ namespace GameServer
 				case "GET room/index":
 				{
 					// An NPC's id (a chat's visit_friend_home) answers the room of its master row.
-					var npc = Table("npc").OfType<JsonObject>().FirstOrDefault(n => (int)n["id"] == r.IntField("uid"));
+					var npc = NpcInfo(r.IntField("uid"));
 					if (UserById(r.IntField("uid")) == null && npc?["room"] != null) return Ok(npc["room"].DeepClone());
 					var owner = UserById(r.IntField("uid")) ?? user;
 					Dictionary<string, string> room;
@@ -295,13 +295,12 @@ namespace GameServer
 					// with_npc=1 lists the master's NPCs too, by their npc id.
 					if (r.Field("with_npc") == "1")
 					{
-						foreach (JsonObject npc in Table("npc").OfType<JsonObject>())
+						foreach (var npc in Table("npc").OfType<JsonObject>().Select(n => NpcInfo((int)n["id"])).Where(n => n != null))
 						{
-							list.Add(new JsonObject
-							{
-								["uid"] = (int)npc["id"], ["name"] = (string)npc["name"], ["rank"] = (int?)npc["rank"] ?? 1, ["mutual"] = true,
-								["is_npc"] = true, ["avatar"] = npc["avatar"]?.DeepClone(),
-							});
+							npc.Remove("room");
+							npc["mutual"] = true;
+							npc["is_npc"] = true;
+							list.Add(npc);
 						}
 					}
 					return Ok(list);
@@ -356,6 +355,18 @@ namespace GameServer
 			foreach (JsonObject item in Table("interior").OfType<JsonObject>().Where(i => (string)i["type"] == "normal")) user.Interiors[(int)item["id"]] = 1;
 			Users[device] = user;
 			return user;
+		}
+
+		/// <summary>An NPC's id where no player has it (the chats' become_friend, visit_friend_home): the player info of its master row, with its room.</summary>
+		JsonObject NpcInfo(int id)
+		{
+			var npc = UserById(id) == null ? Table("npc").OfType<JsonObject>().FirstOrDefault(n => (int)n["id"] == id) : null;
+			if (npc == null) return null;
+			return new JsonObject
+			{
+				["uid"] = id, ["name"] = (string)npc["name"], ["rank"] = (int?)npc["rank"] ?? 1, ["level"] = 1, ["fans"] = 0, ["thumb_last"] = 0,
+				["avatar"] = npc["avatar"]?.DeepClone(), ["room"] = npc["room"]?.DeepClone(),
+			};
 		}
 
 		IEnumerable<int> ItemsOf(string table, string category)
