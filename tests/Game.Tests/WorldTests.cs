@@ -58,6 +58,22 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AfterTheLocalSaveIsLostTheResyncBringsBackTheWelcomeChatsOutcome()
+		{
+			string device = GameHarness.RegisterOnNewDevice();
+			GameHarness.StartInTheTutorialRoom(device);
+			Say("Nice to meet you!");
+			System.IO.File.Delete(System.IO.Path.Combine(Application.persistentDataPath, "gtsave.bin"));
+
+			GameHarness.StartInTheTutorialRoom(device);
+
+			Assert.Contains("global/sync", GameHarness.Log.ToString());
+			Assert.Equal(1, pellaNo.gtVariableTable.GetValue("tut_welcome_done"));
+			Assert.Contains(gtSingleton<QuestDataManager>.Instance.GetActiveQuests(), q => q.idHash == pellaNo.gtHelpers.Hash("q_tut_room"));
+			Assert.DoesNotContain("Welcome to your new room!", GameHarness.Screen());
+		}
+
+		[Fact]
 		public void WalkwaysAndThePaidTravelMenuTakeThePlayerAcrossTownAndChargeTheFare()
 		{
 			Arrive(u => { u.Level = 3; u.Xp = 150; });
@@ -234,7 +250,9 @@ namespace Game.Tests
 			Assert.True(pay > 0);
 			Assert.Equal(3, user.Actions.Count(a => (string)a["type"] == "tp" && (string)a["project_id"] == "date_cafe"));
 			Assert.Equal(cash - 20 + 3 * 10 + pay, user.Cash);
-			Assert.Equal(27, user.Energy);
+			// Three serves' energy spent, and level 2's energy given with the level the shift's xp reaches.
+			Assert.Equal(2, user.Level);
+			Assert.Equal(27 + 32, user.Energy);
 			GameHarness.CloseQuestClearPopup();
 			Assert.DoesNotContain("cafe_serve", GameHarness.Screen());
 		}
