@@ -230,7 +230,9 @@ namespace GameServer
 			{
 				Method = r.HttpMethod.ToUpperInvariant();
 				Path = path;
-				Device = r.Headers["x-enishapp-deviceid"] ?? r.Headers["x-sollevik-session-id"] ?? "";
+				// The client sends its device id in its own app header (x-<app>app-deviceid).
+				Device = r.Headers.AllKeys.Where(k => k != null && k.EndsWith("app-deviceid")).Select(k => r.Headers[k]).FirstOrDefault()
+					?? r.Headers["x-sollevik-session-id"] ?? "";
 				PlatformSession = r.Headers["x-sollevik-session-id"];
 				foreach (string key in r.QueryString.AllKeys)
 				{

@@ -93,6 +93,54 @@ namespace Game.Tests
 			return Runner.Screen();
 		}
 
+		// ---- Typed commands, as the player types them into the start (README) ----
+
+		/// <summary>
+		/// The typed command lines, one after another, as the start reads them; what the start printed. A command
+		/// that the start refused (a tap that found no live handler, a typing with no field) fails the test.
+		/// </summary>
+		public static string Play(params string[] lines)
+		{
+			var output = new StringWriter();
+			foreach (string line in lines)
+			{
+				int before = output.GetStringBuilder().Length;
+				Runner.Command(line, output);
+				string said = output.ToString().Substring(before);
+				Assert.False(said.StartsWith("[start] ") && !said.StartsWith("[start] tapped"), line + "\n" + said);
+			}
+			return output.ToString();
+		}
+
+		/// <summary>From the title of a new device's first start: the intro, the first-avatar maker, the first room.</summary>
+		public static readonly string[] ToTheFirstRoom =
+		{
+			"tap KwProjectLoadScene.OnTapScreen", "frames 250",
+			"tap TopSceneController.OnClickShowChangeCloth", "frames 80",
+			"tap TopSceneCharacterMakerController.OnClickButtonStartGame", "frames 400",
+		};
+
+		/// <summary>The welcome chat in the first room, answered by tapping its own bubble and first option.</summary>
+		public static readonly string[] WelcomeChat =
+		{
+			"tap npc01/chat_window_canvas/chatPrefab(Clone) KwChatUIObject.OnClick", "frames 30",
+			"tap npc01/chat_window_canvas/chatPrefab(Clone)/optionsButtonContainer/chatOptionBtnPrefab(Clone) KwChatOptionUIObject.OnClick",
+			"frames 90",
+		};
+
+		/// <summary>
+		/// A new player, by typed commands only: a first start on a new device, the title, the first avatar, the first
+		/// room and its welcome chat, after which the HUD's bars show. Gives the device.
+		/// </summary>
+		public static string NewPlayer()
+		{
+			string device = NewDevice();
+			Assert.True(Start(device), Log.ToString());
+			Play(ToTheFirstRoom);
+			Play(WelcomeChat);
+			return device;
+		}
+
 		// ---- Reflection: fields the tests read or reset ----
 
 		/// <summary>The value of that instance field (of any access, declared on the object's type or a base type); null if there is none.</summary>
@@ -142,14 +190,11 @@ namespace Game.Tests
 
 		static readonly HttpClient http = new HttpClient();
 
-		/// <summary>The header the client sends its device id in (KwServerRequest) and the stand-in server knows a player by.</summary>
-		public const string DeviceHeader = "x-enishapp-deviceid";
-
 		/// <summary>A call to the stand-in server as that device (another player), as the game makes it; the answer's content.</summary>
 		public static JsonNode Api(string device, string method, string path)
 		{
 			var req = new HttpRequestMessage(new HttpMethod(method), Server.BaseUrl + "/v1_5_1/" + path);
-			req.Headers.Add(DeviceHeader, device);
+			req.Headers.Add("x-otherapp-deviceid", device);
 			var answer = http.Send(req).EnsureSuccessStatusCode();
 			return JsonNode.Parse(answer.Content.ReadAsStringAsync().Result)["content"];
 		}

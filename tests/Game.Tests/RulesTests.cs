@@ -80,7 +80,7 @@ namespace Game.Tests
 				Assert.NotNull(other.Send(get).Success);
 				Assert.Equal("GET", other.Method);
 				Assert.EndsWith("/v1_5_1/gift/index/5/a+b?q=x+y&empty=", other.RawUrl);
-				Assert.Equal(gtDevice.DeviceGUID, other.Headers[GameHarness.DeviceHeader]);
+				Assert.Contains(other.Headers.AllKeys, k => k.EndsWith("app-deviceid") && other.Headers[k] == gtDevice.DeviceGUID);
 
 				// An action and a POST: no index, no query in the address, the pairs go in the form.
 				var post = new KwServerRequest { Category = "account", Action = "user", Method = HTTPMethods.Post };
