@@ -152,13 +152,14 @@ namespace Start
 			}
 		}
 
-		// The HUD's two shops: the coin and energy shop with its tabs (cash, energy; a label under each) and, in each
-		// tab's content, six pack slots and pictures, and the diamond shop with six pack pictures, as their inspectors
+		// The HUD's two shops: the coin and energy shop with its pack button prefab, its tabs (cash, energy; a label
+		// under each) and, in each tab's content, six pack slots and pictures, and the diamond shop with six pack pictures, as their inspectors
 		// list them.
 		static void HudShops(UnityEngine.GameObject go)
 		{
 			var shop = go.GetComponentInChildren<GameCurrencyShopHudController>(true);
 			var iap = go.GetComponentInChildren<IAPHudController>(true);
+			Set(shop, "gameCurrencyButton", shop.transform.Find("gameCurrencyButton").GetComponent<GameCurrencyButton>());
 			Set(go.GetComponent<HudController>(), "gameCurrencyShopHudController", shop);
 			Set(go.GetComponent<HudController>(), "iapHudController", iap);
 			System.Func<UnityEngine.Sprite[]> pictures = () => Enumerable.Range(0, 6).Select(i => Sprite()).ToArray();
@@ -343,9 +344,21 @@ namespace Start
 			Rows((ListController)Get(contacts, "contactListCtrl"), 6, typeof(ContactsContentController));
 			var request = ((UnityEngine.GameObject)Get(contacts, "contactRequestPopupPrefab")).GetComponent<ContactRequestPopupController>();
 			Rows(request, 6, typeof(ContactRequestFriendItemController));
-			var sendGift = ((UnityEngine.GameObject)Get(contacts, "_sendGiftPrefab")).GetComponent<GiftSelectDialogController>();
-			ItemCategory(sendGift);
-			ItemList(sendGift, typeof(GiftSelectContentButtonController));
+			var selector = (ContactsSelectorHudController)Get(go.GetComponent<HudController>(), "contactsSelectorHudController");
+			Rows((ListController)Get(selector, "contactListCtrl"), 6, typeof(ContactsContentController));
+			var giftBox = ((UnityEngine.GameObject)Get(go.GetComponent<HudController>(), "giftBoxPrefab")).GetComponent<GiftBoxDialogController>();
+			foreach (var owner in new UnityEngine.Component[] { contacts, giftBox })
+			{
+				var sendGift = ((UnityEngine.GameObject)Get(owner, "_sendGiftPrefab")).GetComponent<GiftSelectDialogController>();
+				ItemCategory(sendGift);
+				ItemList(sendGift, typeof(GiftSelectContentButtonController));
+			}
+			// The package draw's result popup: a thumbnail for each of a package's items (each image two levels
+			// under the frame the popup shows).
+			var draw = ((UnityEngine.GameObject)Get(go.GetComponent<HudController>().gachaHudController, "gachaAnimationPrefab")).GetComponent<GachaController>();
+			var top = ((UnityEngine.GameObject)Get(draw, "gachaAnimeTopPrefab")).GetComponent<GachaAnimeTopLayoutController>();
+			var premium = ((UnityEngine.GameObject)Get(top, "gachaPremiumResultPopupPrefab")).GetComponent<GachaResultPopupController>();
+			Set(premium, "premiumThumbImages", Enumerable.Range(0, 4).Select(i => NewChild<UnityEngine.UI.Image>(Child(Child(premium.gameObject, "thumb" + i), "frame"), "image")).ToArray());
 		}
 
 		// The mini-game HUD and the clear popup: a sprite set for each kind of project ("normal", "date", "party",
@@ -407,6 +420,16 @@ namespace Start
 			}.With(new SceneObject(panel) { Asset = true });
 		}
 
+		// A canvas of the quest panels (goals, hints) with the holder of the panel prefab, which hands it to the
+		// canvas's manager.
+		static SceneObject PanelCanvas(string name, System.Type holder, string panel, System.Type panelType)
+		{
+			return new SceneObject(name, typeof(pellaNo.UI.gtCanvas), holder)
+			{
+				Setup = go => Set(go.GetComponent(holder), "objectForQuestUI", go.transform.Find(panel).gameObject),
+			}.With(new SceneObject(panel, panelType) { Asset = true });
+		}
+
 		public static void Register()
 		{
 			Player.RegisterScene("loadscene",
@@ -428,7 +451,7 @@ namespace Start
 				O("AudioManager", typeof(KwAudioManager)));
 			Player.RegisterScene("HudScene",
 				new SceneObject("HudController", typeof(HudController)) { Setup = HudShops, Filled = go => { HudLists(go); MiniGames(go); MyRoomHud(go); PhoneBubble(go); } }.With(
-					O("gameCurrencyShopHudController", typeof(GameCurrencyShopHudController)),
+					O("gameCurrencyShopHudController", typeof(GameCurrencyShopHudController)).With(new SceneObject("gameCurrencyButton", typeof(GameCurrencyButton)) { Asset = true }),
 					O("phoneBubble", typeof(KwChatUIObject)),
 					O("iapHudController", typeof(IAPHudController)),
 					// Kept with the HUD: the tweet panel's canvas and the holders of the SNS panels.
@@ -438,9 +461,11 @@ namespace Start
 					// The HUD's sprite sets, kept with it: its screens read them in every scene.
 					O("rankingSprites", typeof(RankingSpriteManager)),
 					O("contactSprites", typeof(ContactSpriteManager)),
-					O("gachaSpriteManager", typeof(GachaSpriteManager))),
-				O("questUI", typeof(pellaNo.UI.gtCanvas), typeof(QuestUIManager)),
-				O("hintUI", typeof(pellaNo.UI.gtCanvas), typeof(HintUIManager)),
+					O("gachaSpriteManager", typeof(GachaSpriteManager)),
+					// The button to the avatar debug tool, shown in debug builds.
+					new SceneObject("debugToolButton", typeof(DebugTool_HudButton)) { Setup = go => go.SetActive(UnityEngine.Debug.isDebugBuild) }),
+				PanelCanvas("questUI", typeof(ExampleQuestUIPrefabHolder), "goalPanel", typeof(KWProject.ExampleGoalUIObject)),
+				PanelCanvas("hintUI", typeof(ExampleHintUIPrefabHolder), "hintPanel", typeof(ExampleHintUIObject)),
 				O("snsUI", typeof(pellaNo.UI.gtCanvas), typeof(SnsUIManager)));
 			Player.RegisterScene("TopScene",
 				// The avatar shown here is a FlashScene release map: it draws while the scene camera moves.
@@ -496,7 +521,12 @@ namespace Start
 					O("avatar", typeof(pellaNo.Rendering.FlashScene)),
 					O("slots", typeof(veldeRex.DebugTool.DebugTool_AvatarSlotContent)),
 					O("customizations", typeof(veldeRex.DebugTool.DebugTool_AvatarCustomizeContent)),
-					O("touchArea", typeof(UnityEngine.RectTransform), typeof(veldeRex.DebugTool.DebugTool_AvatarInputController))));
+					O("touchArea", typeof(UnityEngine.RectTransform), typeof(veldeRex.DebugTool.DebugTool_AvatarInputController)),
+					// The tool's sign-in check with its connect button (shown once signed in), which runs its raw calls.
+					new SceneObject("authButton", typeof(veldeRex.DebugTool.DebugTool_AhyaAuthButton))
+					{
+						Setup = go => go.GetComponent<veldeRex.DebugTool.DebugTool_AhyaAuthButton>().connectButton = go.transform.Find("connectButton").gameObject,
+					}.With(new SceneObject("connectButton") { Active = false })));
 		}
 	}
 }
