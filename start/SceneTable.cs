@@ -111,6 +111,34 @@ namespace Start
 			}.With(new SceneObject("taskUI", typeof(KwTaskUIObject)) { Asset = true });
 		}
 
+		// The spot where a place's date or party button pops ("<scene>_date", "<scene>_party"), with both button
+		// prefabs and the projects it starts (a date adds the partner's "_id<n>").
+		static SceneObject EventSpot(params string[] projects)
+		{
+			return new SceneObject("eventMarker", typeof(EventMarker))
+			{
+				Setup = go =>
+				{
+					var marker = go.GetComponent<EventMarker>();
+					marker.projectName = projects;
+					marker.dateMarker = go.transform.Find("dateButton").gameObject;
+					marker.partyMarker = go.transform.Find("partyButton").gameObject;
+				},
+			}.With(new SceneObject("dateButton", typeof(EventButtonController)) { Asset = true }, new SceneObject("partyButton", typeof(EventButtonController)) { Asset = true });
+		}
+
+		// A project's partner spots: where the invited NPC stands (slot 0) and where the invite button pops while
+		// the slot is empty.
+		static SceneObject PartnerSpots()
+		{
+			return O("partners").With(
+				O("eventnpc0", typeof(KwEventAvatarMarkerComponent)),
+				new SceneObject("inviteSpot", typeof(pellaNo.Manager.ProjectInviteMarker))
+				{
+					Setup = go => go.GetComponent<pellaNo.Manager.ProjectInviteMarker>().inviteButton = go.transform.Find("inviteButton").gameObject,
+				}.With(new SceneObject("inviteButton", typeof(pellaNo.Manager.ProjectInviteButtonController)) { Asset = true }));
+		}
+
 		// The atlases the game manager lists in its inspector: the scene's and the UI's.
 		static void Atlases(UnityEngine.GameObject go)
 		{
@@ -498,7 +526,17 @@ namespace Start
 						Filled = ShopList,
 					}.With(O("shopConfirmMessage", typeof(ShopConfirmMessage)), ItemCategory())));
 			Player.RegisterScene("Shibuya_Building_3", Town("Shibuya_Building_3",
-				Room("MyRoom"),
+				// In a friend's room, the help game of a friend's party starts at the help spot.
+				Room("MyRoom").With(new SceneObject("helpMarker", typeof(HelpMarker))
+				{
+					Setup = go =>
+					{
+						Set(go.GetComponent<HelpMarker>(), "roomInitializer", go.transform.parent.GetComponent<RoomInitializer>());
+						go.GetComponent<HelpMarker>().projectID = "help_room";
+					},
+				}),
+				EventSpot("party_room"),
+				TaskSpot("task_host"),
 				AvatarSpot("Shibuya_Building_3", "player01", false),
 				AvatarSpot("Shibuya_Building_3", "npc01", true),
 				TaskSpot("task_watering"),
@@ -512,9 +550,23 @@ namespace Start
 				AvatarSpot("Shibuya_Cafe_1", "player01", false),
 				AvatarSpot("Shibuya_Cafe_1", "npc01", true),
 				TaskSpot("task_serve"),
+				EventSpot("date_cafe"),
+				PartnerSpots(),
 				Entrance("toRoom", "Shibuya_Building_3")));
+			// The cafe during its regulars' event (entered from a walkway to the cafe while the event lets the
+			// player in); its back button returns to the place before.
+			Player.RegisterScene("Shibuya_Cafe_1_event", Town("Shibuya_Cafe_1_event",
+				AvatarSpot("Shibuya_Cafe_1_event", "player01", false),
+				AvatarSpot("Shibuya_Cafe_1_event", "npc01", true),
+				TaskSpot("task_event_serve"),
+				O("backButton", typeof(TransitionButtonController))));
 			Player.RegisterScene("Seaside_Station_1", Town("Seaside_Station_1",
-				AvatarSpot("Seaside_Station_1", "player01", false)));
+				AvatarSpot("Seaside_Station_1", "player01", false),
+				AvatarSpot("Seaside_Station_1", "npc01", true),
+				Entrance("toCafe", "Shibuya_Cafe_1")));
+			Player.RegisterScene("Shibuya_Station_1", Town("Shibuya_Station_1",
+				AvatarSpot("Shibuya_Station_1", "player01", false),
+				Entrance("toCafe", "Shibuya_Cafe_1")));
 			Player.RegisterScene("DebugTool_Avatar",
 				Camera(typeof(pellaNo.Objects.SceneCamera)),
 				new SceneObject("DebugTool_Avatar", typeof(veldeRex.DebugTool.DebugTool_AvatarController)) { Setup = DebugToolAvatar, Filled = DebugToolButtons }.With(
