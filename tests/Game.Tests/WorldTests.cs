@@ -76,6 +76,10 @@ namespace Game.Tests
 			Assert.Equal(cash - 50, user.Cash);
 			Assert.Equal(user.Cash, KwGameManager.Instance.PlayerInfo.Coin);
 			Assert.Contains("locationText: Seaside Station", GameHarness.Screen());
+
+			// The station is no dead end: its walkway leads back to the cafe.
+			GameHarness.Walk("toCafe", "Shibuya_Cafe_1");
+			Assert.Equal(3, user.Location);
 		}
 
 		[Fact]
