@@ -128,14 +128,14 @@ namespace Start
 		}
 
 		// A project's partner spots: where the invited NPC stands (slot 0) and where the invite button pops while
-		// the slot is empty.
+		// the friend slot is empty (the invite spot that looks at the running project when the scene starts).
 		static SceneObject PartnerSpots()
 		{
 			return O("partners").With(
 				O("eventnpc0", typeof(KwEventAvatarMarkerComponent)),
-				new SceneObject("inviteSpot", typeof(pellaNo.Manager.ProjectInviteMarker))
+				new SceneObject("inviteSpot", typeof(EventInviteMarker))
 				{
-					Setup = go => go.GetComponent<pellaNo.Manager.ProjectInviteMarker>().inviteButton = go.transform.Find("inviteButton").gameObject,
+					Setup = go => go.GetComponent<EventInviteMarker>().inviteButton = go.transform.Find("inviteButton").gameObject,
 				}.With(new SceneObject("inviteButton", typeof(pellaNo.Manager.ProjectInviteButtonController)) { Asset = true }));
 		}
 
