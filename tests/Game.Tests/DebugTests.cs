@@ -8,8 +8,7 @@ using Xunit;
 namespace Game.Tests
 {
 	/// <summary>
-	/// J35's debug tools (debug builds). The code places neither DebugTool_HudButton nor DebugTool_AhyaAuthButton in
-	/// any scene or prefab it names, so a test puts each on an object of its own, as a debug build's scene would.
+	/// J35's debug tools (debug builds): the HUD's debug button and, in the avatar debug scene, the auth button.
 	/// </summary>
 	public class DebugTests
 	{
@@ -37,6 +36,13 @@ namespace Game.Tests
 			return list.contentParent.GetComponentsInChildren<UnityEngine.UI.Text>().Select(t => t.text).ToArray();
 		}
 
+		/// <summary>A returning player taps the HUD's debug button and arrives in the avatar debug scene.</summary>
+		static void OpenAvatarDebugScene()
+		{
+			GameHarness.Tap<DebugTool_HudButton>("LoadDebugScene");
+			Assert.True(Player.RunUntil(() => Application.loadedLevelName == "DebugTool_Avatar", 300));
+		}
+
 		// J35: the HUD button opens the avatar debug scene; its lists show the avatar's slots and the chosen slot's
 		// items, and a tap on an item (or "None") changes what the avatar wears in that slot. (The stand-in avatar art has
 		// no default sprites, so its slots list no "None" of their own: the tool's choice n shows the slot's item n.)
@@ -44,8 +50,7 @@ namespace Game.Tests
 		public void AvatarDebugSceneShowsAndChangesTheAvatarsSlots() => InDebugBuild(() =>
 		{
 			GameHarness.ReturningPlayer();
-			new GameObject("hudButton").AddComponent<DebugTool_HudButton>().LoadDebugScene();
-			Assert.True(Player.RunUntil(() => Application.loadedLevelName == "DebugTool_Avatar", 300));
+			OpenAvatarDebugScene();
 			Player.RunFrames(10);
 			var tool = GameHarness.Find<DebugTool_AvatarController>();
 			var slots = tool.avatar.GetSceneData().slots;
@@ -74,8 +79,8 @@ namespace Game.Tests
 		public void AuthButtonsRawCallsReachTheServer() => InDebugBuild(() =>
 		{
 			var user = GameHarness.ReturningPlayer(u => { u.Wearing["tops"] = 8; u.Closet[8] = 1; });
-			var button = new GameObject("authButton").AddComponent<DebugTool_AhyaAuthButton>();
-			button.connectButton.SetActive(false);
+			OpenAvatarDebugScene();
+			var button = GameHarness.Find<DebugTool_AhyaAuthButton>();
 			Player.RunFrames(5);
 			Assert.True(button.connectButton.activeSelf);
 
