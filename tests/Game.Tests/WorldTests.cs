@@ -252,5 +252,39 @@ namespace Game.Tests
 			Assert.DoesNotContain(user.Actions, a => (string)a["type"] == "ps");
 			Assert.Equal(10, user.Cash);
 		}
+
+		// J7 with a friend, J19: once the plant is watered Mina opens parties; the room's party button invites a mutual
+		// friend from the picker, the party ends with its clear popup, and the room HUD's move button takes the player to
+		// the friend's room, where the friend's help game starts.
+		[Fact]
+		public void APartyWithAFriendEndsWithItsClearPopupAndLeadsToTheFriendsRoom()
+		{
+			var friend = GameHarness.OtherPlayer("Bea");
+			Arrive(u => { u.Followings.Add(friend.Uid); friend.Followings.Add(u.Uid); });
+			Say("Nice to meet you!");
+			GameHarness.Walk("toRoom", "Shibuya_Building_3");
+			GameHarness.CloseQuestClearPopup();
+			DoTask("task_watering", 3);
+			Say("Great idea!");
+			GameHarness.Walk("toCafe", "Shibuya_Cafe_1");
+			GameHarness.Walk("toRoom", "Shibuya_Building_3");
+
+			GameHarness.Tap<EventButtonController>("OnClick", 0);
+			GameHarness.Tap<EventButtonController>("OnClickSelectTimeContent", 0);
+			Player.RunFrames(30);
+			Player.Call(GameHarness.Find<ContactsContentController>(), "OnClickInvite");
+			GameHarness.Arrived("Shibuya_Building_3");
+			Assert.Contains("miniGameHudController/title: room_party", GameHarness.Screen());
+			Assert.Equal(friend.Uid, (int)user.Actions.Single(a => (string)a["type"] == "if")["partner"]);
+
+			DoTask("task_host", 3);
+			GameHarness.PickUpRewards(300);
+			Assert.Contains("\"room_party\" をクリアしました", GameHarness.Screen());
+			GameHarness.CloseQuestClearPopup();
+			GameHarness.Tap<MyRoomHudController>("OnClickMoveButton");
+			Assert.True(Player.RunUntil(() => RoomInitializer.friendID == friend.Uid, 600));
+			Player.RunFrames(60);
+			Assert.Contains("miniGameHudController/title: room_help", GameHarness.Screen());
+		}
 	}
 }
