@@ -84,31 +84,45 @@ namespace Game.Tests
 			Assert.Null(GameHarness.Find<EventViewController>());
 		}
 
-		// J31: an event project finished at the event's shop (as the project manager ends one) gives the event's
-		// EP on the server, whose result the clear popup shows and whose status then has the shop's points.
+		// J31: at regular level 2 the walkway to the cafe also leads to the event's shop; there Ken's event project,
+		// its three customers served, gives the event's EP on the server, whose result the clear popup shows and whose
+		// status then has the shop's points; the shop's back button returns to the place before.
 		[Fact]
 		public void EventProjectAtItsShopGivesEPAndShowsTheClearResult()
 		{
 			EnterGame();
 			pellaNo.gtVariableTable.SetValue("event_improve", 2);
-			var project = new pellaNo.Manager.gtProjectManager.ProjectInstance
-			{
-				ProjectDefinition = new pellaNo.Manager.gtProjectManager.ProjectDefinition { Name = "event_improve_cafe" },
-			};
-			KwActionService.GetInstance().AddProjectStartAction(project.ProjectDefinition.Name, Shop);
-			Player.RunFrames(10);
-			PlayerPrefs.SetString("wait_event_pf_return", "{\"project_name\":\"event_improve_cafe\",\"scene_name\":\"" + Shop + "\"}");
-			KwActionService.GetInstance().AddProjectFinishAction(project, null);
+			GameHarness.PlayerOnServer().FeaturePoints["improve_cafe/1"] = 20;
+			GameEventManager.ImproveInstance.UpdateStatus();
+			Player.RunFrames(20);
+			pellaNo.Manager.gtGameManager.StartSceneTransition("Shibuya_Building_3");
+			GameHarness.Arrived("Shibuya_Building_3");
+			Player.Call(GameObject.Find("toCafe").GetComponentInChildren<pellaNo.UI.gtButton>(), "OnClick");
 			Player.RunFrames(30);
+			var entry = Player.FindComponents("MoveUIContentController").Cast<MoveUIContentController>()
+				.Single(e => e.GetComponentsInChildren<UnityEngine.UI.Text>(true).Any(t => t.text == "Corner Cafe (Regulars Week)"));
+			Player.Call(entry, "OnClick");
+			GameHarness.Arrived(Shop);
+
+			GameHarness.Say(GameObject.Find("npc01").GetComponentInChildren<KwChatUIObject>(), "Let's serve!");
+			var task = GameObject.Find("task_event_serve").GetComponentsInChildren<KwTaskUIObject>().Single(t => t.gameObject.activeInHierarchy);
+			for (int i = 0; i < 4; i++)
+			{
+				Player.Call(task, "OnClick");
+				Player.RunFrames(30);
+			}
+			GameHarness.PickUpRewards(300);
 
 			Assert.Equal(10, GameHarness.PlayerOnServer().FeaturePoints["improve_cafe"]);
 			var popup = GameHarness.Find<EventClearPopupController>();
 			Assert.Equal("improve_cafe", popup.GetEventKey());
-			Assert.Contains("10/50", GameHarness.Screen());
+			Assert.Contains("30/50", GameHarness.Screen());
 
 			GameEventManager.ImproveInstance.UpdateStatus();
 			Player.RunFrames(20);
-			Assert.Equal(10, GameEventManager.ImproveInstance.GetShopPoint(1));
+			Assert.Equal(30, GameEventManager.ImproveInstance.GetShopPoint(1));
+			GameHarness.Tap<TransitionButtonController>("LoadPreviousLocation");
+			GameHarness.Arrived("Shibuya_Building_3");
 		}
 
 		// J31: the event's status comes from the player's state on the server; an event shop scene opens from
