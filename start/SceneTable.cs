@@ -181,8 +181,8 @@ namespace Start
 		}
 
 		// The HUD's two shops: the coin and energy shop with its pack button prefab, its tabs (cash, energy; a label
-		// under each) and, in each tab's content, six pack slots and pictures, and the diamond shop with six pack pictures, as their inspectors
-		// list them.
+		// under each) and, in each tab's content, six pack slots and pictures, and the diamond shop with six pack
+		// pictures, as their inspectors list them.
 		static void HudShops(UnityEngine.GameObject go)
 		{
 			var shop = go.GetComponentInChildren<GameCurrencyShopHudController>(true);
