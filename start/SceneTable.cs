@@ -111,6 +111,34 @@ namespace Start
 			}.With(new SceneObject("taskUI", typeof(KwTaskUIObject)) { Asset = true });
 		}
 
+		// The spot where a place's date or party button pops ("<scene>_date", "<scene>_party"), with both button
+		// prefabs and the projects it starts (a date adds the partner's "_id<n>").
+		static SceneObject EventSpot(params string[] projects)
+		{
+			return new SceneObject("eventMarker", typeof(EventMarker))
+			{
+				Setup = go =>
+				{
+					var marker = go.GetComponent<EventMarker>();
+					marker.projectName = projects;
+					marker.dateMarker = go.transform.Find("dateButton").gameObject;
+					marker.partyMarker = go.transform.Find("partyButton").gameObject;
+				},
+			}.With(new SceneObject("dateButton", typeof(EventButtonController)) { Asset = true }, new SceneObject("partyButton", typeof(EventButtonController)) { Asset = true });
+		}
+
+		// A project's partner spots: where the invited NPC stands (slot 0) and where the invite button pops while
+		// the friend slot is empty (the invite spot that looks at the running project when the scene starts).
+		static SceneObject PartnerSpots()
+		{
+			return O("partners").With(
+				O("eventnpc0", typeof(KwEventAvatarMarkerComponent)),
+				new SceneObject("inviteSpot", typeof(EventInviteMarker))
+				{
+					Setup = go => go.GetComponent<EventInviteMarker>().inviteButton = go.transform.Find("inviteButton").gameObject,
+				}.With(new SceneObject("inviteButton", typeof(pellaNo.Manager.ProjectInviteButtonController)) { Asset = true }));
+		}
+
 		// The atlases the game manager lists in its inspector: the scene's and the UI's.
 		static void Atlases(UnityEngine.GameObject go)
 		{
@@ -155,13 +183,14 @@ namespace Start
 			}
 		}
 
-		// The HUD's two shops: the coin and energy shop with its tabs (cash, energy; a label under each) and, in each
-		// tab's content, six pack slots and pictures, and the diamond shop with six pack pictures, as their inspectors
-		// list them.
+		// The HUD's two shops: the coin and energy shop with its pack button prefab, its tabs (cash, energy; a label
+		// under each) and, in each tab's content, six pack slots and pictures, and the diamond shop with six pack
+		// pictures, as their inspectors list them.
 		static void HudShops(UnityEngine.GameObject go)
 		{
 			var shop = go.GetComponentInChildren<GameCurrencyShopHudController>(true);
 			var iap = go.GetComponentInChildren<IAPHudController>(true);
+			Set(shop, "gameCurrencyButton", shop.transform.Find("gameCurrencyButton").GetComponent<GameCurrencyButton>());
 			Set(go.GetComponent<HudController>(), "gameCurrencyShopHudController", shop);
 			Set(go.GetComponent<HudController>(), "iapHudController", iap);
 			System.Func<UnityEngine.Sprite[]> pictures = () => Enumerable.Range(0, 6).Select(i => Sprite()).ToArray();
@@ -346,9 +375,21 @@ namespace Start
 			Rows((ListController)Get(contacts, "contactListCtrl"), 6, typeof(ContactsContentController));
 			var request = ((UnityEngine.GameObject)Get(contacts, "contactRequestPopupPrefab")).GetComponent<ContactRequestPopupController>();
 			Rows(request, 6, typeof(ContactRequestFriendItemController));
-			var sendGift = ((UnityEngine.GameObject)Get(contacts, "_sendGiftPrefab")).GetComponent<GiftSelectDialogController>();
-			ItemCategory(sendGift);
-			ItemList(sendGift, typeof(GiftSelectContentButtonController));
+			var selector = (ContactsSelectorHudController)Get(go.GetComponent<HudController>(), "contactsSelectorHudController");
+			Rows((ListController)Get(selector, "contactListCtrl"), 6, typeof(ContactsContentController));
+			var giftBox = ((UnityEngine.GameObject)Get(go.GetComponent<HudController>(), "giftBoxPrefab")).GetComponent<GiftBoxDialogController>();
+			foreach (var owner in new UnityEngine.Component[] { contacts, giftBox })
+			{
+				var sendGift = ((UnityEngine.GameObject)Get(owner, "_sendGiftPrefab")).GetComponent<GiftSelectDialogController>();
+				ItemCategory(sendGift);
+				ItemList(sendGift, typeof(GiftSelectContentButtonController));
+			}
+			// The package draw's result popup: a thumbnail for each of a package's items (each image two levels
+			// under the frame the popup shows).
+			var draw = ((UnityEngine.GameObject)Get(go.GetComponent<HudController>().gachaHudController, "gachaAnimationPrefab")).GetComponent<GachaController>();
+			var top = ((UnityEngine.GameObject)Get(draw, "gachaAnimeTopPrefab")).GetComponent<GachaAnimeTopLayoutController>();
+			var premium = ((UnityEngine.GameObject)Get(top, "gachaPremiumResultPopupPrefab")).GetComponent<GachaResultPopupController>();
+			Set(premium, "premiumThumbImages", Enumerable.Range(0, 4).Select(i => NewChild<UnityEngine.UI.Image>(Child(Child(premium.gameObject, "thumb" + i), "frame"), "image")).ToArray());
 		}
 
 		// The clips of the HUD's effects whose events the scripts handle. The gacha's draw (its prefab): the draw
@@ -441,6 +482,16 @@ namespace Start
 			}.With(new SceneObject(panel) { Asset = true });
 		}
 
+		// A canvas of the quest panels (goals, hints) with the holder of the panel prefab, which hands it to the
+		// canvas's manager.
+		static SceneObject PanelCanvas(string name, System.Type holder, string panel, System.Type panelType)
+		{
+			return new SceneObject(name, typeof(pellaNo.UI.gtCanvas), holder)
+			{
+				Setup = go => Set(go.GetComponent(holder), "objectForQuestUI", go.transform.Find(panel).gameObject),
+			}.With(new SceneObject(panel, panelType) { Asset = true });
+		}
+
 		public static void Register()
 		{
 			Player.RegisterScene("loadscene",
@@ -462,7 +513,7 @@ namespace Start
 				O("AudioManager", typeof(KwAudioManager)));
 			Player.RegisterScene("HudScene",
 				new SceneObject("HudController", typeof(HudController)) { Setup = HudShops, Filled = go => { HudLists(go); MiniGames(go); MyRoomHud(go); PhoneBubble(go); HudClips(go); } }.With(
-					O("gameCurrencyShopHudController", typeof(GameCurrencyShopHudController)),
+					O("gameCurrencyShopHudController", typeof(GameCurrencyShopHudController)).With(new SceneObject("gameCurrencyButton", typeof(GameCurrencyButton)) { Asset = true }),
 					O("phoneBubble", typeof(KwChatUIObject)),
 					O("iapHudController", typeof(IAPHudController)),
 					// Kept with the HUD: the tweet panel's canvas and the holders of the SNS panels.
@@ -472,9 +523,11 @@ namespace Start
 					// The HUD's sprite sets, kept with it: its screens read them in every scene.
 					O("rankingSprites", typeof(RankingSpriteManager)),
 					O("contactSprites", typeof(ContactSpriteManager)),
-					O("gachaSpriteManager", typeof(GachaSpriteManager))),
-				O("questUI", typeof(pellaNo.UI.gtCanvas), typeof(QuestUIManager)),
-				O("hintUI", typeof(pellaNo.UI.gtCanvas), typeof(HintUIManager)),
+					O("gachaSpriteManager", typeof(GachaSpriteManager)),
+					// The button to the avatar debug tool, shown in debug builds.
+					new SceneObject("debugToolButton", typeof(DebugTool_HudButton)) { Setup = go => go.SetActive(UnityEngine.Debug.isDebugBuild) }),
+				PanelCanvas("questUI", typeof(ExampleQuestUIPrefabHolder), "goalPanel", typeof(KWProject.ExampleGoalUIObject)),
+				PanelCanvas("hintUI", typeof(ExampleHintUIPrefabHolder), "hintPanel", typeof(ExampleHintUIObject)),
 				O("snsUI", typeof(pellaNo.UI.gtCanvas), typeof(SnsUIManager)));
 			Player.RegisterScene("TopScene",
 				// The avatar shown here is a FlashScene release map: it draws while the scene camera moves.
@@ -507,7 +560,17 @@ namespace Start
 						Filled = ShopList,
 					}.With(O("shopConfirmMessage", typeof(ShopConfirmMessage)), ItemCategory())));
 			Player.RegisterScene("Shibuya_Building_3", Town("Shibuya_Building_3",
-				Room("MyRoom"),
+				// In a friend's room, the help game of a friend's party starts at the help spot.
+				Room("MyRoom").With(new SceneObject("helpMarker", typeof(HelpMarker))
+				{
+					Setup = go =>
+					{
+						Set(go.GetComponent<HelpMarker>(), "roomInitializer", go.transform.parent.GetComponent<RoomInitializer>());
+						go.GetComponent<HelpMarker>().projectID = "help_room";
+					},
+				}),
+				EventSpot("party_room"),
+				TaskSpot("task_host"),
 				AvatarSpot("Shibuya_Building_3", "player01", false),
 				AvatarSpot("Shibuya_Building_3", "npc01", true),
 				TaskSpot("task_watering"),
@@ -521,16 +584,35 @@ namespace Start
 				AvatarSpot("Shibuya_Cafe_1", "player01", false),
 				AvatarSpot("Shibuya_Cafe_1", "npc01", true),
 				TaskSpot("task_serve"),
+				EventSpot("date_cafe"),
+				PartnerSpots(),
 				Entrance("toRoom", "Shibuya_Building_3")));
+			// The cafe during its regulars' event (entered from a walkway to the cafe while the event lets the
+			// player in); its back button returns to the place before.
+			Player.RegisterScene("Shibuya_Cafe_1_event", Town("Shibuya_Cafe_1_event",
+				AvatarSpot("Shibuya_Cafe_1_event", "player01", false),
+				AvatarSpot("Shibuya_Cafe_1_event", "npc01", true),
+				TaskSpot("task_event_serve"),
+				O("backButton", typeof(TransitionButtonController))));
 			Player.RegisterScene("Seaside_Station_1", Town("Seaside_Station_1",
-				AvatarSpot("Seaside_Station_1", "player01", false)));
+				AvatarSpot("Seaside_Station_1", "player01", false),
+				AvatarSpot("Seaside_Station_1", "npc01", true),
+				Entrance("toCafe", "Shibuya_Cafe_1")));
+			Player.RegisterScene("Shibuya_Station_1", Town("Shibuya_Station_1",
+				AvatarSpot("Shibuya_Station_1", "player01", false),
+				Entrance("toCafe", "Shibuya_Cafe_1")));
 			Player.RegisterScene("DebugTool_Avatar",
 				Camera(typeof(pellaNo.Objects.SceneCamera)),
 				new SceneObject("DebugTool_Avatar", typeof(veldeRex.DebugTool.DebugTool_AvatarController)) { Setup = DebugToolAvatar, Filled = DebugToolButtons }.With(
 					O("avatar", typeof(pellaNo.Rendering.FlashScene)),
 					O("slots", typeof(veldeRex.DebugTool.DebugTool_AvatarSlotContent)),
 					O("customizations", typeof(veldeRex.DebugTool.DebugTool_AvatarCustomizeContent)),
-					O("touchArea", typeof(UnityEngine.RectTransform), typeof(veldeRex.DebugTool.DebugTool_AvatarInputController))));
+					O("touchArea", typeof(UnityEngine.RectTransform), typeof(veldeRex.DebugTool.DebugTool_AvatarInputController)),
+					// The tool's sign-in check with its connect button (shown once signed in), which runs its raw calls.
+					new SceneObject("authButton", typeof(veldeRex.DebugTool.DebugTool_AhyaAuthButton))
+					{
+						Setup = go => go.GetComponent<veldeRex.DebugTool.DebugTool_AhyaAuthButton>().connectButton = go.transform.Find("connectButton").gameObject,
+					}.With(new SceneObject("connectButton") { Active = false })));
 		}
 	}
 }
