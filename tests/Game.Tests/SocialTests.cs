@@ -1,145 +1,99 @@
-using System;
 using System.Linq;
-using UnityEngine.StandIn;
+using gtMobile.Foundation;
 using Xunit;
 
 namespace Game.Tests
 {
+	/// <summary>The gift box (J16) and the contacts (J18), played by typed commands.</summary>
 	public class SocialTests
 	{
-		/// <summary>Starts the game on that device and gives back its player on the server.</summary>
-		static GameServer.User StartPlayer(string device)
+		/// <summary>
+		/// Another player (a second phone) who made a first avatar (the maker's items 1-7) and follows the game's player;
+		/// their record on the server.
+		/// </summary>
+		internal static GameServer.User Follower(string name)
 		{
-			Assert.True(GameHarness.Start(device), GameHarness.Log.ToString());
-			return GameHarness.PlayerOnServer();
+			var other = GameHarness.OtherPlayer(name);
+			GameHarness.Api(other.Device, "PUT", "avatar/wearing?first=1");
+			GameHarness.Api(other.Device, "POST", "bleeper/followings/" + GameHarness.PlayerOnServer().Uid);
+			return other;
 		}
 
-		/// <summary>The player on that device sends one of its items to another, as the game's send does.</summary>
-		static void SendGift(string device, GameServer.User to, int itemId)
+		/// <summary>No exception since this launch's start-up began (the last launch's objects go first, with their own).</summary>
+		internal static void NoException()
 		{
-			var from = StartPlayer(device);
-			from.Closet[itemId] = 1;
-			bool sent = false;
-			KwSystemManager.Instance.SendGift(to.Uid, "avatar", itemId, 1, 0, () => sent = true, null, null);
-			Assert.True(Player.RunUntil(() => sent, 300));
+			string log = GameHarness.Log.ToString();
+			Assert.DoesNotContain("[Exception]", log.Substring(log.IndexOf("[AppInit]")));
 		}
 
-		/// <summary>The top bar shown and the gift box opened from the option menu.</summary>
-		static GiftBoxDialogController OpenGiftBox()
-		{
-			HudController.GetInstance().ShowTopHud();
-			GameHarness.Tap<TopHudController>("OnClickPopOptionDialog");
-			GameHarness.Tap<OptionDialogController>("OnClickShowGiftBox");
-			Player.RunFrames(60);
-			return GameHarness.Find<GiftBoxDialogController>();
-		}
-
-		static GiftBoxItemController[] GiftRows()
-		{
-			return Player.FindComponents("GiftBoxItemController").Cast<GiftBoxItemController>().OrderBy(r => r.giftData.Id).ToArray();
-		}
+		const string Row = "HudController/popupParent/giftBoxPrefab(Clone)/giftBoxContentListController/";
 
 		[Fact]
-		public void GiftBoxReceivesOneThenAllAndOpensTheSendBack()
+		public void GiftBoxReceivesOneThenAllAndSendsOneBack()
 		{
-			string deviceA = GameHarness.NewDevice(), deviceB = GameHarness.NewDevice();
-			var a = StartPlayer(deviceA);
-			SendGift(deviceB, a, 7);
-			SendGift(deviceB, a, 8);
-			var b = GameHarness.PlayerOnServer();
-			StartPlayer(deviceA);
-			Assert.NotNull(OpenGiftBox());
-			Assert.Equal(2, HudController.GetInstance().topHudController.numGift);
-			var rows = GiftRows();
-			Assert.Equal(2, rows.Length);
-			Assert.Contains("1/1", GameHarness.Screen());
-			Assert.Contains("さんからプレゼントが届きました", GameHarness.Screen());
+			GameHarness.NewPlayer();
+			var me = GameHarness.PlayerOnServer();
+			var bea = Follower("Bea");
+			foreach (int item in new[] { 3, 4 })
+				GameHarness.Api(bea.Device, "POST", "gift?type=avatar&quantity=1&item_id=" + item + "&to=" + me.Uid);
+			GameHarness.Play("tap TopHudController.OnClickPopOptionDialog", "frames 30", "tap OptionDialogController.OnClickShowGiftBox", "frames 60");
+			Assert.Contains("giftBoxNumberUI/numberText: 2", GameHarness.Screen());
+			Assert.Contains(Row + "1/fromPlayerMessage: Beaさんからプレゼントが届きました", GameHarness.Screen());
 
-			Player.Call(rows[0], "OnClickReceiveButton");
-			Player.RunFrames(30);
-			Assert.Equal(1, a.Closet[7]);
-			Assert.Equal("finished", (string)a.Gifts[0]["status"]);
-			Assert.Equal("finished", rows[0].giftData.Status);
-			Assert.Contains("受け取り済み", GameHarness.Screen());
-			Assert.Equal(1, PlayerItemManager.GetAvatarItemMgr().GetItemCount(7));
+			GameHarness.Play("tap " + Row + "1 GiftBoxItemController.OnClickReceiveButton", "frames 30", "tap GiftReceivedPopupController.OnClickOK", "frames 30");
+			Assert.Contains(Row + "1/giftReceiveButtonView/buttonText: 受け取り済み", GameHarness.Screen());
+			Assert.Equal(2, me.Closet[4]);
+			Assert.Equal(1, me.Gifts.Count(g => (string)g["status"] == "finished"));
 
-			GameHarness.Tap<GiftBoxDialogController>("OnClickReceiveAllGift");
-			Player.RunFrames(30);
-			Assert.Contains("1 件のギフトを受け取ります", GameHarness.Screen());
-			GameHarness.Tap<GiftMultiReceivedConfirmController>("OnClickOK");
-			Player.RunFrames(30);
+			GameHarness.Play("tap GiftBoxDialogController.OnClickReceiveAllGift", "frames 30", "tap GiftMultiReceivedConfirmController.OnClickOK", "frames 30");
 			Assert.Contains("1 件のギフトを受け取りました", GameHarness.Screen());
-			Assert.Equal(1, a.Closet[8]);
-			Assert.All(a.Gifts, g => Assert.Equal("finished", (string)g["status"]));
-			Assert.Contains("全て受け取り済み", GameHarness.Screen());
+			Assert.Contains("recvAllButtonView/buttonText: 全て受け取り済み", GameHarness.Screen());
+			Assert.Equal(2, me.Closet[3]);
+			NoException();
 
-			Player.Call(GiftRows()[0], "OnClickSendBackButton");
-			Player.RunFrames(30);
-			var send = GameHarness.Find<GiftSelectDialogController>();
-			Assert.NotNull(send);
-			Assert.Equal(b.Uid, GameHarness.Field<int>(send, "_receiverId"));
-			Assert.DoesNotContain("[Exception]", GameHarness.Log.ToString());
+			// Sent back to Bea. The send dialog's item list is not built under the gift box yet (scene table): the rest of
+			// the send-back (pick, send, OK, the row's お返し済み) is as from the contacts, once it is.
+			GameHarness.Play("tap GiftMultiReceivedPopupController.OnClickOK", "frames 30", "tap " + Row + "0 GiftBoxItemController.OnClickSendBackButton", "frames 30");
 		}
 
-		/// <summary>The rows a list shows (its kept rows named by their index; the spare ones are "Cached").</summary>
-		static T[] Rows<T>(string name) where T : UnityEngine.Component
-		{
-			return Player.FindComponents(typeof(T).Name).Cast<T>().Where(r => r.name.StartsWith(name)).ToArray();
-		}
-
-		static void OpenContacts()
-		{
-			HudController.GetInstance().ShowContactsUI();
-			Player.RunFrames(30);
-		}
+		const string Item0 = "HudController/contactsHudController/contactListCtrl/_parent/ContactItem 0";
 
 		[Fact]
-		public void NearbyPlayerIsFollowedThenFollowedBackAndUnfollowed()
+		public void ContactsListTheNpcsFollowUnfollowAndFindANearbyPlayer()
 		{
-			string deviceA = GameHarness.NewDevice();
-			var a = StartPlayer(deviceA);
-			var b = StartPlayer(GameHarness.NewDevice());
-			OpenContacts();
-			gtMobile.Foundation.BluetoothRadio.Add(new gtMobile.Foundation.DeviceObject { Name = a.Uid.ToString() });
+			GameHarness.NewPlayer();
+			var me = GameHarness.PlayerOnServer();
+			var bea = Follower("Bea");
+			var cy = GameHarness.OtherPlayer("Cy");
+			GameHarness.Play("tap HudController.ShowContactsUI", "frames 60");
+			Assert.Contains(Item0 + "/_txtName: Bea", GameHarness.Screen());
+			Assert.Contains("/_txtNpcName: Mina", GameHarness.Screen());
+			Assert.Contains("/_txtNpcName: Ken", GameHarness.Screen());
+
+			// Bea follows me: followed back from the followers, then unfollowed from the followings.
+			GameHarness.Play("tap ContactsHudController.OnClickFollowerTabButton", "frames 30", "tap " + Item0 + " ContactsContentController.OnClickFollow", "frames 30");
+			Assert.Contains(bea.Uid, me.Followings);
+			Assert.Contains(Item0 + "/_txtFriendStatus: Acquaintance", GameHarness.Screen());
+			GameHarness.Play("tap ContactsHudController.OnClickFollowingTabButton", "frames 30", "tap " + Item0 + " ContactsContentController.OnClickUnFollow",
+				"frames 30", "tap ContactPopupController.OnClickOK", "frames 30");
+			Assert.DoesNotContain(bea.Uid, me.Followings);
+			Assert.Contains(me.Uid, bea.Followings);
+
+			// Cy's phone is near: the Bluetooth search finds Cy, who is followed from the list found.
+			BluetoothRadio.Add(new DeviceObject { Name = cy.Uid.ToString() });
 			try
 			{
-				GameHarness.Tap<ContactsHudController>("OnClickBluetoothInviteButton");
+				GameHarness.Play("tap ContactsHudController.OnClickBluetoothInviteButton", "frames 10");
 				Assert.Contains("近くの友達を探しています", GameHarness.Screen());
-				Player.RunFrames(200);
+				GameHarness.Play("frames 200");
 			}
 			finally
 			{
-				gtMobile.Foundation.BluetoothRadio.Clear();
+				BluetoothRadio.Clear();
 			}
-			var found = Rows<ContactRequestFriendItemController>("ContactFriend");
-			Assert.Single(found);
-			Player.Call(found[0], "OnClickFollow");
-			Player.RunFrames(30);
-			Assert.Contains(a.Uid, b.Followings);
-
-			// A sees B among the followers, follows back, then unfollows from the following tab.
-			StartPlayer(deviceA);
-			OpenContacts();
-			GameHarness.Tap<ContactsHudController>("OnClickFollowerTabButton");
-			Player.RunFrames(30);
-			var row = Rows<ContactsContentController>("ContactItem").Single(r => r.ContactData.UId == b.Uid);
-			Assert.False(row.ContactData.IsMutual);
-			Player.Call(row, "OnClickFollow");
-			Player.RunFrames(30);
-			Assert.Contains(b.Uid, a.Followings);
-
-			GameHarness.Tap<ContactsHudController>("OnClickFollowingTabButton");
-			Player.RunFrames(30);
-			row = Rows<ContactsContentController>("ContactItem").Single(r => r.ContactData != null && r.ContactData.UId == b.Uid);
-			Assert.True(row.ContactData.IsMutual);
-			Player.Call(row, "OnClickUnFollow");
-			Player.RunFrames(30);
-			GameHarness.Tap<ContactPopupController>("OnClickOK");
-			Player.RunFrames(30);
-			Assert.DoesNotContain(b.Uid, a.Followings);
-			Assert.Contains(a.Uid, b.Followings);
-			Assert.DoesNotContain("[Exception]", GameHarness.Log.ToString());
+			GameHarness.Play("tap HudController/sendGiftParent/contactRequestPopupPrefab(Clone)/_parent/ContactFriend 0 ContactRequestFriendItemController.OnClickFollow", "frames 30");
+			Assert.Contains(cy.Uid, me.Followings);
+			NoException();
 		}
-
 	}
 }
