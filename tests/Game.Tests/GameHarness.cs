@@ -50,6 +50,9 @@ namespace Game.Tests
 		{
 			var s = Server;
 			if (!keepServerState) s.ErrorCodeForAll = 0;
+			// The last launch's objects go first, their log with them.
+			Player.LogOutput = TextWriter.Null;
+			Player.Reset();
 			Log = new StringWriter();
 			Player.LogOutput = Log;
 			Runner.Configure(serverUrl ?? s.BaseUrl, device ?? NewDevice());

@@ -19,11 +19,10 @@ namespace Game.Tests
 			return other;
 		}
 
-		/// <summary>No exception since this launch's start-up began (the last launch's objects go first, with their own).</summary>
+		/// <summary>No exception in this launch.</summary>
 		internal static void NoException()
 		{
-			string log = GameHarness.Log.ToString();
-			Assert.DoesNotContain("[Exception]", log.Substring(log.IndexOf("[AppInit]")));
+			Assert.DoesNotContain("[Exception]", GameHarness.Log.ToString());
 		}
 
 		const string Row = "HudController/popupParent/giftBoxPrefab(Clone)/giftBoxContentListController/";
@@ -51,9 +50,13 @@ namespace Game.Tests
 			Assert.Equal(2, me.Closet[3]);
 			NoException();
 
-			// Sent back to Bea. The send dialog's item list is not built under the gift box yet (scene table): the rest of
-			// the send-back (pick, send, OK, the row's お返し済み) is as from the contacts, once it is.
-			GameHarness.Play("tap GiftMultiReceivedPopupController.OnClickOK", "frames 30", "tap " + Row + "0 GiftBoxItemController.OnClickSendBackButton", "frames 30");
+			// Sent back to Bea: the item she can be given (her own Short Bob is in the closet once), then OK.
+			GameHarness.Play("tap GiftMultiReceivedPopupController.OnClickOK", "frames 30", "tap " + Row + "0 GiftBoxItemController.OnClickSendBackButton", "frames 30",
+				"tap HudController/sendGiftParent/_sendGiftPrefab(Clone)/itemCategoryController/contentListController/_parent/item/parent/buttonPrefab(Clone)[1] GiftSelectContentButtonController.OnClickAction",
+				"frames 30", "tap GiftSelectDialogController.OnClickSendButton", "frames 30", "tap SendGiftConfirmPopupController.OnClickOK", "frames 60");
+			Assert.Contains(Row + "0/giftSendBackButtonView/buttonText: お返し済み", GameHarness.Screen());
+			Assert.Contains(bea.Gifts, g => (int)g["from"] == me.Uid && (int)g["item_id"] == 2);
+			NoException();
 		}
 
 		const string Item0 = "HudController/contactsHudController/contactListCtrl/_parent/ContactItem 0";
