@@ -1,184 +1,138 @@
+using System;
+using System.IO;
 using System.Linq;
-using System.Text.Json.Nodes;
-using UnityEngine;
+using System.Net.Http;
 using UnityEngine.StandIn;
-using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>The feed (J21), ranking (J22), SNS sharing (J23), news (J24) and help (J25).</summary>
+	/// <summary>The feed (J21), played by typed commands.</summary>
 	public class FeedTests
 	{
-		/// <summary>Registers another player with that name and lets them post; their uid.</summary>
-		static int OtherPlayerPosts(string name, string text)
+		const string Rows = "HudController/feedHudController/_feedListCtrl/_parent/";
+		const string Bleep = "HudController/popupParent/bleepPrefab(Clone)/inputField";
+
+		/// <summary>The screen shows that text (the screen printed when not).</summary>
+		static void Shows(string text)
 		{
-			var other = GameHarness.OtherPlayer(name);
-			GameHarness.Api(other.Device, "POST", "bleeper/status?spot=off&text=" + System.Uri.EscapeDataString(text));
-			return other.Uid;
-		}
-
-		static JsonArray MyPosts()
-		{
-			return GameHarness.Api(GameHarness.PlayerOnServer().Device, "GET", "bleeper/timeline/private").AsArray();
-		}
-
-		static void OpenFeed()
-		{
-			GameHarness.Tap<HudController>("ShowFeedUI");
-			Player.RunFrames(30);
-		}
-
-		/// <summary>Writes text in the open bleep panel and sends it.</summary>
-		static void Bleep(string text)
-		{
-			var bleep = GameHarness.Find<BleepUIController>();
-			GameHarness.Field<InputField>(bleep, "inputField").text = text;
-			GameHarness.Tap<BleepUIController>("OnClickBleepButton");
-			Player.RunFrames(30);
-		}
-
-		/// <summary>The live feed row showing that text.</summary>
-		static FeedContentController Row(string text)
-		{
-			return Player.FindComponents("FeedContentController").OfType<FeedContentController>()
-				.First(r => r.GetComponentsInChildren<Text>().Any(t => t.text == text));
-		}
-
-		static void TapRow(string text, string handler)
-		{
-			Player.Call(Row(text), handler);
-			Player.RunFrames(30);
-		}
-
-		[Fact]
-		public void PostLikeDeleteAndFriendTimelineOnTheFeed()
-		{
-			Assert.True(GameHarness.Start());
-			int friend = OtherPlayerPosts("Ann", "Ann says hi");
-			GameHarness.PlayerOnServer().Followings.Add(friend);
-			OpenFeed();
-			Assert.Contains("Ann says hi", GameHarness.Screen());
-
-			GameHarness.Tap<FeedHudController>("OnClickBleeperButton");
-			Bleep("Hello feed");
-			Assert.Equal("Hello feed", (string)MyPosts().Single()["data"]["text"]);
-			Assert.Contains("Hello feed", GameHarness.Screen());
-
-			TapRow("Ann says hi", "OnClickLikeButton");
-			Assert.Equal(1, (int)GameHarness.Api(GameHarness.PlayerOnServer().Device, "GET", "bleeper/timeline/user/" + friend)[0]["num_favorited"]);
-			Assert.Contains(Row("Ann says hi").GetComponentsInChildren<Text>(), t => t.text == "1");
-			// A first like earns fans, the master's like_fans, to the one who likes and to the author.
-			Assert.Equal(50, KwGameManager.Instance.PlayerInfo.TotalFan);
-			Assert.Equal(50, GameHarness.PlayerOnServer().Fans);
-
-			TapRow("Ann says hi", "OnClickFriend");
-			var timeline = GameHarness.Find<FeedFriendTimelineController>();
-			Assert.Contains(timeline.GetComponentsInChildren<Text>(), t => t.text == "Ann");
-			Assert.Contains(timeline.GetComponentsInChildren<Text>(), t => t.text == "Ann says hi");
-			Assert.DoesNotContain(timeline.GetComponentsInChildren<Text>(), t => t.text == "Hello feed");
-
-			TapRow("Hello feed", "OnClickDeleteButton");
-			GameHarness.Tap<CommonPopupController>("OnClickOK");
-			Player.RunFrames(30);
-			Assert.Empty(MyPosts());
-			Assert.DoesNotContain("Hello feed", GameHarness.Screen());
-		}
-
-		[Fact]
-		public void LikingOwnPostIsRefused()
-		{
-			Assert.True(GameHarness.Start());
-			GameHarness.Api(GameHarness.PlayerOnServer().Device, "POST", "bleeper/status?spot=off&text=mine");
-			OpenFeed();
-			TapRow("mine", "OnClickLikeButton");
-			Assert.Contains("自分のつぶやきにイイネ！はできません", GameHarness.Screen());
-			Assert.Equal(0, (int)MyPosts().Single()["num_favorited"]);
-		}
-
-		[Fact]
-		public void ReplyToAFollowedPlayerMentionsThemAndTheDetailNamesThem()
-		{
-			Assert.True(GameHarness.Start());
-			int friend = OtherPlayerPosts("Bo", "Bo asks");
-			GameHarness.PlayerOnServer().Followings.Add(friend);
-			OpenFeed();
-			TapRow("Bo asks", "OnClickReplyButton");
-			Bleep("Bo answered");
-			var post = MyPosts().Single()["data"];
-			Assert.Equal(friend.ToString(), (string)post["mentions"]);
-			Assert.Equal(friend.ToString(), (string)post["in_reply_to"]);
-
-			TapRow("Bo answered", "OnClickDetailButton");
-			Assert.Contains(GameHarness.Find<FeedDetailController>().GetComponentsInChildren<Text>(), t => t.text == "Bo");
-		}
-
-		[Fact]
-		public void EmptyPostWithLocationOffSendsNothing()
-		{
-			Assert.True(GameHarness.Start());
-			OpenFeed();
-			GameHarness.Tap<FeedHudController>("OnClickBleeperButton");
-			GameHarness.Tap<BleepUIController>("OnChangeSwitchLocation", false);
-			Bleep("");
-			Assert.Empty(MyPosts());
-		}
-
-		[Fact]
-		public void LeaderboardListsPlayersWithTheirFans()
-		{
-			Assert.True(GameHarness.Start());
-			int uid = OtherPlayerPosts("Cy", "Cy posts");
-			GameHarness.Server.Users.Values.Single(u => u.Uid == uid).Fans = 500;
-			GameHarness.Tap<HudController>("ShowLeaderboardUI");
-			Player.RunFrames(30);
 			string screen = GameHarness.Screen();
-			Assert.Contains("Cy", screen);
-			Assert.Contains("fans 500", screen);
-		}
-
-		static void OpenOptions(string button)
-		{
-			GameHarness.Tap<HudController>("ShowTopHud");
-			GameHarness.Tap<TopHudController>("OnClickPopOptionDialog");
-			GameHarness.Tap<OptionDialogController>(button);
-			Player.RunFrames(30);
+			Assert.True(screen.Contains(text), text + " not on\n" + screen);
 		}
 
 		[Fact]
-		public void NewsShowsTheServersNotices()
+		public void PostLikeReplyFriendTimelineAndDeleteOnTheFeed()
 		{
-			Assert.True(GameHarness.Start());
-			OpenOptions("OnClickNewsButton");
-			string screen = GameHarness.Screen();
-			Assert.Contains("Welcome!", screen);
-			Assert.Contains("Spring Closet Gacha", screen);
-			Assert.Contains("1/1", screen);
+			string device = GameHarness.NewDevice();
+			using (var server = OwnServer.Start(device))
+			{
+				OwnServer.NewPlayer(device, server);
+				int ann = OwnServer.OtherPlayerPosts(server, "Ann", "Ann says hi");
+				var me = server.Users.Values.Single(u => u.Uid != ann);
+				// A server error on opening the feed shows its dialog.
+				server.ErrorCodeForAll = 500;
+				GameHarness.Play("tap HudController/bottomHudController BottomHudController.OnClickFeedButton", "frames 30");
+				Shows("(エラーコード：500-500)");
+				server.ErrorCodeForAll = 0;
+				GameHarness.Play("tap HudController/modalDialog ModalDialogController.OnClickOKButton", "frames 30",
+					"tap HudController.HideCurrentShownHud", "frames 30");
+
+				// Ann is followed from the ranking; her post shows on the feed.
+				GameHarness.Play(OwnServer.FollowTheSecondOnTheRanking);
+				GameHarness.Play("tap HudController/bottomHudController BottomHudController.OnClickFeedButton", "frames 60",
+					// an empty post sends nothing; a typed one is posted
+					"tap FeedHudController.OnClickBleeperButton", "frames 30",
+					"tap HudController/popupParent/bleepPrefab(Clone) BleepUIController.OnChangeSwitchLocation false",
+					"tap BleepUIController.OnClickBleepButton", "frames 30");
+				Assert.Single(server.Log, l => l.StartsWith("POST /v1_5_1/bleeper/status"));   // Ann's only
+				GameHarness.Play("type " + Bleep + " Hello feed from me", "tap BleepUIController.OnClickBleepButton", "frames 60");
+				Shows(Rows + "FeedItem0/_txtDetailText: Hello feed from me");
+				Shows(Rows + "FeedItem1/_txtDetailText: Ann says hi");
+
+				// Liking one's own post is refused; Ann's is liked and gives fans to both.
+				GameHarness.Play("tap " + Rows + "FeedItem0 FeedContentController.OnClickLikeButton", "frames 30");
+				Shows("自分のつぶやきにイイネ！はできません");
+				GameHarness.Play("tap HudController/modalDialog ModalDialogController.OnClickOKButton", "frames 30",
+					"tap " + Rows + "FeedItem1 FeedContentController.OnClickLikeButton", "frames 60");
+				Shows(Rows + "FeedItem1/_txtBtnLikeTotal: 1");
+				Assert.Equal(50, me.Fans);
+				Assert.Equal(50, server.Users.Values.Single(u => u.Uid == ann).Fans);
+
+				// A reply mentions Ann; her timeline shows her posts only.
+				GameHarness.Play("tap " + Rows + "FeedItem1 FeedContentController.OnClickReplyButton", "frames 30",
+					"type " + Bleep + " Hi Ann, thanks!", "tap BleepUIController.OnClickBleepButton", "frames 60");
+				Shows(Rows + "FeedItem0/_txtDetailText: Hi Ann, thanks!");
+				GameHarness.Play("tap " + Rows + "FeedItem0 FeedContentController.OnClickDetailButton", "frames 60");
+				Shows("_feedDetailCtrl/_txtMention: Ann");
+				GameHarness.Play("tap " + Rows + "FeedItem2 FeedContentController.OnClickFriend", "frames 60");
+				string timeline = string.Join("\n", GameHarness.Screen().Split('\n').Where(l => l.Contains("_friendTimelinePrefab")));
+				Assert.Contains("Ann says hi", timeline);
+				Assert.DoesNotContain("Hello feed", timeline);
+
+				// The first post is deleted after its confirmation.
+				GameHarness.Play("tap FeedFriendTimelineController.OnCloseView", "frames 60",
+					"tap " + Rows + "FeedItem1 FeedContentController.OnClickDeleteButton", "frames 30",
+					"tap CommonPopupController.OnClickOK", "frames 60");
+				Assert.DoesNotContain("Hello feed from me", GameHarness.Screen());
+				Shows("Hi Ann, thanks!");
+			}
+		}
+	}
+
+	/// <summary>
+	/// A stand-in server of the test's own, as the start runs one: it keeps its state and reads an operator's settings
+	/// in the device's folder, and has no players of other tests, so list rows come in a known order.
+	/// </summary>
+	internal static class OwnServer
+	{
+		static readonly HttpClient http = new HttpClient();
+
+		public static GameServer.Server Start(string dir, string settings = null)
+		{
+			if (settings != null) File.WriteAllText(Path.Combine(dir, "server-settings.json"), settings);
+			var server = new GameServer.Server(0) { StateFile = Path.Combine(dir, "server-state.json") };
+			server.Start();
+			return server;
 		}
 
-		[Fact]
-		public void HelpShowsTheFaqAndComposesTheSupportMail()
+		/// <summary>A new player on that device and server, by the typed lines of GameHarness.NewPlayer.</summary>
+		public static void NewPlayer(string device, GameServer.Server server)
 		{
-			Assert.True(GameHarness.Start());
-			OpenOptions("OnClickHelp");
-			Assert.Contains("Getting started", GameHarness.Screen());
-			GameHarness.Tap<HelpListItemController>("OnClickButton");
-			Player.RunFrames(30);
-			Assert.Contains("How do I change clothes?", GameHarness.Screen());
-			GameHarness.Tap<HelpDialogController>("SendFeedbackMailIdea");
-			Assert.StartsWith("mailto:" + HelpDialogController.mailRecipient + "?subject=", Player.OpenedUrls.Last());
-			// The platform id the server knows from the game's session.
-			Assert.Contains(GameHarness.PlayerOnServer().Guid, Player.OpenedUrls.Last());
-			Assert.NotEqual("", GameHarness.PlayerOnServer().Guid);
+			Assert.True(GameHarness.Start(device, server.BaseUrl), GameHarness.Log.ToString());
+			GameHarness.Play(GameHarness.ToTheFirstRoom);
+			GameHarness.Play(GameHarness.WelcomeChat);
 		}
 
-		[Fact]
-		public void FeedServerErrorShowsTheErrorDialog()
+		/// <summary>A returning player starts the game again on that device and taps the title.</summary>
+		public static void Restart(string device, string serverUrl)
 		{
-			Assert.True(GameHarness.Start());
-			GameHarness.WhileServerFails(OpenFeed);
-			Assert.Contains("server error", GameHarness.Screen());
-			Assert.Contains("500", GameHarness.Screen());
+			Assert.True(GameHarness.Start(device, serverUrl), GameHarness.Log.ToString());
+			GameHarness.Play("tap KwProjectLoadScene.OnTapScreen", "frames 400");
 		}
+
+		/// <summary>Another phone registers with that name and posts those texts; its uid.</summary>
+		public static int OtherPlayerPosts(GameServer.Server server, string name, params string[] texts)
+		{
+			string device = Guid.NewGuid().ToString("N");
+			Call(server, device, "PUT", "register");
+			Call(server, device, "PUT", "account/user_name?name=" + name);
+			foreach (string text in texts) Call(server, device, "POST", "bleeper/status?spot=off&text=" + Uri.EscapeDataString(text));
+			return server.Users[device].Uid;
+		}
+
+		static void Call(GameServer.Server server, string device, string method, string path)
+		{
+			var req = new HttpRequestMessage(new HttpMethod(method), server.BaseUrl + "/v1_5_1/" + path);
+			req.Headers.Add("x-otherapp-deviceid", device);
+			http.Send(req).EnsureSuccessStatusCode();
+		}
+
+		/// <summary>The ranking opened, the player below the first (the other phone, on a fresh server) followed.</summary>
+		public static readonly string[] FollowTheSecondOnTheRanking =
+		{
+			"tap HudController.ShowLeaderboardUI", "frames 60",
+			"tap HudController/leaderboardController/leaderboardListCtrl/_parent/LeaderboardItem 1 LeaderboardItemController.OnClickFollow", "frames 60",
+			"tap HudController.HideCurrentShownHud", "frames 30",
+		};
 	}
 }
