@@ -87,10 +87,11 @@ namespace Game.Tests
 	{
 		static readonly HttpClient http = new HttpClient();
 
-		public static GameServer.Server Start(string dir, string settings = null)
+		/// <summary>Its server on that port (a free one by default), as a second start of the start has it again.</summary>
+		public static GameServer.Server Start(string dir, string settings = null, int port = 0)
 		{
 			if (settings != null) File.WriteAllText(Path.Combine(dir, "server-settings.json"), settings);
-			var server = new GameServer.Server(0) { StateFile = Path.Combine(dir, "server-state.json") };
+			var server = new GameServer.Server(port) { StateFile = Path.Combine(dir, "server-state.json") };
 			server.Start();
 			return server;
 		}

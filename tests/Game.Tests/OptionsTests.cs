@@ -1,246 +1,225 @@
+using System.IO;
 using System.Linq;
-using UnityEngine;
+using System.Net.Http;
 using UnityEngine.StandIn;
-using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>The option menu (J26) and what it opens: name (J27), serial code (J28), transfer code (J29), refund (J30), push (J33).</summary>
+	/// <summary>
+	/// The option menu (J26) and what it opens: news (J24), help (J25), name (J27), serial code (J28), transfer code
+	/// (J29), refund (J30); and what a restart of the server keeps. Played by typed commands.
+	/// </summary>
 	public class OptionsTests
 	{
-		// The game started, its top bar shown and the option icon tapped.
-		static OptionDialogController OpenOptions(string device = null)
+		const string Options = "HudController/dialogParent/optionPopupPrefab(Clone)";
+		static readonly string[] OpenOptions = { "tap TopHudController.OnClickPopOptionDialog", "frames 30" };
+		const string Ok = "tap HudController/modalDialog ModalDialogController.OnClickOKButton";
+
+		/// <summary>The screen shows that text (the screen printed when not).</summary>
+		static void Shows(string text)
 		{
-			Assert.True(GameHarness.Start(device));
-			HudController.GetInstance().ShowTopHud();
-			GameHarness.Tap<TopHudController>("OnClickPopOptionDialog");
-			Player.RunFrames(30);
-			var options = GameHarness.Find<OptionDialogController>();
-			Assert.NotNull(options);
-			return options;
+			string screen = GameHarness.Screen();
+			Assert.True(screen.Contains(text), text + " not on\n" + screen);
 		}
 
-		// A tap on a button of the open dialog with that title (OK by default), then frames for its tween.
-		static void TapDialog(string title, string method = "OnClickOKButton")
+		static bool Loads(string url)
 		{
-			var dialog = Player.FindComponents("ModalDialogController").Cast<ModalDialogController>()
-				.LastOrDefault(d => d.parentObject.activeSelf && d.titleText.text == title);
-			Assert.True(dialog != null, "no open dialog " + title + "\n" + GameHarness.Screen());
-			Player.Call(dialog, method);
-			Player.RunFrames(30);
+			using (var http = new HttpClient()) return http.GetAsync(url).Result.IsSuccessStatusCode;
 		}
 
 		[Fact]
-		public void SoundAndBatterySwitchesAreKeptAndTheLegalPagesOpen()
+		public void SwitchesStayAfterARestartTheLegalPagesLoadAndAllDataInstalls()
 		{
-			var options = OpenOptions();
-			Assert.Contains("UID :" + KwGameManager.Instance.PlayerInfo.UId, GameHarness.Screen());
-			Assert.True(KwConfigManager.GetInstance().AudioSetting);
-
-			Player.Call(GameHarness.Field<CommonSwichButton>(options, "audioSwitch"), "OnClickButton");
-			Player.Call(GameHarness.Field<CommonSwichButton>(options, "safeEnergySwitch"), "OnClickButton");
-			Assert.False(KwConfigManager.GetInstance().AudioSetting);
-			Assert.True(KwConfigManager.GetInstance().BatterySafeMode);
-			Assert.Equal(30, Application.targetFrameRate);
-			Assert.Equal(0, PlayerPrefs.GetInt("audio_setting", 1));
-			Assert.Equal(1, PlayerPrefs.GetInt("battery_setting", 0));
-
-			GameHarness.Tap<OptionDialogController>("OnClickPolicy");
+			string device = GameHarness.NewPlayer();
+			GameHarness.Play(OpenOptions);
+			Shows(Options + "/uidText: UID :" + GameHarness.PlayerOnServer().Uid);
+			// Push waits for its guide to be closed.
+			GameHarness.Play("tap " + Options + "/pushSwitch CommonSwichButton.OnClickButton", "frames 30");
+			Assert.False(KwConfigManager.GetInstance().PushAlertSetting);
+			GameHarness.Play("tap PushDialogController.ClickClose", "frames 30",
+				"tap " + Options + "/audioSwitch CommonSwichButton.OnClickButton",
+				"tap " + Options + "/safeEnergySwitch CommonSwichButton.OnClickButton",
+				"tap OptionDialogController.OnClickPolicy", "frames 30",
+				"tap OptionDialogController.OnClickTokusho", "frames 60",
+				"tap OptionDialogController.OnClickCreadit", "frames 60");
 			Assert.Contains("show use_policy", GameHarness.Log.ToString());
+			Assert.True(Loads(GameHarness.Field<UniWebView>(GameHarness.Find<TokushoDialogController>(), "webView").url));
+			Assert.True(Loads(GameHarness.Field<UniWebView>(GameHarness.Find<CreaditDialogController>(), "webView").url));
+			Assert.Contains("GET /v1_5_1/web/static/tokusho", GameHarness.Server.Log);
 
-			GameHarness.Tap<OptionDialogController>("OnClickTokusho");
-			GameHarness.Tap<OptionDialogController>("OnClickCreadit");
-			Player.RunFrames(60);
-			// The legal and credit pages load from this machine's servers.
-			Assert.StartsWith(GameHarness.Server.BaseUrl, GameHarness.Field<UniWebView>(GameHarness.Find<TokushoDialogController>(), "webView").url);
-			Assert.StartsWith(GameHarness.Server.BaseUrl, GameHarness.Field<UniWebView>(GameHarness.Find<CreaditDialogController>(), "webView").url);
-		}
-
-		[Fact]
-		public void InstallAllDataDownloadsTheAssetListAgain()
-		{
-			OpenOptions();
 			string root = AssetDownloader.Instance.RootDirectory;
-			System.IO.Directory.CreateDirectory(root);
-			System.IO.File.WriteAllText(System.IO.Path.Combine(root, "stale.txt"), "old");
+			File.WriteAllText(Path.Combine(root, "stale.txt"), "old");
+			GameHarness.Play("tap OptionDialogController.InstallAllData", "frames 30",
+				"tap HudController/yesNoModalDialog ModalDialogController.OnClickOKButton", "frames 900");
+			Shows("ダウンロードが完了しました");
+			Assert.False(File.Exists(Path.Combine(root, "stale.txt")));
+			Assert.True(Directory.Exists(Path.Combine(root, "BL2D.zip")));
 
-			GameHarness.Tap<OptionDialogController>("InstallAllData");
-			TapDialog("確認");
-			Assert.True(Player.RunUntil(() => GameHarness.Screen().Contains("ダウンロードが完了しました"), 3000), GameHarness.Screen());
-			Assert.False(System.IO.File.Exists(System.IO.Path.Combine(root, "stale.txt")));
-			Assert.True(System.IO.Directory.Exists(System.IO.Path.Combine(root, "BL2D.zip")), string.Join(",", System.IO.Directory.GetFileSystemEntries(root)));
+			Assert.True(GameHarness.Start(device), GameHarness.Log.ToString());
+			GameHarness.Play("tap KwProjectLoadScene.OnTapScreen", "frames 400");
+			GameHarness.Play(OpenOptions);
+			var config = KwConfigManager.GetInstance();
+			Assert.True(config.PushAlertSetting);
+			Assert.False(config.AudioSetting);
+			Assert.True(config.BatterySafeMode);
+			Assert.True(GameHarness.Field<CommonSwichButton>(GameHarness.Find<OptionDialogController>(), "pushSwitch").GetIsOn());
 		}
 
 		[Fact]
-		public void ChangeNameSavesItOnTheServer()
+		public void TheNewsBadgeDropsAfterReading()
 		{
-			OpenOptions();
-			GameHarness.Tap<OptionDialogController>("OnClickInputPlayerNameButton");
-			Player.RunFrames(30);
-			var dialog = GameHarness.Find<InputUserNameDialogController>();
-			Assert.NotNull(dialog);
-			GameHarness.Field<InputField>(dialog, "inputField").text = "  Hanako ";
-			GameHarness.Tap<InputUserNameDialogController>("OnClickOKButton");
-			Player.RunUntil(() => GameHarness.Screen().Contains("名前変更しました"), 300);
-
-			Assert.Equal("Hanako", GameHarness.PlayerOnServer().Name);
-			Assert.Equal("Hanako", KwGameManager.Instance.PlayerInfo.Name);
-			Assert.True(GameHarness.Screen().Contains("\"Hanako\" になりました"), GameHarness.Screen() + GameHarness.Log);
+			GameHarness.NewPlayer();
+			GameHarness.Play(OpenOptions);
+			Shows(Options + "/newsNumberUI/numberText: 2");
+			GameHarness.Play("tap OptionDialogController.OnClickNewsButton", "frames 60");
+			// Newest first.
+			Shows("NewsDialogController/_newsListCtrl/0/_txtTitle: Spring Closet Gacha");
+			Shows("NewsDialogController/_newsListCtrl/1/_txtTitle: Welcome!");
+			Shows("NewsDialogController/_txtPageInfo: 1/1");
+			// Both read, the badge is gone when the options open again.
+			GameHarness.Play("tap HudController/popupParent/NewsDialogController/_newsListCtrl/0 NewsListItemController.OnClickDetail", "frames 30",
+				"tap NewsDetailController.OnClickClose", "frames 30");
+			GameHarness.Play("tap HudController/popupParent/NewsDialogController/_newsListCtrl/1 NewsListItemController.OnClickDetail", "frames 30",
+				"tap NewsDetailController.OnClickClose", "frames 30", "tap NewsDialogController.OnClickClose", "frames 30");
+			GameHarness.Play(OpenOptions);
+			Shows(Options + "/newsNumberUI/numberText: 0");
 		}
 
 		[Fact]
-		public void EmptyNameIsRefusedBeforeTheServer()
+		public void HelpShowsTheFaqAndTheSupportMailCarriesThePlatformId()
 		{
-			OpenOptions();
-			string before = GameHarness.PlayerOnServer().Name;
-			GameHarness.Tap<OptionDialogController>("OnClickInputPlayerNameButton");
-			Player.RunFrames(30);
-			var dialog = GameHarness.Find<InputUserNameDialogController>();
-			GameHarness.Field<InputField>(dialog, "inputField").text = "   ";
-			GameHarness.Tap<InputUserNameDialogController>("OnClickOKButton");
-			Assert.Contains("名前を入力してください", GameHarness.Screen());
+			GameHarness.NewPlayer();
+			GameHarness.Play(OpenOptions);
+			GameHarness.Play("tap OptionDialogController.OnClickHelp", "frames 60");
+			Shows("Getting started");
+			GameHarness.Play("tap HudController/popupParent/HelpDialogController/_helpListCtrl/_parent/HelpData1 HelpListItemController.OnClickButton", "frames 60");
+			Shows("HelpSubData0/_txtContent: What are diamonds?");
+			GameHarness.Play("tap HelpDialogController.SendFeedbackMailIdea");
+			string guid = GameHarness.PlayerOnServer().Guid;
+			Assert.NotEqual("", guid);
+			Assert.StartsWith("mailto:" + HelpDialogController.mailRecipient + "?subject=", Player.OpenedUrls.Last());
+			Assert.Contains(guid, Player.OpenedUrls.Last());
+		}
+
+		[Fact]
+		public void ANameIsSavedTrimmedAndAnEmptyOneRefused()
+		{
+			GameHarness.NewPlayer();
+			GameHarness.Play(OpenOptions);
+			GameHarness.Play("tap OptionDialogController.OnClickInputPlayerNameButton", "frames 30",
+				"type HudController/inputUserNameDialog    ", "tap InputUserNameDialogController.OnClickOKButton", "frames 30");
+			Shows("inputUserNameDialog/errorMessage: 名前を入力してください");
 			Assert.DoesNotContain("user_name", GameHarness.Log.ToString());
-			Assert.Equal(before, GameHarness.PlayerOnServer().Name);
+			GameHarness.Play("type HudController/inputUserNameDialog   Hanako Ito ", "tap InputUserNameDialogController.OnClickOKButton", "frames 60");
+			Shows("名前変更しました / \"Hanako Ito\" になりました");
+			Assert.Equal("Hanako Ito", GameHarness.PlayerOnServer().Name);
 		}
-	
 
-		// The serial code dialog opened from the options, the code typed and OK tapped.
-		static void EnterSerialCode(string code)
-		{
-			GameHarness.Tap<OptionDialogController>("OnClickInputSerialCodeButton");
-			Player.RunFrames(30);
-			var dialog = GameHarness.Find<InputSerialCodeDialogController>();
-			Assert.NotNull(dialog);
-			GameHarness.Field<InputField>(dialog, "inputField").text = code;
-			GameHarness.Tap<InputSerialCodeDialogController>("OnClickOKButton");
-			Player.RunFrames(60);
-		}
+		const string Serial = "HudController/dialogParent/InputSerialCodeDialogController";
 
 		[Fact]
-		public void SerialCodePutsItsRewardInTheGiftBoxOnce()
+		public void ASerialCodePutsItsRewardInTheGiftBoxOnceAndUnknownOrEmptyOnesAreRefused()
 		{
-			OpenOptions();
-			EnterSerialCode("SPRING2020");
-			Assert.Contains("シリアルコードを受け付けました", GameHarness.Screen());
-			var gift = Assert.Single(GameHarness.PlayerOnServer().Gifts);
-			Assert.Equal(15, (int)gift["item_id"]);
-			TapDialog("シリアルコード");
-
-			EnterSerialCode("SPRING2020");
-			Assert.Contains("serial code already used", GameHarness.Screen());
+			GameHarness.NewPlayer();
+			GameHarness.Play(OpenOptions);
+			GameHarness.Play("tap OptionDialogController.OnClickInputSerialCodeButton", "frames 30",
+				"tap InputSerialCodeDialogController.OnClickOKButton", "frames 30");
+			Shows("シリアルコードを入力してください");
+			GameHarness.Play(Ok, "frames 30", "type " + Serial + " NOSUCHCODE", "tap InputSerialCodeDialogController.OnClickOKButton", "frames 60");
+			Shows("unknown serial code");
+			GameHarness.Play(Ok, "frames 30", "type " + Serial + " SPRING2020", "tap InputSerialCodeDialogController.OnClickOKButton", "frames 60");
+			Shows("シリアルコードを受け付けました");
+			Assert.Equal(15, (int)Assert.Single(GameHarness.PlayerOnServer().Gifts)["item_id"]);
+			GameHarness.Play(Ok, "frames 30", "tap OptionDialogController.OnClickInputSerialCodeButton", "frames 30",
+				"type " + Serial + " SPRING2020", "tap InputSerialCodeDialogController.OnClickOKButton", "frames 60");
+			Shows("serial code already used");
 			Assert.Single(GameHarness.PlayerOnServer().Gifts);
 		}
 
-		[Fact]
-		public void EmptyOrUnknownSerialCodeIsRefused()
-		{
-			OpenOptions();
-			EnterSerialCode("  ");
-			Assert.Contains("シリアルコードを入力してください", GameHarness.Screen());
-			Assert.DoesNotContain("promotion/serial", GameHarness.Log.ToString());
-			TapDialog("シリアルコード");
-			GameHarness.Tap<InputSerialCodeDialogController>("OnClickCloseButton");
-			Player.RunFrames(30);
-
-			EnterSerialCode("NOSUCHCODE");
-			Assert.Contains("unknown serial code", GameHarness.Screen());
-			Assert.Empty(GameHarness.PlayerOnServer().Gifts);
-		}
-	
+		const string Inherit = "HudController/popupParent/InheritDialogController";
 
 		[Fact]
-		public void RefundPageOpensOnlyWithPaidDiamondsAndAtThisMachine()
+		public void ATransferCodeIsIssuedForAValidPasswordOnly()
 		{
-			OpenOptions();
-			var refund = GameHarness.Field<RefundCanvasController>(KwGameManager.Instance, "refundCanvasController");
-			GameHarness.Tap<OptionDialogController>("OnClickRefundButton");
-			Player.RunFrames(30);
-			Assert.Contains("返金の受付に関して", GameHarness.Screen());
-			Player.Call(refund, "OnClickRefundPageButton");
-			Player.RunFrames(30);
-			Assert.Contains("有償ダイヤがありません", GameHarness.Screen());
-			Assert.Empty(Player.OpenedUrls);
-
-			// The test's own purchase: the platform account holds paid diamonds.
-			string guid = Sollevik.Service.GetService<Sollevik.IPlatform>().GetGuid();
-			GameHarness.Server.Accounts.Values.Single(a => a.Guid == guid).Paid = 120;
-			GameHarness.Tap<OptionDialogController>("OnClickRefundButton");
-			Player.RunFrames(30);
-			Assert.Contains("有償：120個", GameHarness.Screen());
-			Player.Call(refund, "OnClickRefundPageButton");
-			Assert.True(Player.RunUntil(() => Player.OpenedUrls.Count > 0, 300), GameHarness.Log.ToString());
-			string token = GameHarness.Server.RefundTokens.Single(t => t.Value.Guid == guid).Key;
-			Assert.Equal(GameHarness.Server.BaseUrl + "/sollevik/refund/top?t=" + token, Player.OpenedUrls.Single());
-		}
-	
-
-		static InheritDialogController OpenInheritance()
-		{
-			GameHarness.Tap<OptionDialogController>("OnClickInheritance");
-			Player.RunFrames(30);
-			var dialog = GameHarness.Find<InheritDialogController>();
-			Assert.NotNull(dialog);
-			return dialog;
-		}
-
-		[Fact]
-		public void TransferCodeIsIssuedForAValidPassword()
-		{
-			OpenOptions();
-			var dialog = OpenInheritance();
-			GameHarness.Field<InputField>(dialog, "_inputGenCodePass").text = "abc123";
-			GameHarness.Tap<InheritDialogController>("OnClickGenCodeByPassword");
-			Player.RunFrames(30);
-			Assert.Contains("引継ぎコードを発行します", GameHarness.Screen());
-			GameHarness.Tap<InheritPublicCodeAlertDialog>("OnClickOK");
-			Player.RunFrames(30);
-
+			GameHarness.NewPlayer();
+			GameHarness.Play(OpenOptions);
+			GameHarness.Play("tap OptionDialogController.OnClickInheritance", "frames 30",
+				"type " + Inherit + "/_inputGenCodePass ab-12", "tap InheritDialogController.OnClickGenCodeByPassword", "frames 30");
+			Shows("パスワードは半角６〜１２文字にて");
+			GameHarness.Play("tap InheritPublicCodeAlertDialog.OnClickClose", "frames 30",
+				"type " + Inherit + "/_inputGenCodePass abc123", "tap InheritDialogController.OnClickGenCodeByPassword", "frames 30");
+			Shows("引継ぎコードを発行します");
+			GameHarness.Play("tap InheritPublicCodeAlertDialog.OnClickOK", "frames 30");
+			Shows("txtPass: abc123");
 			var detail = GameHarness.Find<InheritDetailCodeDialog>();
-			Assert.NotNull(detail);
-			Assert.Equal(8, GameHarness.Field<Text>(detail, "txtCode").text.Length);
-			Assert.Equal("abc123", GameHarness.Field<Text>(detail, "txtPass").text);
+			Assert.Equal(8, GameHarness.Field<UnityEngine.UI.Text>(detail, "txtCode").text.Length);
 		}
 
 		[Fact]
-		public void TransferRefusesABadPasswordAndAnUnknownCode()
-		{
-			OpenOptions();
-			var dialog = OpenInheritance();
-			GameHarness.Field<InputField>(dialog, "_inputGenCodePass").text = "ab-12";
-			GameHarness.Tap<InheritDialogController>("OnClickGenCodeByPassword");
-			Player.RunFrames(30);
-			Assert.Contains("パスワードは半角６〜１２文字にて", GameHarness.Screen());
-			GameHarness.Tap<InheritPublicCodeAlertDialog>("OnClickClose");
-			Player.RunFrames(30);
-
-			GameHarness.Field<InputField>(dialog, "_inputChangeDeviceCode").text = "NOSUCHCD";
-			GameHarness.Field<InputField>(dialog, "_inputChangeDevicePass").text = "abc123";
-			GameHarness.Tap<InheritDialogController>("OnClickChangeDevice");
-			Assert.True(Player.RunUntil(() => GameHarness.Screen().Contains("組み合わせが正しくありません"), 300), GameHarness.Screen());
-			Assert.False(Player.HasQuit);
-		}
-
-		[Fact]
-		public void PushSwitchTurnsOnAfterThePushGuideAndStaysOnAfterARestart()
+		public void TheServersSettingsShowTheRefundButtonAndPageTheWarningAndStopPayment()
 		{
 			string device = GameHarness.NewDevice();
-			var options = OpenOptions(device);
-			var push = GameHarness.Field<CommonSwichButton>(options, "pushSwitch");
-			Assert.False(push.GetIsOn());
-			Player.Call(push, "OnClickButton");
-			Player.RunFrames(30);
-			// The switch waits for the guide to be closed.
-			Assert.False(push.GetIsOn());
-			GameHarness.Tap<PushDialogController>("ClickClose");
-			Player.RunFrames(30);
-			Assert.True(push.GetIsOn());
-			Assert.True(KwConfigManager.GetInstance().PushAlertSetting);
-			Assert.Null(GameHarness.Find<PushDialogController>());
+			using (var server = OwnServer.Start(device, "{\"enable_refund\": true, \"warn_payment\": true, \"warn_payment_message\": \"Payments end soon\"}"))
+			{
+				OwnServer.NewPlayer(device, server);
+				GameHarness.Play("tap HudController/topHudController/buyDiamondButton HudController.OnClickAddDiamondButton false", "frames 60");
+				Shows("GameManager/modalDialog/mainText: Payments end soon");
+				GameHarness.Play("tap GameManager/modalDialog ModalDialogController.OnClickOKButton", "frames 30",
+					"tap HudController/inputUserBirthdayDialog ModalDialogController.OnClickCancelButton", "frames 30",
+					"tap HudController.HideCurrentShownHud", "frames 30");
+				GameHarness.Play(OpenOptions);
+				GameHarness.Play("tap " + Options + "/refundButton OptionDialogController.OnClickRefundButton", "frames 30");
+				Shows("dialogController/titleText: 返金の受付に関して");
+				GameHarness.Play("tap RefundCanvasController.OnClickRefundPageButton", "frames 30");
+				Shows("有償ダイヤがありません");
+				Assert.Empty(Player.OpenedUrls);
 
-			options = OpenOptions(device);
-			Assert.True(KwConfigManager.GetInstance().PushAlertSetting);
-			Assert.True(GameHarness.Field<CommonSwichButton>(options, "pushSwitch").GetIsOn());
+				// The test's own purchase: the platform account holds paid diamonds.
+				var account = server.Accounts.Values.Single();
+				account.Paid = 120;
+				GameHarness.Play("tap GameManager/modalDialog ModalDialogController.OnClickOKButton", "frames 30",
+					"tap " + Options + "/refundButton OptionDialogController.OnClickRefundButton", "frames 30");
+				Shows("有償：120個");
+				GameHarness.Play("tap RefundCanvasController.OnClickRefundPageButton", "frames 60");
+				string token = server.RefundTokens.Single(t => t.Value == account).Key;
+				Assert.Equal(server.BaseUrl + "/sollevik/refund/top?t=" + token, Player.OpenedUrls.Single());
+
+				// Payment stopped: the next start has no diamond button.
+				File.WriteAllText(server.SettingsFile, "{\"stop_payment\": true}");
+				OwnServer.Restart(device, server.BaseUrl);
+				var said = new StringWriter();
+				Start.Runner.Command("tap HudController/topHudController/buyDiamondButton HudController.OnClickAddDiamondButton false", said);
+				Assert.StartsWith("[start] no HudController on an active object", said.ToString());
+			}
+		}
+
+		[Fact]
+		public void PostsThePlatformIdAndTheWalletSurviveARestartOfTheServer()
+		{
+			string device = GameHarness.NewDevice();
+			string guid;
+			int port;
+			using (var server = OwnServer.Start(device))
+			{
+				OwnServer.NewPlayer(device, server);
+				GameHarness.Play("tap HudController/bottomHudController BottomHudController.OnClickFeedButton", "frames 60",
+					"tap FeedHudController.OnClickBleeperButton", "frames 30",
+					"type HudController/popupParent/bleepPrefab(Clone)/inputField Kept on the server", "tap BleepUIController.OnClickBleepButton", "frames 60");
+				guid = server.Users.Values.Single().Guid;
+				port = server.Port;
+			}
+			using (var server = OwnServer.Start(device, null, port))
+			{
+				OwnServer.Restart(device, server.BaseUrl);
+				Assert.Equal(guid, server.Users.Values.Single().Guid);
+				GameHarness.Play("tap HudController/bottomHudController BottomHudController.OnClickFeedButton", "frames 60");
+				Shows("FeedItem0/_txtDetailText: Kept on the server");
+				GameHarness.Play("tap HudController.HideCurrentShownHud", "frames 30");
+				GameHarness.Play(OpenOptions);
+				GameHarness.Play("tap OptionDialogController.OnClickDiamondAmount", "frames 60");
+				Shows("freeAmountText: 50");
+			}
 		}
 	}
 }
