@@ -16,7 +16,8 @@ namespace Game.Tests
 
 		/// <summary>
 		/// The tutorial's quests after the welcome chat: the own room (10 xp), a top bought in the shop (20 xp; its
-		/// clear popup closed back in the room) and the gacha draw (20 xp), 50 in all; the pickups fly in by themselves.
+		/// clear popup closed back in the room, as a pickup made in the shop throws in RewardObject.Trigger when the
+		/// shop is left) and the gacha draw (20 xp), 50 in all; the pickups fly in by themselves.
 		/// </summary>
 		static readonly string[] TutorialQuests =
 		{
