@@ -1,108 +1,140 @@
 using System.Linq;
 using UnityEngine;
-using UnityEngine.StandIn;
 using Xunit;
 
 namespace Game.Tests
 {
+	/// <summary>The first avatar (J2), the dressing room and greeting (J8), the photo booth (J9), by typed commands.</summary>
 	public class AvatarTests
 	{
-		/// <summary>A tap on the category tab, then the list's button for that item.</summary>
-		static ItemCategoryContentButton Item(MonoBehaviour screen, string tab, int id)
+		const string MakerRow = "TopScene/clothChange/itemCategory/contentList/_parent/item/parent/buttonPrefab(Clone)";
+		internal const string DressingRow = "customizeScreen/customize/itemCategory/contentList/_parent/item/parent/buttonPrefab(Clone)";
+
+		static readonly string[] PickTheStripedShirt =
 		{
-			var category = (ItemCategoryController)GameHarness.Field(screen, "itemCategoryController");
-			Player.Call(category, "OnClickCategoryTab", tab);
-			Player.RunFrames(5);
-			var button = category.GetContentListController().GetButton(id);
-			Assert.True(button != null, "no button for item " + id + " in tab " + tab);
-			return button;
+			"tap ItemCategoryController.OnClickCategoryTab tops", "frames 5",
+			"tap " + MakerRow + "[1] TopSceneCharacterMakerItemController.OnClickAction", "frames 5",
+		};
+
+		/// <summary>
+		/// A new player who picks the Striped Shirt (tops 8, the second of the maker's tops) in the first-avatar maker, so
+		/// that the Plain T-shirt (tops 7, a default item) is the other top in the closet; then the welcome chat.
+		/// </summary>
+		internal static readonly string[] NewPlayerInStripes = GameHarness.ToTheFirstRoom.Take(4).Concat(PickTheStripedShirt)
+			.Concat(GameHarness.ToTheFirstRoom.Skip(4)).Concat(GameHarness.WelcomeChat).ToArray();
+
+		/// <summary>
+		/// After the welcome chat, the tutorial's quests to the end (tutorial_end): the walk to My Room, a Striped Shirt
+		/// bought in the shop, the tutorial gacha draw; each clear popup closed, then the photo studio's guide.
+		/// </summary>
+		internal static readonly string[] TheTutorial =
+		{
+			"tap toRoom/navButton/button_canvas/button(Clone) gtButton.OnClick", "frames 300",
+			"tap QuestClearPopupController.OnClickOK", "frames 60",
+			"tap HudController.OnClickShopButton", "frames 120",
+			"tap ShopScreenController.OnClickCategoryTab tops", "frames 30",
+			"tap ShopContentButtonController.OnClickAction", "frames 30",
+			"tap ShopContentButtonController.OnClickBuy", "frames 30",
+			"tap ShopConfirmMessage.OnClickYes", "frames 60",
+			"tap HudController/yesNoModalDialog ModalDialogController.OnClickCancelButton", "frames 30",
+			"tap shopScene/shopScreen/itemCategory ItemCategoryController.OnClickCloseButton", "frames 200",
+			"tap QuestClearPopupController.OnClickOK", "frames 60",
+			"tap HudController/bottomHudController BottomHudController.OnClickGachaButton", "frames 30",
+			"tap GachaContentsController.OnClickGachaButton", "frames 400",
+			"tap QuestClearPopupController.OnClickOK", "frames 60",
+			"tap DirectiveTutorialDialogController.OnClickCloseButton", "frames 30",
+		};
+
+		/// <summary>From the end of the tutorial: the dressing room (the level-up popup closed), then the photo booth.</summary>
+		internal static readonly string[] ToThePhotoBooth =
+		{
+			"tap HudController.OnClickCustomizationButton", "frames 120",
+			"tap LevelUpPopupController.OnClickOK", "frames 60",
+			"tap CustomizeScreenController.OnClickToPhotoBooth", "frames 90",
+		};
+
+		/// <summary>A shot of the chosen row of the booth's list (1: City Park, free).</summary>
+		internal static string[] Shoot(int row)
+		{
+			return new[]
+			{
+				"tap customizeScreen/photoBooth/contentListController/" + row + " PhotoBoothListButtonController.OnClickButton", "frames 10",
+				"tap PhotoBoothScreenController.OnClickStootButton", "frames 60",
+			};
 		}
 
-		/// <summary>A new player makes the first avatar (the maker's own pick) and reaches the first room.</summary>
-		static void NewPlayerInTheRoom()
+		/// <summary>
+		/// A first start on a new device. A new process holds no closet: the one the last run in this process left in
+		/// PlayerItemManager goes (GameHarness.Start does not reset it yet).
+		/// </summary>
+		internal static void StartOnANewDevice()
 		{
-			Player.Call(Item(GameHarness.OpenCharacterMaker(), "tops", 8), "OnClickAction");
-			GameHarness.StartGameFromTheMaker();
-		}
-
-		[Fact]
-		public void PlayerChangesClothesAndGreetingInTheDressingRoom()
-		{
-			NewPlayerInTheRoom();
-			string room = Application.loadedLevelName;
-			GameHarness.OpenDressingRoom();
-			var screen = GameHarness.Find<CustomizeScreenController>();
-
-			GameHarness.Tap<CustomizeScreenController>("OnClickOpenGreetingDialog");
-			var greeting = GameHarness.Find<GreetingDialogController>();
-			Assert.NotNull(greeting);
-			greeting.inputField.text = "Hello from the park";
-			GameHarness.Tap<GreetingDialogController>("OnClickOKButton");
-			Player.RunFrames(30);
-			Assert.Equal("Hello from the park", GameHarness.PlayerOnServer().Greeting);
-
-			Assert.Equal(8, GameHarness.PlayerOnServer().Wearing["tops"]);
-			int tops = 7;
-			Player.Call(Item(screen, "tops", tops), "OnClickAction");
-			GameHarness.Tap<CustomizeScreenController>("OnClickDoneButton");
-			Assert.Contains("このコーデにしますか？", GameHarness.Screen());
-			Player.Call(GameHarness.Field(GameHarness.Find<HudController>(), "yesNoModalDialog"), "OnClickOKButton");
-			Assert.True(Player.RunUntil(() => Application.loadedLevelName != "customizeScreen", 600));
-			Assert.Equal(tops, GameHarness.PlayerOnServer().Wearing["tops"]);
-			Assert.Contains("\"tops\":" + tops, KwGameManager.GetInstance().PlayerInfo.avatarJson);
-			Assert.Equal(room, Application.loadedLevelName);
-		}
-
-		[Fact]
-		public void CharacterMakerRefusesAnItemTheStoryHasNotUnlocked()
-		{
-			var maker = GameHarness.OpenCharacterMaker();
-			object hair = maker.topCtrl.avatarData["hair"];
-			string worn = AvatarService.GetInstance().GetAvatarDataString(maker.topCtrl.player);
-			// Long Wavy Hair (item 11) is not open to the character maker.
-			Player.Call(Item(maker, "hair", 11), "OnClickAction");
-			Player.RunFrames(5);
-			Assert.Contains("物語を進めると選べるようになるよ！", GameHarness.Screen());
-			Assert.Equal(hair, maker.topCtrl.avatarData["hair"]);
-			Assert.Equal(worn, AvatarService.GetInstance().GetAvatarDataString(maker.topCtrl.player));
-		}
-
-		[Fact]
-		public void PlayerTakesAPhotoInThePhotoBooth()
-		{
-			NewPlayerInTheRoom();
-			GameHarness.OpenDressingRoom();
-			GameHarness.Tap<CustomizeScreenController>("OnClickToPhotoBooth");
-			Player.RunFrames(90);
-			Assert.Contains("City Park", GameHarness.Screen());
-			GameHarness.Tap<PhotoBoothScreenController>("OnClickTab", "pose");
-			Player.RunFrames(30);
-			GameHarness.Tap<PhotoBoothScreenController>("OnClickStootButton");
-			Player.RunFrames(90);
-			Assert.Contains("撮影が完了しました", GameHarness.Screen());
-			Assert.Single(System.IO.Directory.GetFiles(Application.temporaryCachePath, "SavedPhoto_*.jpg"));
+			GameHarness.SetStatic(typeof(PlayerItemManager), "instance", null);
+			Assert.True(GameHarness.Start(GameHarness.NewDevice()));
 		}
 
 		[Fact]
 		public void NewPlayerMakesTheFirstAvatarAndTheServerKeepsIt()
 		{
-			var maker = GameHarness.OpenCharacterMaker();
-			var top = maker.topCtrl;
-			Assert.NotNull(top.avatarData);
+			StartOnANewDevice();
+			GameHarness.Play(GameHarness.ToTheFirstRoom.Take(4).ToArray());
+			object hair = GameHarness.Find<TopSceneCharacterMakerController>().topCtrl.avatarData["hair"];
+			// Long Wavy Hair (the hair tab's second row) is not open to the maker.
+			GameHarness.Play("tap ItemCategoryController.OnClickCategoryTab hair", "frames 5",
+				"tap " + MakerRow + "[1] TopSceneCharacterMakerItemController.OnClickAction", "frames 5");
+			Assert.Contains("物語を進めると選べるようになるよ！", GameHarness.Screen());
+			GameHarness.Play("tap HudController/modalDialog ModalDialogController.OnClickOKButton");
 
-			Player.Call(Item(maker, "tops", 8), "OnClickAction");
-			Player.RunFrames(5);
-			Assert.Equal(8, System.Convert.ToInt32(top.avatarData["tops"]));
-			Assert.Contains("\"tops\":8", AvatarService.GetInstance().GetAvatarDataString(top.player));
-
-			GameHarness.Tap<TopSceneCharacterMakerController>("OnClickButtonStartGame");
-			Player.RunUntil(() => Application.loadedLevelName != "TopScene", 600);
+			GameHarness.Play(PickTheStripedShirt);
+			GameHarness.Play(GameHarness.ToTheFirstRoom.Skip(4).ToArray());
 			var user = GameHarness.PlayerOnServer();
 			Assert.Equal(8, user.Wearing["tops"]);
-			Assert.True(user.Closet.ContainsKey(8));
+			Assert.Equal(System.Convert.ToInt32(hair), user.Wearing["hair"]);
+			Assert.True(user.Closet.ContainsKey(8) && user.Closet.ContainsKey(7));
 			Assert.True(user.ThumbLast > 0);
 			Assert.Equal(0, PlayerPrefs.GetInt("IsNotRegister", 1));
-			Assert.NotEqual("TopScene", Application.loadedLevelName);
+			Assert.Contains("Welcome to your new room!", GameHarness.Screen());
+		}
+
+		[Fact]
+		public void PlayerChangesClothesAndGreetingInTheDressingRoom()
+		{
+			StartOnANewDevice();
+			GameHarness.Play(NewPlayerInStripes);
+			GameHarness.Play("tap HudController.OnClickCustomizationButton", "frames 120",
+				"tap CustomizeScreenController.OnClickOpenGreetingDialog", "frames 30",
+				"type customizeScreen/customize/greetingDialog/inputField Hello from  the park!",
+				"tap GreetingDialogController.OnClickOKButton", "frames 60");
+			Assert.Equal("Hello from  the park!", GameHarness.PlayerOnServer().Greeting);
+
+			GameHarness.Play("tap ItemCategoryController.OnClickCategoryTab tops", "frames 5",
+				"tap " + DressingRow + "[1] CustomizeContentButtonController.OnClickAction", "frames 5",
+				"tap CustomizeScreenController.OnClickDoneButton", "frames 10");
+			Assert.Contains("このコーデにしますか？", GameHarness.Screen());
+			GameHarness.Play("tap HudController/yesNoModalDialog ModalDialogController.OnClickOKButton", "frames 400");
+			Assert.Equal(7, GameHarness.PlayerOnServer().Wearing["tops"]);
+			Assert.Contains("[screen] TutMyRoom", GameHarness.Screen());
+		}
+
+		[Fact]
+		public void PlayerTakesAPhotoInThePhotoBooth()
+		{
+			StartOnANewDevice();
+			GameHarness.Play(GameHarness.ToTheFirstRoom);
+			GameHarness.Play(GameHarness.WelcomeChat);
+			GameHarness.Play(TheTutorial);
+			GameHarness.Play(ToThePhotoBooth);
+			Assert.Contains("contentListController/2/nameText: Beach at Dusk", GameHarness.Screen());
+			int coin = KwGameManager.Instance.PlayerInfo.Coin;
+
+			// Beach at Dusk is for level 3 (the player is 2): "buy and shoot" shoots without charging or giving it.
+			GameHarness.Play(Shoot(2));
+			Assert.Contains("moneyThreeSelectModalDialog/cashNumberText: 500", GameHarness.Screen());
+			GameHarness.Play("tap HudController/moneyThreeSelectModalDialog ModalDialogController.OnClickOKButton", "frames 60");
+			Assert.Contains("撮影が完了しました", GameHarness.Screen());
+			Assert.Equal(coin, KwGameManager.Instance.PlayerInfo.Coin);
+			Assert.False(PlayerPhotoBoothDataManager.Instance.CheckIsOwn(2));
+			Assert.Single(System.IO.Directory.GetFiles(Application.temporaryCachePath, "SavedPhoto_*.jpg"));
 		}
 	}
 }

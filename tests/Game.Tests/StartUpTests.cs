@@ -6,30 +6,23 @@ namespace Game.Tests
 {
 	public class StartUpTests
 	{
+		// A new device registers; the next start on it is a returning player's, whom the title tap takes to the last place.
 		[Fact]
-		public void NewDeviceRegistersAndASecondStartFindsItRegistered()
+		public void NewDeviceRegistersAndTheNextStartTakesThePlayerBackToTheLastPlace()
 		{
-			string device = GameHarness.NewDevice();
 			int users = GameHarness.Server.Users.Count;
-			Assert.True(GameHarness.Start(device));
-			Assert.Contains("register", GameHarness.Log.ToString());
+			string device = GameHarness.NewPlayer();
 			Assert.Equal(users + 1, GameHarness.Server.Users.Count);
-			Assert.Contains("Loading completed", GameHarness.Screen());
 
 			Assert.True(GameHarness.Start(device));
 			Assert.DoesNotContain("register", GameHarness.Log.ToString());
+			Assert.Contains("Loading completed", GameHarness.Screen());
+			// (What the last run's objects throw as the launch clears them is not this run's.)
+			int logged = GameHarness.Log.ToString().Length;
+			GameHarness.Play("tap KwProjectLoadScene.OnTapScreen", "frames 400");
+			Assert.Contains("[screen] TutMyRoom", GameHarness.Screen());
+			Assert.DoesNotContain("[Exception]", GameHarness.Log.ToString().Substring(logged));
 			Assert.Equal(users + 1, GameHarness.Server.Users.Count);
-		}
-
-		// A returning player is taken on to the last place by the start-up: a tap on the title meanwhile starts nothing.
-		[Fact]
-		public void ReturningPlayersTitleTapLeavesThemOnTheirWayToTheLastPlace()
-		{
-			string device = GameHarness.RegisterOnNewDevice();
-			Assert.True(GameHarness.Start(device));
-			GameHarness.Tap<KwProjectLoadScene>("OnTapScreen");
-			GameHarness.Arrived("TutMyRoom");
-			Assert.DoesNotContain("[Exception]", GameHarness.Log.ToString());
 		}
 
 		[Fact]
