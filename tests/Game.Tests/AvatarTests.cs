@@ -25,7 +25,9 @@ namespace Game.Tests
 
 		/// <summary>
 		/// After the welcome chat, the tutorial's quests to the end (tutorial_end): the walk to My Room, a Striped Shirt
-		/// bought in the shop, the tutorial gacha draw; each clear popup closed, then the photo studio's guide.
+		/// bought in the shop, the tutorial gacha draw; each clear popup closed, then the photo studio's guide. The shop
+		/// is left before its popup is closed, and the draw let end before the gacha's: closed in the shop or over the
+		/// draw, their rewards throw (no location in RewardObject.Trigger, no main camera in ExampleRewardManager).
 		/// </summary>
 		internal static readonly string[] TheTutorial =
 		{
