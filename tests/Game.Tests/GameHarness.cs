@@ -66,6 +66,8 @@ namespace Game.Tests
 			SetStatic(typeof(pellaNo.Manager.gtGameManager), "isFirstTransition", true);
 			// The asset downloader (its asset list, its folder on the device) is made again too.
 			SetStatic(typeof(AssetDownloader), "instance", null);
+			// A new process holds no closet either.
+			SetStatic(typeof(PlayerItemManager), "instance", null);
 			Runner.Boot();
 			try
 			{
