@@ -545,6 +545,7 @@ namespace Start
 			Player.RegisterScene("customizeScreen",
 				// The avatar shown here is a FlashScene release map: it draws while the scene camera moves.
 				Camera(typeof(pellaNo.Objects.SceneCamera)),
+				O("Location", typeof(pellaNo.GameSystems.Location)),
 				new SceneObject("customizeScreen", typeof(CustomizationSceneController)) { Setup = DressingRoom }.With(
 					new SceneObject("customize", typeof(CustomizeScreenController))
 					{
@@ -554,6 +555,7 @@ namespace Start
 					new SceneObject("photoBooth", typeof(PhotoBoothScreenController)) { Filled = PhotoBooth }));
 			Player.RegisterScene("shopScene",
 				Camera(typeof(pellaNo.Objects.SceneCamera)),
+				O("Location", typeof(pellaNo.GameSystems.Location)),
 				new SceneObject("shopScene", typeof(ShopSceneController)) { Setup = Shop }.With(
 					new SceneObject("shopScreen", typeof(ShopScreenController))
 					{

@@ -88,10 +88,32 @@ namespace GameServer
 			return Users.Values.FirstOrDefault(u => u.Uid == uid);
 		}
 
+		/// <summary>The service's close status (the settings' flags of global/initialize) added to that content.</summary>
+		JsonObject CloseStatus(JsonObject info)
+		{
+			string boot = (string)settings["boot_message"] ?? "";
+			info["has_boot_message"] = boot != "";
+			info["boot_message"] = boot;
+			info["warn_payment"] = (bool?)settings["warn_payment"] ?? false;
+			info["warn_payment_message"] = (string)settings["warn_payment_message"] ?? "";
+			info["stop_payment"] = (bool?)settings["stop_payment"] ?? false;
+			info["stop_spending"] = (bool?)settings["stop_spending"] ?? false;
+			info["enable_refund"] = (bool?)settings["enable_refund"] ?? false;
+			info["stop_service"] = (long?)settings["stop_service"] ?? StopService;
+			info["stop_refund"] = (long?)settings["stop_refund"] ?? StopRefund;
+			return info;
+		}
+
 		Reply Api(Request r)
 		{
 			int errorCode = (int?)settings["error_code"] ?? ErrorCodeForAll;
-			if (errorCode == 9999) return Error(403, 9999, "update required");
+			if (errorCode == 9999)
+			{
+				// The client reads the service's close status from this answer too.
+				var update = Error(403, 9999, "update required");
+				update.Body["content"] = CloseStatus(new JsonObject());
+				return update;
+			}
 			if (errorCode != 0) return Error(500, errorCode, "server error");
 
 			User user;
@@ -116,18 +138,7 @@ namespace GameServer
 			switch (route + "/" + r.Action)
 			{
 				case "POST global/initialize":
-					var info = user.Info();
-					string boot = (string)settings["boot_message"] ?? "";
-					info["has_boot_message"] = boot != "";
-					info["boot_message"] = boot;
-					info["warn_payment"] = (bool?)settings["warn_payment"] ?? false;
-					info["warn_payment_message"] = (string)settings["warn_payment_message"] ?? "";
-					info["stop_payment"] = (bool?)settings["stop_payment"] ?? false;
-					info["stop_spending"] = (bool?)settings["stop_spending"] ?? false;
-					info["enable_refund"] = (bool?)settings["enable_refund"] ?? false;
-					info["stop_service"] = (long?)settings["stop_service"] ?? StopService;
-					info["stop_refund"] = (long?)settings["stop_refund"] ?? StopRefund;
-					return Ok(info, Guid.NewGuid().ToString("N"));
+					return Ok(CloseStatus(user.Info()), Guid.NewGuid().ToString("N"));
 				case "GET master/all":
 				{
 					// The serial codes stay on the server.

@@ -15,9 +15,8 @@ namespace Game.Tests
 		}
 
 		/// <summary>
-		/// The tutorial's quests after the welcome chat: the own room (10 xp), a top bought in the shop (20 xp; its
-		/// clear popup closed back in the room, as a pickup made in the shop throws in RewardObject.Trigger when the
-		/// shop is left) and the gacha draw (20 xp), 50 in all; the pickups fly in by themselves.
+		/// The tutorial's quests after the welcome chat: the own room (10 xp), a top bought in the shop (20 xp) and the
+		/// gacha draw (20 xp), 50 in all; the pickups fly in by themselves.
 		/// </summary>
 		static readonly string[] TutorialQuests =
 		{
@@ -29,8 +28,8 @@ namespace Game.Tests
 			"tap ShopContentButtonController.OnClickBuy", "frames 30",
 			"tap ShopConfirmMessage.OnClickYes", "frames 60",
 			"tap HudController/yesNoModalDialog ModalDialogController.OnClickCancelButton", "frames 30",
-			"tap ShopScreenController.OnClickDoneButton", "frames 200",
 			"tap QuestClearPopupController.OnClickOK", "frames 200",
+			"tap ShopScreenController.OnClickDoneButton", "frames 200",
 			"tap HudController/bottomHudController BottomHudController.OnClickGachaButton", "frames 30",
 			"tap GachaContentsController.OnClickGachaButton", "frames 400",
 			"tap QuestClearPopupController.OnClickOK", "frames 900",
