@@ -131,7 +131,9 @@ namespace Start
 			{
 				string path = string.Join(" ", words.Take(at));
 				var go = Player.FindByPath(path);
-				component = go == null ? null : Near(go, Player.FindType(type));
+				// the component above it, or else below it (a button that opens a hidden menu of its parent)
+				component = go == null ? null : Near(go, Player.FindType(type))
+					?? go.GetComponentsInChildren<Component>(true).FirstOrDefault(Player.FindType(type).IsInstanceOfType);
 				if (component == null)
 				{
 					output.WriteLine("[start] no " + type + " on an active object at " + path);
