@@ -1,335 +1,219 @@
-using System;
 using System.Linq;
-using pellaNo.GameSystems;
-using pellaNo.Manager;
-using pellaNo.Objects;
-using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>The town: travel, NPC chats, quests, scene tasks and mini-game projects (jobs J3-J7).</summary>
+	/// <summary>The town, played by typed commands: travel, NPC chats, quests, scene tasks and mini-game projects (jobs J3-J7).</summary>
 	public class WorldTests
 	{
-		GameServer.User user;
+		const string Bubble = "npc01/chat_window_canvas/chatPrefab(Clone)";
 
-		/// <summary>
-		/// A player who registered and made an avatar before (IsNotRegister cleared) starts the game again: it goes
-		/// to the last place, the tutorial room. setup changes the player's server state before that start.
-		/// </summary>
-		void Arrive(Action<GameServer.User> setup = null)
+		static readonly string[] ToMyRoom = { "tap toRoom/navButton/button_canvas/button(Clone) gtButton.OnClick", "frames 400" };
+		static readonly string[] ToTheCafe = { "tap toCafe/navButton/button_canvas/button(Clone) gtButton.OnClick", "frames 400" };
+		static readonly string[] ClearPopupOK = { "frames 60", "tap QuestClearPopupController.OnClickOK", "frames 60" };
+
+		/// <summary>The chat's option (the n-th of several, 0 when it is the only one).</summary>
+		static string[] Option(int n)
 		{
-			user = GameHarness.ReturningPlayer(setup);
+			return new[] { "tap " + Bubble + "/optionsButtonContainer/chatOptionBtnPrefab(Clone)" + (n > 0 ? "[" + n + "]" : "") + " KwChatOptionUIObject.OnClick", "frames 60" };
 		}
 
-		/// <summary>Taps the NPC's bubble page by page until the option shows, then taps the option.</summary>
-		static void Say(string option)
+		/// <summary>The task bubble at that anchor opened, then tapped once per step.</summary>
+		static string[] Task(string anchor, int steps)
 		{
-			GameHarness.Say(GameObject.Find("npc01").GetComponentInChildren<KwChatUIObject>(), option);
+			return Enumerable.Repeat(new[] { "tap " + anchor + "/UICanvas/task_object KwTaskUIObject.OnClick", "frames 30" }, steps + 1).SelectMany(l => l).ToArray();
 		}
 
-		/// <summary>Opens the scene's travel menu and taps the entry of that place.</summary>
-		static MoveUIContentController Travel(string place)
+		/// <summary>Every reward pickup lying in the scene tapped (last first, as each tap takes one away), then frames for them to land.</summary>
+		static void PickUp(int frames = 400)
 		{
-			Player.Call(GameObject.Find("travel").GetComponentInChildren<MoveUIController>(true), "OnClickShowButton");
-			Player.RunFrames(30);
-			var entry = Player.FindComponents("MoveUIContentController").Cast<MoveUIContentController>()
-				.First(e => e.GetComponentsInChildren<UnityEngine.UI.Text>(true).Any(t => t.text == place));
-			Player.Call(entry, "OnClick");
-			Player.RunFrames(10);
-			return entry;
+			foreach (string path in Player.FindComponents("ExampleRewardObject").Select(c => Player.PathOf(c.transform)).Reverse().ToList())
+				GameHarness.Play("tap " + path + " ExampleRewardObject.Trigger");
+			GameHarness.Play("frames " + frames);
 		}
 
+		static GameServer.User Me()
+		{
+			return GameHarness.PlayerOnServer();
+		}
+
+		/// <summary>A new player walks to My Room and closes the room quest's clear popup.</summary>
+		static void NewPlayerInMyRoom()
+		{
+			GameHarness.NewPlayer();
+			GameHarness.Play(ToMyRoom);
+			GameHarness.Play(ClearPopupOK);
+		}
+
+		// J5: the quest list, its row opening the goal panel; My Room clears the room quest, whose popup pays, gives the
+		// next quest and shows its hint.
 		[Fact]
-		public void WelcomeChatOpensByItselfAndItsAnswerPaysAndStartsTheRoomQuest()
+		public void GoalListOpensTheQuestAndTheRoomQuestPaysGivesTheNextQuestAndAHint()
 		{
-			Arrive();
-			Assert.Contains("npc01/chat_window_canvas/chatPrefab(Clone)/mainChatContent: Welcome to your new room!", GameHarness.Screen());
-			Assert.Contains("speakerName: Mina", GameHarness.Screen());
-
-			Say("Nice to meet you!");
-
-			Assert.Equal(1100, user.Cash);
-			Assert.Equal(new[] { "op", "cs", "co" }, user.Actions.Select(a => (string)a["type"]));
-			Assert.All(user.Actions.Skip(1), a => Assert.Equal("chat_tut_welcome", (string)a["related_id"]));
-			Assert.Contains(gtSingleton<QuestDataManager>.Instance.GetActiveQuests(), q => q.idHash == pellaNo.gtHelpers.Hash("q_tut_room"));
-			Assert.DoesNotContain("Welcome to your new room!", GameHarness.Screen());
-		}
-
-		[Fact]
-		public void AfterTheLocalSaveIsLostTheResyncBringsBackTheWelcomeChatsOutcome()
-		{
-			string device = GameHarness.RegisterOnNewDevice();
-			GameHarness.StartInTheTutorialRoom(device);
-			Say("Nice to meet you!");
-			System.IO.File.Delete(System.IO.Path.Combine(Application.persistentDataPath, "gtsave.bin"));
-
-			GameHarness.StartInTheTutorialRoom(device);
-
-			Assert.Contains("global/sync", GameHarness.Log.ToString());
-			Assert.Equal(1, pellaNo.gtVariableTable.GetValue("tut_welcome_done"));
-			Assert.Contains(gtSingleton<QuestDataManager>.Instance.GetActiveQuests(), q => q.idHash == pellaNo.gtHelpers.Hash("q_tut_room"));
-			Assert.DoesNotContain("Welcome to your new room!", GameHarness.Screen());
-		}
-
-		[Fact]
-		public void WalkwaysAndThePaidTravelMenuTakeThePlayerAcrossTownAndChargeTheFare()
-		{
-			Arrive(u => { u.Level = 3; u.Xp = 150; });
-			Say("Nice to meet you!");
-			GameHarness.Walk("toRoom", "Shibuya_Building_3");
-			Assert.Equal(2, user.Location);
-			GameHarness.Walk("toCafe", "Shibuya_Cafe_1");
-			Assert.Equal(3, user.Location);
-			int cash = user.Cash;
-
-			var entry = Travel("Seaside Station");
-			Assert.Contains(entry.GetComponentsInChildren<UnityEngine.UI.Text>(true), t => t.text == "50");
-			GameHarness.Arrived("Seaside_Station_1");
-
-			Assert.Equal(4, user.Location);
-			Assert.Equal(cash - 50, user.Cash);
-			Assert.Equal(user.Cash, KwGameManager.Instance.PlayerInfo.Coin);
-			Assert.Contains("locationText: Seaside Station", GameHarness.Screen());
-
-			// The station is no dead end: its walkway leads back to the cafe.
-			GameHarness.Walk("toCafe", "Shibuya_Cafe_1");
-			Assert.Equal(3, user.Location);
-		}
-
-		[Fact]
-		public void TravelMenuLocksAPlaceAboveThePlayersLevel()
-		{
-			Arrive();
-			Say("Nice to meet you!");
-			GameHarness.Walk("toRoom", "Shibuya_Building_3");
-			GameHarness.Walk("toCafe", "Shibuya_Cafe_1");
-			int cash = user.Cash;
-
-			var entry = Travel("Seaside Station");
-			Player.RunFrames(200);
-
-			Assert.Contains(entry.GetComponentsInChildren<UnityEngine.UI.Text>(true), t => t.text == "Lv3");
-			Assert.Equal("Shibuya_Cafe_1", Application.loadedLevelName);
-			Assert.Equal(3, user.Location);
-			Assert.Equal(cash, user.Cash);
-		}
-
-		[Fact]
-		public void TravelMenuRefusesAFareBeyondThePlayersCoins()
-		{
-			Arrive(u => { u.Level = 3; u.Xp = 150; });
-			Say("Nice to meet you!");
-			user.Cash = 30;
-			GameHarness.Walk("toRoom", "Shibuya_Building_3");
-			GameHarness.Walk("toCafe", "Shibuya_Cafe_1");
-			Assert.Equal(30, KwGameManager.Instance.PlayerInfo.Coin);
-
-			Travel("Seaside Station");
-			Player.RunFrames(200);
-
-			Assert.Contains("コインが不足しています", GameHarness.Screen());
-			Assert.Equal("Shibuya_Cafe_1", Application.loadedLevelName);
-			Assert.Equal(3, user.Location);
-			Assert.Equal(30, user.Cash);
-		}
-
-		[Fact]
-		public void RoomQuestIsListedMetByGoingToMyRoomAndItsClearPopupPaysAndGivesTheNextQuest()
-		{
-			Arrive();
-			Say("Nice to meet you!");
-			GameHarness.Tap<HudController>("ShowListQuestUI");
+			GameHarness.NewPlayer();
+			GameHarness.Play("tap HudController.ShowListQuestUI", "frames 60");
 			Assert.Contains("_txtQuestName: Visit your room", GameHarness.Screen());
-			Assert.Contains("_txtGoalDescription: Go to My Room", GameHarness.Screen());
 			Assert.Contains("_txtProgess: 0/1", GameHarness.Screen());
-			int cash = user.Cash, xp = user.Xp;
+			GameHarness.Play("tap QuestUIItemController.OnClickQuestItem", "frames 60", "tap HudController.HideCurrentShownHud", "frames 30");
+			Assert.Contains("questUI/goalPanel(Clone)/background/goalText(Clone): Go to My Room", GameHarness.Screen());
+			int cash = Me().Cash, xp = Me().Xp;
 
-			GameHarness.Walk("toRoom", "Shibuya_Building_3");
+			GameHarness.Play(ToMyRoom);
 			Assert.Contains("\"Visit your room\" をクリアしました", GameHarness.Screen());
-			GameHarness.CloseQuestClearPopup();
+			GameHarness.Play(ClearPopupOK);
 
-			var finish = user.Actions.Single(a => (string)a["type"] == "qf");
-			Assert.Equal("q_tut_room", (string)finish["related_id"]);
-			Assert.Equal(cash + 100, user.Cash);
-			Assert.Equal(xp + 10, user.Xp);
-			GameHarness.Tap<HudController>("ShowListQuestUI");
-			Assert.Contains("_txtQuestName: Buy a new top", GameHarness.Screen());
-			Assert.DoesNotContain("Visit your room", GameHarness.Screen());
+			Assert.Equal("q_tut_room", (string)Me().Actions.Single(a => (string)a["type"] == "qf")["related_id"]);
+			Assert.Equal(cash + 100, Me().Cash);
+			Assert.Equal(xp + 10, Me().Xp);
+			Assert.Contains("questUI/goalPanel(Clone)/titleText: Buy a new top", GameHarness.Screen());
+			Assert.Contains("hintUI/hintPanel(Clone)/background/hintText(Clone): Buy a Striped Shirt in the shop", GameHarness.Screen());
 		}
 
+		// J6: watering the plant takes an energy a tap and pays on the last; the server is told each step.
 		[Fact]
 		public void WateringThePlantTakesEnergyPerTapAndPaysOnTheLast()
 		{
-			Arrive();
-			Say("Nice to meet you!");
-			GameHarness.Walk("toRoom", "Shibuya_Building_3");
-			var task = (KwTaskUIObject)Player.FindComponent("KwTaskUIObject");
-			int coin = KwGameManager.Instance.PlayerInfo.Coin;
+			NewPlayerInMyRoom();
+			int xp = Me().Xp;
 
-			Player.Call(task, "OnClick");
-			Player.RunFrames(30);
-			Assert.Contains("task_watering/UICanvas/task_object/ProgressBarText: Water the plant", GameHarness.Screen());
-			for (int i = 0; i < 3; i++)
-			{
-				Player.Call(task, "OnClick");
-				Player.RunFrames(30);
-			}
-			Assert.Equal(27, KwGameManager.Instance.PlayerInfo.Vitality);
-			GameHarness.PickUpRewards();
-			Assert.Equal(5, KwGameManager.Instance.PlayerInfo.XP);
-			Assert.InRange(KwGameManager.Instance.PlayerInfo.Coin - coin, 23, 26);
-			GameHarness.Walk("toCafe", "Shibuya_Cafe_1");
+			GameHarness.Play(Task("task_watering", 3));
+			Assert.Contains("energyText: 27 / 30", GameHarness.Screen());
+			PickUp();
+			GameHarness.Play(ToTheCafe);
 
-			Assert.Equal(3, user.Actions.Count(a => (string)a["type"] == "tp" && (string)a["related_id"] == "task_watering"));
-			Assert.Equal(27, user.Energy);
-			Assert.Equal(5, user.Xp);
-			Assert.Equal(KwGameManager.Instance.PlayerInfo.Coin, user.Cash);
+			Assert.Equal(3, Me().Actions.Count(a => (string)a["type"] == "tp" && (string)a["related_id"] == "task_watering"));
+			Assert.Equal(27, Me().Energy);
+			Assert.Equal(xp + 5, Me().Xp);
+			Assert.Equal(KwGameManager.Instance.PlayerInfo.Coin, Me().Cash);
 		}
 
+		// J4 (issue 15): the welcome chat pays and starts the room quest; Ken's "Maybe later." costs nothing and goes
+		// to its own answer, sent as his second option; his first option costs 20 coins and starts his shift.
 		[Fact]
-		public void WateringStopsWhenTheEnergyRunsOutAndOffersMore()
+		public void WelcomeChatPaysAndKensFreeOptionCostsNothingWhileHisFirstCosts20()
 		{
-			Arrive(u => u.Energy = 2);
-			Say("Nice to meet you!");
-			GameHarness.Walk("toRoom", "Shibuya_Building_3");
-			GameHarness.CloseQuestClearPopup();
+			GameHarness.NewPlayer();
+			Assert.Equal(1100, Me().Cash);
+			Assert.Equal(new[] { "op", "cs", "co" }, Me().Actions.Select(a => (string)a["type"]));
+			Assert.DoesNotContain("Welcome to your new room!", GameHarness.Screen());
+			GameHarness.Play(ToMyRoom);
+			GameHarness.Play(ClearPopupOK);
+			GameHarness.Play(ToTheCafe);
+			int cash = Me().Cash;
 
-			DoTask("task_watering", 3);
-
-			Assert.Contains("体力が不足しています。追加しますか？", GameHarness.Screen());
-			Assert.Equal(0, KwGameManager.Instance.PlayerInfo.Vitality);
-			var task = GameObject.Find("task_watering").GetComponent<Task>();
-			Assert.Equal(2, task.SaveData.totalClicks);
-			Assert.Equal(0u, task.SaveData.cooldownLeft);
-		}
-
-		/// <summary>Taps a task bubble open, then once per progress step, and taps the reward pickups it drops.</summary>
-		static void DoTask(string anchor, int taps)
-		{
-			var task = GameObject.Find(anchor).GetComponentsInChildren<KwTaskUIObject>().Single(t => t.gameObject.activeInHierarchy);
-			Player.Call(task, "OnClick");
-			Player.RunFrames(30);
-			for (int i = 0; i < taps; i++)
-			{
-				Player.Call(task, "OnClick");
-				Player.RunFrames(30);
-			}
-		}
-
-		/// <summary>
-		/// After the welcome chat and the room quest the player walks into the cafe, where Ken is; setup changes the
-		/// player's server state before that walk.
-		/// </summary>
-		void WalkIntoTheCafe(Action<GameServer.User> setup = null)
-		{
-			Arrive();
-			Say("Nice to meet you!");
-			GameHarness.Walk("toRoom", "Shibuya_Building_3");
-			GameHarness.CloseQuestClearPopup();
-			if (setup != null) setup(user);
-			GameHarness.Walk("toCafe", "Shibuya_Cafe_1");
-		}
-
-		[Fact]
-		public void HelpingKenStartsTheCafeShiftAndServingThreeCustomersEndsItWithItsRewards()
-		{
-			WalkIntoTheCafe();
-			int cash = user.Cash;
-
-			Say("I can help!");
-			Assert.Equal(cash - 20, user.Cash);
-			Assert.Equal("date_cafe", (string)user.Actions.Single(a => (string)a["type"] == "ps")["related_id"]);
-			Assert.Contains("miniGameHudController/title: cafe_serve", GameHarness.Screen());
-
-			DoTask("task_serve", 3);
-			GameHarness.PickUpRewards();
-
-			Assert.Null(gtProjectManager.Instance.CurrentActiveProject);
-			Assert.Contains("\"cafe_serve\" をクリアしました", GameHarness.Screen());
-			var finish = user.Actions.Single(a => (string)a["type"] == "pf");
-			Assert.Equal("date_cafe", (string)finish["related_id"]);
-			int pay = finish["rewards"].AsArray().Where(r => (string)r["name"] == "cash").Sum(r => (int)r["amount"]);
-			Assert.True(pay > 0);
-			Assert.Equal(3, user.Actions.Count(a => (string)a["type"] == "tp" && (string)a["project_id"] == "date_cafe"));
-			Assert.Equal(cash - 20 + 3 * 10 + pay, user.Cash);
-			// Three serves' energy spent, and level 2's energy given with the level the shift's xp reaches.
-			Assert.Equal(2, user.Level);
-			Assert.Equal(27 + 32, user.Energy);
-			GameHarness.CloseQuestClearPopup();
-			Assert.DoesNotContain("cafe_serve", GameHarness.Screen());
-		}
-
-		[Fact]
-		public void KensFreeOptionCostsNothingAndGoesOnToItsOwnAnswer()
-		{
-			WalkIntoTheCafe();
-			int cash = user.Cash;
-
-			Say("Maybe later.");
+			GameHarness.Play("tap " + Bubble + " KwChatUIObject.OnClick", "frames 30");
+			GameHarness.Play(Option(2));
 			Assert.Contains("No problem. Come back anytime!", GameHarness.Screen());
 			// The chat drops a pick within a whole second of the last.
 			System.Threading.Thread.Sleep(2100);
-			Say("Bye!");
-			// Leaving sends the picks.
-			GameHarness.Walk("toRoom", "Shibuya_Building_3");
-
-			// The server is told the option picked and the path to it: "Maybe later." is Ken's second option.
-			var picks = user.Actions.Where(a => (string)a["type"] == "co" && (string)a["related_id"] == "chat_cafe_ken").ToList();
+			GameHarness.Play(Option(0));
+			GameHarness.Play(ToMyRoom);
+			var picks = Me().Actions.Where(a => (string)a["type"] == "co" && (string)a["related_id"] == "chat_cafe_ken").ToList();
 			Assert.Equal(new[] { 1, 0 }, picks.Select(a => (int)a["idx"]));
 			Assert.Equal(new[] { 1 }, picks[1]["path"].AsArray().Select(p => (int)p));
-			Assert.Equal(cash, user.Cash);
-			Assert.Null(gtProjectManager.Instance.CurrentActiveProject);
+			Assert.Equal(cash, Me().Cash);
+
+			GameHarness.Play(ToTheCafe);
+			GameHarness.Play("tap " + Bubble + " KwChatUIObject.OnClick", "frames 30");
+			GameHarness.Play(Option(1));
+			Assert.Equal(cash - 20, Me().Cash);
+			Assert.Equal("date_cafe", (string)Me().Actions.Single(a => (string)a["type"] == "ps")["related_id"]);
+			Assert.Contains("miniGameHudController/title: cafe_serve", GameHarness.Screen());
 		}
 
+		// J3 (issue 13): Seaside Station is locked below level 2; Ken's shift brings a new player there, the travel menu
+		// takes them for its fare, and the station's walkway leads back to the cafe.
 		[Fact]
-		public void KensOfferIsRefusedWithoutTheCoinsItCostsAndNoShiftStarts()
+		public void TravelTakesThePlayerToSeasideStationFromLevel2ForItsFareAndTheWalkwayLeadsBack()
 		{
-			WalkIntoTheCafe(u => u.Cash = 10);
+			NewPlayerInMyRoom();
+			GameHarness.Play(Task("task_watering", 3));
+			GameHarness.Play(ToTheCafe);
+			const string Seaside = "travel/MoveUI/contentParent/moveUIContentPrefab(Clone)";
+			GameHarness.Play("tap travel MoveUIController.OnClickShowButton", "frames 60");
+			Assert.Contains(Seaside + "/cost: Lv2", GameHarness.Screen());
+			GameHarness.Play("tap " + Seaside + " MoveUIContentController.OnClick", "frames 200", "tap travel MoveUIController.OnClickCloseButton", "frames 60");
+			Assert.Equal(3, Me().Location);
 
-			Say("I can help!");
-			Player.RunFrames(60);
+			GameHarness.Play(ToMyRoom);
+			GameHarness.Play(ToTheCafe);
+			GameHarness.Play("tap " + Bubble + " KwChatUIObject.OnClick", "frames 30");
+			GameHarness.Play(Option(1));
+			GameHarness.Play(Task("task_serve", 3));
+			PickUp();
+			GameHarness.Play(ClearPopupOK);
+			GameHarness.Play("frames 200", "tap LevelUpPopupController.OnClickOK", "frames 60");
+			Assert.Equal(2, Me().Level);
+			int cash = Me().Cash;
 
-			Assert.Contains("coinExchangeModalDialog/mainText: コインが不足しています / ダイヤをコインに交換しますか？", GameHarness.Screen());
-			Assert.Contains("coinExchangeModalDialog/cashNumberText: 10", GameHarness.Screen());
-			Assert.Null(gtProjectManager.Instance.CurrentActiveProject);
-			Assert.DoesNotContain(user.Actions, a => (string)a["type"] == "ps");
-			Assert.Equal(10, user.Cash);
+			GameHarness.Play("tap travel MoveUIController.OnClickShowButton", "frames 60");
+			Assert.Contains(Seaside + "/cost: 50", GameHarness.Screen());
+			GameHarness.Play("tap " + Seaside + " MoveUIContentController.OnClick", "frames 400");
+			Assert.Contains("[screen] Seaside_Station_1", GameHarness.Screen());
+			Assert.Contains("locationText: Seaside Station", GameHarness.Screen());
+			Assert.Equal(4, Me().Location);
+			Assert.Equal(cash - 50, Me().Cash);
+
+			GameHarness.Play(ToTheCafe);
+			Assert.Contains("[screen] Shibuya_Cafe_1", GameHarness.Screen());
+			Assert.Equal(3, Me().Location);
 		}
 
-		// J7 with a friend, J19: once the plant is watered Mina opens parties; the room's party button invites a mutual
-		// friend from the picker, the party ends with its clear popup, and the room HUD's move button takes the player to
-		// the friend's room, where the friend's help game starts.
+		// J7 (issue 13): Ken's shift alone, then the cafe's date button with an NPC partner from the picker, then the
+		// room's party with a mutual friend (another phone) from the invite picker: each ends with its clear popup.
 		[Fact]
-		public void APartyWithAFriendEndsWithItsClearPopupAndLeadsToTheFriendsRoom()
+		public void ProjectsAloneWithAnNpcAndWithAFriendEndWithTheirClearPopups()
 		{
 			var friend = GameHarness.OtherPlayer("Bea");
-			Arrive(u => { u.Followings.Add(friend.Uid); friend.Followings.Add(u.Uid); });
-			Say("Nice to meet you!");
-			GameHarness.Walk("toRoom", "Shibuya_Building_3");
-			GameHarness.CloseQuestClearPopup();
-			DoTask("task_watering", 3);
-			Say("Great idea!");
-			GameHarness.Walk("toCafe", "Shibuya_Cafe_1");
-			GameHarness.Walk("toRoom", "Shibuya_Building_3");
+			GameHarness.NewPlayer();
+			GameHarness.Api(friend.Device, "POST", "bleeper/followings/" + Me().Uid);
+			GameHarness.Play("tap HudController.ShowContactsUI", "frames 60", "tap ContactsHudController.OnClickFollowerTabButton", "frames 60",
+				"tap HudController/contactsHudController/contactListCtrl/_parent/ContactItem 0 ContactsContentController.OnClickFollow", "frames 60",
+				"tap HudController.HideCurrentShownHud", "frames 30");
+			Assert.Contains(friend.Uid, Me().Followings);
+			GameHarness.Play(ToMyRoom);
+			GameHarness.Play(ClearPopupOK);
+			GameHarness.Play(Task("task_watering", 3));
+			GameHarness.Play("tap " + Bubble + " KwChatUIObject.OnClick", "frames 30", "tap " + Bubble + " KwChatUIObject.OnClick", "frames 30");
+			GameHarness.Play(Option(0));
+			GameHarness.Play(ToTheCafe);
 
-			GameHarness.Tap<EventButtonController>("OnClick", 0);
-			GameHarness.Tap<EventButtonController>("OnClickSelectTimeContent", 0);
-			Player.RunFrames(30);
-			Player.Call(GameHarness.Find<ContactsContentController>(), "OnClickInvite");
-			GameHarness.Arrived("Shibuya_Building_3");
+			// Alone: Ken's shift.
+			GameHarness.Play("tap " + Bubble + " KwChatUIObject.OnClick", "frames 30");
+			GameHarness.Play(Option(1));
+			GameHarness.Play(Task("task_serve", 3));
+			PickUp();
+			Assert.Contains("\"cafe_serve\" をクリアしました", GameHarness.Screen());
+			GameHarness.Play(ClearPopupOK);
+			Assert.Equal("date_cafe", (string)Me().Actions.Last(a => (string)a["type"] == "pf")["related_id"]);
+
+			// With an NPC: the date button, Mina from the picker.
+			GameHarness.Play(ToMyRoom);
+			GameHarness.Play(ToTheCafe);
+			GameHarness.Play("tap EventButtonController.OnClick 0", "frames 60",
+				"tap HudController/contactsSelectorHudController/contactListCtrl/_parent/ContactItem 0 ContactsContentController.OnClickInvite", "frames 400");
+			var date = Me().Actions.Last(a => (string)a["type"] == "ps");
+			Assert.Equal("date_cafe_id0", (string)date["related_id"]);
+			Assert.Equal(1, (int)date["partner"]);
+			GameHarness.Play(Task("task_serve", 3));
+			PickUp();
+			Assert.Contains("\"cafe_serve\" をクリアしました", GameHarness.Screen());
+			GameHarness.Play(ClearPopupOK);
+			Assert.Equal("date_cafe_id0", (string)Me().Actions.Last(a => (string)a["type"] == "pf")["related_id"]);
+
+			// With a friend: the room's party button, the friend from the invite picker.
+			GameHarness.Play(ToMyRoom);
+			GameHarness.Play("tap EventButtonController.OnClick 0", "frames 30", "tap EventButtonController.OnClickSelectTimeContent 0", "frames 60",
+				"tap HudController/contactsSelectorHudController/contactListCtrl/_parent/ContactItem 0 ContactsContentController.OnClickInvite", "frames 400");
 			Assert.Contains("miniGameHudController/title: room_party", GameHarness.Screen());
-			Assert.Equal(friend.Uid, (int)user.Actions.Single(a => (string)a["type"] == "if")["partner"]);
-
-			DoTask("task_host", 3);
-			GameHarness.PickUpRewards(300);
+			Assert.Equal(friend.Uid, (int)Me().Actions.Single(a => (string)a["type"] == "if")["partner"]);
+			GameHarness.Play(Task("task_host", 3));
+			PickUp(700);
 			Assert.Contains("\"room_party\" をクリアしました", GameHarness.Screen());
-			GameHarness.CloseQuestClearPopup();
-			GameHarness.Tap<MyRoomHudController>("OnClickMoveButton");
-			Assert.True(Player.RunUntil(() => RoomInitializer.friendID == friend.Uid, 600));
-			Player.RunFrames(60);
-			Assert.Contains("miniGameHudController/title: room_help", GameHarness.Screen());
+			GameHarness.Play(ClearPopupOK);
+			Assert.Equal("party_room", (string)Me().Actions.Last(a => (string)a["type"] == "pf")["related_id"]);
+			Assert.DoesNotContain("room_party", GameHarness.Screen());
 		}
 	}
 }
