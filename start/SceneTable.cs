@@ -444,11 +444,12 @@ namespace Start
 		}
 
 		// The phone window's bubble is a HUD object that the window starts by hand (not a prefab), and stays on while
-		// the call hides the bottom HUD; so the option button prefab it copies is within the placeholders' depth.
+		// the call hides the bottom HUD; so the option button prefab it copies is within the placeholders' depth. Its
+		// parent's name is the one that KwChatUIObject.OnClick lets through while the phone is up.
 		static void PhoneBubble(UnityEngine.GameObject go)
 		{
 			var phone = (KwPhoneChatWindow)Get(go.GetComponent<HudController>().bottomHudController, "phoneChatWindow");
-			phone.chatPrefab = go.transform.Find("phoneBubble").GetComponent<KwChatUIObject>();
+			phone.chatPrefab = go.transform.Find("phone_chat_window/phoneBubble").GetComponent<KwChatUIObject>();
 		}
 
 		// The room HUD's badge pictures, one set for each rank (0 to 5), which it indexes by the owner's rank.
@@ -514,7 +515,7 @@ namespace Start
 			Player.RegisterScene("HudScene",
 				new SceneObject("HudController", typeof(HudController)) { Setup = HudShops, Filled = go => { HudLists(go); MiniGames(go); MyRoomHud(go); PhoneBubble(go); HudClips(go); } }.With(
 					O("gameCurrencyShopHudController", typeof(GameCurrencyShopHudController)).With(new SceneObject("gameCurrencyButton", typeof(GameCurrencyButton)) { Asset = true }),
-					O("phoneBubble", typeof(KwChatUIObject)),
+					O("phone_chat_window").With(O("phoneBubble", typeof(KwChatUIObject))),
 					O("iapHudController", typeof(IAPHudController)),
 					// Kept with the HUD: the tweet panel's canvas and the holders of the SNS panels.
 					O("twitterUI", typeof(pellaNo.UI.gtCanvas), typeof(TwitterUIManager)),

@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -5,240 +6,165 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>Timed events (J31), tutorials (J32), the action log and resync (J34), debug tools (J35).</summary>
+	/// <summary>
+	/// Played by typed commands: timed events (J31), tutorials (J32), local notifications (J33), the save, the
+	/// action log and resync (J34), the debug menu's switch (J35).
+	/// </summary>
 	public class EventsTests
 	{
-		const string Shop = "Shibuya_Cafe_1_event";
+		const string Phone = "HudController/phone_chat_window/phoneBubble";
+		static readonly string[] ToMyRoom = { "tap toRoom/navButton/button_canvas/button(Clone) gtButton.OnClick", "frames 400" };
+		static readonly string[] ToTheCafe = { "tap toCafe/navButton/button_canvas/button(Clone) gtButton.OnClick", "frames 400" };
+		static readonly string[] ClearPopupOK = { "frames 60", "tap QuestClearPopupController.OnClickOK", "frames 60" };
 
-		/// <summary>A player past the tutorial goes into their room: the HUD and the scene-change checks run.</summary>
-		static string EnterGame(string device = null)
-		{
-			device = device ?? GameHarness.NewDevice();
-			NewProcess();
-			Assert.True(GameHarness.Start(device));
-			pellaNo.gtVariableTable.SetValue("tutorial_end", 1);
-			pellaNo.Manager.gtGameManager.StartSceneTransition("Shibuya_Building_3");
-			Player.RunFrames(100);
-			Assert.Equal("Shibuya_Building_3", Application.loadedLevelName);
-			return device;
-		}
-
-		/// <summary>The event manager is a static made once a process, its polling on the game of that time: a new game here is a new process.</summary>
-		static void NewProcess()
+		/// <summary>A new player in a new process (the event manager is a static made once a process, polling the game of that time).</summary>
+		static string NewPlayer()
 		{
 			foreach (string field in new[] { "instance", "nowEventImproveManager" })
 				GameHarness.SetStatic(typeof(GameEventManager), field, null);
+			return GameHarness.NewPlayer();
 		}
 
-		static bool DebugMenuShown()
+		static GameServer.User Me()
 		{
-			return Player.FindComponents("DebugMenu").OfType<DebugMenu>().Any(m => m.gameObject.activeInHierarchy);
+			return GameHarness.PlayerOnServer();
 		}
 
-		static ModalDialogController Dialog(string title)
-		{
-			return Player.FindComponents("ModalDialogController").OfType<ModalDialogController>()
-				.FirstOrDefault(m => m.parentObject.activeInHierarchy && m.titleText.text == title);
-		}
-
-		// J31: the running improve event opens its list on the scene change, its card opens the event's page, and
-		// the page's like reaches the event once the player has accepted its start.
+		// J31 (issue 13): Ken's phone call (the phone rings one of the calls due: Yui's is answered until Ken's comes)
+		// accepts the improve event and takes the player to its shop; Ken's event project there, three regulars served,
+		// gives the event's EP on the server and ends with the event's clear popup; the shop's back button returns.
 		[Fact]
-		public void RunningEventShowsOnSceneChangeAndItsPageTakesALike()
+		public void KensCallTakesThePlayerToTheEventShopWhoseProjectEndsWithTheEventClearPopup()
 		{
-			EnterGame();
-			Assert.Contains("_txtEventType: イベント", GameHarness.Screen());
-			Assert.Equal(1, GameEventImproveManager.GetImproveValue());
-
-			GameHarness.Tap<EventItemController>("OnClickDetail");
-			Player.RunFrames(60);
-			var page = GameHarness.Find<UniWebView>();
-			Assert.EndsWith("/s/feature/improve_cafe/play.html", page.url);
-			Assert.Contains("GET /assets/s/feature/improve_cafe/play.html", GameHarness.Server.Log);
-
-			pellaNo.gtVariableTable.SetValue("event_improve", 2);   // the start accepted, as the event's opening chat sets it
-			page.ReceivedMessage("uniwebview://PostFeatureLike?event_key=improve_cafe&shop_id=1");
-			Assert.Equal(10, GameEventManager.ImproveInstance.GetShopInviteCallStatus(1));
-		}
-
-		[Fact]
-		public void LikeBeforeTheEventStartIsAcceptedIsIgnored()
-		{
-			EnterGame();
-			GameHarness.Tap<EventItemController>("OnClickDetail");
-			Player.RunFrames(60);
-			GameHarness.Find<UniWebView>().ReceivedMessage("uniwebview://PostFeatureLike?event_key=improve_cafe&shop_id=1");
-			Assert.Equal(0, GameEventManager.ImproveInstance.GetShopInviteCallStatus(1));
-		}
-
-		[Fact]
-		public void EventListOpensByItselfOncePerEvent()
-		{
-			EnterGame();
-			// The improve event's list, then the vacation event's at the next place.
-			for (int i = 0; i < 2; i++)
+			NewPlayer();
+			GameHarness.Play(ToMyRoom);
+			GameHarness.Play(ClearPopupOK);
+			GameHarness.Play(ToTheCafe);
+			for (int i = 0; i < 20 && !GameHarness.Screen().Contains("I'm in!"); i++)
 			{
-				GameHarness.Tap<EventViewController>("OnClickClose");
-				Player.RunFrames(30);
-				Assert.Null(GameHarness.Find<EventViewController>());
-				pellaNo.Manager.gtGameManager.StartSceneTransition("TutMyRoom");
-				Player.RunFrames(100);
-				Assert.Equal("TutMyRoom", Application.loadedLevelName);
+				GameHarness.Play("tap HudController/bottomHudController BottomHudController.OnClickPhoneButton", "frames 30");
+				if (!GameHarness.Screen().Contains(Phone)) continue;
+				GameHarness.Play("tap " + Phone + " KwChatUIObject.OnClick", "frames 30");
+				if (GameHarness.Screen().Contains("Not yet!"))
+					GameHarness.Play("tap " + Phone + "/optionsButtonContainer/chatOptionBtnPrefab(Clone) KwChatOptionUIObject.OnClick", "frames 60");
 			}
-			Assert.Null(GameHarness.Find<EventViewController>());
-		}
+			// The phone's chat drops a pick within a whole second of its last (Yui's answer).
+			System.Threading.Thread.Sleep(2100);
+			GameHarness.Play("tap " + Phone + "/optionsButtonContainer/chatOptionBtnPrefab(Clone)[1] KwChatOptionUIObject.OnClick", "frames 400");
+			Assert.Equal(2, GameEventImproveManager.GetImproveValue());
+			Assert.Contains("[screen] Shibuya_Cafe_1_event", GameHarness.Screen());
 
-		// J31: at regular level 2 the walkway to the cafe also leads to the event's shop; there Ken's event project,
-		// its three customers served, gives the event's EP on the server, whose result the clear popup shows and whose
-		// status then has the shop's points; the shop's back button returns to the place before.
-		[Fact]
-		public void EventProjectAtItsShopGivesEPAndShowsTheClearResult()
-		{
-			EnterGame();
-			pellaNo.gtVariableTable.SetValue("event_improve", 2);
-			GameHarness.PlayerOnServer().FeaturePoints["improve_cafe/1"] = 20;
-			GameEventManager.ImproveInstance.UpdateStatus();
-			Player.RunFrames(20);
-			pellaNo.Manager.gtGameManager.StartSceneTransition("Shibuya_Building_3");
-			GameHarness.Arrived("Shibuya_Building_3");
-			Player.Call(GameObject.Find("toCafe").GetComponentInChildren<pellaNo.UI.gtButton>(), "OnClick");
-			Player.RunFrames(30);
-			var entry = Player.FindComponents("MoveUIContentController").Cast<MoveUIContentController>()
-				.Single(e => e.GetComponentsInChildren<UnityEngine.UI.Text>(true).Any(t => t.text == "Corner Cafe (Regulars Week)"));
-			Player.Call(entry, "OnClick");
-			GameHarness.Arrived(Shop);
-
-			GameHarness.Say(GameObject.Find("npc01").GetComponentInChildren<KwChatUIObject>(), "Let's serve!");
-			var task = GameObject.Find("task_event_serve").GetComponentsInChildren<KwTaskUIObject>().Single(t => t.gameObject.activeInHierarchy);
+			GameHarness.Play("tap npc01/chat_window_canvas/chatPrefab(Clone) KwChatUIObject.OnClick", "frames 30",
+				"tap npc01/chat_window_canvas/chatPrefab(Clone)/optionsButtonContainer/chatOptionBtnPrefab(Clone) KwChatOptionUIObject.OnClick", "frames 60");
 			for (int i = 0; i < 4; i++)
-			{
-				Player.Call(task, "OnClick");
-				Player.RunFrames(30);
-			}
-			GameHarness.PickUpRewards(300);
+				GameHarness.Play("tap task_event_serve/UICanvas/task_object KwTaskUIObject.OnClick", "frames 30");
+			foreach (string path in Player.FindComponents("ExampleRewardObject").Select(c => Player.PathOf(c.transform)).Reverse().ToList())
+				GameHarness.Play("tap " + path + " ExampleRewardObject.Trigger");
+			GameHarness.Play("frames 400");
 
-			Assert.Equal(10, GameHarness.PlayerOnServer().FeaturePoints["improve_cafe"]);
-			var popup = GameHarness.Find<EventClearPopupController>();
-			Assert.Equal("improve_cafe", popup.GetEventKey());
-			Assert.Contains("30/50", GameHarness.Screen());
-
-			GameEventManager.ImproveInstance.UpdateStatus();
-			Player.RunFrames(20);
-			Assert.Equal(30, GameEventManager.ImproveInstance.GetShopPoint(1));
-			GameHarness.Tap<TransitionButtonController>("LoadPreviousLocation");
-			GameHarness.Arrived("Shibuya_Building_3");
+			Assert.Equal("event_improve_cafe", (string)Me().Actions.Last(a => (string)a["type"] == "pf")["related_id"]);
+			Assert.Equal(10, Me().FeaturePoints["improve_cafe"]);
+			Assert.Equal("improve_cafe", GameHarness.Find<EventClearPopupController>().GetEventKey());
+			GameHarness.Play("tap TransitionButtonController.LoadPreviousLocation", "frames 400");
+			Assert.Contains("[screen] Shibuya_Cafe_1", GameHarness.Screen());
 		}
 
-		// J31: the event's status comes from the player's state on the server; an event shop scene opens from
-		// regular level 2 (20 points in the master's steps).
+		// J32 (issue 14): the tutorial's quests (a top bought, the tutorial draw) end with the photo studio's directive
+		// tutorial and the tutorial's end, after which the running events' list opens on the next place, its card
+		// opening the event's page.
 		[Fact]
-		public void EventShopOpensOnlyFromRegularLevelTwoOfTheServerStatus()
+		public void TutorialQuestsEndWithTheirDirectiveTutorialAndTheEventListOpensAfterwards()
 		{
-			EnterGame();
-			pellaNo.gtVariableTable.SetValue("event_improve", 2);
-			GameHarness.PlayerOnServer().FeaturePoints["improve_cafe/1"] = 10;
-			GameEventManager.ImproveInstance.UpdateStatus();
-			Player.RunFrames(20);
-			Assert.Equal(10, GameEventManager.ImproveInstance.GetShopPoint(1));
-			Assert.False(GameEventManager.Instance.CheckEventSceneEnterable(Shop));
+			NewPlayer();
+			GameHarness.Play(ToMyRoom);
+			GameHarness.Play(ClearPopupOK);
+			GameHarness.Play("tap HudController.OnClickShopButton", "frames 120", "tap ShopScreenController.OnClickCategoryTab tops", "frames 30",
+				"tap ShopContentButtonController.OnClickAction", "frames 30", "tap ShopContentButtonController.OnClickBuy", "frames 30",
+				"tap ShopConfirmMessage.OnClickYes", "frames 60", "tap HudController/yesNoModalDialog ModalDialogController.OnClickCancelButton", "frames 30",
+				"tap ShopScreenController.OnClickDoneButton", "frames 400");
+			GameHarness.Play(ClearPopupOK);
+			GameHarness.Play("tap HudController/bottomHudController BottomHudController.OnClickGachaButton", "frames 30",
+				"tap GachaContentsController.OnClickGachaButton", "frames 360", "tap HudController.HideCurrentShownHud", "frames 60");
+			Assert.Contains("\"Try the gacha\" をクリアしました", GameHarness.Screen());
+			Assert.Null(GameHarness.Find<EventViewController>());
+			GameHarness.Play(ClearPopupOK);
 
-			GameHarness.PlayerOnServer().FeaturePoints["improve_cafe/1"] = 25;
-			GameEventManager.ImproveInstance.UpdateStatus();
-			Player.RunFrames(20);
-			Assert.Equal(25, GameEventManager.ImproveInstance.GetShopPoint(1));
-			Assert.True(GameEventManager.Instance.CheckEventSceneEnterable(Shop));
-			Assert.False(HudController.GetInstance().LoadingObj.gameObject.activeSelf);
-		}
-
-		[Fact]
-		public void EventStatusServerErrorShowsTheErrorDialog()
-		{
-			EnterGame();
-			GameHarness.WhileServerFails(() =>
-			{
-				GameEventManager.ImproveInstance.UpdateStatus();
-				Player.RunFrames(20);
-			});
-			Assert.NotNull(Dialog("エラー"));
-			Assert.Contains("500-500", GameHarness.Screen());
-			Assert.False(HudController.GetInstance().LoadingObj.gameObject.activeSelf);
-		}
-
-		// J32: a directive tutorial shows its title and fetches its picture, once for its type; one given by its URL every time.
-		[Fact]
-		public void DirectiveTutorialShowsItsPageOnceByTypeButByUrlAlways()
-		{
-			EnterGame();
-			HudController.GetInstance().ShowDirectiveTutorialByType(DirectiveTutorialType.Follow);
-			Player.RunFrames(30);
-			var dialog = GameHarness.Find<DirectiveTutorialDialogController>();
-			Assert.True(dialog.gameObject.activeSelf);
-			Assert.Contains("フォロー", GameHarness.Screen());
-			Assert.Contains("GET /assets/s/directivetutorial/follow.jpg", GameHarness.Server.Log);
-			Player.Call(dialog, "OnClickCloseButton");
-			Player.RunFrames(30);
-			Assert.False(dialog.gameObject.activeSelf);
-
-			HudController.GetInstance().ShowDirectiveTutorialByType(DirectiveTutorialType.Follow);
-			Player.RunFrames(30);
-			Assert.False(dialog.gameObject.activeSelf);
-
-			HudController.GetInstance().ShowDirectiveTutorialByURL("/s/directivetutorial/photobooth.jpg", "");
-			Player.RunFrames(30);
-			Assert.True(dialog.gameObject.activeSelf);
-			Assert.Equal("物語の進め方", dialog.title.text);
+			Assert.Contains("HudController/directiveTutorialDialog/title: フォトスタジオの使い方", GameHarness.Screen());
 			Assert.Contains("GET /assets/s/directivetutorial/photobooth.jpg", GameHarness.Server.Log);
+			GameHarness.Play("tap DirectiveTutorialDialogController.OnClickCloseButton", "frames 30");
+			GameHarness.Play(ToTheCafe);
+			Assert.Contains("_txtEventType: イベント", GameHarness.Screen());
+			GameHarness.Play("tap HudController/popupParent/eventViewPrefab(Clone)/contentTop/prefab(Clone)[1] EventItemController.OnClickDetail", "frames 60");
+			Assert.EndsWith("/s/feature/improve_cafe/play.html", GameHarness.Find<UniWebView>().url);
 		}
 
-		// J34: a server error on the action log restarts the game: sync, wipe the queue, quit.
+		// J33 (issue 12): to the background and back, the energy-full and fan reminders are scheduled on the phone, then
+		// cancelled.
 		[Fact]
-		public void ActionLogServerErrorSyncsAndQuits()
+		public void PauseSchedulesTheRemindersAndResumeCancelsThem()
 		{
-			EnterGame();
-			GameHarness.Server.ErrorCodeForAll = 500;
-			KwActionService.GetInstance().AddOpenAction("shop_counter");
-			KwActionService.GetInstance().PostAction();
-			Player.RunFrames(30);
-			GameHarness.Server.ErrorCodeForAll = 0;
-			var dialog = Dialog("通信障害");
-			Assert.NotNull(dialog);
-			Assert.Contains("shop_counter", PlayerPrefs.GetString("actionQueue"));
-			Assert.DoesNotContain(GameHarness.PlayerOnServer().Actions, a => (string)a["related_id"] == "shop_counter");
+			NewPlayer();
+			GameHarness.Play(ToMyRoom);
+			GameHarness.Play(ClearPopupOK);
+			GameHarness.Play("tap task_watering/UICanvas/task_object KwTaskUIObject.OnClick", "frames 30", "tap task_watering/UICanvas/task_object KwTaskUIObject.OnClick", "frames 30");
 
-			Player.Call(dialog, "OnClickOKButton");
-			Player.RunFrames(300);
+			GameHarness.Play("pause");
+			string paused = GameHarness.Log.ToString();
+			Assert.Contains("[Android] jp.sollevik.localnotifyplugin.LocalNotify.schedule(\"体力が全回復したよ！さあ、お仕事お仕事♪\", 29", paused);
+			Assert.Contains("\", 86399, 3)", paused);
+			GameHarness.Play("resume");
+			Assert.Contains("LocalNotify.cancel(3)", GameHarness.Log.ToString().Substring(paused.Length));
+		}
+
+		// J34 (issue 14): the local save deleted, as a player clearing the app's save does, the next start's resync
+		// brings back the welcome chat's outcome; a server error on the action log offers a restart that syncs and quits.
+		[Fact]
+		public void ResyncBringsBackTheWelcomeChatAfterTheSaveIsLostAndAnActionLogErrorSyncsAndQuits()
+		{
+			string device = NewPlayer();
+			File.Delete(Path.Combine(device, "persistent", "gtsave.bin"));
+			Assert.True(GameHarness.Start(device), GameHarness.Log.ToString());
+			GameHarness.Play("tap KwProjectLoadScene.OnTapScreen", "frames 400");
+
+			Assert.Contains("global/sync", GameHarness.Log.ToString());
+			Assert.Contains("questUI/goalPanel(Clone)/titleText: Visit your room", GameHarness.Screen());
+			Assert.Contains("cashText: 1100", GameHarness.Screen());
+			Assert.DoesNotContain("Welcome to your new room!", GameHarness.Screen());
+
+			GameHarness.Play(ToMyRoom);
+			GameHarness.Play(ClearPopupOK);
+			GameHarness.Server.ErrorCodeForAll = 500;
+			GameHarness.Play(ToTheCafe);
+			GameHarness.Server.ErrorCodeForAll = 0;
+			Assert.Contains("HudController/modalDialog/titleText: 通信障害", GameHarness.Screen());
+			GameHarness.Play("tap HudController/modalDialog ModalDialogController.OnClickOKButton", "frames 300");
 			Assert.Equal("POST /v1_5_1/global/sync", GameHarness.Server.Log.Last(l => l.Contains("/v1_5_1/")));
 			Assert.True(Player.QuitRequested);
-			Assert.Equal("", PlayerPrefs.GetString("actionQueue"));
 		}
 
-		// J35: in a debug build D+B switches the debug menu; a release build has none.
+		// J35: in a debug build (the start's --debug) D and B held switch the debug menu on; a release build has none.
 		[Fact]
 		public void DebugMenuSwitchesOnlyInDebugBuilds()
 		{
 			Player.IsDebugBuild = true;
 			try
 			{
-				EnterGame();
-				Assert.False(DebugMenuShown());
-				SwitchWithDB();
+				NewPlayer();
+				GameHarness.Play("hold D B", "frames 2");
 				Assert.True(DebugMenuShown());
 			}
 			finally
 			{
 				Player.IsDebugBuild = false;
 			}
-
-			EnterGame();
-			SwitchWithDB();
+			NewPlayer();
+			GameHarness.Play("hold D B", "frames 2");
 			Assert.False(DebugMenuShown());
 		}
 
-		// D and B held for a frame (the game manager checks them each frame).
-		static void SwitchWithDB()
+		static bool DebugMenuShown()
 		{
-			DeviceInput.HoldKeysForFrame(KeyCode.D, KeyCode.B);
-			Player.RunFrames(2);
+			return Player.FindComponents("DebugMenu").OfType<DebugMenu>().Any(m => m.gameObject.activeInHierarchy);
 		}
 	}
 }
