@@ -89,6 +89,7 @@ namespace Game.Tests
 			Assert.Null(GameHarness.Find<EventViewController>());
 			GameHarness.Play(ClearPopupOK);
 
+			Assert.Equal(1, pellaNo.gtVariableTable.GetValue("complete_tutorial_gacha"));
 			Assert.Contains("HudController/directiveTutorialDialog/title: フォトスタジオの使い方", GameHarness.Screen());
 			Assert.Contains("GET /assets/s/directivetutorial/photobooth.jpg", GameHarness.Server.Log);
 			GameHarness.Play("tap DirectiveTutorialDialogController.OnClickCloseButton", "frames 30");
