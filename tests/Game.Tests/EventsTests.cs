@@ -65,6 +65,8 @@ namespace Game.Tests
 			Assert.Equal("event_improve_cafe", (string)Me().Actions.Last(a => (string)a["type"] == "pf")["related_id"]);
 			Assert.Equal(10, Me().FeaturePoints["improve_cafe"]);
 			Assert.Equal("improve_cafe", GameHarness.Find<EventClearPopupController>().GetEventKey());
+			Assert.Contains("eventClearPopupPrefab(Clone)/_EPPoint: 10", GameHarness.Screen());
+			Assert.Contains("eventClearPopupPrefab(Clone)/_NowPointValue: 10/50", GameHarness.Screen());
 			GameHarness.Play("tap TransitionButtonController.LoadPreviousLocation", "frames 400");
 			Assert.Contains("[screen] Shibuya_Cafe_1", GameHarness.Screen());
 		}
