@@ -91,7 +91,7 @@ public class GachaController : MonoBehaviour {
                 image.sprite = AppUtility.CreateSpriteByTexture2D(obj);
         }, null, ".png");
 
-        itemText.text = KwMasterData.GetAvatarDataById(itemid).Name;
+        itemText.text = KwMasterData.GetItemDataById(category, itemid).Name;
 		
 		//カメラ以外のすべてのカメラのコンポーネントを無効化する
 		cameras = new List<Camera>(FindObjectsOfType<Camera>());

@@ -553,7 +553,10 @@ namespace Start
 					new SceneObject("photoBooth", typeof(PhotoBoothScreenController)) { Filled = PhotoBooth }));
 			Player.RegisterScene("shopScene",
 				Camera(typeof(pellaNo.Objects.SceneCamera)),
-				new SceneObject("shopScene", typeof(ShopSceneController)) { Setup = Shop }.With(
+				// A location of its own (the game manager tells the shop by the current location's scene name), with
+				// its picture: rewards landing here (a quest cleared by a purchase) have a scene to show in.
+				O("Location", typeof(pellaNo.GameSystems.Location)),
+				new SceneObject("shopScene", typeof(ShopSceneController), typeof(pellaNo.Rendering.FlashScene)) { Setup = Shop }.With(
 					new SceneObject("shopScreen", typeof(ShopScreenController))
 					{
 						Setup = go => ItemCategory(go.GetComponent<ShopScreenController>()),

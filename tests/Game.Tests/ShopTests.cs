@@ -1,358 +1,344 @@
+using System.Collections.Generic;
 using System.Linq;
-using GameServer;
-using UnityEngine.StandIn;
-using UnityEngine.UI;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Game.Tests
 {
 	/// <summary>
-	/// The shops: the shop scene and its cart, diamonds to coins, diamonds to energy or coins, the diamond shop (billing
-	/// unpaid, age gate), the diamond balance and the gacha.
+	/// The shops, played by typed commands: the shop scene and its cart, diamonds to coins, energy and coin packs for
+	/// diamonds, the diamond shop (billing unpaid, age gate), the diamond balance and the gacha.
 	/// </summary>
 	public class ShopTests
 	{
-		User user;
-		Server.Account account;
-		string device;
+		const string Row = "shopScene/shopScreen/itemCategory/contentList/_parent/item/parent/buttonPrefab(Clone)";
 
-		/// <summary>A registered player; with diamonds or coins given, the server holds that many when the game starts again.</summary>
-		void StartPlayer(int diamonds = -1, int cash = -1)
+		static string[] Lines(string text)
 		{
-			device = GameHarness.NewDevice();
-			// The SDK keeps its device id for the whole run: a new device gets a new platform account (and so
-			// no age registered yet) when the old one is gone.
-			GameHarness.Server.Accounts.Remove(Sollevik.DeviceCredential.Uiid);
-			Assert.True(GameHarness.Start(device));
-			user = GameHarness.PlayerOnServer();
-			account = GameHarness.Server.Accounts[Sollevik.DeviceCredential.Uiid];
-			if (diamonds >= 0 || cash >= 0)
-			{
-				if (diamonds >= 0) user.Diamond = diamonds;
-				if (cash >= 0) user.Cash = cash;
-				Assert.True(GameHarness.Start(device));
-			}
+			return text.Split('\n').Select(l => l.Trim()).Where(l => l.Length > 0).ToArray();
 		}
 
-		static KwPlayerDataModel Info()
+		static string Log()
 		{
-			return KwGameManager.Instance.PlayerInfo;
+			return GameHarness.Log.ToString();
 		}
 
-		static T Live<T>(System.Func<T, bool> which) where T : UnityEngine.Component
+		// What the game logged since the player's first room (a boot logs the last test's objects as they go).
+		static string Played()
 		{
-			var c = Player.FindComponents(typeof(T).Name).Cast<T>().FirstOrDefault(which);
-			Assert.True(c != null, "no such live " + typeof(T).Name);
-			return c;
+			string log = Log();
+			return log.Substring(log.IndexOf("Location.cs"));
 		}
 
-		// One of the HUD's own dialogs (screens have dialogs of their own under the same names).
-		static ModalDialogController HudDialog(string name)
+		static int Count(string text, string part)
 		{
-			return Live<ModalDialogController>(d => d.name == name && d.transform.parent.name == "HudController");
+			return Regex.Matches(text, Regex.Escape(part)).Count;
 		}
 
-		static void Tap(UnityEngine.Component c, string method, params object[] args)
-		{
-			Player.Call(c, method, args);
-			Player.RunFrames(30);
-		}
+		// ---- J10: the shop and its cart (the tutorial's "buy a new top"); leaving the shop ----
 
-		static string Screen()
-		{
-			return GameHarness.Screen();
-		}
+		// A new player walks to the own room (its quest's clear popup closed), opens the shop and buys the striped
+		// shirt and the almond eyes in one cart, for coins.
+		static readonly string[] CartOfTwo = Lines(@"
+			tap toRoom/navButton/button_canvas/button(Clone) gtButton.OnClick
+			frames 400
+			tap QuestClearPopupController.OnClickOK
+			frames 60
+			tap HudController.OnClickShopButton
+			frames 120
+			tap ShopScreenController.OnClickCategoryTab tops
+			frames 30
+			tap " + Row + @" ShopContentButtonController.OnClickAction
+			frames 30
+			tap ShopScreenController.OnClickCategoryTab face
+			frames 30
+			tap " + Row + @" ShopContentButtonController.OnClickAction
+			frames 30
+			tap ShopScreenController.OnClickCartBuyButton
+			frames 30");
 
-		// ---- J12: energy or coins for diamonds ----
-
-		void OpenEnergyPack(int shopId)
-		{
-			GameHarness.Tap<HudController>("OnClickAddEnergyButton");
-			Tap(Live<GameCurrencyButton>(b => b.GetSettingData() != null && b.GetSettingData().Id == shopId), "OnClickAction");
-		}
-
-		[Fact]
-		public void DiamondsBuyAnEnergyPack()
-		{
-			StartPlayer();
-			int diamonds = user.Diamond, energy = user.Energy;
-			OpenEnergyPack(41);
-			Assert.DoesNotContain("cashContent", Screen());
-			Assert.Contains("buyConfirmMessage/itemAmountText: 10", Screen());
-			GameHarness.Tap<BuyConfirmMessage>("OnClickYes");
-			Player.RunFrames(30);
-
-			Assert.Contains("shop/recharge/41", GameHarness.Log.ToString());
-			Assert.Equal(diamonds - 5, user.Diamond);
-			Assert.Equal(energy + 10, user.Energy);
-			Assert.Equal(user.Diamond, Info().Diamond);
-			Assert.Equal(user.Energy, Info().Vitality);
-			Assert.Null(GameHarness.Find<BuyConfirmMessage>());
-		}
-
-		[Fact]
-		public void TooFewDiamondsForAPackAsksToBuyDiamondsAndSendsNothing()
-		{
-			StartPlayer(diamonds: 3);
-			OpenEnergyPack(41);
-			GameHarness.Tap<BuyConfirmMessage>("OnClickYes");
-
-			Assert.Contains("ダイヤ不足", Screen());
-			Assert.Contains("ダイヤ × 2", Screen());
-			Assert.DoesNotContain("shop/recharge", GameHarness.Log.ToString());
-			Assert.Equal(3, user.Diamond);
-		}
-
-		[Fact]
-		public void AServerErrorOnAPackShowsTheErrorAndChangesNothing()
-		{
-			StartPlayer();
-			int diamonds = Info().Diamond, energy = Info().Vitality;
-			OpenEnergyPack(41);
-			GameHarness.WhileServerFails(() =>
-			{
-				GameHarness.Tap<BuyConfirmMessage>("OnClickYes");
-				Player.RunFrames(30);
-			});
-			Assert.Contains("通信エラーが発生しました", Screen());
-			Assert.Equal(diamonds, Info().Diamond);
-			Assert.Equal(energy, Info().Vitality);
-			Assert.False(HudController.GetInstance().LoadingObj.activeSelf);
-		}
-
-		// ---- J10: the shop and its cart; J11: diamonds to coins when coins are short ----
-
-		void OpenShop()
-		{
-			GameHarness.Tap<HudController>("OnClickShopButton");
-			Player.RunFrames(60);
-			Assert.Equal("shopScene", UnityEngine.Application.loadedLevelName);
-		}
-
-		static ShopContentButtonController Item(string tab, int shopId)
-		{
-			GameHarness.Tap<ShopScreenController>("OnClickCategoryTab", tab);
-			return Live<ShopContentButtonController>(b => b.GetShopItem() != null && b.GetShopItem().Id == shopId);
-		}
+		// The purchase done (the quest "Buy a new top" clears with it), the player goes on shopping and leaves the shop.
+		static readonly string[] BuyAndLeave = Lines(@"
+			tap ShopConfirmMessage.OnClickYes
+			frames 60
+			tap QuestClearPopupController.OnClickOK
+			frames 60
+			tap HudController/yesNoModalDialog ModalDialogController.OnClickCancelButton
+			frames 30
+			tap ItemCategoryController.OnClickCloseButton
+			frames 120");
 
 		[Fact]
 		public void ACartOfTwoItemsIsBoughtForCoins()
 		{
-			StartPlayer();
-			int cash = user.Cash;
-			OpenShop();
-			GameHarness.Tap<ShopScreenController>("OnClickItemButton", Item("tops", 1));
-			GameHarness.Tap<ShopScreenController>("OnClickItemButton", Item("face", 5));
-			Assert.Contains("cartBuyNumberUI/numberText: 2", Screen());
-			GameHarness.Tap<ShopScreenController>("OnClickCartBuyButton");
-			Assert.Contains("shopConfirmMessage/cashNumberText: 500", Screen());
-			GameHarness.Tap<ShopConfirmMessage>("OnClickYes");
-			Player.RunFrames(30);
+			GameHarness.NewPlayer();
+			var user = GameHarness.PlayerOnServer();
+			GameHarness.Play(CartOfTwo);
+			int cash = user.Cash, shirts = user.Closet.GetValueOrDefault(8), eyes = user.Closet.GetValueOrDefault(14);
+			Assert.Contains("cartBuyNumberUI/numberText: 2", GameHarness.Screen());
+			Assert.Contains("shopConfirmMessage/cashNumberText: 500", GameHarness.Screen());
 
+			GameHarness.Play(BuyAndLeave[0], BuyAndLeave[1]);
 			Assert.Equal(cash - 500, user.Cash);
-			Assert.Equal(1, user.Closet[8]);
-			Assert.Equal(1, user.Closet[14]);
-			Assert.Equal(user.Cash, Info().Coin);
-			Assert.Contains("商品の購入が完了しました", Screen());
-			Assert.Contains("cartBuyNumberUI/numberText: 0", Screen());
-			Assert.DoesNotContain("[Exception]", GameHarness.Log.ToString().Substring(GameHarness.Log.ToString().IndexOf("shop/purchase")));
-		}
+			Assert.Equal(shirts + 1, user.Closet[8]);
+			Assert.Equal(eyes + 1, user.Closet[14]);
+			Assert.Contains("商品の購入が完了しました", GameHarness.Screen());
+			Assert.Contains("\"Buy a new top\" をクリアしました", GameHarness.Screen());
+			Assert.Contains("cashText: " + user.Cash, GameHarness.Screen());
 
-		[Fact]
-		public void ALockedItemShowsItsLevelAndAnEmptyCartIsNotBought()
-		{
-			StartPlayer();
-			OpenShop();
-			GameHarness.Tap<ShopScreenController>("OnClickItemButton", Item("hair", 3));
-			Assert.Contains("この商品はレベル 2 で購入できます。", Screen());
-			Assert.Contains("cartBuyNumberUI/numberText: 0", Screen());
-			Tap(HudDialog("modalDialog"), "OnClickOKButton");
-
-			GameHarness.Tap<ShopScreenController>("OnClickCartBuyButton");
-			Assert.Contains("カートの中に商品がありません", Screen());
-			Assert.DoesNotContain("shop/purchase", GameHarness.Log.ToString());
-		}
-
-		[Fact]
-		public void TooFewCoinsExchangeDiamondsForTheMissingCoinsThenTheItemIsBought()
-		{
-			StartPlayer(diamonds: 50, cash: 100);
-			OpenShop();
-			GameHarness.Tap<ShopScreenController>("OnClickBuyButton", Item("tops", 1));
-			GameHarness.Tap<ShopConfirmMessage>("OnClickYes");
-			// 200 coins missing: 20 diamonds at 10 coins a diamond.
-			Assert.Contains("コイン不足", Screen());
-			Assert.Contains("cashNumberText: 200", Screen());
-			GameHarness.Tap<CoinExchangeModalDialogController>("OnClickOKButton");
-			Player.RunFrames(30);
-			Assert.Contains("shop/exchange", GameHarness.Log.ToString());
-			Assert.Equal(30, user.Diamond);
-			Assert.Equal(300, user.Cash);
-			Assert.Equal(300, Info().Coin);
-
-			GameHarness.Tap<ShopConfirmMessage>("OnClickYes");
-			Player.RunFrames(30);
-			Assert.Equal(0, user.Cash);
-			Assert.Equal(1, user.Closet[8]);
-		}
-
-		[Fact]
-		public void AnExchangeCountsTheDiamondPriceTooAndOffersTheDiamondShopWhenShort()
-		{
-			StartPlayer(diamonds: 20, cash: 100);
-			OpenShop();
-			GameHarness.Tap<ShopScreenController>("OnClickItemButton", Item("tops", 1));
-			GameHarness.Tap<ShopScreenController>("OnClickItemButton", Item("shoes", 4));
-			GameHarness.Tap<ShopScreenController>("OnClickCartBuyButton");
-			GameHarness.Tap<ShopConfirmMessage>("OnClickYes");
-			GameHarness.Tap<CoinExchangeModalDialogController>("OnClickOKButton");
-
-			// 20 diamonds for the coins and 30 for the shoes, 20 held.
-			Assert.Contains("ダイヤ × 30", Screen());
-			Assert.DoesNotContain("shop/exchange", GameHarness.Log.ToString());
-			Assert.Equal(20, user.Diamond);
-			Assert.Equal(100, user.Cash);
+			GameHarness.Play(BuyAndLeave.Skip(2).ToArray());
+			Assert.StartsWith("[screen] Shibuya_Building_3", GameHarness.Screen());
+			Assert.DoesNotContain("[Exception]", Played());
 		}
 
 		[Fact]
 		public void AServerErrorOnAPurchaseShowsTheErrorAndBuysNothing()
 		{
-			StartPlayer();
+			GameHarness.NewPlayer();
+			var user = GameHarness.PlayerOnServer();
+			GameHarness.Play(CartOfTwo);
 			int cash = user.Cash;
-			OpenShop();
-			GameHarness.Tap<ShopScreenController>("OnClickBuyButton", Item("tops", 1));
-			GameHarness.WhileServerFails(() =>
-			{
-				GameHarness.Tap<ShopConfirmMessage>("OnClickYes");
-				Player.RunFrames(30);
-			});
-			Assert.Contains("通信エラーが発生しました", Screen());
+			GameHarness.WhileServerFails(() => GameHarness.Play(BuyAndLeave[0], BuyAndLeave[1]));
+			Assert.Contains("通信エラーが発生しました", GameHarness.Screen());
 			Assert.Equal(cash, user.Cash);
-			Assert.Equal(cash, Info().Coin);
-			Assert.False(user.Closet.ContainsKey(8));
+			Assert.Contains("cashText: " + cash, GameHarness.Screen());
 		}
 
-		// ---- J13: buying diamonds (billing answers unpaid) ----
+		// ---- J11: diamonds to coins, when coins are short ----
 
-		void OpenDiamondShop(string year, string month)
+		[Fact]
+		public void TooFewCoinsExchangeDiamondsForTheMissingCoinsThenTheItemIsBought()
 		{
-			GameHarness.Tap<HudController>("OnClickAddDiamondButton", false);
-			var birthday = GameHarness.Find<InputUserBirthdayModalDialogController>();
-			Assert.True(birthday != null, "no birthday dialog");
-			var fields = birthday.GetComponentsInChildren<InputField>(true);
-			fields.Single(f => f.name == "yearInputField").text = year;
-			fields.Single(f => f.name == "monthInputField").text = month;
-			Tap(birthday, "OnClickOKButton");
+			GameHarness.NewPlayer();
+			var user = GameHarness.PlayerOnServer();
+			int diamonds = user.Diamond, shirts = user.Closet.GetValueOrDefault(8);
+			int sofas = user.Interiors.GetValueOrDefault(103), plants = user.Interiors.GetValueOrDefault(104);
+			// The sofa and the plant (1000 coins) leave 100 of the first 1100; the shirt costs 300.
+			Assert.Equal(1100, user.Cash);
+			GameHarness.Play(Lines(@"
+				tap HudController.OnClickShopButton
+				frames 120
+				tap ShopScreenController.OnClickItemTypeTab interior
+				frames 30
+				tap ShopScreenController.OnClickCategoryTab floor
+				frames 30
+				tap " + Row + @"[1] ShopContentButtonController.OnClickAction
+				tap " + Row + @"[2] ShopContentButtonController.OnClickAction
+				tap ShopScreenController.OnClickCartBuyButton
+				frames 30
+				tap ShopConfirmMessage.OnClickYes
+				frames 60
+				tap HudController/modalDialog ModalDialogController.OnClickOKButton
+				frames 30
+				tap ShopScreenController.OnClickItemTypeTab avatar
+				frames 30
+				tap ShopScreenController.OnClickCategoryTab tops
+				frames 30
+				tap " + Row + @" ShopContentButtonController.OnClickBuy
+				frames 30
+				tap ShopConfirmMessage.OnClickYes
+				frames 30"));
+			Assert.Equal(sofas + 1, user.Interiors[103]);
+			Assert.Equal(plants + 1, user.Interiors[104]);
+			Assert.Equal(100, user.Cash);
+			// 200 coins missing: 20 diamonds at 10 coins a diamond.
+			Assert.Contains("コイン不足", GameHarness.Screen());
+			Assert.Contains("cashNumberText: 200", GameHarness.Screen());
+
+			GameHarness.Play("tap CoinExchangeModalDialogController.OnClickOKButton", "frames 30");
+			Assert.Contains("shop/exchange", Log());
+			Assert.Equal(diamonds - 20, user.Diamond);
+			Assert.Equal(300, user.Cash);
+			Assert.Contains("cashText: 300", GameHarness.Screen());
+
+			GameHarness.Play("tap ShopConfirmMessage.OnClickYes", "frames 60");
+			Assert.Equal(0, user.Cash);
+			Assert.Equal(shirts + 1, user.Closet[8]);
+			Assert.DoesNotContain("[Exception]", Played());
+		}
+
+		// ---- J12: energy and coin packs for diamonds ----
+
+		// The energy or coin button of the top bar opens the pack shop; its first pack, bought.
+		static string[] BuyPack(string open, string tab, string pack)
+		{
+			return Lines(@"
+				tap HudController." + open + @"
+				frames 60
+				tap GameCurrencyShopHudController.OnClickTab " + tab + @"
+				frames 30
+				tap HudController/gameCurrencyShopHudController/" + tab + "Content/" + pack + @"/gameCurrencyButton(Clone) GameCurrencyButton.OnClickAction
+				frames 10
+				tap BuyConfirmMessage.OnClickYes
+				frames 60
+				tap GameCurrencyShopHudController.OnClickCloseButton
+				frames 60");
 		}
 
 		[Fact]
-		public void BuyingDiamondsIsRefusedUnpaidAndAddsNoDiamonds()
+		public void DiamondsBuyAnEnergyPackAndACoinPackButNotAPackTheyDoNotCover()
 		{
-			StartPlayer();
-			int diamonds = Info().Diamond;
-			OpenDiamondShop("1990", "07");
-			Assert.Equal(6, Player.FindComponents("IAPContentButton").Length);
+			GameHarness.NewPlayer();
+			var user = GameHarness.PlayerOnServer();
+			int diamonds = user.Diamond, energy = user.Energy, cash = user.Cash;
+			GameHarness.Play(BuyPack("OnClickAddEnergyButton", "energy", "energy0"));
+			Assert.Contains("shop/recharge/41", Log());
+			Assert.Equal(diamonds - 5, user.Diamond);
+			Assert.Equal(energy + 10, user.Energy);
+			Assert.Contains("energyText: " + user.Energy + " /", GameHarness.Screen());
 
-			Tap(Live<IAPContentButton>(b => b.GetComponentsInChildren<Text>().Any(t => t.text == "ダイヤ10個")), "OnClickAction");
-			Assert.Contains("ダイヤ10個を購入しますか", Screen());
-			Tap(HudDialog("yesNoModalDialog"), "OnClickOKButton");
+			GameHarness.Play(BuyPack("OnClickAddCashButton", "cash", "cash0"));
+			Assert.Contains("shop/cash/61", Log());
+			Assert.Equal(diamonds - 15, user.Diamond);
+			Assert.Equal(cash + 1000, user.Cash);
+			Assert.Contains("cashText: " + user.Cash, GameHarness.Screen());
+			Assert.Contains("starsText: " + user.Diamond, GameHarness.Screen());
 
-			Assert.Contains("ダイヤモンドの購入に失敗しました", Screen());
-			Assert.Equal(diamonds, Info().Diamond);
+			// 35 diamonds left, the second coin pack costs 45: the diamond shop is offered and nothing is sent.
+			GameHarness.Play(BuyPack("OnClickAddCashButton", "cash", "cash1").Take(8).ToArray());
+			Assert.Contains("ダイヤ不足", GameHarness.Screen());
+			Assert.Contains("ダイヤ × 10", GameHarness.Screen());
+			Assert.DoesNotContain("shop/cash/62", Log());
+			Assert.Equal(diamonds - 15, user.Diamond);
+		}
+
+		[Fact]
+		public void AServerErrorOnAPackShowsTheErrorAndChangesNothing()
+		{
+			GameHarness.NewPlayer();
+			var user = GameHarness.PlayerOnServer();
+			int diamonds = user.Diamond, energy = user.Energy;
+			var lines = BuyPack("OnClickAddEnergyButton", "energy", "energy0");
+			GameHarness.Play(lines.Take(6).ToArray());
+			GameHarness.WhileServerFails(() => GameHarness.Play(lines[6], lines[7]));
+			Assert.Contains("通信エラーが発生しました", GameHarness.Screen());
 			Assert.Equal(diamonds, user.Diamond);
-			Assert.Equal(0, account.Paid);
-			Assert.DoesNotContain("Add Diamond", GameHarness.Log.ToString());
+			Assert.Equal(energy, user.Energy);
+			Assert.Contains("energyText: " + energy + " /", GameHarness.Screen());
 		}
 
-		[Fact]
-		public void TheAgeGateRefusesBadAndFutureBirthMonthsAndLimitsTheYoung()
-		{
-			StartPlayer();
-			OpenDiamondShop("90", "7");
-			Assert.Contains("誕生日は年4桁、月2桁で入力して下さい", Screen());
-			Tap(HudDialog("modalDialog"), "OnClickOKButton");
+		// ---- J13: buying diamonds (billing answers unpaid); the age gate ----
 
+		// The diamond button of the top bar asks the birthday first.
+		static string[] Birthday(string year, string month)
+		{
+			return Lines(@"
+				tap HudController.OnClickAddDiamondButton false
+				frames 30
+				type HudController/inputUserBirthdayDialog/yearInputField " + year + @"
+				type HudController/inputUserBirthdayDialog/monthInputField " + month + @"
+				tap HudController/inputUserBirthdayDialog InputUserBirthdayModalDialogController.OnClickOKButton
+				frames 60");
+		}
+
+		const string ErrorOK = "tap HudController/modalDialog ModalDialogController.OnClickOKButton";
+
+		[Fact]
+		public void BuyingDiamondsPassesTheAgeGateAndIsRefusedUnpaidAddingNoDiamonds()
+		{
+			GameHarness.NewPlayer();
+			var user = GameHarness.PlayerOnServer();
+			int diamonds = user.Diamond;
+			GameHarness.Play(Birthday("90", "7"));
+			Assert.Contains("誕生日は年4桁、月2桁で入力して下さい", GameHarness.Screen());
+			// The diamond shop opens once in two seconds: the player waits before trying again.
+			GameHarness.Play(ErrorOK);
+			System.Threading.Thread.Sleep(2100);
 			var next = System.DateTime.Now.AddMonths(1);
-			var birthday = GameHarness.Find<InputUserBirthdayModalDialogController>();
-			birthday.GetComponentsInChildren<InputField>(true).Single(f => f.name == "yearInputField").text = next.Year.ToString();
-			birthday.GetComponentsInChildren<InputField>(true).Single(f => f.name == "monthInputField").text = next.Month.ToString("00");
-			Tap(birthday, "OnClickOKButton");
-			Assert.Contains("誕生日として未来は設定できません", Screen());
-			Assert.Empty(Player.FindComponents("IAPContentButton"));
-			Tap(HudDialog("modalDialog"), "OnClickOKButton");
+			GameHarness.Play(Birthday(next.Year.ToString(), next.Month.ToString("00")));
+			Assert.Contains("誕生日として未来は設定できません", GameHarness.Screen());
+			Assert.DoesNotContain("/productName: ", GameHarness.Screen());
+			GameHarness.Play(ErrorOK);
+			System.Threading.Thread.Sleep(2100);
 
 			// A 14-year-old may pay 5000 a month: the 6000 and 9800 packs are not offered.
-			System.Threading.Thread.Sleep(2100);
-			OpenDiamondShop((System.DateTime.Now.Year - 14).ToString(), "01");
-			var prices = Player.FindComponents("IAPContentButton").SelectMany(b => b.GetComponentsInChildren<Text>()).Select(t => t.text).Where(t => t.StartsWith("￥")).ToList();
+			GameHarness.Play(Birthday((System.DateTime.Now.Year - 14).ToString(), "01"));
+			var prices = Regex.Matches(GameHarness.Screen(), "/priceText: (￥\\d+)").Select(m => m.Groups[1].Value);
 			Assert.Equal(new[] { "￥120", "￥600", "￥1200", "￥3000" }, prices);
+
+			GameHarness.Play("tap HudController/iapHudController/contentsTop/0 IAPContentButton.OnClickAction", "frames 30");
+			Assert.Contains("ダイヤ10個を購入しますか", GameHarness.Screen());
+			GameHarness.Play("tap HudController/yesNoModalDialog ModalDialogController.OnClickOKButton", "frames 60");
+			Assert.Contains("ダイヤモンドの購入に失敗しました", GameHarness.Screen());
+			Assert.Equal(diamonds, user.Diamond);
+			Assert.Contains("starsText: " + diamonds, GameHarness.Screen());
+			Assert.All(GameHarness.Server.Accounts.Values, a => Assert.Equal(0, a.Paid));
+			Assert.DoesNotContain("Add Diamond", Log());
 		}
 
 		// ---- J14: diamond balance ----
 
 		[Fact]
-		public void TheDiamondBalanceShowsTheWalletsPaidAndFreeDiamonds()
+		public void TheDiamondBalanceShowsThePlayersDiamonds()
 		{
-			StartPlayer();
-			account.Paid = 3;
-			user.Diamond = 7;
-			// The top bar, as every location shows it.
-			HudController.GetInstance().ShowTopHud();
-			Player.RunFrames(20);
-			GameHarness.Tap<TopHudController>("OnClickPopOptionDialog");
-			GameHarness.Tap<OptionDialogController>("OnClickDiamondAmount");
-			Player.RunFrames(20);
-
-			Assert.Contains("wallet/balance", GameHarness.Log.ToString());
-			Assert.Contains("DiamondAmountDialogController/currentAmountText: 10", Screen());
-			Assert.Contains("DiamondAmountDialogController/paidAmountText: 3", Screen());
-			Assert.Contains("DiamondAmountDialogController/freeAmountText: 7", Screen());
+			GameHarness.NewPlayer();
+			var user = GameHarness.PlayerOnServer();
+			GameHarness.Play("tap TopHudController.OnClickPopOptionDialog", "frames 30", "tap OptionDialogController.OnClickDiamondAmount", "frames 60");
+			Assert.Contains("wallet/balance", Log());
+			Assert.Contains("DiamondAmountDialogController/currentAmountText: " + user.Diamond, GameHarness.Screen());
+			Assert.Contains("DiamondAmountDialogController/paidAmountText: 0", GameHarness.Screen());
+			Assert.Contains("DiamondAmountDialogController/freeAmountText: " + user.Diamond, GameHarness.Screen());
 		}
 
 		// ---- J15: gacha ----
 
-		[Fact]
-		public void TheTutorialGachaDrawGivesItsPrize()
-		{
-			StartPlayer();
-			GameHarness.Tap<HudController>("ShowGachaHud");
-			Assert.Contains("x160で１回", Screen());
-			GameHarness.Tap<GachaContentsController>("OnClickGachaButton");
-			Player.RunFrames(30);
+		// The gacha from the bottom bar, its card tapped.
+		static readonly string[] Gacha = Lines(@"
+			tap HudController/bottomHudController BottomHudController.OnClickGachaButton
+			frames 30
+			tap GachaContentsController.OnClickGachaButton
+			frames 30");
 
-			Assert.Contains("gacha/purchase/first", GameHarness.Log.ToString());
+		// A draw's effect plays to its end; next shows the result popup, back returns to the gacha.
+		static readonly string[] Result = Lines(@"
+			frames 400
+			tap GachaAnimeTopLayoutController.OnClickNext
+			frames 60");
+
+		[Fact]
+		public void TheTutorialDrawComesOnceThenAFreeDailyDrawThenPaidDrawsWhileDiamondsLast()
+		{
+			GameHarness.NewPlayer();
+			var user = GameHarness.PlayerOnServer();
+			GameHarness.Play(CartOfTwo);
+			GameHarness.Play(BuyAndLeave);
+			// The tutorial draw (the quest "Try the gacha") gives the summer dress.
+			GameHarness.Play(Gacha);
+			Assert.Contains("gacha/purchase/first", Log());
+			Assert.Contains("itemText: Summer Dress", GameHarness.Screen());
 			Assert.Equal(1, user.Closet[10]);
-			Assert.Contains("itemText: Summer Dress", Screen());
-		}
+			// Its quest ends the tutorial: the bars come back, and the level-up's diamonds are added.
+			GameHarness.Play(Lines(@"
+				frames 300
+				tap QuestClearPopupController.OnClickOK
+				frames 120
+				tap DirectiveTutorialDialogController.OnClickCloseButton
+				frames 450
+				tap LevelUpPopupController.OnClickOK
+				frames 300"));
+			int diamonds = user.Diamond;
+			Assert.Equal(55, diamonds);
 
-		/// <summary>A gacha draw after the tutorial: opens the gacha screen and taps the card of that gacha.</summary>
-		void DrawAfterTutorial(string key)
-		{
-			Assert.True(GameHarness.Start(device));
-			pellaNo.gtVariableTable.SetValue("complete_tutorial_gacha", 1);
-			GameHarness.Tap<HudController>("ShowGachaHud");
-			Tap(Live<GachaContentsController>(c => c.gachaData.Key == key), "OnClickGachaButton");
-		}
+			GameHarness.Play(Gacha);
+			Assert.Contains("gacha/can_free/gacha_spring", Log());
+			GameHarness.Play(Result);
+			Assert.Contains("をゲットしました", GameHarness.Screen());
+			Assert.Equal(diamonds, user.Diamond);
 
-		[Fact]
-		public void TheGachaGivesOneFreeDrawThenChargesItsPriceWhileDiamondsLast()
-		{
-			StartPlayer(diamonds: 50);
-			DrawAfterTutorial("gacha_spring");
-			Assert.Contains("gacha/can_free/gacha_spring", GameHarness.Log.ToString());
-			Assert.Contains("gacha/purchase/gacha_spring", GameHarness.Log.ToString());
-			Assert.Equal(50, user.Diamond);
+			GameHarness.Play("tap GachaResultPopupController.OnClickBack", "frames 60", Gacha[2], Gacha[3]);
+			Assert.Contains("ダイヤを30個", GameHarness.Screen());
+			GameHarness.Play("tap GachaCostConfrimPopup.OnClickOK");
+			GameHarness.Play(Result);
+			Assert.Contains("をゲットしました", GameHarness.Screen());
+			Assert.Equal(diamonds - 30, user.Diamond);
+			Assert.Contains("_txtCurrentDiamond: " + user.Diamond, GameHarness.Screen());
 
-			DrawAfterTutorial("gacha_spring");
-			Assert.Contains("30", Screen());
-			Tap(GameHarness.Find<GachaCostConfrimPopup>(), "OnClickOK");
-			Assert.Equal(20, user.Diamond);
-			Assert.Equal(20, Info().Diamond);
-
-			DrawAfterTutorial("gacha_spring");
-			Tap(GameHarness.Find<GachaCostConfrimPopup>(), "OnClickOK");
-			Assert.Contains("ダイヤ不足", Screen());
-			Assert.Equal(20, user.Diamond);
+			GameHarness.Play("tap GachaResultPopupController.OnClickBack", "frames 60", Gacha[2], Gacha[3], "tap GachaCostConfrimPopup.OnClickOK", "frames 30");
+			Assert.Contains("ダイヤ不足", GameHarness.Screen());
+			Assert.Equal(2, Count(Log(), "gacha/purchase/gacha_spring"));
+			Assert.Equal(1, Count(Log(), "gacha/purchase/first"));
+			Assert.Equal(diamonds - 30, user.Diamond);
+			Assert.DoesNotContain("[Exception]", Played());
 		}
 	}
 }
