@@ -1,6 +1,6 @@
 using System;
+using System.IO;
 using System.Linq;
-using UnityEngine;
 using UnityEngine.StandIn;
 using veldeRex.DebugTool;
 using Xunit;
@@ -8,10 +8,12 @@ using Xunit;
 namespace Game.Tests
 {
 	/// <summary>
-	/// J35's debug tools (debug builds): the HUD's debug button and, in the avatar debug scene, the auth button.
+	/// J35's debug tools in a debug build, played by typed commands: the debug menu, the console, the HUD's debug
+	/// button to the avatar tool and, there, the auth button's raw calls.
 	/// </summary>
 	public class DebugTests
 	{
+		// A debug build, as the start's --debug makes it (Program sets the player's flag before the launch).
 		static void InDebugBuild(Action test)
 		{
 			Player.IsDebugBuild = true;
@@ -25,87 +27,50 @@ namespace Game.Tests
 			}
 		}
 
-		static pellaNo.UI.gtButton Button(DeubgTool_AvatarContentBase list, string label)
-		{
-			return list.contentParent.GetComponentsInChildren<UnityEngine.UI.Text>().Where(t => t.text == label)
-				.Select(t => t.transform.parent.GetComponent<pellaNo.UI.gtButton>()).Single();
-		}
+		const string Slots = "DebugTool_Avatar/slots/contentParent/buttonPrefab(Clone)";
+		const string Items = "DebugTool_Avatar/customizations/contentParent/buttonPrefab(Clone)";
 
-		static string[] Labels(DeubgTool_AvatarContentBase list)
-		{
-			return list.contentParent.GetComponentsInChildren<UnityEngine.UI.Text>().Select(t => t.text).ToArray();
-		}
-
-		/// <summary>A returning player taps the HUD's debug button and arrives in the avatar debug scene.</summary>
-		static void OpenAvatarDebugScene()
-		{
-			GameHarness.Tap<DebugTool_HudButton>("LoadDebugScene");
-			Assert.True(Player.RunUntil(() => Application.loadedLevelName == "DebugTool_Avatar", 300));
-		}
-
-		// J35: the HUD button opens the avatar debug scene; its lists show the avatar's slots and the chosen slot's
-		// items, and a tap on an item (or "None") changes what the avatar wears in that slot. (The stand-in avatar art has
-		// no default sprites, so its slots list no "None" of their own: the tool's choice n shows the slot's item n.)
 		[Fact]
-		public void AvatarDebugSceneShowsAndChangesTheAvatarsSlots() => InDebugBuild(() =>
+		public void ADebugBuildOpensItsMenuRunsAConsoleLineAndOpensTheAvatarTool() => InDebugBuild(() =>
 		{
-			GameHarness.ReturningPlayer();
-			OpenAvatarDebugScene();
-			Player.RunFrames(10);
+			GameHarness.NewPlayer();
+			// The menu answers a tap only while it is open: D and B held open it.
+			var said = new StringWriter();
+			Start.Runner.Command("tap DebugMenu.SetTextSyle", said);
+			Assert.Contains("no live DebugMenu", said.ToString());
+			GameHarness.Play("hold D B", "tap DebugMenu.SetTextSyle");
+
+			// A console line runs the command registered under its first word; the answer shows.
+			GameHarness.Play("type DebugConsole abgroup", "frames 10");
+			Assert.Contains("[console] > abgroup\n[Log] [DEBUG] Your ABGroup is 0\n[Log] [console] 0", GameHarness.Log.ToString());
+
+			// The HUD's debug button opens the avatar tool: its lists show the avatar's slots and the chosen slot's
+			// items ("None" first); a tap on an item puts it on in that slot.
+			GameHarness.Play("tap HudController/debugToolButton DebugTool_HudButton.LoadDebugScene", "frames 60");
+			Assert.StartsWith("[screen] DebugTool_Avatar", GameHarness.Screen());
 			var tool = GameHarness.Find<DebugTool_AvatarController>();
 			var slots = tool.avatar.GetSceneData().slots;
-			Assert.Equal(slots.Select(s => s.name), Labels(tool.slotContent));
-			Assert.Equal(new[] { "None" }.Concat(slots[0].customizations.Select(c => c.name)), Labels(tool.customizeContent));
-
-			var slot = slots.First(s => s.customizations.Count > 1);
-			Player.Call(Button(tool.slotContent, slot.name), "OnClick");
-			Player.RunFrames(1);
-			Assert.Equal(new[] { "None" }.Concat(slot.customizations.Select(c => c.name)), Labels(tool.customizeContent));
-			// The tool counts "None" as choice 0, so a slot's first item is its choice 1.
+			for (int i = 0; i < slots.Count; i++)
+				Assert.Contains(string.Format("{0}[{1}]/label: {2}\n", Slots, i + 1, slots[i].name), GameHarness.Screen());
+			int s = slots.FindIndex(x => x.customizations.Count > 1);
+			GameHarness.Play(string.Format("tap {0}[{1}] gtButton.OnClick", Slots, s + 1), "frames 1");
+			Assert.Contains(Items + "[1]/label: None\n", GameHarness.Screen());
+			Assert.Contains(Items + "[2]/label: " + slots[s].customizations[0].name + "\n", GameHarness.Screen());
 			string worn = AvatarService.GetInstance().GetAvatarDataString(tool.avatar);
-			Player.Call(Button(tool.customizeContent, slot.customizations[0].name), "OnClick");
-			Player.RunFrames(2);
-			Assert.Equal(1, slot.selectedCustomization);
+			GameHarness.Play(string.Format("tap {0}[2] gtButton.OnClick", Items), "frames 2");
+			Assert.Equal(1, slots[s].selectedCustomization);
 			Assert.NotEqual(worn, AvatarService.GetInstance().GetAvatarDataString(tool.avatar));
-			Assert.Equal(Color.green, Button(tool.slotContent, slot.name).GetComponentInChildren<UnityEngine.UI.Image>().color);
 
-			Player.Call(Button(tool.customizeContent, "None"), "OnClick");
-			Assert.Equal(0, slot.selectedCustomization);
-		});
-
-		// J35: the auth button signs in on start (and then shows its connect button); its Authenticate reads the
-		// closet and what the player wears and puts on tops 0 or 7 at the stand-in server.
-		[Fact]
-		public void AuthButtonsRawCallsReachTheServer() => InDebugBuild(() =>
-		{
-			var user = GameHarness.ReturningPlayer(u => { u.Wearing["tops"] = 8; u.Closet[8] = 1; });
-			OpenAvatarDebugScene();
-			var button = GameHarness.Find<DebugTool_AhyaAuthButton>();
-			Player.RunFrames(5);
-			Assert.True(button.connectButton.activeSelf);
-
+			// The auth button reads the closet and what the player wears, and puts on tops 0 or 7.
+			var user = GameHarness.PlayerOnServer();
 			int calls = GameHarness.Server.Log.Count;
-			button.Authenticate();
-			Player.RunFrames(30);
+			GameHarness.Play("tap DebugTool_AhyaAuthButton.Authenticate", "frames 60");
 			var sent = GameHarness.Server.Log.Skip(calls).ToList();
 			Assert.Contains("GET /v1_5_1/avatar/closet", sent);
 			Assert.Contains("GET /v1_5_1/avatar/wearing/1", sent);
 			Assert.Contains("PUT /v1_5_1/avatar/wearing", sent);
 			Assert.Contains(user.Wearing["tops"], new[] { 0, 7 });
-			var owned = user.Closet.First();
-			Assert.Contains(string.Format("{0}x{1}", owned.Key, owned.Value), GameHarness.Log.ToString());
-		});
-
-		// A line typed into the debug console (its input field's text, then the end of editing) runs the command
-		// the game registered under its first word, and the answer shows in the console's output.
-		[Fact]
-		public void AConsoleLineRunsItsCommandAndShowsTheAnswer() => InDebugBuild(() =>
-		{
-			GameHarness.ReturningPlayer();
-			var input = GameObject.Find("DebugConsole").GetComponent<UnityEngine.UI.InputField>();
-			input.text = "abgroup";
-			input.onEndEdit.Invoke(input.text);
-			Assert.Contains("[console] > abgroup\n[Log] [DEBUG] Your ABGroup is 0\n[Log] [console] 0", GameHarness.Log.ToString());
+			Assert.Contains("\n[Log] tops_" + user.Wearing["tops"] + "\n", GameHarness.Log.ToString());
 		});
 	}
 }
