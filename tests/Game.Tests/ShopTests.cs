@@ -37,9 +37,9 @@ namespace Game.Tests
 
 		// ---- J10: the shop and its cart (the tutorial's "buy a new top"); leaving the shop ----
 
-		// A new player walks to the own room (its quest's clear popup closed), opens the shop and buys the striped
-		// shirt and the almond eyes in one cart, for coins.
-		static readonly string[] CartOfTwo = Lines(@"
+		// A new player walks to the own room (its quest's clear popup closed), opens the shop and tries on the striped
+		// shirt, the almond eyes and the pleated skirt, all three in the cart, to buy for coins.
+		static readonly string[] Cart = Lines(@"
 			tap toRoom/navButton/button_canvas/button(Clone) gtButton.OnClick
 			frames 400
 			tap QuestClearPopupController.OnClickOK
@@ -51,6 +51,10 @@ namespace Game.Tests
 			tap " + Row + @" ShopContentButtonController.OnClickAction
 			frames 30
 			tap ShopScreenController.OnClickCategoryTab face
+			frames 30
+			tap " + Row + @" ShopContentButtonController.OnClickAction
+			frames 30
+			tap ShopScreenController.OnClickCategoryTab bottoms
 			frames 30
 			tap " + Row + @" ShopContentButtonController.OnClickAction
 			frames 30
@@ -69,19 +73,21 @@ namespace Game.Tests
 			frames 120");
 
 		[Fact]
-		public void ACartOfTwoItemsIsBoughtForCoins()
+		public void ACartItemsIsBoughtForCoins()
 		{
 			GameHarness.NewPlayer();
 			var user = GameHarness.PlayerOnServer();
-			GameHarness.Play(CartOfTwo);
+			GameHarness.Play(Cart);
 			int cash = user.Cash, shirts = user.Closet.GetValueOrDefault(8), eyes = user.Closet.GetValueOrDefault(14);
-			Assert.Contains("cartBuyNumberUI/numberText: 2", GameHarness.Screen());
-			Assert.Contains("shopConfirmMessage/cashNumberText: 500", GameHarness.Screen());
+			Assert.Contains("itemExplainText: Pleated Skirt", GameHarness.Screen());
+			Assert.Contains("cartBuyNumberUI/numberText: 3", GameHarness.Screen());
+			Assert.Contains("shopConfirmMessage/cashNumberText: 900", GameHarness.Screen());
 
 			GameHarness.Play(BuyAndLeave[0], BuyAndLeave[1]);
-			Assert.Equal(cash - 500, user.Cash);
+			Assert.Equal(cash - 900, user.Cash);
 			Assert.Equal(shirts + 1, user.Closet[8]);
 			Assert.Equal(eyes + 1, user.Closet[14]);
+			Assert.Equal(1, user.Closet[9]);
 			Assert.Contains("商品の購入が完了しました", GameHarness.Screen());
 			Assert.Contains("\"Buy a new top\" をクリアしました", GameHarness.Screen());
 			Assert.Contains("cashText: " + user.Cash, GameHarness.Screen());
@@ -96,7 +102,7 @@ namespace Game.Tests
 		{
 			GameHarness.NewPlayer();
 			var user = GameHarness.PlayerOnServer();
-			GameHarness.Play(CartOfTwo);
+			GameHarness.Play(Cart);
 			int cash = user.Cash;
 			GameHarness.WhileServerFails(() => GameHarness.Play(BuyAndLeave[0], BuyAndLeave[1]));
 			Assert.Contains("通信エラーが発生しました", GameHarness.Screen());
@@ -238,7 +244,7 @@ namespace Game.Tests
 		{
 			GameHarness.NewPlayer();
 			var user = GameHarness.PlayerOnServer();
-			int diamonds = user.Diamond;
+			int diamonds = user.Diamond, calls = GameHarness.Server.Log.Count;
 			GameHarness.Play(Birthday("90", "7"));
 			Assert.Contains("誕生日は年4桁、月2桁で入力して下さい", GameHarness.Screen());
 			// The diamond shop opens once in two seconds: the player waits before trying again.
@@ -263,6 +269,7 @@ namespace Game.Tests
 			Assert.Equal(diamonds, user.Diamond);
 			Assert.Contains("starsText: " + diamonds, GameHarness.Screen());
 			Assert.All(GameHarness.Server.Accounts.Values, a => Assert.Equal(0, a.Paid));
+			Assert.DoesNotContain(GameHarness.Server.Log.Skip(calls), l => l.Contains("deposit"));
 			Assert.DoesNotContain("Add Diamond", Log());
 		}
 
@@ -300,7 +307,7 @@ namespace Game.Tests
 		{
 			GameHarness.NewPlayer();
 			var user = GameHarness.PlayerOnServer();
-			GameHarness.Play(CartOfTwo);
+			GameHarness.Play(Cart);
 			GameHarness.Play(BuyAndLeave);
 			// The tutorial draw (the quest "Try the gacha") gives the summer dress.
 			GameHarness.Play(Gacha);
