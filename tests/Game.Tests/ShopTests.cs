@@ -12,6 +12,7 @@ namespace Game.Tests
 	public class ShopTests
 	{
 		const string Row = "shopScene/shopScreen/itemCategory/contentList/_parent/item/parent/buttonPrefab(Clone)";
+		const string ErrorOK = "tap HudController/modalDialog ModalDialogController.OnClickOKButton";
 
 		static string[] Lines(string text)
 		{
@@ -73,7 +74,7 @@ namespace Game.Tests
 			frames 120");
 
 		[Fact]
-		public void ACartItemsIsBoughtForCoins()
+		public void ACartOfThreeTriedOnItemsIsBoughtForCoinsThenTheShopIsLeft()
 		{
 			GameHarness.NewPlayer();
 			var user = GameHarness.PlayerOnServer();
@@ -108,6 +109,24 @@ namespace Game.Tests
 			Assert.Contains("通信エラーが発生しました", GameHarness.Screen());
 			Assert.Equal(cash, user.Cash);
 			Assert.Contains("cashText: " + cash, GameHarness.Screen());
+		}
+
+		[Fact]
+		public void ALockedItemShowsItsLevelAndAnEmptyCartIsNotBought()
+		{
+			GameHarness.NewPlayer();
+			GameHarness.Play(Lines(@"
+				tap HudController.OnClickShopButton
+				frames 120
+				tap ShopScreenController.OnClickCategoryTab hair
+				frames 30
+				tap " + Row + @" ShopContentButtonController.OnClickAction
+				frames 30"));
+			Assert.Contains("この商品はレベル 2 で購入できます。", GameHarness.Screen());
+			Assert.Contains("cartBuyNumberUI/numberText: 0", GameHarness.Screen());
+			GameHarness.Play(ErrorOK, "frames 30", "tap ShopScreenController.OnClickCartBuyButton", "frames 30");
+			Assert.Contains("カートの中に商品がありません", GameHarness.Screen());
+			Assert.DoesNotContain("shop/purchase", Log());
 		}
 
 		// ---- J11: diamonds to coins, when coins are short ----
@@ -236,8 +255,6 @@ namespace Game.Tests
 				tap HudController/inputUserBirthdayDialog InputUserBirthdayModalDialogController.OnClickOKButton
 				frames 60");
 		}
-
-		const string ErrorOK = "tap HudController/modalDialog ModalDialogController.OnClickOKButton";
 
 		[Fact]
 		public void BuyingDiamondsPassesTheAgeGateAndIsRefusedUnpaidAddingNoDiamonds()
