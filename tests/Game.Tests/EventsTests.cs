@@ -17,14 +17,6 @@ namespace Game.Tests
 		static readonly string[] ToTheCafe = { "tap toCafe/navButton/button_canvas/button(Clone) gtButton.OnClick", "frames 400" };
 		static readonly string[] ClearPopupOK = { "frames 60", "tap QuestClearPopupController.OnClickOK", "frames 60" };
 
-		/// <summary>A new player in a new process (the event manager is a static made once a process, polling the game of that time).</summary>
-		static string NewPlayer()
-		{
-			foreach (string field in new[] { "instance", "nowEventImproveManager" })
-				GameHarness.SetStatic(typeof(GameEventManager), field, null);
-			return GameHarness.NewPlayer();
-		}
-
 		static GameServer.User Me()
 		{
 			return GameHarness.PlayerOnServer();
@@ -36,7 +28,7 @@ namespace Game.Tests
 		[Fact]
 		public void KensCallTakesThePlayerToTheEventShopWhoseProjectEndsWithTheEventClearPopup()
 		{
-			NewPlayer();
+			GameHarness.NewPlayer();
 			GameHarness.Play(ToMyRoom);
 			GameHarness.Play(ClearPopupOK);
 			GameHarness.Play(ToTheCafe);
@@ -77,7 +69,7 @@ namespace Game.Tests
 		[Fact]
 		public void TutorialQuestsEndWithTheirDirectiveTutorialAndTheEventListOpensAfterwards()
 		{
-			NewPlayer();
+			GameHarness.NewPlayer();
 			GameHarness.Play(ToMyRoom);
 			GameHarness.Play(ClearPopupOK);
 			GameHarness.Play("tap HudController.OnClickShopButton", "frames 120", "tap ShopScreenController.OnClickCategoryTab tops", "frames 30",
@@ -106,7 +98,7 @@ namespace Game.Tests
 		[Fact]
 		public void PauseSchedulesTheRemindersAndResumeCancelsThem()
 		{
-			NewPlayer();
+			GameHarness.NewPlayer();
 			GameHarness.Play(ToMyRoom);
 			GameHarness.Play(ClearPopupOK);
 			GameHarness.Play("tap task_watering/UICanvas/task_object KwTaskUIObject.OnClick", "frames 30", "tap task_watering/UICanvas/task_object KwTaskUIObject.OnClick", "frames 30");
@@ -124,7 +116,7 @@ namespace Game.Tests
 		[Fact]
 		public void ResyncBringsBackTheWelcomeChatAfterTheSaveIsLostAndAnActionLogErrorSyncsAndQuits()
 		{
-			string device = NewPlayer();
+			string device = GameHarness.NewPlayer();
 			File.Delete(Path.Combine(device, "persistent", "gtsave.bin"));
 			Assert.True(GameHarness.Start(device), GameHarness.Log.ToString());
 			GameHarness.Play("tap KwProjectLoadScene.OnTapScreen", "frames 400");
@@ -152,7 +144,7 @@ namespace Game.Tests
 			Player.IsDebugBuild = true;
 			try
 			{
-				NewPlayer();
+				GameHarness.NewPlayer();
 				GameHarness.Play("hold D B", "frames 2");
 				Assert.True(DebugMenuShown());
 			}
@@ -160,7 +152,7 @@ namespace Game.Tests
 			{
 				Player.IsDebugBuild = false;
 			}
-			NewPlayer();
+			GameHarness.NewPlayer();
 			GameHarness.Play("hold D B", "frames 2");
 			Assert.False(DebugMenuShown());
 		}

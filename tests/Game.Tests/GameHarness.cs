@@ -66,8 +66,10 @@ namespace Game.Tests
 			SetStatic(typeof(pellaNo.Manager.gtGameManager), "isFirstTransition", true);
 			// The asset downloader (its asset list, its folder on the device) is made again too.
 			SetStatic(typeof(AssetDownloader), "instance", null);
-			// A new process holds no closet either.
+			// A new process holds no closet either, and no event manager (made once a process, polling that game).
 			SetStatic(typeof(PlayerItemManager), "instance", null);
+			SetStatic(typeof(GameEventManager), "instance", null);
+			SetStatic(typeof(GameEventManager), "nowEventImproveManager", null);
 			Runner.Boot();
 			try
 			{
@@ -82,15 +84,6 @@ namespace Game.Tests
 		public static T Find<T>() where T : UnityEngine.Component
 		{
 			return (T)Player.FindComponent(typeof(T).Name);
-		}
-
-		/// <summary>A tap on that handler of the live component, then a few frames.</summary>
-		public static void Tap<T>(string method, params object[] args) where T : UnityEngine.Component
-		{
-			var c = Player.FindComponent(typeof(T).Name);
-			Assert.True(c != null, "no live " + typeof(T).Name);
-			Player.Call(c, method, args);
-			Player.RunFrames(5);
 		}
 
 		public static string Screen()
@@ -166,7 +159,7 @@ namespace Game.Tests
 		}
 
 		/// <summary>Sets that non-public static field, as a new launch of the game would find it.</summary>
-		public static void SetStatic(Type type, string name, object value)
+		static void SetStatic(Type type, string name, object value)
 		{
 			type.GetField(name, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, value);
 		}
@@ -211,120 +204,6 @@ namespace Game.Tests
 			Api(device, "PUT", "register");
 			Api(device, "PUT", "account/user_name?name=" + name);
 			return Server.Users.Values.Single(u => u.Device == device);
-		}
-
-		// ---- Getting into the game ----
-
-		/// <summary>
-		/// A first start on a new device registers the player; then IsNotRegister is cleared and saved, as making the
-		/// avatar leaves it, so the next start on that device is a returning player's. Gives the device.
-		/// </summary>
-		public static string RegisterOnNewDevice(string serverUrl = null)
-		{
-			string device = NewDevice();
-			Assert.True(Start(device, serverUrl), Log.ToString());
-			PlayerPrefs.SetInt("IsNotRegister", 0);
-			PlayerPrefs.Save();
-			return device;
-		}
-
-		/// <summary>A returning player starts the game again on that device and arrives at the last place, the tutorial room.</summary>
-		public static void StartInTheTutorialRoom(string device, string serverUrl = null)
-		{
-			Assert.True(Start(device, serverUrl), Log.ToString());
-			Arrived("TutMyRoom");
-		}
-
-		/// <summary>
-		/// A player who registered and made an avatar before starts the game again on a new device's second start and
-		/// arrives in the tutorial room; setup changes the player's server state before that start. Gives the player's
-		/// record on the server.
-		/// </summary>
-		public static GameServer.User ReturningPlayer(Action<GameServer.User> setup = null)
-		{
-			string device = RegisterOnNewDevice();
-			var user = PlayerOnServer();
-			if (setup != null) setup(user);
-			StartInTheTutorialRoom(device);
-			return user;
-		}
-
-		/// <summary>
-		/// A new player on that device (a new one by default) taps the title, sits through the curtain intro and opens
-		/// the character maker from the top scene.
-		/// </summary>
-		public static TopSceneCharacterMakerController OpenCharacterMaker(string device = null)
-		{
-			Assert.True(Start(device));
-			Tap<KwProjectLoadScene>("OnTapScreen");
-			Assert.True(Player.RunUntil(() => Application.loadedLevelName == "TopScene", 300));
-			// The intro waits 2.3 s, then the curtain closes and opens (a second each).
-			Player.RunFrames(150);
-			Tap<TopSceneController>("OnClickShowChangeCloth");
-			Player.RunFrames(80);
-			return Find<TopSceneCharacterMakerController>();
-		}
-
-		/// <summary>The player starts the game from the character maker with the avatar as it is and reaches the first room.</summary>
-		public static void StartGameFromTheMaker()
-		{
-			Tap<TopSceneCharacterMakerController>("OnClickButtonStartGame");
-			Assert.True(Player.RunUntil(() => Application.loadedLevelName != "TopScene", 600));
-			Player.RunFrames(60);
-		}
-
-		// ---- Moving about and talking ----
-
-		/// <summary>Waits until the player is in that scene and it is the current location, then a second more.</summary>
-		public static void Arrived(string scene)
-		{
-			Assert.True(Player.RunUntil(() => Application.loadedLevelName == scene && gtGameManager.currentLocation != null
-				&& gtGameManager.currentLocation.SceneName == scene, 600), "did not arrive at " + scene + " (in " + Application.loadedLevelName + ")");
-			Player.RunFrames(60);
-		}
-
-		/// <summary>A tap on the button of a walkway in the scene, and the arrival in the scene it leads to.</summary>
-		public static void Walk(string entrance, string scene)
-		{
-			Player.Call(GameObject.Find(entrance).GetComponentInChildren<pellaNo.UI.gtButton>(), "OnClick");
-			Arrived(scene);
-		}
-
-		/// <summary>Taps the chat bubble page by page until the option shows, then taps the option.</summary>
-		public static void Say(KwChatUIObject bubble, string option)
-		{
-			Func<KwChatOptionUIObject> find = () => bubble.GetComponentsInChildren<KwChatOptionUIObject>().FirstOrDefault(o => o.optionText.text.text == option);
-			for (int i = 0; i < 5 && find() == null; i++)
-			{
-				Player.Call(bubble, "OnClick");
-				Player.RunFrames(30);
-			}
-			Player.Call(find(), "OnClick");
-			Player.RunFrames(60);
-		}
-
-		/// <summary>The quest clear popup's show clip ends (its event: OnCompleteShow), then the player taps OK.</summary>
-		public static void CloseQuestClearPopup()
-		{
-			Player.RunFrames(60);
-			Tap<QuestClearPopupController>("OnClickOK");
-			Player.RunFrames(60);
-		}
-
-		/// <summary>Every reward pickup lying in the scene is picked up, then frames for the rewards to land.</summary>
-		public static void PickUpRewards(int frames = 60)
-		{
-			foreach (var pickup in Player.FindComponents("ExampleRewardObject"))
-				Player.Call(pickup, "Trigger");
-			Player.RunFrames(frames);
-		}
-
-		/// <summary>A tap on the HUD's dressing-room button and the arrival in the dressing room.</summary>
-		public static void OpenDressingRoom()
-		{
-			Tap<HudController>("OnClickCustomizationButton");
-			Assert.True(Player.RunUntil(() => Application.loadedLevelName == "customizeScreen", 300));
-			Player.RunFrames(60);
 		}
 	}
 }
