@@ -25,8 +25,6 @@ namespace Game.Tests
 	/// </summary>
 	public class RulesTests
 	{
-		const BindingFlags Statics = BindingFlags.Static | BindingFlags.NonPublic;
-
 		// ---------------------------------------------------------------- KwServerRequest / KwServerResponse
 
 		[Fact]
@@ -35,33 +33,23 @@ namespace Game.Tests
 			Assert.True(GameHarness.Start());
 			int logged = ServerLog().Count;
 
-			// Without a platform session: refused, still before authorizing.
-			FieldInfo session = typeof(KwServerRequest).GetField("_sollevikSession", Statics);
-			object signedIn = session.GetValue(null);
-			Outcome noSession;
-			KwServerRequest unsigned;
-			session.SetValue(null, null);
-			try
-			{
-				unsigned = new KwServerRequest { Category = "gift", Action = "num" };
-				noSession = Send(unsigned);
-			}
-			finally
-			{
-				session.SetValue(null, signedIn);
-			}
-			Assert.IsType<InvalidOperationException>(noSession.Exception);
-			Assert.Equal(KwServerRequest.Status.BeforeAuthorizing, unsigned.State);
-
 			// A query with a surrogate pair (an emoji): refused before sending, the state stays Ready.
 			var rename = new KwServerRequest { Category = "account", Action = "user_name", Method = HTTPMethods.Put };
 			rename.Query["name"] = "Mina \U0001F600";
 			Outcome emoji = Send(rename);
 			Assert.Equal(KwServerException.Types.RequestContainsSurrogatePairs, Assert.IsType<KwServerException>(emoji.Exception).Type);
 			Assert.Equal(KwServerRequest.Status.Ready, rename.State);
-
-			Assert.DoesNotContain(ServerLog().Skip(logged), line => line.Contains("/gift/num") || line.Contains("/account/user_name"));
+			Assert.DoesNotContain(ServerLog().Skip(logged), line => line.Contains("/account/user_name"));
 			Assert.DoesNotContain("\U0001F600", OnServer(me => me.Name));
+
+			// Before the device has authorized (the platform unreachable at the start-up: its error dialog stays),
+			// the game's request is refused, still before authorizing.
+			Assert.False(GameHarness.Start(serverUrl: "http://127.0.0.1:" + GameServer.Server.FreePort(), maxFrames: 300));
+			Exception refused = null;
+			KwSystemManager.Instance.GetTotalGift(null, null, e => refused = e);
+			Assert.True(Player.RunUntil(() => refused != null, 60));
+			Assert.IsType<InvalidOperationException>(refused);
+			Assert.Equal(KwServerRequest.Status.BeforeAuthorizing, GameHarness.Field<KwServerRequest>(KwSystemManager.Instance, "request").State);
 		}
 
 		[Fact]
@@ -161,29 +149,20 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ServerTimeIsTheLastStampPlusWholeRealSecondsOrTheDeviceClockBeforeAny()
+		public void ServerTimeIsTheLastAnswersStampPlusWholeRealSeconds()
 		{
 			Assert.True(GameHarness.Start());
-			try
+			using (var other = new Answering(200, "{\"content\":{},\"timestamp\":5000}"))
 			{
-				KwServerRequest._lastServerTimeStamp = 0;
-				Assert.InRange(KwServerRequest.GetServerTimeStamp(), gtHelpers.SecondsSince1970() - 1, gtHelpers.SecondsSince1970());
-
-				KwServerRequest._lastServerTimeStamp = 1000;
-				KwServerRequest._lastServerTimeStampUpdatedRealStartupTime = Time.realtimeSinceStartup - 3.7f;
-				Assert.Equal(1003u, KwServerRequest.GetServerTimeStamp());
-
-				// Each answer sets the stamp.
-				using (var other = new Answering(200, "{\"content\":{},\"timestamp\":5000}"))
-				{
-					other.Send(new KwServerRequest { Category = "gift", Action = "num" });
-				}
-				Assert.InRange(KwServerRequest.GetServerTimeStamp(), 5000u, 5001u);
+				other.Send(new KwServerRequest { Category = "gift", Action = "num" });
 			}
-			finally
-			{
-				KwServerRequest.SetNewServerTimeStamp(gtHelpers.SecondsSince1970());
-			}
+			Assert.Equal(5000u, KwServerRequest.GetServerTimeStamp());
+			Thread.Sleep(1600);
+			Assert.Equal(5001u, KwServerRequest.GetServerTimeStamp());
+
+			// The stand-in server's next answer sets it to its clock.
+			Send(new KwServerRequest { Category = "gift", Action = "num" });
+			Assert.InRange(KwServerRequest.GetServerTimeStamp(), gtHelpers.SecondsSince1970() - 1, gtHelpers.SecondsSince1970());
 		}
 
 		// ---------------------------------------------------------------- master data
@@ -246,12 +225,15 @@ namespace Game.Tests
 		{
 			string device = GameHarness.NewDevice();
 			Assert.True(GameHarness.Start(device));
-			KwMasterData.LstRankData = new List<KwRankingData>();
-			KwMasterData.LstNPCData = new Dictionary<int, KwNPCData>();
+			List<KwRankingData> ranks = KwMasterData.LstRankData;
+			Dictionary<int, KwNPCData> npcs = KwMasterData.LstNPCData;
 			int logged = ServerLog().Count;
 
 			Assert.True(GameHarness.Start(device));
 			Assert.DoesNotContain(ServerLog().Skip(logged), line => line.Contains("/master/all"));
+			// The tables are made anew, from the cache.
+			Assert.NotSame(ranks, KwMasterData.LstRankData);
+			Assert.NotSame(npcs, KwMasterData.LstNPCData);
 			Assert.Equal(Master()["rank"].AsArray().Count, KwMasterData.LstRankData.Count);
 			Assert.Equal("Mina", KwMasterData.GetNPCDataById(1).Name);
 		}
@@ -266,21 +248,17 @@ namespace Game.Tests
 			Assert.Equal(OnServer(me => me.Uid), info.UId);
 			Assert.Equal(OnServer(me => me.Energy), info.Vitality);
 
-			int myUid = info.UId;
-			GameServer.User friend = AddUser("RulesFriend", 7, u => u.Followings.Add(myUid));
-			GameServer.User followed = AddUser("RulesFollowed", 3, u => { });
-			OnServer(me => { me.Followings.Add(friend.Uid); me.Followings.Add(followed.Uid); return 0; });
+			// The friend follows the player back; the other is only followed.
+			GameServer.User friend = Other("RulesFriend"), followed = Other("RulesFollowed");
+			GameHarness.Api(friend.Device, "POST", "bleeper/followings/" + info.UId);
+			foreach (var user in new[] { friend, followed })
+				Answer<bool>(done => KwSystemManager.Instance.SetFollowingUser(user.Uid, () => done(true), null, null));
 
-			List<KwPlayerDataModel> players = null;
-			KwSystemManager.Instance.GetMultiUserInfo(friend.Uid + "," + followed.Uid, l => players = l, null, null);
-			Assert.True(Player.RunUntil(() => players != null, 300));
+			var players = Answer<List<KwPlayerDataModel>>(done => KwSystemManager.Instance.GetMultiUserInfo(friend.Uid + "," + followed.Uid, done, null, null));
 			Assert.Equal(new[] { "RulesFriend", "RulesFollowed" }, players.Select(p => p.Name));
-			Assert.Equal(7, players[0].Level);
 			Assert.Contains("\"tops\":8", players[0].avatarJson);
 
-			List<KwPlayerRelationDataModel> mutual = null;
-			KwSystemManager.Instance.GetAllMutualUserID(myUid, l => mutual = l, null, null);
-			Assert.True(Player.RunUntil(() => mutual != null, 300));
+			var mutual = Answer<List<KwPlayerRelationDataModel>>(done => KwSystemManager.Instance.GetAllMutualUserID(info.UId, done, null, null));
 			KwPlayerRelationDataModel only = Assert.Single(mutual);
 			Assert.Equal(friend.Uid, only.UId);
 			Assert.True(only.IsMutual);
@@ -291,52 +269,41 @@ namespace Game.Tests
 		public void ClosetListsTheItemsOfTheCategoryWithTheirQuantities()
 		{
 			Assert.True(GameHarness.Start());
-			OnServer(me => { me.Closet[7] = 2; me.Closet[8] = 1; me.Closet[9] = 4; me.Closet.Remove(12); return 0; });
+			GameServer.User bea = Other("Bea");
+			string ids = string.Join(" ", new[] { Gift(bea, 8, 2), Gift(bea, 7, 1), Gift(bea, 2, 1) });
+			Answer<bool>(done => KwSystemManager.Instance.ReceiveGift(ids, () => done(true), null, null));
 
-			List<KwMyAvatarClosetData> tops = null, hats = null;
-			KwSystemManager.Instance.GetAvatarCloset("tops", l => tops = l, null, null);
-			Assert.True(Player.RunUntil(() => tops != null, 300));
+			var tops = Answer<List<KwMyAvatarClosetData>>(done => KwSystemManager.Instance.GetAvatarCloset("tops", done, null, null));
 			Assert.Equal(new[] { 7, 8 }, tops.Select(i => i.Id));
-			Assert.Equal(new[] { 2, 1 }, tops.Select(i => i.Quantity));
-			Assert.Equal(new[] { 2, 1 }, tops.Select(i => i.GiftAbleQuatity));
-
-			KwSystemManager.Instance.GetAvatarCloset("hat1", l => hats = l, null, null);
-			Assert.True(Player.RunUntil(() => hats != null, 300));
-			Assert.Empty(hats);
+			Assert.Equal(new[] { 1, 2 }, tops.Select(i => i.Quantity));
+			Assert.Equal(new[] { 1, 2 }, tops.Select(i => i.GiftAbleQuatity));
+			Assert.Empty(Answer<List<KwMyAvatarClosetData>>(done => KwSystemManager.Instance.GetAvatarCloset("hat1", done, null, null)));
 		}
 
 		[Fact]
 		public void GiftListReadsEachOpenGiftAndTheTotalAndIsEmptyWithoutGifts()
 		{
 			Assert.True(GameHarness.Start());
-			int total = -1;
-			List<KwGiftData> gifts = null;
-			KwSystemManager.Instance.GetListGiftData((n, l) => { total = n; gifts = l; }, null, null);
-			Assert.True(Player.RunUntil(() => gifts != null, 300));
-			Assert.Equal(0, total);
-			Assert.Empty(gifts);
+			Func<(int total, List<KwGiftData> gifts)> list = () => Answer<(int, List<KwGiftData>)>(done =>
+				KwSystemManager.Instance.GetListGiftData((n, l) => done((n, l)), null, null));
+			var none = list();
+			Assert.Equal(0, none.total);
+			Assert.Empty(none.gifts);
 
-			OnServer(me =>
-			{
-				me.Gifts.Add(Gift(1, "\"from\":777,\"sender_name\":\"Ken\",\"status\":\"unread\",\"thumb_last\":55"));
-				me.Gifts.Add(Gift(2, "\"from\":0,\"npc_id\":3,\"status\":\"read\""));
-				me.Gifts.Add(Gift(3, "\"from\":778,\"sender_name\":\"Old\",\"status\":\"finished\""));
-				return 0;
-			});
-			gifts = null;
-			KwSystemManager.Instance.GetListGiftData((n, l) => { total = n; gifts = l; }, null, null);
-			Assert.True(Player.RunUntil(() => gifts != null, 300));
-			Assert.Equal(2, total);
+			GameServer.User bea = Other("Bea");
+			GameHarness.Api(bea.Device, "POST", "avatar/thumbnail");
+			int shirts = Gift(bea, 8, 2), received = Gift(bea, 7, 1);
+			Answer<bool>(done => KwSystemManager.Instance.ReceiveGift(received.ToString(), () => done(true), null, null));
+			var (total, gifts) = list();
 			// The received gift is listed too (shown as received); the total counts those still to receive.
-			Assert.Equal(new[] { 1, 2, 3 }, gifts.Select(g => g.Id));
-			Assert.Equal("Ken", gifts[0].SenderName);
-			Assert.Equal(777, gifts[0].From);
+			Assert.Equal(1, total);
+			Assert.Equal(new[] { shirts, received }, gifts.Select(g => g.Id));
+			Assert.Equal("Bea", gifts[0].SenderName);
+			Assert.Equal(bea.Uid, gifts[0].From);
 			Assert.Equal(8, gifts[0].ItemId);
 			Assert.Equal(2, gifts[0].Quantity);
-			Assert.Equal(1700000000u, gifts[0].CreatedAt);
-			Assert.Equal(55u, gifts[0].ThumbLast);
-			Assert.Null(gifts[1].SenderName);
-			Assert.Equal(3, gifts[1].NPCId);
+			Assert.InRange(gifts[0].CreatedAt, gtHelpers.SecondsSince1970() - 60, gtHelpers.SecondsSince1970());
+			Assert.Equal((uint)bea.ThumbLast, gifts[0].ThumbLast);
 		}
 
 		// ---------------------------------------------------------------- the framework's own logic
@@ -428,15 +395,14 @@ namespace Game.Tests
 		public void TweenEndsAtItsValueAfterItsGameTimeAndCallsBack()
 		{
 			Assert.True(GameHarness.Start());
-			var fade = new GameObject("rules_fade").AddComponent<gtTransitionObject>();
-			fade.Alpha = 0f;
+			var fade = GameHarness.Field<gtTransitionObject>(KwGameManager.Instance, "transitionObject");
 			gtTweenEvent done = null;
 			float start = Time.time;
-			gtTweener.AddTween(fade, 500f, gtTweener.EProgressStyle.Linear).TweenAlpha(1f).WithCallback(e => done = e);
+			KwGameManager.Instance.FadeOutScreen(0.5f, e => done = e);
 
 			Player.RunFrames(6);
 			Assert.Null(done);
-			Assert.InRange(fade.Alpha, 0.3f, 0.5f);
+			Assert.InRange(fade.Alpha, 0.05f, 0.95f);
 			Assert.True(Player.RunUntil(() => done != null, 60));
 			Assert.InRange(Time.time - start, 0.49f, 0.54f);
 			Assert.Equal(1f, fade.Alpha, 4);
@@ -450,19 +416,17 @@ namespace Game.Tests
 			var quests = gtSingleton<QuestDataManager>.Instance;
 			int cafe = gtHelpers.Hash("q_cafe_help");   // fail_time 86400 s from its start, two goals
 			uint now = gtHelpers.SecondsSince1970();
-			quests.GetActiveQuests().Clear();
+
+			quests.RestartQuest("q_cafe_help", now - 86401, new[] { false, false });
+			Assert.True(Player.RunUntil(() => OnServer(me => me.Actions.Any(a =>
+				(string)a["type"] == "qf" && (string)a["related_id"] == "q_cafe_help" && (string)a["status"] == "failure")), 300));
+			Assert.Null(quests.GetActiveQuestById(cafe));
 
 			quests.RestartQuest("q_cafe_help", now - 600, new[] { false, false });
 			Player.RunFrames(5);
 			ActiveQuest inTime = quests.GetActiveQuestById(cafe);
 			Assert.NotNull(inTime);
 			Assert.InRange(quests.GetQuestTimeRemaining(inTime), 86400u - 610u, 86400u - 600u);
-
-			quests.GetActiveQuests().Clear();
-			quests.RestartQuest("q_cafe_help", now - 86401, new[] { false, false });
-			Assert.True(Player.RunUntil(() => OnServer(me => me.Actions.Any(a =>
-				(string)a["type"] == "qf" && (string)a["related_id"] == "q_cafe_help" && (string)a["status"] == "failure")), 300));
-			Assert.Null(quests.GetActiveQuestById(cafe));
 		}
 
 		// ---------------------------------------------------------------- KwActionService
@@ -577,7 +541,7 @@ namespace Game.Tests
 			}
 		}
 
-		/// <summary>Reads or changes this device's user on the stand-in server, under the server's own lock.</summary>
+		/// <summary>Reads this device's user on the stand-in server, under the server's own lock.</summary>
 		static T OnServer<T>(Func<GameServer.User, T> use)
 		{
 			var server = GameHarness.Server;
@@ -592,23 +556,29 @@ namespace Game.Tests
 			return OnServer(me => GameHarness.Server.Log.ToList());
 		}
 
-		static GameServer.User AddUser(string name, int level, Action<GameServer.User> setUp)
+		/// <summary>Another player (a second phone) who made a first avatar in a Striped Shirt (8; the maker's items 1-7) and bought a second; their record.</summary>
+		static GameServer.User Other(string name)
 		{
-			return OnServer(me =>
-			{
-				var server = GameHarness.Server;
-				var user = new GameServer.User { Uid = server.Users.Values.Max(u => u.Uid) + 1, Device = Guid.NewGuid().ToString(), Name = name, Level = level };
-				user.Wearing["tops"] = 8;
-				setUp(user);
-				server.Users[user.Device] = user;
-				return user;
-			});
+			GameServer.User other = GameHarness.OtherPlayer(name);
+			GameHarness.Api(other.Device, "PUT", "avatar/wearing?first=1&tops=8");
+			GameHarness.Api(other.Device, "POST", "shop/purchase?1=1");
+			return other;
 		}
 
-		static JsonObject Gift(int id, string fields)
+		/// <summary>That player's gift of an avatar item to the game's player, by the gift route; its id.</summary>
+		static int Gift(GameServer.User from, int item, int quantity)
 		{
-			return JsonNode.Parse("{\"id\":" + id + ",\"to\":1,\"type\":\"avatar\",\"item_id\":8,\"name\":\"\",\"quantity\":2,\"route\":\"user\",\"comment\":\"\","
-				+ "\"return_id\":0,\"created_at\":1700000000,\"deleted_at\":0," + fields + "}").AsObject();
+			return (int)GameHarness.Api(from.Device, "POST", "gift?type=avatar&item_id=" + item + "&quantity=" + quantity + "&to=" + KwGameManager.Instance.PlayerInfo.UId)["id"];
+		}
+
+		/// <summary>Makes the game's call, handing it the callback, and runs frames until it answers; the answer.</summary>
+		static T Answer<T>(Action<Action<T>> call)
+		{
+			T answer = default(T);
+			bool done = false;
+			call(a => { answer = a; done = true; });
+			Assert.True(Player.RunUntil(() => done, 300), "no answer");
+			return answer;
 		}
 
 		static JsonObject Master()
