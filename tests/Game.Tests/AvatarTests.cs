@@ -23,30 +23,6 @@ namespace Game.Tests
 		internal static readonly string[] NewPlayerInStripes = GameHarness.ToTheFirstRoom.Take(4).Concat(PickTheStripedShirt)
 			.Concat(GameHarness.ToTheFirstRoom.Skip(4)).Concat(GameHarness.WelcomeChat).ToArray();
 
-		/// <summary>
-		/// After the welcome chat, the tutorial's quests to the end (tutorial_end): the walk to My Room, a Striped Shirt
-		/// bought in the shop, the tutorial gacha draw; each clear popup closed, then the photo studio's guide. The shop
-		/// is left before its popup is closed, and the draw let end before the gacha's: closed in the shop or over the
-		/// draw, their rewards throw (no location in RewardObject.Trigger, no main camera in ExampleRewardManager).
-		/// </summary>
-		internal static readonly string[] TheTutorial =
-		{
-			"tap toRoom/navButton/button_canvas/button(Clone) gtButton.OnClick", "frames 300",
-			"tap QuestClearPopupController.OnClickOK", "frames 60",
-			"tap HudController.OnClickShopButton", "frames 120",
-			"tap ShopScreenController.OnClickCategoryTab tops", "frames 30",
-			"tap ShopContentButtonController.OnClickAction", "frames 30",
-			"tap ShopContentButtonController.OnClickBuy", "frames 30",
-			"tap ShopConfirmMessage.OnClickYes", "frames 60",
-			"tap HudController/yesNoModalDialog ModalDialogController.OnClickCancelButton", "frames 30",
-			"tap shopScene/shopScreen/itemCategory ItemCategoryController.OnClickCloseButton", "frames 200",
-			"tap QuestClearPopupController.OnClickOK", "frames 60",
-			"tap HudController/bottomHudController BottomHudController.OnClickGachaButton", "frames 30",
-			"tap GachaContentsController.OnClickGachaButton", "frames 400",
-			"tap QuestClearPopupController.OnClickOK", "frames 60",
-			"tap DirectiveTutorialDialogController.OnClickCloseButton", "frames 30",
-		};
-
 		/// <summary>From the end of the tutorial: the dressing room (the level-up popup closed), then the photo booth.</summary>
 		internal static readonly string[] ToThePhotoBooth =
 		{
@@ -122,7 +98,7 @@ namespace Game.Tests
 			StartOnANewDevice();
 			GameHarness.Play(GameHarness.ToTheFirstRoom);
 			GameHarness.Play(GameHarness.WelcomeChat);
-			GameHarness.Play(TheTutorial);
+			GameHarness.Play(GameHarness.TheTutorial);
 			GameHarness.Play(ToThePhotoBooth);
 			Assert.Contains("contentListController/2/nameText: Beach at Dusk", GameHarness.Screen());
 			int coin = KwGameManager.Instance.PlayerInfo.Coin;

@@ -127,6 +127,30 @@ namespace Game.Tests
 		};
 
 		/// <summary>
+		/// After the welcome chat, the tutorial's quests to the end (tutorial_end): the walk to My Room, a Striped Shirt
+		/// bought in the shop, the tutorial gacha draw; each clear popup closed, then the photo studio's guide. The draw
+		/// is let end before the gacha's popup is closed: closed over the draw, its rewards throw (no main camera in
+		/// ExampleRewardManager).
+		/// </summary>
+		public static readonly string[] TheTutorial =
+		{
+			"tap toRoom/navButton/button_canvas/button(Clone) gtButton.OnClick", "frames 300",
+			"tap QuestClearPopupController.OnClickOK", "frames 60",
+			"tap HudController.OnClickShopButton", "frames 120",
+			"tap ShopScreenController.OnClickCategoryTab tops", "frames 30",
+			"tap ShopContentButtonController.OnClickAction", "frames 30",
+			"tap ShopContentButtonController.OnClickBuy", "frames 30",
+			"tap ShopConfirmMessage.OnClickYes", "frames 60",
+			"tap HudController/yesNoModalDialog ModalDialogController.OnClickCancelButton", "frames 30",
+			"tap shopScene/shopScreen/itemCategory ItemCategoryController.OnClickCloseButton", "frames 200",
+			"tap QuestClearPopupController.OnClickOK", "frames 60",
+			"tap HudController/bottomHudController BottomHudController.OnClickGachaButton", "frames 30",
+			"tap GachaContentsController.OnClickGachaButton", "frames 400",
+			"tap QuestClearPopupController.OnClickOK", "frames 60",
+			"tap DirectiveTutorialDialogController.OnClickCloseButton", "frames 30",
+		};
+
+		/// <summary>
 		/// A new player, by typed commands only: a first start on a new device, the title, the first avatar, the first
 		/// room and its welcome chat, after which the HUD's bars show. Gives the device.
 		/// </summary>

@@ -14,32 +14,13 @@ namespace Game.Tests
 			Assert.True(screen.Contains(text), text + " not on\n" + screen);
 		}
 
-		/// <summary>
-		/// The tutorial's quests after the welcome chat: the own room (10 xp), a top bought in the shop (20 xp) and the
-		/// gacha draw (20 xp), 50 in all; the pickups fly in by themselves.
-		/// </summary>
-		static readonly string[] TutorialQuests =
-		{
-			"tap toRoom/navButton/button_canvas/button(Clone) gtButton.OnClick", "frames 300",
-			"tap QuestClearPopupController.OnClickOK", "frames 60",
-			"tap HudController.OnClickShopButton", "frames 120",
-			"tap ShopScreenController.OnClickCategoryTab tops", "frames 30",
-			"tap ShopContentButtonController.OnClickAction", "frames 30",
-			"tap ShopContentButtonController.OnClickBuy", "frames 30",
-			"tap ShopConfirmMessage.OnClickYes", "frames 60",
-			"tap HudController/yesNoModalDialog ModalDialogController.OnClickCancelButton", "frames 30",
-			"tap QuestClearPopupController.OnClickOK", "frames 200",
-			"tap ShopScreenController.OnClickDoneButton", "frames 200",
-			"tap HudController/bottomHudController BottomHudController.OnClickGachaButton", "frames 30",
-			"tap GachaContentsController.OnClickGachaButton", "frames 400",
-			"tap QuestClearPopupController.OnClickOK", "frames 900",
-		};
-
 		[Fact]
 		public void TheTutorialsXpShowsTheLevelUpWhoseRewardsStayAfterARestart()
 		{
 			string device = GameHarness.NewPlayer();
-			GameHarness.Play(TutorialQuests);
+			// The tutorial's quests: the own room (10 xp), a top bought in the shop (20 xp) and the gacha draw (20 xp).
+			GameHarness.Play(GameHarness.TheTutorial);
+			GameHarness.Play("frames 900");
 			Shows("xpText: Level2");
 			Shows("levelPopupPrefab(Clone)/_txtContent: レベルが 1 から 2 に上がりました！");
 			Shows("_energyStatusCtrl/_txt: 体力：30 → 32");

@@ -44,7 +44,7 @@ namespace Game.Tests
 			AvatarTests.StartOnANewDevice();
 			GameHarness.Play(GameHarness.ToTheFirstRoom);
 			GameHarness.Play(GameHarness.WelcomeChat);
-			GameHarness.Play(AvatarTests.TheTutorial);
+			GameHarness.Play(GameHarness.TheTutorial);
 			GameHarness.Play(AvatarTests.ToThePhotoBooth);
 			GameHarness.Play(AvatarTests.Shoot(1));
 			int before = Tweets().Length;
