@@ -72,5 +72,14 @@ namespace Game.Tests
 			Assert.Contains(user.Wearing["tops"], new[] { 0, 7 });
 			Assert.Contains("\n[Log] tops_" + user.Wearing["tops"] + "\n", GameHarness.Log.ToString());
 		});
+
+		// A release build (no --debug) has no debug menu: D and B held open nothing.
+		[Fact]
+		public void AReleaseBuildOpensNoDebugMenu()
+		{
+			GameHarness.NewPlayer();
+			GameHarness.Play("hold D B", "frames 2");
+			Assert.Empty(Player.FindComponents("DebugMenu"));
+		}
 	}
 }

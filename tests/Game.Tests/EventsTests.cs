@@ -8,7 +8,7 @@ namespace Game.Tests
 {
 	/// <summary>
 	/// Played by typed commands: timed events (J31), tutorials (J32), local notifications (J33), the save, the
-	/// action log and resync (J34), the debug menu's switch (J35).
+	/// action log and resync (J34).
 	/// </summary>
 	public class EventsTests
 	{
@@ -135,31 +135,6 @@ namespace Game.Tests
 			GameHarness.Play("tap HudController/modalDialog ModalDialogController.OnClickOKButton", "frames 300");
 			Assert.Equal("POST /v1_5_1/global/sync", GameHarness.Server.Log.Last(l => l.Contains("/v1_5_1/")));
 			Assert.True(Player.QuitRequested);
-		}
-
-		// J35: in a debug build (the start's --debug) D and B held switch the debug menu on; a release build has none.
-		[Fact]
-		public void DebugMenuSwitchesOnlyInDebugBuilds()
-		{
-			Player.IsDebugBuild = true;
-			try
-			{
-				GameHarness.NewPlayer();
-				GameHarness.Play("hold D B", "frames 2");
-				Assert.True(DebugMenuShown());
-			}
-			finally
-			{
-				Player.IsDebugBuild = false;
-			}
-			GameHarness.NewPlayer();
-			GameHarness.Play("hold D B", "frames 2");
-			Assert.False(DebugMenuShown());
-		}
-
-		static bool DebugMenuShown()
-		{
-			return Player.FindComponents("DebugMenu").OfType<DebugMenu>().Any(m => m.gameObject.activeInHierarchy);
 		}
 	}
 }
