@@ -132,8 +132,7 @@ namespace Start
 				string path = string.Join(" ", words.Take(at));
 				var go = Player.FindByPath(path);
 				// the component above it, or else below it (a button that opens a hidden menu of its parent)
-				component = go == null ? null : Near(go, Player.FindType(type))
-					?? go.GetComponentsInChildren<Component>(true).FirstOrDefault(Player.FindType(type).IsInstanceOfType);
+				component = go == null ? null : Player.FindNear(go, Player.FindType(type), true);
 				if (component == null)
 				{
 					output.WriteLine("[start] no " + type + " on an active object at " + path);
@@ -167,17 +166,6 @@ namespace Start
 			}
 		}
 
-		// The component of that type on the object or the nearest object above it (none is added to a placeholder).
-		static Component Near(GameObject go, Type type)
-		{
-			for (var t = go.transform; t != null; t = t.parent)
-			{
-				var c = t.gameObject.GetComponents<Component>().FirstOrDefault(type.IsInstanceOfType);
-				if (c != null) return c;
-			}
-			return null;
-		}
-
 		static bool IsComponentType(string name)
 		{
 			var t = Player.FindType(name);
@@ -193,7 +181,7 @@ namespace Start
 				string path = string.Join(" ", words.Take(n));
 				var go = Player.FindByPath(path);
 				if (go == null) continue;
-				var field = (InputField)Near(go, typeof(InputField)) ?? go.GetComponentsInChildren<InputField>().FirstOrDefault();
+				var field = (InputField)Player.FindNear(go, typeof(InputField), false);
 				if (field == null)
 				{
 					output.WriteLine("[start] no input field at " + path);

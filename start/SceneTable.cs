@@ -386,10 +386,15 @@ namespace Start
 			}
 			// The package draw's result popup: a thumbnail for each of a package's items (each image two levels
 			// under the frame the popup shows).
-			var draw = ((UnityEngine.GameObject)Get(go.GetComponent<HudController>().gachaHudController, "gachaAnimationPrefab")).GetComponent<GachaController>();
-			var top = ((UnityEngine.GameObject)Get(draw, "gachaAnimeTopPrefab")).GetComponent<GachaAnimeTopLayoutController>();
+			var top = ((UnityEngine.GameObject)Get(GachaDraw(go.GetComponent<HudController>()), "gachaAnimeTopPrefab")).GetComponent<GachaAnimeTopLayoutController>();
 			var premium = ((UnityEngine.GameObject)Get(top, "gachaPremiumResultPopupPrefab")).GetComponent<GachaResultPopupController>();
 			Set(premium, "premiumThumbImages", Enumerable.Range(0, 4).Select(i => NewChild<UnityEngine.UI.Image>(Child(Child(premium.gameObject, "thumb" + i), "frame"), "image")).ToArray());
+		}
+
+		// The gacha's draw: the prefab that the gacha HUD makes for each draw.
+		static GachaController GachaDraw(HudController hud)
+		{
+			return ((UnityEngine.GameObject)Get(hud.gachaHudController, "gachaAnimationPrefab")).GetComponent<GachaController>();
 		}
 
 		// The clips of the HUD's effects whose events the scripts handle. The gacha's draw (its prefab): the draw
@@ -400,8 +405,7 @@ namespace Start
 		static void HudClips(UnityEngine.GameObject go)
 		{
 			var hud = go.GetComponent<HudController>();
-			var draw = ((UnityEngine.GameObject)Get(hud.gachaHudController, "gachaAnimationPrefab")).GetComponent<GachaController>();
-			var gacha = ((GachaAnimationController)Get(draw, "animationController")).GetComponent<UnityEngine.Animation>();
+			var gacha = ((GachaAnimationController)Get(GachaDraw(hud), "animationController")).GetComponent<UnityEngine.Animation>();
 			Clips.Add(gacha, "gacha_anime", 11f, true, (10.25f, "EndAnimation"), (11f, "OnEnd"));
 			Clips.Add(gacha, "gacha_Premium", 11f, false, (10.25f, "EndAnimation"), (11f, "OnEnd"));
 			var clear = ((UnityEngine.GameObject)Get(hud, "questClearPopupPrefab")).GetComponent<UnityEngine.Animation>();

@@ -156,8 +156,8 @@ namespace GameServer
 					return Ok(User.Quantities(user.Closet, ItemsOf("avatar", r.Param(0))));
 				case "GET avatar/wearing":
 				{
-					var other = UserById(ParseInt(r.Param(0)));
-					return Ok((other == null ? NpcInfo(ParseInt(r.Param(0))) ?? user.Info() : other.Info())["avatar"].DeepClone());
+					int id = ParseInt(r.Param(0));
+					return Ok((UserById(id)?.Info() ?? NpcInfo(id) ?? user.Info())["avatar"].DeepClone());
 				}
 				case "PUT avatar/wearing":
 					foreach (var f in r.Fields.Where(f => f.Key != "first" && f.Key != "uid"))
@@ -215,8 +215,8 @@ namespace GameServer
 				case "GET room/index":
 				{
 					// An NPC's id (a chat's visit_friend_home) answers the room of its master row.
-					var npc = NpcInfo(r.IntField("uid"));
-					if (UserById(r.IntField("uid")) == null && npc?["room"] != null) return Ok(npc["room"].DeepClone());
+					var npcRoom = NpcInfo(r.IntField("uid"))?["room"];
+					if (npcRoom != null) return Ok(npcRoom.DeepClone());
 					var owner = UserById(r.IntField("uid")) ?? user;
 					Dictionary<string, string> room;
 					owner.Rooms.TryGetValue(r.Param(0) ?? "1", out room);

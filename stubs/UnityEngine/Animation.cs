@@ -67,13 +67,7 @@ namespace UnityEngine
 				float from = state.time;
 				state.time = from + Time.deltaTime;
 				bool ended = state.time >= state.m_Clip.m_Length;
-				foreach (var e in state.m_Clip.m_Events)
-				{
-					if (e.time >= from && (ended || e.time < state.time))
-						Messages.Send(gameObject, e.function, null);
-					if (state.m_Plays != plays || !state.enabled || m_Destroyed)
-						break;
-				}
+				state.m_Clip.SendEvents(gameObject, from, state.time, () => state.m_Plays == plays && state.enabled && !m_Destroyed);
 				if (ended && state.m_Plays == plays)
 				{
 					state.enabled = false;

@@ -165,15 +165,9 @@ namespace UnityEngine
 				return;
 			int state = entered;
 			float now = Math.Max(0f, startOffset) * stateClip.m_Length + (Time.time - enteredAt) * speed;
-			bool ended = now >= stateClip.m_Length;
-			foreach (var e in stateClip.m_Events)
-			{
-				if (e.time >= eventsFrom && (ended || e.time < now))
-					StandIn.Messages.Send(gameObject, e.function, null);
-				if (entered != state || m_Destroyed)
-					return;
-			}
-			eventsFrom = ended ? float.PositiveInfinity : now;
+			if (!stateClip.SendEvents(gameObject, eventsFrom, now, () => entered == state && !m_Destroyed))
+				return;
+			eventsFrom = now >= stateClip.m_Length ? float.PositiveInfinity : now;
 		}
 
 		// Empty until a state has been played.

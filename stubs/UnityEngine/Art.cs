@@ -39,6 +39,21 @@ namespace UnityEngine
 	{
 		internal float m_Length;
 		internal (float time, string function)[] m_Events = new (float, string)[0];
+
+		// Sends the events from `from` (included) up to `to` (all that are left once `to` reaches the clip's end) to
+		// the target's scripts, while the play goes on; false when an event stopped or replaced that play.
+		internal bool SendEvents(GameObject target, float from, float to, System.Func<bool> playing)
+		{
+			bool ended = to >= m_Length;
+			foreach (var e in m_Events)
+			{
+				if (e.time >= from && (ended || e.time < to))
+					StandIn.Messages.Send(target, e.function, null);
+				if (!playing())
+					return false;
+			}
+			return true;
+		}
 	}
 
 	public class RuntimeAnimatorController : Object

@@ -302,6 +302,20 @@ namespace UnityEngine.StandIn
 			return t != null && t.m_GameObject.activeInHierarchy ? t.m_GameObject : null;
 		}
 
+		// The component of that type on the object, else on the nearest object above it, else below it (inactive
+		// objects below too where asked): where the start's taps and typing find their handler. None is added to a
+		// placeholder.
+		public static Component FindNear(GameObject go, Type type, bool includeInactiveBelow)
+		{
+			for (Transform t = go.m_Transform; t != null; t = t.m_Parent)
+			{
+				Component own = FindOwn(t.m_GameObject, type);
+				if (own != null)
+					return own;
+			}
+			return Array.Find(go.GetComponentsInChildren<Component>(includeInactiveBelow), type.IsInstanceOfType);
+		}
+
 		// A typed argument as the parameter's type: an object or live component named by its path or (a single
 		// live one) by its type; otherwise converted from the text. ArgumentException when it does not fit.
 		private static object Convert(string arg, Type type)
