@@ -13,9 +13,6 @@ namespace Game.Tests
 	public class EventsTests
 	{
 		const string Phone = "HudController/phone_chat_window/phoneBubble";
-		static readonly string[] ToMyRoom = { "tap toRoom/navButton/button_canvas/button(Clone) gtButton.OnClick", "frames 400" };
-		static readonly string[] ToTheCafe = { "tap toCafe/navButton/button_canvas/button(Clone) gtButton.OnClick", "frames 400" };
-		static readonly string[] ClearPopupOK = { "frames 60", "tap QuestClearPopupController.OnClickOK", "frames 60" };
 
 		static GameServer.User Me()
 		{
@@ -29,9 +26,9 @@ namespace Game.Tests
 		public void KensCallTakesThePlayerToTheEventShopWhoseProjectEndsWithTheEventClearPopup()
 		{
 			GameHarness.NewPlayer();
-			GameHarness.Play(ToMyRoom);
-			GameHarness.Play(ClearPopupOK);
-			GameHarness.Play(ToTheCafe);
+			GameHarness.Play(GameHarness.ToMyRoom);
+			GameHarness.Play(GameHarness.ClearPopupOK);
+			GameHarness.Play(GameHarness.ToTheCafe);
 			for (int i = 0; i < 20 && !GameHarness.Screen().Contains("I'm in!"); i++)
 			{
 				GameHarness.Play("tap HudController/bottomHudController BottomHudController.OnClickPhoneButton", "frames 30");
@@ -50,9 +47,7 @@ namespace Game.Tests
 				"tap npc01/chat_window_canvas/chatPrefab(Clone)/optionsButtonContainer/chatOptionBtnPrefab(Clone) KwChatOptionUIObject.OnClick", "frames 60");
 			for (int i = 0; i < 4; i++)
 				GameHarness.Play("tap task_event_serve/UICanvas/task_object KwTaskUIObject.OnClick", "frames 30");
-			foreach (string path in Player.FindComponents("ExampleRewardObject").Select(c => Player.PathOf(c.transform)).Reverse().ToList())
-				GameHarness.Play("tap " + path + " ExampleRewardObject.Trigger");
-			GameHarness.Play("frames 400");
+			GameHarness.PickUp();
 
 			Assert.Equal("event_improve_cafe", (string)Me().Actions.Last(a => (string)a["type"] == "pf")["related_id"]);
 			Assert.Equal(10, Me().FeaturePoints["improve_cafe"]);
@@ -70,24 +65,24 @@ namespace Game.Tests
 		public void TutorialQuestsEndWithTheirDirectiveTutorialAndTheEventListOpensAfterwards()
 		{
 			GameHarness.NewPlayer();
-			GameHarness.Play(ToMyRoom);
-			GameHarness.Play(ClearPopupOK);
+			GameHarness.Play(GameHarness.ToMyRoom);
+			GameHarness.Play(GameHarness.ClearPopupOK);
 			GameHarness.Play("tap HudController.OnClickShopButton", "frames 120", "tap ShopScreenController.OnClickCategoryTab tops", "frames 30",
 				"tap ShopContentButtonController.OnClickAction", "frames 30", "tap ShopContentButtonController.OnClickBuy", "frames 30",
 				"tap ShopConfirmMessage.OnClickYes", "frames 60", "tap HudController/yesNoModalDialog ModalDialogController.OnClickCancelButton", "frames 30",
 				"tap ShopScreenController.OnClickDoneButton", "frames 400");
-			GameHarness.Play(ClearPopupOK);
+			GameHarness.Play(GameHarness.ClearPopupOK);
 			GameHarness.Play("tap HudController/bottomHudController BottomHudController.OnClickGachaButton", "frames 30",
 				"tap GachaContentsController.OnClickGachaButton", "frames 360", "tap HudController.HideCurrentShownHud", "frames 60");
 			Assert.Contains("\"Try the gacha\" をクリアしました", GameHarness.Screen());
 			Assert.Null(GameHarness.Find<EventViewController>());
-			GameHarness.Play(ClearPopupOK);
+			GameHarness.Play(GameHarness.ClearPopupOK);
 
 			Assert.Equal(1, pellaNo.gtVariableTable.GetValue("complete_tutorial_gacha"));
 			Assert.Contains("HudController/directiveTutorialDialog/title: フォトスタジオの使い方", GameHarness.Screen());
 			Assert.Contains("GET /assets/s/directivetutorial/photobooth.jpg", GameHarness.Server.Log);
 			GameHarness.Play("tap DirectiveTutorialDialogController.OnClickCloseButton", "frames 30");
-			GameHarness.Play(ToTheCafe);
+			GameHarness.Play(GameHarness.ToTheCafe);
 			Assert.Contains("_txtEventType: イベント", GameHarness.Screen());
 			GameHarness.Play("tap HudController/popupParent/eventViewPrefab(Clone)/contentTop/prefab(Clone)[1] EventItemController.OnClickDetail", "frames 60");
 			Assert.EndsWith("/s/feature/improve_cafe/play.html", GameHarness.Find<UniWebView>().url);
@@ -99,8 +94,8 @@ namespace Game.Tests
 		public void PauseSchedulesTheRemindersAndResumeCancelsThem()
 		{
 			GameHarness.NewPlayer();
-			GameHarness.Play(ToMyRoom);
-			GameHarness.Play(ClearPopupOK);
+			GameHarness.Play(GameHarness.ToMyRoom);
+			GameHarness.Play(GameHarness.ClearPopupOK);
 			GameHarness.Play("tap task_watering/UICanvas/task_object KwTaskUIObject.OnClick", "frames 30", "tap task_watering/UICanvas/task_object KwTaskUIObject.OnClick", "frames 30");
 
 			GameHarness.Play("pause");
@@ -126,10 +121,10 @@ namespace Game.Tests
 			Assert.Contains("cashText: 1100", GameHarness.Screen());
 			Assert.DoesNotContain("Welcome to your new room!", GameHarness.Screen());
 
-			GameHarness.Play(ToMyRoom);
-			GameHarness.Play(ClearPopupOK);
+			GameHarness.Play(GameHarness.ToMyRoom);
+			GameHarness.Play(GameHarness.ClearPopupOK);
 			GameHarness.Server.ErrorCodeForAll = 500;
-			GameHarness.Play(ToTheCafe);
+			GameHarness.Play(GameHarness.ToTheCafe);
 			GameHarness.Server.ErrorCodeForAll = 0;
 			Assert.Contains("HudController/modalDialog/titleText: 通信障害", GameHarness.Screen());
 			GameHarness.Play("tap HudController/modalDialog ModalDialogController.OnClickOKButton", "frames 300");

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net.Http;
 using UnityEngine.StandIn;
 using Xunit;
 
@@ -85,8 +84,6 @@ namespace Game.Tests
 	/// </summary>
 	internal static class OwnServer
 	{
-		static readonly HttpClient http = new HttpClient();
-
 		/// <summary>Its server on that port (a free one by default), as a second start of the start has it again.</summary>
 		public static GameServer.Server Start(string dir, string settings = null, int port = 0)
 		{
@@ -114,18 +111,9 @@ namespace Game.Tests
 		/// <summary>Another phone registers with that name and posts those texts; its uid.</summary>
 		public static int OtherPlayerPosts(GameServer.Server server, string name, params string[] texts)
 		{
-			string device = Guid.NewGuid().ToString("N");
-			Call(server, device, "PUT", "register");
-			Call(server, device, "PUT", "account/user_name?name=" + name);
-			foreach (string text in texts) Call(server, device, "POST", "bleeper/status?spot=off&text=" + Uri.EscapeDataString(text));
-			return server.Users[device].Uid;
-		}
-
-		static void Call(GameServer.Server server, string device, string method, string path)
-		{
-			var req = new HttpRequestMessage(new HttpMethod(method), server.BaseUrl + "/v1_5_1/" + path);
-			req.Headers.Add("x-otherapp-deviceid", device);
-			http.Send(req).EnsureSuccessStatusCode();
+			var other = GameHarness.OtherPlayer(name, server);
+			foreach (string text in texts) GameHarness.Api(other.Device, "POST", "bleeper/status?spot=off&text=" + Uri.EscapeDataString(text), server);
+			return other.Uid;
 		}
 
 		/// <summary>The ranking opened, the player below the first (the other phone, on a fresh server) followed.</summary>

@@ -126,6 +126,21 @@ namespace Game.Tests
 			"frames 90",
 		};
 
+		/// <summary>The walkways of the first places: to My Room, to the cafe.</summary>
+		public static readonly string[] ToMyRoom = { "tap toRoom/navButton/button_canvas/button(Clone) gtButton.OnClick", "frames 400" };
+		public static readonly string[] ToTheCafe = { "tap toCafe/navButton/button_canvas/button(Clone) gtButton.OnClick", "frames 400" };
+
+		/// <summary>A quest's clear popup, once shown, closed by its OK.</summary>
+		public static readonly string[] ClearPopupOK = { "frames 60", "tap QuestClearPopupController.OnClickOK", "frames 60" };
+
+		/// <summary>Every reward pickup lying in the scene tapped (last first, as each tap takes one away), then frames for them to land.</summary>
+		public static void PickUp(int frames = 400)
+		{
+			foreach (string path in Player.FindComponents("ExampleRewardObject").Select(c => Player.PathOf(c.transform)).Reverse().ToList())
+				Play("tap " + path + " ExampleRewardObject.Trigger");
+			Play("frames " + frames);
+		}
+
 		/// <summary>
 		/// After the welcome chat, the tutorial's quests to the end (tutorial_end): the walk to My Room, a Striped Shirt
 		/// bought in the shop, the tutorial gacha draw; each clear popup closed, then the photo studio's guide. The draw
@@ -212,22 +227,28 @@ namespace Game.Tests
 
 		static readonly HttpClient http = new HttpClient();
 
-		/// <summary>A call to the stand-in server as that device (another player), as the game makes it; the answer's content.</summary>
-		public static JsonNode Api(string device, string method, string path)
+		/// <summary>
+		/// A call to the stand-in server (the shared one unless another is given) as that device (another player), as
+		/// the game makes it; the answer's content.
+		/// </summary>
+		public static JsonNode Api(string device, string method, string path, GameServer.Server on = null)
 		{
-			var req = new HttpRequestMessage(new HttpMethod(method), Server.BaseUrl + "/v1_5_1/" + path);
+			var req = new HttpRequestMessage(new HttpMethod(method), (on ?? Server).BaseUrl + "/v1_5_1/" + path);
 			req.Headers.Add("x-otherapp-deviceid", device);
 			var answer = http.Send(req).EnsureSuccessStatusCode();
 			return JsonNode.Parse(answer.Content.ReadAsStringAsync().Result)["content"];
 		}
 
-		/// <summary>Registers another player (another device, not the game's) with that name; their record on the server.</summary>
-		public static GameServer.User OtherPlayer(string name)
+		/// <summary>
+		/// Registers another player (another device, not the game's) with that name on the stand-in server (the shared
+		/// one unless another is given); their record on the server.
+		/// </summary>
+		public static GameServer.User OtherPlayer(string name, GameServer.Server on = null)
 		{
 			string device = Guid.NewGuid().ToString("N");
-			Api(device, "PUT", "register");
-			Api(device, "PUT", "account/user_name?name=" + name);
-			return Server.Users.Values.Single(u => u.Device == device);
+			Api(device, "PUT", "register", on);
+			Api(device, "PUT", "account/user_name?name=" + name, on);
+			return (on ?? Server).Users[device];
 		}
 	}
 }

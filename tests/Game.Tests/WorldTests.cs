@@ -9,9 +9,6 @@ namespace Game.Tests
 	{
 		const string Bubble = "npc01/chat_window_canvas/chatPrefab(Clone)";
 
-		static readonly string[] ToMyRoom = { "tap toRoom/navButton/button_canvas/button(Clone) gtButton.OnClick", "frames 400" };
-		static readonly string[] ToTheCafe = { "tap toCafe/navButton/button_canvas/button(Clone) gtButton.OnClick", "frames 400" };
-		static readonly string[] ClearPopupOK = { "frames 60", "tap QuestClearPopupController.OnClickOK", "frames 60" };
 
 		/// <summary>The chat's option (the n-th of several, 0 when it is the only one).</summary>
 		static string[] Option(int n)
@@ -25,14 +22,6 @@ namespace Game.Tests
 			return Enumerable.Repeat(new[] { "tap " + anchor + "/UICanvas/task_object KwTaskUIObject.OnClick", "frames 30" }, steps + 1).SelectMany(l => l).ToArray();
 		}
 
-		/// <summary>Every reward pickup lying in the scene tapped (last first, as each tap takes one away), then frames for them to land.</summary>
-		static void PickUp(int frames = 400)
-		{
-			foreach (string path in Player.FindComponents("ExampleRewardObject").Select(c => Player.PathOf(c.transform)).Reverse().ToList())
-				GameHarness.Play("tap " + path + " ExampleRewardObject.Trigger");
-			GameHarness.Play("frames " + frames);
-		}
-
 		static GameServer.User Me()
 		{
 			return GameHarness.PlayerOnServer();
@@ -42,8 +31,8 @@ namespace Game.Tests
 		static void NewPlayerInMyRoom()
 		{
 			GameHarness.NewPlayer();
-			GameHarness.Play(ToMyRoom);
-			GameHarness.Play(ClearPopupOK);
+			GameHarness.Play(GameHarness.ToMyRoom);
+			GameHarness.Play(GameHarness.ClearPopupOK);
 		}
 
 		// J5: the quest list, its row opening the goal panel; My Room clears the room quest, whose popup pays, gives the
@@ -59,9 +48,9 @@ namespace Game.Tests
 			Assert.Contains("questUI/goalPanel(Clone)/background/goalText(Clone): Go to My Room", GameHarness.Screen());
 			int cash = Me().Cash, xp = Me().Xp;
 
-			GameHarness.Play(ToMyRoom);
+			GameHarness.Play(GameHarness.ToMyRoom);
 			Assert.Contains("\"Visit your room\" をクリアしました", GameHarness.Screen());
-			GameHarness.Play(ClearPopupOK);
+			GameHarness.Play(GameHarness.ClearPopupOK);
 
 			Assert.Equal("q_tut_room", (string)Me().Actions.Single(a => (string)a["type"] == "qf")["related_id"]);
 			Assert.Equal(cash + 100, Me().Cash);
@@ -79,8 +68,8 @@ namespace Game.Tests
 
 			GameHarness.Play(Task("task_watering", 3));
 			Assert.Contains("energyText: 27 / 30", GameHarness.Screen());
-			PickUp();
-			GameHarness.Play(ToTheCafe);
+			GameHarness.PickUp();
+			GameHarness.Play(GameHarness.ToTheCafe);
 
 			Assert.Equal(3, Me().Actions.Count(a => (string)a["type"] == "tp" && (string)a["related_id"] == "task_watering"));
 			Assert.Equal(27, Me().Energy);
@@ -97,9 +86,9 @@ namespace Game.Tests
 			Assert.Equal(1100, Me().Cash);
 			Assert.Equal(new[] { "op", "cs", "co" }, Me().Actions.Select(a => (string)a["type"]));
 			Assert.DoesNotContain("Welcome to your new room!", GameHarness.Screen());
-			GameHarness.Play(ToMyRoom);
-			GameHarness.Play(ClearPopupOK);
-			GameHarness.Play(ToTheCafe);
+			GameHarness.Play(GameHarness.ToMyRoom);
+			GameHarness.Play(GameHarness.ClearPopupOK);
+			GameHarness.Play(GameHarness.ToTheCafe);
 			int cash = Me().Cash;
 
 			GameHarness.Play("tap " + Bubble + " KwChatUIObject.OnClick", "frames 30");
@@ -108,13 +97,13 @@ namespace Game.Tests
 			// The chat drops a pick within a whole second of the last.
 			System.Threading.Thread.Sleep(2100);
 			GameHarness.Play(Option(0));
-			GameHarness.Play(ToMyRoom);
+			GameHarness.Play(GameHarness.ToMyRoom);
 			var picks = Me().Actions.Where(a => (string)a["type"] == "co" && (string)a["related_id"] == "chat_cafe_ken").ToList();
 			Assert.Equal(new[] { 1, 0 }, picks.Select(a => (int)a["idx"]));
 			Assert.Equal(new[] { 1 }, picks[1]["path"].AsArray().Select(p => (int)p));
 			Assert.Equal(cash, Me().Cash);
 
-			GameHarness.Play(ToTheCafe);
+			GameHarness.Play(GameHarness.ToTheCafe);
 			GameHarness.Play("tap " + Bubble + " KwChatUIObject.OnClick", "frames 30");
 			GameHarness.Play(Option(1));
 			Assert.Equal(cash - 20, Me().Cash);
@@ -129,20 +118,20 @@ namespace Game.Tests
 		{
 			NewPlayerInMyRoom();
 			GameHarness.Play(Task("task_watering", 3));
-			GameHarness.Play(ToTheCafe);
+			GameHarness.Play(GameHarness.ToTheCafe);
 			const string Seaside = "travel/MoveUI/contentParent/moveUIContentPrefab(Clone)";
 			GameHarness.Play("tap travel MoveUIController.OnClickShowButton", "frames 60");
 			Assert.Contains(Seaside + "/cost: Lv2", GameHarness.Screen());
 			GameHarness.Play("tap " + Seaside + " MoveUIContentController.OnClick", "frames 200", "tap travel MoveUIController.OnClickCloseButton", "frames 60");
 			Assert.Equal(3, Me().Location);
 
-			GameHarness.Play(ToMyRoom);
-			GameHarness.Play(ToTheCafe);
+			GameHarness.Play(GameHarness.ToMyRoom);
+			GameHarness.Play(GameHarness.ToTheCafe);
 			GameHarness.Play("tap " + Bubble + " KwChatUIObject.OnClick", "frames 30");
 			GameHarness.Play(Option(1));
 			GameHarness.Play(Task("task_serve", 3));
-			PickUp();
-			GameHarness.Play(ClearPopupOK);
+			GameHarness.PickUp();
+			GameHarness.Play(GameHarness.ClearPopupOK);
 			GameHarness.Play("frames 200", "tap LevelUpPopupController.OnClickOK", "frames 60");
 			Assert.Equal(2, Me().Level);
 			int cash = Me().Cash;
@@ -155,7 +144,7 @@ namespace Game.Tests
 			Assert.Equal(4, Me().Location);
 			Assert.Equal(cash - 50, Me().Cash);
 
-			GameHarness.Play(ToTheCafe);
+			GameHarness.Play(GameHarness.ToTheCafe);
 			Assert.Contains("[screen] Shibuya_Cafe_1", GameHarness.Screen());
 			Assert.Equal(3, Me().Location);
 		}
@@ -172,46 +161,46 @@ namespace Game.Tests
 				"tap HudController/contactsHudController/contactListCtrl/_parent/ContactItem 0 ContactsContentController.OnClickFollow", "frames 60",
 				"tap HudController.HideCurrentShownHud", "frames 30");
 			Assert.Contains(friend.Uid, Me().Followings);
-			GameHarness.Play(ToMyRoom);
-			GameHarness.Play(ClearPopupOK);
+			GameHarness.Play(GameHarness.ToMyRoom);
+			GameHarness.Play(GameHarness.ClearPopupOK);
 			GameHarness.Play(Task("task_watering", 3));
 			GameHarness.Play("tap " + Bubble + " KwChatUIObject.OnClick", "frames 30", "tap " + Bubble + " KwChatUIObject.OnClick", "frames 30");
 			GameHarness.Play(Option(0));
-			GameHarness.Play(ToTheCafe);
+			GameHarness.Play(GameHarness.ToTheCafe);
 
 			// Alone: Ken's shift.
 			GameHarness.Play("tap " + Bubble + " KwChatUIObject.OnClick", "frames 30");
 			GameHarness.Play(Option(1));
 			GameHarness.Play(Task("task_serve", 3));
-			PickUp();
+			GameHarness.PickUp();
 			Assert.Contains("\"cafe_serve\" をクリアしました", GameHarness.Screen());
-			GameHarness.Play(ClearPopupOK);
+			GameHarness.Play(GameHarness.ClearPopupOK);
 			Assert.Equal("date_cafe", (string)Me().Actions.Last(a => (string)a["type"] == "pf")["related_id"]);
 
 			// With an NPC: the date button, Mina from the picker.
-			GameHarness.Play(ToMyRoom);
-			GameHarness.Play(ToTheCafe);
+			GameHarness.Play(GameHarness.ToMyRoom);
+			GameHarness.Play(GameHarness.ToTheCafe);
 			GameHarness.Play("tap EventButtonController.OnClick 0", "frames 60",
 				"tap HudController/contactsSelectorHudController/contactListCtrl/_parent/ContactItem 0 ContactsContentController.OnClickInvite", "frames 400");
 			var date = Me().Actions.Last(a => (string)a["type"] == "ps");
 			Assert.Equal("date_cafe_id0", (string)date["related_id"]);
 			Assert.Equal(1, (int)date["partner"]);
 			GameHarness.Play(Task("task_serve", 3));
-			PickUp();
+			GameHarness.PickUp();
 			Assert.Contains("\"cafe_serve\" をクリアしました", GameHarness.Screen());
-			GameHarness.Play(ClearPopupOK);
+			GameHarness.Play(GameHarness.ClearPopupOK);
 			Assert.Equal("date_cafe_id0", (string)Me().Actions.Last(a => (string)a["type"] == "pf")["related_id"]);
 
 			// With a friend: the room's party button, the friend from the invite picker.
-			GameHarness.Play(ToMyRoom);
+			GameHarness.Play(GameHarness.ToMyRoom);
 			GameHarness.Play("tap EventButtonController.OnClick 0", "frames 30", "tap EventButtonController.OnClickSelectTimeContent 0", "frames 60",
 				"tap HudController/contactsSelectorHudController/contactListCtrl/_parent/ContactItem 0 ContactsContentController.OnClickInvite", "frames 400");
 			Assert.Contains("miniGameHudController/title: room_party", GameHarness.Screen());
 			Assert.Equal(friend.Uid, (int)Me().Actions.Single(a => (string)a["type"] == "if")["partner"]);
 			GameHarness.Play(Task("task_host", 3));
-			PickUp(700);
+			GameHarness.PickUp(700);
 			Assert.Contains("\"room_party\" をクリアしました", GameHarness.Screen());
-			GameHarness.Play(ClearPopupOK);
+			GameHarness.Play(GameHarness.ClearPopupOK);
 			Assert.Equal("party_room", (string)Me().Actions.Last(a => (string)a["type"] == "pf")["related_id"]);
 			Assert.DoesNotContain("room_party", GameHarness.Screen());
 		}
