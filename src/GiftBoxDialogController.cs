@@ -300,7 +300,7 @@ public class GiftBoxDialogController : PopupBase
                 Destroy(_giftSendCtrl.gameObject);
                 _giftSendCtrl = null;
             }));
-        });
+        }, item.giftData.Id);
     }
 
     public void OnClickCloseButton()

@@ -27,6 +27,7 @@ public class GiftSelectDialogController : MonoBehaviour
     private SendGiftConfirmPopupController _giftConfirmPopupCtrl;
 
     private int _receiverId;
+    private int _giftId;
     private Action _onSendGiftSucess;
     /// <summary>
     /// Keyed by category tab type only. Holds each built list, including face-tab padding entries,
@@ -47,9 +48,10 @@ public class GiftSelectDialogController : MonoBehaviour
     /// Called on each open. It clears any earlier selection and wires the list callbacks before
     /// sliding the dialog in.
     /// </summary>
-    public void Initialize(int receiverId, Action onSendGiftSucess = null)
+    public void Initialize(int receiverId, Action onSendGiftSucess = null, int giftId = -1)
     {
         _receiverId = receiverId;
+        _giftId = giftId;
         _onSendGiftSucess = onSendGiftSucess;
         selectedGiftItemData = null;
         // Must run before the Set*CallBack calls below. It replaces contentListController with the
@@ -104,7 +106,7 @@ public class GiftSelectDialogController : MonoBehaviour
                 // outcomes: success, server error and exception.
                 HudController.GetInstance().LoadingObj.SetActive(true);
 	
-                KwSystemManager.Instance.SendGift(_receiverId, goods.ItemType, goods.ID, 1, -1, delegate
+                KwSystemManager.Instance.SendGift(_receiverId, goods.ItemType, goods.ID, 1, _giftId, delegate
                                                   {
                     HudController.GetInstance().LoadingObj.SetActive(false);
 					

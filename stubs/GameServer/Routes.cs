@@ -675,12 +675,15 @@ namespace GameServer
 			if (!items.TryGetValue(itemId, out int have) || have < quantity) return Error(400, 1007, "not enough items");
 			items[itemId] = have - quantity;
 			int id = Users.Values.Sum(u => u.Gifts.Count) + 1;
+			// The gift answered (in_return_for, one the sender received) keeps the id of the one sent back: a nonzero return_id shows it returned (GiftBoxItemController).
+			var answered = user.Gifts.FirstOrDefault(g => (int)g["id"] == r.IntField("in_return_for"));
+			if (answered != null) answered["return_id"] = id;
 			to.Gifts.Add(new JsonObject
 			{
 				["id"] = id, ["from"] = user.Uid, ["to"] = to.Uid, ["sender_name"] = user.Name, ["type"] = type, ["item_id"] = itemId,
 				["name"] = (string)Table(type).OfType<JsonObject>().FirstOrDefault(i => (int?)i["id"] == itemId)?["name"] ?? "",
 				["quantity"] = quantity, ["route"] = "user_gift", ["comment"] = r.Field("comment", ""), ["status"] = "unread",
-				["return_id"] = r.IntField("in_return_for"), ["created_at"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds(), ["deleted_at"] = 0, ["thumb_last"] = user.ThumbLast,
+				["return_id"] = 0, ["created_at"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds(), ["deleted_at"] = 0, ["thumb_last"] = user.ThumbLast,
 			});
 			return Ok(new JsonObject { ["id"] = id });
 		}

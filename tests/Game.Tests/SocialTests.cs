@@ -55,7 +55,12 @@ namespace Game.Tests
 				"tap HudController/sendGiftParent/_sendGiftPrefab(Clone)/itemCategoryController/contentListController/_parent/item/parent/buttonPrefab(Clone)[1] GiftSelectContentButtonController.OnClickAction",
 				"frames 30", "tap GiftSelectDialogController.OnClickSendButton", "frames 30", "tap SendGiftConfirmPopupController.OnClickOK", "frames 60");
 			Assert.Contains(Row + "0/giftSendBackButtonView/buttonText: お返し済み", GameHarness.Screen());
-			Assert.Contains(bea.Gifts, g => (int)g["from"] == me.Uid && (int)g["item_id"] == 2);
+			var back = bea.Gifts.Single(g => (int)g["from"] == me.Uid && (int)g["item_id"] == 2);
+			// Reopened from the server: the answered gift keeps the return, the other still offers one.
+			GameHarness.Play("tap GiftBoxDialogController.OnClickCloseButton", "frames 60", "tap OptionDialogController.OnClickShowGiftBox", "frames 60");
+			Assert.Contains(Row + "0/giftSendBackButtonView/buttonText: お返し済み", GameHarness.Screen());
+			Assert.Contains("  " + Row + "1/giftSendBackButtonView/buttonText: お返し", GameHarness.Screen().Split('\n'));
+			Assert.Equal((int)back["id"], (int)me.Gifts.Single(g => (int)g["return_id"] != 0)["return_id"]);
 			NoException();
 		}
 
