@@ -4,7 +4,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Text;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
@@ -60,7 +62,7 @@ namespace Start
 			return done;
 		}
 
-		const string Usage = "tap [<object path>] <Component>.<Method> [args] | type <object path> <text> | pause | resume | hold <keys> | touches N | frames N | screen | quit";
+		const string Usage = "tap [<object path>] <Component>.<Method> [args] | type <object path> <text> | pause | resume | hold <keys> | touches N | frames N | screen | link <text> | quit";
 
 		/// <summary>One typed command; false on quit.</summary>
 		public static bool Command(string line, TextWriter output)
@@ -79,6 +81,10 @@ namespace Start
 					return true;
 				case "tap":
 					Tap(words.Skip(1).ToArray(), output);
+					Player.RunFrames(1);
+					return true;
+				case "link":
+					Link(line.Trim().Substring(4).Trim(), output);
 					Player.RunFrames(1);
 					return true;
 				case "type":
@@ -204,7 +210,46 @@ namespace Start
 				if (string.IsNullOrEmpty(t.text)) continue;
 				sb.Append("  ").Append(Player.PathOf(t.transform)).Append(": ").Append(t.text.Replace("\n", " / ")).Append('\n');
 			}
+			foreach (UniWebView v in OpenWebViews())
+			{
+				sb.Append("  ").Append(Player.PathOf(v.transform)).Append(": [web view] ").Append(v.url).Append('\n');
+				foreach (var link in Links(v)) sb.Append("    link ").Append(link.Key).Append(": ").Append(link.Value).Append('\n');
+			}
 			return sb.ToString().TrimEnd('\n');
+		}
+
+		/// <summary>
+		/// A tap on the link of that text in an open web view: a "uniwebview://" link is the page's message to the
+		/// game (OnReceivedMessage), another loads its URL in that view.
+		/// </summary>
+		public static void Link(string text, TextWriter output)
+		{
+			foreach (UniWebView v in OpenWebViews())
+				foreach (var link in Links(v).Where(l => l.Key == text))
+				{
+					output.WriteLine("[start] tapped the link " + text + " in " + Player.PathOf(v.transform) + ": " + link.Value);
+					if (link.Value.StartsWith("uniwebview://")) v.ReceivedMessage(link.Value);
+					else
+					{
+						v.url = new Uri(new Uri(v.url), link.Value).ToString();
+						v.Load();
+					}
+					return;
+				}
+			output.WriteLine("[start] no link " + text + " in an open web view");
+		}
+
+		/// <summary>The web views on active objects that show a loaded page.</summary>
+		static IEnumerable<UniWebView> OpenWebViews()
+		{
+			return Player.FindComponents("UniWebView").OfType<UniWebView>().Where(v => v.shown);
+		}
+
+		/// <summary>The links (text, href) of the view's page.</summary>
+		static IEnumerable<KeyValuePair<string, string>> Links(UniWebView v)
+		{
+			foreach (Match m in Regex.Matches(v.page, "<a\\b[^>]*\\bhref=\"([^\"]*)\"[^>]*>(.*?)</a>", RegexOptions.Singleline | RegexOptions.IgnoreCase))
+				yield return new KeyValuePair<string, string>(WebUtility.HtmlDecode(Regex.Replace(m.Groups[2].Value, "<[^>]*>", "")).Trim(), WebUtility.HtmlDecode(m.Groups[1].Value));
 		}
 	}
 }

@@ -25,21 +25,7 @@ namespace Game.Tests
 		[Fact]
 		public void KensCallTakesThePlayerToTheEventShopWhoseProjectEndsWithTheEventClearPopup()
 		{
-			GameHarness.NewPlayer();
-			GameHarness.Play(GameHarness.ToMyRoom);
-			GameHarness.Play(GameHarness.ClearPopupOK);
-			GameHarness.Play(GameHarness.ToTheCafe);
-			for (int i = 0; i < 20 && !GameHarness.Screen().Contains("I'm in!"); i++)
-			{
-				GameHarness.Play("tap HudController/bottomHudController BottomHudController.OnClickPhoneButton", "frames 30");
-				if (!GameHarness.Screen().Contains(Phone)) continue;
-				GameHarness.Play("tap " + Phone + " KwChatUIObject.OnClick", "frames 30");
-				if (GameHarness.Screen().Contains("Not yet!"))
-					GameHarness.Play("tap " + Phone + "/optionsButtonContainer/chatOptionBtnPrefab(Clone) KwChatOptionUIObject.OnClick", "frames 60");
-			}
-			// The phone's chat drops a pick within a whole second of its last (Yui's answer).
-			System.Threading.Thread.Sleep(2100);
-			GameHarness.Play("tap " + Phone + "/optionsButtonContainer/chatOptionBtnPrefab(Clone)[1] KwChatOptionUIObject.OnClick", "frames 400");
+			KensCallAccepted();
 			Assert.Equal(2, GameEventImproveManager.GetImproveValue());
 			Assert.Contains("[screen] Shibuya_Cafe_1_event", GameHarness.Screen());
 
@@ -56,6 +42,42 @@ namespace Game.Tests
 			Assert.Contains("eventClearPopupPrefab(Clone)/_NowPointValue: 10/50", GameHarness.Screen());
 			GameHarness.Play("tap TransitionButtonController.LoadPreviousLocation", "frames 400");
 			Assert.Contains("[screen] Shibuya_Cafe_1", GameHarness.Screen());
+		}
+
+		/// <summary>A new player at the cafe answers the phone until Ken's call comes, and accepts it.</summary>
+		static void KensCallAccepted()
+		{
+			GameHarness.NewPlayer();
+			GameHarness.Play(GameHarness.ToMyRoom);
+			GameHarness.Play(GameHarness.ClearPopupOK);
+			GameHarness.Play(GameHarness.ToTheCafe);
+			for (int i = 0; i < 20 && !GameHarness.Screen().Contains("I'm in!"); i++)
+			{
+				GameHarness.Play("tap HudController/bottomHudController BottomHudController.OnClickPhoneButton", "frames 30");
+				if (!GameHarness.Screen().Contains(Phone)) continue;
+				GameHarness.Play("tap " + Phone + " KwChatUIObject.OnClick", "frames 30");
+				if (GameHarness.Screen().Contains("Not yet!"))
+					GameHarness.Play("tap " + Phone + "/optionsButtonContainer/chatOptionBtnPrefab(Clone) KwChatOptionUIObject.OnClick", "frames 60");
+			}
+			// The phone's chat drops a pick within a whole second of its last (Yui's answer).
+			System.Threading.Thread.Sleep(2100);
+			GameHarness.Play("tap " + Phone + "/optionsButtonContainer/chatOptionBtnPrefab(Clone)[1] KwChatOptionUIObject.OnClick", "frames 400");
+		}
+
+		// Issue 21: the event page's links, followed by their text. After Ken's call is accepted, its LIKE sets the
+		// shop's invite status to 10; its gift-box link opens the gift box and closes the page.
+		[Fact]
+		public void TheEventPagesLikeLinkSetsTheShopsInviteStatusAndItsGiftBoxLinkOpensTheGiftBox()
+		{
+			KensCallAccepted();
+			GameHarness.Play("tap HudController/bottomHudController BottomHudController.OnClickEventButton", "frames 60",
+				"tap HudController/popupParent/eventViewPrefab(Clone)/contentTop/prefab(Clone)[1] EventItemController.OnClickDetail", "frames 60");
+			Assert.Contains("    link LIKE: uniwebview://PostFeatureLike?event_key=improve_cafe&shop_id=1", GameHarness.Screen());
+			GameHarness.Play("link LIKE", "frames 30");
+			Assert.Contains("SetShopInviteCallStatus id: 1 , status: 10", GameHarness.Log.ToString());
+			GameHarness.Play("link Gift box", "frames 60");
+			Assert.NotNull(GameHarness.Find<GiftBoxDialogController>());
+			Assert.DoesNotContain("[web view]", GameHarness.Screen());
 		}
 
 		// J32 (issue 14): the tutorial's quests (a top bought, the tutorial draw) end with the photo studio's directive

@@ -1,7 +1,8 @@
 // Stands in for the UniWebView 2 plug-in (global UniWebView component): a web view is a renderer, so nothing is
-// drawn. It keeps the URL, insets and settings it is given; Load() fetches the URL over HTTP and reports the
-// outcome to OnLoadComplete on the engine stand-in's frame loop (UnityEngine.StandIn.Player.BeginWork/EndWork);
-// a page's "uniwebview://path?key=value" message, handed to ReceivedMessage, reaches OnReceivedMessage.
+// drawn. It keeps the URL, insets and settings it is given; Load() fetches the URL over HTTP, keeps the page's HTML
+// and shows it (until Hide), and reports the outcome to OnLoadComplete on the engine stand-in's frame loop
+// (UnityEngine.StandIn.Player.BeginWork/EndWork); a page's "uniwebview://path?key=value" message, handed to
+// ReceivedMessage, reaches OnReceivedMessage.
 using System;
 using System.Net.Http;
 using System.Threading.Tasks;
@@ -27,6 +28,11 @@ public class UniWebView : MonoBehaviour
 
 	public bool bouncesEnable;
 
+	/// <summary>The HTML of the page last loaded, and whether the view shows it (from its load until Hide).</summary>
+	public string page;
+
+	public bool shown;
+
 	public void SetShowSpinnerWhenLoading(bool show)
 	{
 	}
@@ -43,12 +49,13 @@ public class UniWebView : MonoBehaviour
 		Task.Run(async () =>
 		{
 			bool success;
-			string error = null;
+			string error = null, html = null;
 			try
 			{
 				using (HttpResponseMessage res = await http.GetAsync(target).ConfigureAwait(false))
 				{
 					success = res.IsSuccessStatusCode;
+					html = await res.Content.ReadAsStringAsync().ConfigureAwait(false);
 					if (!success)
 					{
 						error = (int)res.StatusCode + " " + res.ReasonPhrase;
@@ -62,6 +69,8 @@ public class UniWebView : MonoBehaviour
 			}
 			UnityEngine.StandIn.Player.EndWork(() =>
 			{
+				page = html;
+				shown = success;
 				if (this != null && OnLoadComplete != null)
 				{
 					OnLoadComplete(this, success, error);
@@ -72,6 +81,7 @@ public class UniWebView : MonoBehaviour
 
 	public void Show(bool fade = false, UniWebViewTransitionEdge direction = UniWebViewTransitionEdge.None, float duration = 0.4f, Action finishAction = null)
 	{
+		shown = page != null;
 		if (finishAction != null)
 		{
 			finishAction();
@@ -80,6 +90,7 @@ public class UniWebView : MonoBehaviour
 
 	public void Hide(bool fade = false, UniWebViewTransitionEdge direction = UniWebViewTransitionEdge.None, float duration = 0.4f, Action finishAction = null)
 	{
+		shown = false;
 		if (finishAction != null)
 		{
 			finishAction();
