@@ -1,5 +1,5 @@
 // Stands in for the UniWebView 2 plug-in (global UniWebViewMessage): a message a page sends as
-// "scheme://path?key=value&...", split into scheme, path and unescaped args.
+// "scheme://path?key=value&...", split into path and unescaped args.
 using System;
 using System.Collections.Generic;
 
@@ -11,7 +11,6 @@ public struct UniWebViewMessage
 		args = new Dictionary<string, string>();
 		string rest = rawMessage ?? string.Empty;
 		int scheme = rest.IndexOf("://", StringComparison.Ordinal);
-		this.scheme = scheme >= 0 ? rest.Substring(0, scheme) : string.Empty;
 		if (scheme >= 0)
 		{
 			rest = rest.Substring(scheme + 3);
@@ -35,8 +34,6 @@ public struct UniWebViewMessage
 	}
 
 	public string rawMessage { get; private set; }
-
-	public string scheme { get; private set; }
 
 	public string path { get; private set; }
 
