@@ -151,6 +151,19 @@ namespace Start
 				component = live[0];
 			}
 			string where = Player.PathOf(component.transform);
+			// A player can't press a button that is switched off or not interactable (the one on the object, or the
+			// nearest above): an open chat switches the walkways' buttons off.
+			for (Transform t = component.transform; t != null; t = t.parent)
+			{
+				var button = t.gameObject.GetComponents<Selectable>().FirstOrDefault();
+				if (button == null) continue;
+				if (!button.enabled || !button.interactable)
+				{
+					output.WriteLine("[start] " + Player.PathOf(t) + " can't be pressed: its " + button.GetType().Name + " is " + (button.enabled ? "not interactable" : "switched off"));
+					return;
+				}
+				break;
+			}
 			try
 			{
 				Player.Call(component, method, args);

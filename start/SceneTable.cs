@@ -63,7 +63,8 @@ namespace Start
 					Setup = go => Set(go.GetComponent<MoveUIController>(), "targetLocationSceneName", new System.Collections.Generic.List<string> { scene }),
 				}),
 			};
-			roots.AddRange(objects);
+			// The walkways start first: their buttons are there when a chat that opens with the scene switches them off.
+			roots.AddRange(objects.OrderBy(o => o.Children.Exists(c => c.Name == "navButton") ? 0 : 1));
 			return roots.ToArray();
 		}
 

@@ -39,14 +39,18 @@ namespace pellaNo
 			return unchecked((int)hash);
 		}
 
+		// The Unix time (seconds) of the app's start: the clock when first read less the app's real time then.
+		private static double s_StartUpTime = double.NaN;
+
 		/// <summary>
-		/// The Unix time in whole seconds, read from the UTC clock or from the local clock (the
-		/// count is the same, the local reading carries its offset).
+		/// The Unix time in whole seconds: the clock at the app's start plus the real time since
+		/// (Time.realtimeSinceStartup). UTC or local, the count is the same.
 		/// </summary>
 		public static uint SecondsSince1970(bool utc = true)
 		{
-			DateTimeOffset now = utc ? DateTimeOffset.UtcNow : DateTimeOffset.Now;
-			return (uint)now.ToUnixTimeSeconds();
+			if (double.IsNaN(s_StartUpTime))
+				s_StartUpTime = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() / 1000.0 - Time.realtimeSinceStartup;
+			return (uint)(s_StartUpTime + Time.realtimeSinceStartup);
 		}
 
 		/// <summary>

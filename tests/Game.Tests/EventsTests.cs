@@ -38,8 +38,7 @@ namespace Game.Tests
 					GameHarness.Play("tap " + Phone + "/optionsButtonContainer/chatOptionBtnPrefab(Clone) KwChatOptionUIObject.OnClick", "frames 60");
 			}
 			// The phone's chat drops a pick within a whole second of its last (Yui's answer).
-			System.Threading.Thread.Sleep(2100);
-			GameHarness.Play("tap " + Phone + "/optionsButtonContainer/chatOptionBtnPrefab(Clone)[1] KwChatOptionUIObject.OnClick", "frames 400");
+			GameHarness.Play("frames 60", "tap " + Phone + "/optionsButtonContainer/chatOptionBtnPrefab(Clone)[1] KwChatOptionUIObject.OnClick", "frames 400");
 			Assert.Equal(2, GameEventImproveManager.GetImproveValue());
 			Assert.Contains("[screen] Shibuya_Cafe_1_event", GameHarness.Screen());
 

@@ -64,6 +64,8 @@ namespace Game.Tests
 			SetStatic(typeof(Sollevik.DeviceCredential), "uiid", null);
 			SetStatic(typeof(KwActionService), "sharedInstance", null);
 			SetStatic(typeof(pellaNo.Manager.gtGameManager), "isFirstTransition", true);
+			// Its clock is the wall clock again at the start (the frames run its real time ahead).
+			SetStatic(typeof(pellaNo.gtHelpers), "s_StartUpTime", double.NaN);
 			// The asset downloader (its asset list, its folder on the device) is made again too.
 			SetStatic(typeof(AssetDownloader), "instance", null);
 			// A new process holds no closet either, and no event manager (made once a process, polling that game).

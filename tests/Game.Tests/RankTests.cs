@@ -75,7 +75,7 @@ namespace Game.Tests
 				Assert.StartsWith(share, GameHarness.Field<InputField>(tweet, "inputField").text);
 
 				// Unfollowing from the ranking asks first.
-				GameHarness.Play("tap TwitterUIController.OnClickCancelButton 0.5", "frames 30", "tap HudController.HideCurrentShownHud", "frames 30",
+				GameHarness.Play("tap TwitterUIController.OnClickCancelButton", "frames 30", "tap HudController.HideCurrentShownHud", "frames 30",
 					"tap HudController.ShowLeaderboardUI", "frames 60",
 					"tap " + Ranking + " LeaderboardItemController.OnClickUnFollow", "frames 30");
 				Shows("Ann");

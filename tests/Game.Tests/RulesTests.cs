@@ -160,9 +160,10 @@ namespace Game.Tests
 			Thread.Sleep(1600);
 			Assert.Equal(5001u, KwServerRequest.GetServerTimeStamp());
 
-			// The stand-in server's next answer sets it to its clock.
+			// The stand-in server's next answer sets it to its clock (the wall clock, which the game's frames run ahead of).
 			Send(new KwServerRequest { Category = "gift", Action = "num" });
-			Assert.InRange(KwServerRequest.GetServerTimeStamp(), gtHelpers.SecondsSince1970() - 1, gtHelpers.SecondsSince1970());
+			long now = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+			Assert.InRange(KwServerRequest.GetServerTimeStamp(), now - 1, now);
 		}
 
 		// ---------------------------------------------------------------- master data

@@ -265,14 +265,12 @@ namespace Game.Tests
 			GameHarness.Play(Birthday("90", "7"));
 			Assert.Contains("誕生日は年4桁、月2桁で入力して下さい", GameHarness.Screen());
 			// The diamond shop opens once in two seconds: the player waits before trying again.
-			GameHarness.Play(ErrorOK);
-			System.Threading.Thread.Sleep(2100);
+			GameHarness.Play(ErrorOK, "frames 60");
 			var next = System.DateTime.Now.AddMonths(1);
 			GameHarness.Play(Birthday(next.Year.ToString(), next.Month.ToString("00")));
 			Assert.Contains("誕生日として未来は設定できません", GameHarness.Screen());
 			Assert.DoesNotContain("/productName: ", GameHarness.Screen());
-			GameHarness.Play(ErrorOK);
-			System.Threading.Thread.Sleep(2100);
+			GameHarness.Play(ErrorOK, "frames 60");
 
 			// A 14-year-old may pay 5000 a month: the 6000 and 9800 packs are not offered.
 			GameHarness.Play(Birthday((System.DateTime.Now.Year - 14).ToString(), "01"));

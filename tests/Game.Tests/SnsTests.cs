@@ -27,8 +27,7 @@ namespace Game.Tests
 		/// <summary>After a tweet, its note closed and, as the booth takes a new shot only two seconds after the last, another shot.</summary>
 		static void ShootAgain()
 		{
-			GameHarness.Play("tap HudController/modalDialog ModalDialogController.OnClickOKButton", "frames 5");
-			System.Threading.Thread.Sleep(2100);
+			GameHarness.Play("tap HudController/modalDialog ModalDialogController.OnClickOKButton", "frames 60");
 			GameHarness.Play(AvatarTests.Shoot(1));
 		}
 

@@ -77,12 +77,18 @@ namespace Game.Tests
 			Assert.Equal(KwGameManager.Instance.PlayerInfo.Coin, Me().Cash);
 		}
 
-		// J4 (issue 15): the welcome chat pays and starts the room quest; Ken's "Maybe later." costs nothing and goes
-		// to its own answer, sent as his second option; his first option costs 20 coins and starts his shift.
+		// J4 (issue 15): the welcome chat pays and starts the room quest (its walkway can't be pressed before); Ken's
+		// "Maybe later." costs nothing and goes to its own answer, sent as his second option; his first option costs
+		// 20 coins and starts his shift.
 		[Fact]
 		public void WelcomeChatPaysAndKensFreeOptionCostsNothingWhileHisFirstCosts20()
 		{
-			GameHarness.NewPlayer();
+			Assert.True(GameHarness.Start());
+			GameHarness.Play(GameHarness.ToTheFirstRoom);
+			var said = new System.IO.StringWriter();
+			Start.Runner.Command(GameHarness.ToMyRoom[0], said);
+			Assert.Contains("can't be pressed: its Button is switched off", said.ToString());
+			GameHarness.Play(GameHarness.WelcomeChat);
 			Assert.Equal(1100, Me().Cash);
 			Assert.Equal(new[] { "op", "cs", "co" }, Me().Actions.Select(a => (string)a["type"]));
 			Assert.DoesNotContain("Welcome to your new room!", GameHarness.Screen());
@@ -94,8 +100,7 @@ namespace Game.Tests
 			GameHarness.Play("tap " + Bubble + " KwChatUIObject.OnClick", "frames 30");
 			GameHarness.Play(Option(2));
 			Assert.Contains("No problem. Come back anytime!", GameHarness.Screen());
-			// The chat drops a pick within a whole second of the last.
-			System.Threading.Thread.Sleep(2100);
+			// The chat drops a pick within a whole second of the last: the frames after it are two seconds.
 			GameHarness.Play(Option(0));
 			GameHarness.Play(GameHarness.ToMyRoom);
 			var picks = Me().Actions.Where(a => (string)a["type"] == "co" && (string)a["related_id"] == "chat_cafe_ken").ToList();

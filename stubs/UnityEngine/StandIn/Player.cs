@@ -114,6 +114,7 @@ namespace UnityEngine.StandIn
 			FrameCount++;
 			Time.s_DeltaTime = FrameStep;
 			Time.s_Time += FrameStep;
+			Time.StepRealTime(FrameStep);
 			RunPosted();
 			foreach (Component c in s_Components.ToArray())
 			{
@@ -347,18 +348,27 @@ namespace UnityEngine.StandIn
 
 		// Calls a method by name with arguments (strings are converted to the parameter types, see Convert), as a
 		// button bound to that handler does; a handler written as a coroutine is started. Exceptions of the handler
-		// are logged; an argument that does not fit throws ArgumentException before the call.
+		// are logged; an argument that does not fit throws ArgumentException before the call. Optional parameters
+		// left out take their defaults.
 		public static object Call(object target, string method, params object[] args)
 		{
 			MethodInfo m = Messages.Find(target.GetType(), method, args.Length);
+			for (int n = args.Length + 1; m == null && n <= args.Length + 8; n++)
+			{
+				m = Messages.Find(target.GetType(), method, n);
+				if (m != null && !m.GetParameters()[args.Length].IsOptional)
+					m = null;
+			}
 			if (m == null)
 				throw new MissingMethodException(target.GetType().FullName, method);
 			ParameterInfo[] ps = m.GetParameters();
-			object[] converted = new object[args.Length];
-			for (int i = 0; i < args.Length; i++)
+			object[] converted = new object[ps.Length];
+			for (int i = 0; i < ps.Length; i++)
 			{
 				Type pt = ps[i].ParameterType;
-				if (args[i] is string && pt != typeof(string) && pt != typeof(object))
+				if (i >= args.Length)
+					converted[i] = ps[i].DefaultValue;
+				else if (args[i] is string && pt != typeof(string) && pt != typeof(object))
 					converted[i] = Convert((string)args[i], pt);
 				else if (args[i] != null && !pt.IsInstanceOfType(args[i]))
 					throw new ArgumentException(args[i] + " is no " + pt.Name);
