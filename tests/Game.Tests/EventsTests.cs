@@ -60,8 +60,7 @@ namespace Game.Tests
 					GameHarness.Play("tap " + Phone + "/optionsButtonContainer/chatOptionBtnPrefab(Clone) KwChatOptionUIObject.OnClick", "frames 60");
 			}
 			// The phone's chat drops a pick within a whole second of its last (Yui's answer).
-			System.Threading.Thread.Sleep(2100);
-			GameHarness.Play("tap " + Phone + "/optionsButtonContainer/chatOptionBtnPrefab(Clone)[1] KwChatOptionUIObject.OnClick", "frames 400");
+			GameHarness.Play("frames 60", "tap " + Phone + "/optionsButtonContainer/chatOptionBtnPrefab(Clone)[1] KwChatOptionUIObject.OnClick", "frames 400");
 		}
 
 		// Issue 21: the event page's links, followed by their text. After Ken's call is accepted, its LIKE sets the
