@@ -88,6 +88,25 @@ namespace GameServer
 			return Users.Values.FirstOrDefault(u => u.Uid == uid);
 		}
 
+		/// <summary>
+		/// Adds fans to the player (if any), whose rank then follows them as the client reads the master's rank table
+		/// (KwMasterData.GetRankDataByFan: the lowest rank whose "fans" the player has not reached; past them all, the
+		/// highest); each rank newly reached gives its reward, as the rank-up popup shows it.
+		/// </summary>
+		void AddFans(User user, int fans)
+		{
+			if (user == null) return;
+			user.Add("fans", fans);
+			var ranks = Table("rank").OfType<JsonObject>().ToList();
+			int rank = ranks.Where(r => user.Fans < (int)r["fans"]).Select(r => (int)r["rank"]).DefaultIfEmpty(ranks.Select(r => (int)r["rank"]).DefaultIfEmpty(user.Rank).Max()).Min();
+			foreach (JsonObject row in ranks.Where(r => (int)r["rank"] > user.Rank && (int)r["rank"] <= rank))
+			{
+				if ((string)row["reward_type"] == "avatar") user.Closet[(int)row["reward_id"]] = user.Closet.GetValueOrDefault((int)row["reward_id"]) + (int)row["reward_amount"];
+				else user.Add((string)row["reward_type"], (int)row["reward_amount"]);
+			}
+			user.Rank = Math.Max(user.Rank, rank);
+		}
+
 		/// <summary>The service's close status (the settings' flags of global/initialize) added to that content.</summary>
 		JsonObject CloseStatus(JsonObject info)
 		{
@@ -728,8 +747,8 @@ namespace GameServer
 					{
 						likes.Add(user.Uid);
 						fans = (int?)master["constant"]?["like_fans"] ?? 0;
-						user.Add("fans", fans);
-						UserById((int)post["uid"])?.Add("fans", fans);
+						AddFans(user, fans);
+						AddFans(UserById((int)post["uid"]), fans);
 					}
 					return Ok(new JsonObject { ["liked_num"] = likes.Count, ["num_you_got_fans"] = fans, ["num_she_got_fans"] = fans, ["num_your_fans"] = user.Fans });
 				}

@@ -62,9 +62,13 @@ namespace Game.Tests
 			GameHarness.Play("tap HudController/modalDialog ModalDialogController.OnClickOKButton");
 
 			GameHarness.Play(PickTheStripedShirt);
+			// and the Pleated Skirt, the bottoms tab's only row.
+			GameHarness.Play("tap ItemCategoryController.OnClickCategoryTab bottoms", "frames 5",
+				"tap " + MakerRow + " TopSceneCharacterMakerItemController.OnClickAction", "frames 5");
 			GameHarness.Play(GameHarness.ToTheFirstRoom.Skip(4).ToArray());
 			var user = GameHarness.PlayerOnServer();
 			Assert.Equal(8, user.Wearing["tops"]);
+			Assert.Equal(9, user.Wearing["skirt"]);
 			Assert.Equal(System.Convert.ToInt32(hair), user.Wearing["hair"]);
 			Assert.True(user.Closet.ContainsKey(8) && user.Closet.ContainsKey(7));
 			Assert.True(user.ThumbLast > 0);
@@ -89,6 +93,8 @@ namespace Game.Tests
 			Assert.Contains("このコーデにしますか？", GameHarness.Screen());
 			GameHarness.Play("tap HudController/yesNoModalDialog ModalDialogController.OnClickOKButton", "frames 400");
 			Assert.Equal(7, GameHarness.PlayerOnServer().Wearing["tops"]);
+			// The slots nothing was picked for stay empty.
+			Assert.All(new[] { "skirt", "onepiece", "outer", "hat1" }, slot => Assert.Equal(0, GameHarness.PlayerOnServer().Wearing[slot]));
 			Assert.Contains("[screen] TutMyRoom", GameHarness.Screen());
 		}
 

@@ -45,7 +45,7 @@ namespace Game.Tests
 			Assert.Contains("[console] > abgroup\n[Log] [DEBUG] Your ABGroup is 0\n[Log] [console] 0", GameHarness.Log.ToString());
 
 			// The HUD's debug button opens the avatar tool: its lists show the avatar's slots and the chosen slot's
-			// items ("None" first); a tap on an item puts it on in that slot.
+			// items ("None" first); a tap on an item, the last one too, puts that item on in that slot.
 			GameHarness.Play("tap HudController/debugToolButton DebugTool_HudButton.LoadDebugScene", "frames 60");
 			Assert.StartsWith("[screen] DebugTool_Avatar", GameHarness.Screen());
 			var tool = GameHarness.Find<DebugTool_AvatarController>();
@@ -56,10 +56,12 @@ namespace Game.Tests
 			GameHarness.Play(string.Format("tap {0}[{1}] gtButton.OnClick", Slots, s + 1), "frames 1");
 			Assert.Contains(Items + "[1]/label: None\n", GameHarness.Screen());
 			Assert.Contains(Items + "[2]/label: " + slots[s].customizations[0].name + "\n", GameHarness.Screen());
-			string worn = AvatarService.GetInstance().GetAvatarDataString(tool.avatar);
-			GameHarness.Play(string.Format("tap {0}[2] gtButton.OnClick", Items), "frames 2");
-			Assert.Equal(1, slots[s].selectedCustomization);
-			Assert.NotEqual(worn, AvatarService.GetInstance().GetAvatarDataString(tool.avatar));
+			foreach (var item in new[] { slots[s].customizations.First(), slots[s].customizations.Last() })
+			{
+				GameHarness.Play(string.Format("tap {0}[{1}] gtButton.OnClick", Items, slots[s].customizations.IndexOf(item) + 2), "frames 2");
+				Assert.Contains(string.Format("\"{0}\":{1}", slots[s].name, item.GetItemId()), AvatarService.GetInstance().GetAvatarDataString(tool.avatar));
+			}
+			Assert.DoesNotContain("[Exception]", GameHarness.Log.ToString());
 
 			// The auth button reads the closet and what the player wears, and puts on tops 0 or 7.
 			var user = GameHarness.PlayerOnServer();

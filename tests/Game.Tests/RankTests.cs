@@ -60,7 +60,8 @@ namespace Game.Tests
 				GameHarness.Play(OwnServer.FollowTheSecondOnTheRanking);
 				Assert.Equal(new[] { ann }, me.Followings);
 
-				// Two likes on Ann's posts give 50 fans each: 100 is rank 2, whose popup shows; its share opens a tweet.
+				// Two likes on Ann's posts give 50 fans each: 100 is rank 2 on the server, with its 10 diamonds, for both;
+				// its popup shows, its reward received matches the server's, and its share opens a tweet.
 				GameHarness.Play("tap HudController/bottomHudController BottomHudController.OnClickFeedButton", "frames 60",
 					"tap HudController/feedHudController/_feedListCtrl/_parent/FeedItem0 FeedContentController.OnClickLikeButton", "frames 60",
 					"tap HudController/feedHudController/_feedListCtrl/_parent/FeedItem1 FeedContentController.OnClickLikeButton", "frames 200");
@@ -68,15 +69,20 @@ namespace Game.Tests
 				Shows("rankingController/txtCurrentFan: 100");
 				Shows("rankUpPopupPrefab(Clone)/_txtContent: おめでとう！ファンが100人を越えたよ☆");
 				Shows("_currentRankUpItem/_txtRewardValue: +10");
-				GameHarness.Play("tap RankUpPopupController.OnClickOK", "frames 30", "tap RankUpSNSPopupController.OnClickOK", "frames 30");
+				Assert.All(new[] { me, server.Users.Values.Single(u => u.Uid == ann) }, u => Assert.Equal((2, 60), (u.Rank, u.Diamond)));
+				GameHarness.Play("tap HudController/popupHudBase/rankUpPopupPrefab(Clone)/_currentRankUpItem RankUpItemPopupController.OnClickRecieve", "frames 30",
+					"tap RankUpSNSPopupController.OnClickOK", "frames 30");
 				var tweet = GameHarness.Find<TwitterUIController>();
 				Assert.NotNull(tweet);
 				string share = string.Format(GameHarness.Field<string>(RankingController.Instance, "twitterSNSShareMsg"), 100);
 				Assert.StartsWith(share, GameHarness.Field<InputField>(tweet, "inputField").text);
 
+				GameHarness.Play("tap TwitterUIController.OnClickCancelButton 0.5", "frames 30", "tap HudController.HideCurrentShownHud", "frames 30");
+				GameHarness.PickUp();
+				Shows("starsText: 60");
+
 				// Unfollowing from the ranking asks first.
-				GameHarness.Play("tap TwitterUIController.OnClickCancelButton 0.5", "frames 30", "tap HudController.HideCurrentShownHud", "frames 30",
-					"tap HudController.ShowLeaderboardUI", "frames 60",
+				GameHarness.Play("tap HudController.ShowLeaderboardUI", "frames 60",
 					"tap " + Ranking + " LeaderboardItemController.OnClickUnFollow", "frames 30");
 				Shows("Ann");
 				GameHarness.Play("tap ContactPopupController.OnClickOK", "frames 60");

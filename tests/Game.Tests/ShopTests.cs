@@ -62,7 +62,8 @@ namespace Game.Tests
 			tap ShopScreenController.OnClickCartBuyButton
 			frames 30");
 
-		// The purchase done (the quest "Buy a new top" clears with it), the player goes on shopping and leaves the shop.
+		// The purchase done (the quest "Buy a new top" clears with it, and its hint goes), the player goes on shopping and
+		// leaves the shop.
 		static readonly string[] BuyAndLeave = Lines(@"
 			tap ShopConfirmMessage.OnClickYes
 			frames 60
@@ -95,6 +96,7 @@ namespace Game.Tests
 
 			GameHarness.Play(BuyAndLeave.Skip(2).ToArray());
 			Assert.StartsWith("[screen] Shibuya_Building_3", GameHarness.Screen());
+			Assert.DoesNotContain("Buy a Striped Shirt in the shop", GameHarness.Screen());
 			Assert.DoesNotContain("[Exception]", Played());
 		}
 

@@ -112,7 +112,7 @@ namespace Game.Tests
 		}
 
 		// J3 (issue 13): Seaside Station is locked below level 2; Ken's shift brings a new player there, the travel menu
-		// takes them for its fare, and the station's walkway leads back to the cafe.
+		// takes them for its fare, and the station's walkway leads back to the cafe for free.
 		[Fact]
 		public void TravelTakesThePlayerToSeasideStationFromLevel2ForItsFareAndTheWalkwayLeadsBack()
 		{
@@ -147,6 +147,7 @@ namespace Game.Tests
 			GameHarness.Play(GameHarness.ToTheCafe);
 			Assert.Contains("[screen] Shibuya_Cafe_1", GameHarness.Screen());
 			Assert.Equal(3, Me().Location);
+			Assert.Equal(cash - 50, Me().Cash);
 		}
 
 		// J7 (issue 13): Ken's shift alone, then the cafe's date button with an NPC partner from the picker, then the
