@@ -7,8 +7,8 @@ namespace Game.Tests
 	/// <summary>The first avatar (J2), the dressing room and greeting (J8), the photo booth (J9), by typed commands.</summary>
 	public class AvatarTests
 	{
-		const string MakerRow = "TopScene/clothChange/itemCategory/contentList/_parent/item/parent/buttonPrefab(Clone)";
-		internal const string DressingRow = "customizeScreen/customize/itemCategory/contentList/_parent/item/parent/buttonPrefab(Clone)";
+		const string MakerRow = "TopScene/clothChange/itemCategory/contentList/_parent/item/baseObject/parent/buttonPrefab(Clone)";
+		internal const string DressingRow = "customizeScreen/customize/itemCategory/contentList/_parent/item/baseObject/parent/buttonPrefab(Clone)";
 
 		static readonly string[] PickTheStripedShirt =
 		{
@@ -79,7 +79,7 @@ namespace Game.Tests
 			GameHarness.Play(NewPlayerInStripes);
 			GameHarness.Play("tap HudController.OnClickCustomizationButton", "frames 120",
 				"tap CustomizeScreenController.OnClickOpenGreetingDialog", "frames 30",
-				"type customizeScreen/customize/greetingDialog/inputField Hello from  the park!",
+				"type customizeScreen/customize/greetingDialog/baseObject/inputField Hello from  the park!",
 				"tap GreetingDialogController.OnClickOKButton", "frames 60");
 			Assert.Equal("Hello from  the park!", GameHarness.PlayerOnServer().Greeting);
 
@@ -105,7 +105,7 @@ namespace Game.Tests
 
 			// Beach at Dusk is for level 3 (the player is 2): "buy and shoot" shoots without charging or giving it.
 			GameHarness.Play(Shoot(2));
-			Assert.Contains("moneyThreeSelectModalDialog/cashNumberText: 500", GameHarness.Screen());
+			Assert.Contains("moneyThreeSelectModalDialog/parentObject/cashNumberText: 500", GameHarness.Screen());
 			GameHarness.Play("tap HudController/moneyThreeSelectModalDialog ModalDialogController.OnClickOKButton", "frames 60");
 			Assert.Contains("撮影が完了しました", GameHarness.Screen());
 			Assert.Equal(coin, KwGameManager.Instance.PlayerInfo.Coin);

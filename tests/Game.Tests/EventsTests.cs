@@ -52,8 +52,8 @@ namespace Game.Tests
 			Assert.Equal("event_improve_cafe", (string)Me().Actions.Last(a => (string)a["type"] == "pf")["related_id"]);
 			Assert.Equal(10, Me().FeaturePoints["improve_cafe"]);
 			Assert.Equal("improve_cafe", GameHarness.Find<EventClearPopupController>().GetEventKey());
-			Assert.Contains("eventClearPopupPrefab(Clone)/_EPPoint: 10", GameHarness.Screen());
-			Assert.Contains("eventClearPopupPrefab(Clone)/_NowPointValue: 10/50", GameHarness.Screen());
+			Assert.Contains("eventClearPopupPrefab(Clone)/baseObject/_EPPoint: 10", GameHarness.Screen());
+			Assert.Contains("eventClearPopupPrefab(Clone)/baseObject/_NowPointValue: 10/50", GameHarness.Screen());
 			GameHarness.Play("tap TransitionButtonController.LoadPreviousLocation", "frames 400");
 			Assert.Contains("[screen] Shibuya_Cafe_1", GameHarness.Screen());
 		}
@@ -84,7 +84,7 @@ namespace Game.Tests
 			GameHarness.Play("tap DirectiveTutorialDialogController.OnClickCloseButton", "frames 30");
 			GameHarness.Play(GameHarness.ToTheCafe);
 			Assert.Contains("_txtEventType: イベント", GameHarness.Screen());
-			GameHarness.Play("tap HudController/popupParent/eventViewPrefab(Clone)/contentTop/prefab(Clone)[1] EventItemController.OnClickDetail", "frames 60");
+			GameHarness.Play("tap HudController/popupParent/eventViewPrefab(Clone)/baseObject/contentTop/prefab(Clone)[1] EventItemController.OnClickDetail", "frames 60");
 			Assert.EndsWith("/s/feature/improve_cafe/play.html", GameHarness.Find<UniWebView>().url);
 		}
 
@@ -126,7 +126,7 @@ namespace Game.Tests
 			GameHarness.Server.ErrorCodeForAll = 500;
 			GameHarness.Play(GameHarness.ToTheCafe);
 			GameHarness.Server.ErrorCodeForAll = 0;
-			Assert.Contains("HudController/modalDialog/titleText: 通信障害", GameHarness.Screen());
+			Assert.Contains("HudController/modalDialog/parentObject/titleText: 通信障害", GameHarness.Screen());
 			GameHarness.Play("tap HudController/modalDialog ModalDialogController.OnClickOKButton", "frames 300");
 			Assert.Equal("POST /v1_5_1/global/sync", GameHarness.Server.Log.Last(l => l.Contains("/v1_5_1/")));
 			Assert.True(Player.QuitRequested);

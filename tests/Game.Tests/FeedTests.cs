@@ -10,7 +10,7 @@ namespace Game.Tests
 	public class FeedTests
 	{
 		const string Rows = "HudController/feedHudController/_feedListCtrl/_parent/";
-		const string Bleep = "HudController/popupParent/bleepPrefab(Clone)/inputField";
+		const string Bleep = "HudController/popupParent/bleepPrefab(Clone)/baseObject/inputField";
 
 		/// <summary>The screen shows that text (the screen printed when not).</summary>
 		static void Shows(string text)
@@ -45,24 +45,24 @@ namespace Game.Tests
 					"tap BleepUIController.OnClickBleepButton", "frames 30");
 				Assert.Single(server.Log, l => l.StartsWith("POST /v1_5_1/bleeper/status"));   // Ann's only
 				GameHarness.Play("type " + Bleep + " Hello feed from me", "tap BleepUIController.OnClickBleepButton", "frames 60");
-				Shows(Rows + "FeedItem0/_txtDetailText: Hello feed from me");
-				Shows(Rows + "FeedItem1/_txtDetailText: Ann says hi");
+				Shows(Rows + "FeedItem0/baseObject/_txtDetailText: Hello feed from me");
+				Shows(Rows + "FeedItem1/baseObject/_txtDetailText: Ann says hi");
 
 				// Liking one's own post is refused; Ann's is liked and gives fans to both.
 				GameHarness.Play("tap " + Rows + "FeedItem0 FeedContentController.OnClickLikeButton", "frames 30");
 				Shows("自分のつぶやきにイイネ！はできません");
 				GameHarness.Play("tap HudController/modalDialog ModalDialogController.OnClickOKButton", "frames 30",
 					"tap " + Rows + "FeedItem1 FeedContentController.OnClickLikeButton", "frames 60");
-				Shows(Rows + "FeedItem1/_txtBtnLikeTotal: 1");
+				Shows(Rows + "FeedItem1/baseObject/_txtBtnLikeTotal: 1");
 				Assert.Equal(50, me.Fans);
 				Assert.Equal(50, server.Users.Values.Single(u => u.Uid == ann).Fans);
 
 				// A reply mentions Ann; her timeline shows her posts only.
 				GameHarness.Play("tap " + Rows + "FeedItem1 FeedContentController.OnClickReplyButton", "frames 30",
 					"type " + Bleep + " Hi Ann, thanks!", "tap BleepUIController.OnClickBleepButton", "frames 60");
-				Shows(Rows + "FeedItem0/_txtDetailText: Hi Ann, thanks!");
+				Shows(Rows + "FeedItem0/baseObject/_txtDetailText: Hi Ann, thanks!");
 				GameHarness.Play("tap " + Rows + "FeedItem0 FeedContentController.OnClickDetailButton", "frames 60");
-				Shows("_feedDetailCtrl/_txtMention: Ann");
+				Shows("_feedDetailCtrl/baseObject/_txtMention: Ann");
 				GameHarness.Play("tap " + Rows + "FeedItem2 FeedContentController.OnClickFriend", "frames 60");
 				string timeline = string.Join("\n", GameHarness.Screen().Split('\n').Where(l => l.Contains("_friendTimelinePrefab")));
 				Assert.Contains("Ann says hi", timeline);
@@ -120,7 +120,7 @@ namespace Game.Tests
 		public static readonly string[] FollowTheSecondOnTheRanking =
 		{
 			"tap HudController.ShowLeaderboardUI", "frames 60",
-			"tap HudController/leaderboardController/leaderboardListCtrl/_parent/LeaderboardItem 1 LeaderboardItemController.OnClickFollow", "frames 60",
+			"tap HudController/leaderboardController/_baseObject/leaderboardListCtrl/_parent/LeaderboardItem 1 LeaderboardItemController.OnClickFollow", "frames 60",
 			"tap HudController.HideCurrentShownHud", "frames 30",
 		};
 	}

@@ -12,7 +12,7 @@ namespace Game.Tests
 	/// </summary>
 	public class OptionsTests
 	{
-		const string Options = "HudController/dialogParent/optionPopupPrefab(Clone)";
+		const string Options = "HudController/dialogParent/optionPopupPrefab(Clone)/baseObject";
 		static readonly string[] OpenOptions = { "tap TopHudController.OnClickPopOptionDialog", "frames 30" };
 		const string Ok = "tap HudController/modalDialog ModalDialogController.OnClickOKButton";
 
@@ -71,19 +71,19 @@ namespace Game.Tests
 		{
 			GameHarness.NewPlayer();
 			GameHarness.Play(OpenOptions);
-			Shows(Options + "/newsNumberUI/numberText: 2");
+			Shows(Options + "/newsNumberUI/baseObject/numberText: 2");
 			GameHarness.Play("tap OptionDialogController.OnClickNewsButton", "frames 60");
 			// Newest first.
-			Shows("NewsDialogController/_newsListCtrl/0/_txtTitle: Spring Closet Gacha");
-			Shows("NewsDialogController/_newsListCtrl/1/_txtTitle: Welcome!");
-			Shows("NewsDialogController/_txtPageInfo: 1/1");
+			Shows("NewsDialogController/baseObject/_newsListCtrl/0/_txtTitle: Spring Closet Gacha");
+			Shows("NewsDialogController/baseObject/_newsListCtrl/1/_txtTitle: Welcome!");
+			Shows("NewsDialogController/baseObject/_txtPageInfo: 1/1");
 			// Both read, the badge is gone when the options open again.
-			GameHarness.Play("tap HudController/popupParent/NewsDialogController/_newsListCtrl/0 NewsListItemController.OnClickDetail", "frames 30",
+			GameHarness.Play("tap HudController/popupParent/NewsDialogController/baseObject/_newsListCtrl/0 NewsListItemController.OnClickDetail", "frames 30",
 				"tap NewsDetailController.OnClickClose", "frames 30");
-			GameHarness.Play("tap HudController/popupParent/NewsDialogController/_newsListCtrl/1 NewsListItemController.OnClickDetail", "frames 30",
+			GameHarness.Play("tap HudController/popupParent/NewsDialogController/baseObject/_newsListCtrl/1 NewsListItemController.OnClickDetail", "frames 30",
 				"tap NewsDetailController.OnClickClose", "frames 30", "tap NewsDialogController.OnClickClose", "frames 30");
 			GameHarness.Play(OpenOptions);
-			Shows(Options + "/newsNumberUI/numberText: 0");
+			Assert.DoesNotContain("newsNumberUI", GameHarness.Screen());
 		}
 
 		[Fact]
@@ -93,8 +93,8 @@ namespace Game.Tests
 			GameHarness.Play(OpenOptions);
 			GameHarness.Play("tap OptionDialogController.OnClickHelp", "frames 60");
 			Shows("Getting started");
-			GameHarness.Play("tap HudController/popupParent/HelpDialogController/_helpListCtrl/_parent/HelpData1 HelpListItemController.OnClickButton", "frames 60");
-			Shows("HelpSubData0/_txtContent: What are diamonds?");
+			GameHarness.Play("tap HudController/popupParent/HelpDialogController/baseObject/_helpListCtrl/_parent/HelpData1 HelpListItemController.OnClickButton", "frames 60");
+			Shows("HelpSubData0/baseObject/_txtContent: What are diamonds?");
 			GameHarness.Play("tap HelpDialogController.SendFeedbackMailIdea");
 			string guid = GameHarness.PlayerOnServer().Guid;
 			Assert.NotEqual("", guid);
@@ -109,7 +109,7 @@ namespace Game.Tests
 			GameHarness.Play(OpenOptions);
 			GameHarness.Play("tap OptionDialogController.OnClickInputPlayerNameButton", "frames 30",
 				"type HudController/inputUserNameDialog    ", "tap InputUserNameDialogController.OnClickOKButton", "frames 30");
-			Shows("inputUserNameDialog/errorMessage: 名前を入力してください");
+			Shows("inputUserNameDialog/baseObject/errorMessage: 名前を入力してください");
 			Assert.DoesNotContain("user_name", GameHarness.Log.ToString());
 			GameHarness.Play("type HudController/inputUserNameDialog   Hanako Ito ", "tap InputUserNameDialogController.OnClickOKButton", "frames 60");
 			Shows("名前変更しました / \"Hanako Ito\" になりました");
@@ -137,7 +137,7 @@ namespace Game.Tests
 			Assert.Single(GameHarness.PlayerOnServer().Gifts);
 		}
 
-		const string Inherit = "HudController/popupParent/InheritDialogController";
+		const string Inherit = "HudController/popupParent/InheritDialogController/baseObject";
 
 		[Fact]
 		public void ATransferCodeIsIssuedForAValidPasswordOnly()
@@ -164,13 +164,13 @@ namespace Game.Tests
 			{
 				OwnServer.NewPlayer(device, server);
 				GameHarness.Play("tap HudController/topHudController/buyDiamondButton HudController.OnClickAddDiamondButton false", "frames 60");
-				Shows("GameManager/modalDialog/mainText: Payments end soon");
+				Shows("GameManager/modalDialog/parentObject/mainText: Payments end soon");
 				GameHarness.Play("tap GameManager/modalDialog ModalDialogController.OnClickOKButton", "frames 30",
 					"tap HudController/inputUserBirthdayDialog ModalDialogController.OnClickCancelButton", "frames 30",
 					"tap HudController.HideCurrentShownHud", "frames 30");
 				GameHarness.Play(OpenOptions);
 				GameHarness.Play("tap " + Options + "/refundButton OptionDialogController.OnClickRefundButton", "frames 30");
-				Shows("dialogController/titleText: 返金の受付に関して");
+				Shows("dialogController/parentObject/titleText: 返金の受付に関して");
 				GameHarness.Play("tap RefundCanvasController.OnClickRefundPageButton", "frames 30");
 				Shows("有償ダイヤがありません");
 				Assert.Empty(Player.OpenedUrls);
@@ -181,6 +181,7 @@ namespace Game.Tests
 				GameHarness.Play("tap GameManager/modalDialog ModalDialogController.OnClickOKButton", "frames 30",
 					"tap " + Options + "/refundButton OptionDialogController.OnClickRefundButton", "frames 30");
 				Shows("有償：120個");
+				Assert.DoesNotContain("有償ダイヤがありません", GameHarness.Screen());
 				GameHarness.Play("tap RefundCanvasController.OnClickRefundPageButton", "frames 60");
 				string token = server.RefundTokens.Single(t => t.Value == account).Key;
 				Assert.Equal(server.BaseUrl + "/sollevik/refund/top?t=" + token, Player.OpenedUrls.Single());
@@ -205,7 +206,7 @@ namespace Game.Tests
 				OwnServer.NewPlayer(device, server);
 				GameHarness.Play("tap HudController/bottomHudController BottomHudController.OnClickFeedButton", "frames 60",
 					"tap FeedHudController.OnClickBleeperButton", "frames 30",
-					"type HudController/popupParent/bleepPrefab(Clone)/inputField Kept on the server", "tap BleepUIController.OnClickBleepButton", "frames 60");
+					"type HudController/popupParent/bleepPrefab(Clone)/baseObject/inputField Kept on the server", "tap BleepUIController.OnClickBleepButton", "frames 60");
 				guid = server.Users.Values.Single().Guid;
 				port = server.Port;
 			}
@@ -214,7 +215,7 @@ namespace Game.Tests
 				OwnServer.Restart(device, server.BaseUrl);
 				Assert.Equal(guid, server.Users.Values.Single().Guid);
 				GameHarness.Play("tap HudController/bottomHudController BottomHudController.OnClickFeedButton", "frames 60");
-				Shows("FeedItem0/_txtDetailText: Kept on the server");
+				Shows("FeedItem0/baseObject/_txtDetailText: Kept on the server");
 				GameHarness.Play("tap HudController.HideCurrentShownHud", "frames 30");
 				GameHarness.Play(OpenOptions);
 				GameHarness.Play("tap OptionDialogController.OnClickDiamondAmount", "frames 60");

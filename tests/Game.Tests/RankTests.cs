@@ -22,7 +22,7 @@ namespace Game.Tests
 			GameHarness.Play(GameHarness.TheTutorial);
 			GameHarness.Play("frames 900");
 			Shows("xpText: Level2");
-			Shows("levelPopupPrefab(Clone)/_txtContent: レベルが 1 から 2 に上がりました！");
+			Shows("levelPopupPrefab(Clone)/baseObject/_txtContent: レベルが 1 から 2 に上がりました！");
 			Shows("_energyStatusCtrl/_txt: 体力：30 → 32");
 			Shows("_diamondRewardCtrl/_txt: +5");
 			GameHarness.Play("tap LevelUpPopupController.OnClickOK", "frames 900");
@@ -36,7 +36,7 @@ namespace Game.Tests
 			Shows("energyText: 72 / 32");
 		}
 
-		const string Ranking = "HudController/leaderboardController/leaderboardListCtrl/_parent/LeaderboardItem 1";
+		const string Ranking = "HudController/leaderboardController/_baseObject/leaderboardListCtrl/_parent/LeaderboardItem 1";
 
 		[Fact]
 		public void FollowFromTheRankingLikesEarnFansAndTheRankUpSharesATweet()
@@ -48,7 +48,7 @@ namespace Game.Tests
 				int ann = OwnServer.OtherPlayerPosts(server, "Ann", "Ann says hi", "Ann again");
 				var me = server.Users.Values.Single(u => u.Uid != ann);
 				GameHarness.Play("tap HudController.ShowLeaderboardUI", "frames 60");
-				Shows(Ranking + "/_txtName: Ann");
+				Shows(Ranking + "/baseObject/_txtName: Ann");
 				// A follow the server refuses shows the error and follows no one.
 				server.ErrorCodeForAll = 500;
 				GameHarness.Play("tap " + Ranking + " LeaderboardItemController.OnClickFollow", "frames 60");
@@ -65,8 +65,8 @@ namespace Game.Tests
 					"tap HudController/feedHudController/_feedListCtrl/_parent/FeedItem0 FeedContentController.OnClickLikeButton", "frames 60",
 					"tap HudController/feedHudController/_feedListCtrl/_parent/FeedItem1 FeedContentController.OnClickLikeButton", "frames 200");
 				Assert.Equal(100, me.Fans);
-				Shows("rankingController/txtCurrentFan: 100");
-				Shows("rankUpPopupPrefab(Clone)/_txtContent: おめでとう！ファンが100人を越えたよ☆");
+				Shows("rankingController/baseObject/txtCurrentFan: 100");
+				Shows("rankUpPopupPrefab(Clone)/baseObject/_txtContent: おめでとう！ファンが100人を越えたよ☆");
 				Shows("_currentRankUpItem/_txtRewardValue: +10");
 				GameHarness.Play("tap RankUpPopupController.OnClickOK", "frames 30", "tap RankUpSNSPopupController.OnClickOK", "frames 30");
 				var tweet = GameHarness.Find<TwitterUIController>();

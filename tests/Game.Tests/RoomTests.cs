@@ -18,7 +18,7 @@ namespace Game.Tests
 
 		// ---- J17: send a gift ----
 
-		const string Hair = "HudController/sendGiftParent/_sendGiftPrefab(Clone)/itemCategoryController/contentListController/_parent/item/parent/buttonPrefab(Clone)[1]";
+		const string Hair = "HudController/sendGiftParent/_sendGiftPrefab(Clone)/itemCategoryController/contentListController/_parent/item/baseObject/parent/buttonPrefab(Clone)[1]";
 
 		[Fact]
 		public void GiftFromContactsReachesTheFriendAndTheLastOneCannotBeGivenAgain()
@@ -45,7 +45,7 @@ namespace Game.Tests
 
 			// Opened again, the dialog reads the closet back: nothing of that item is left to give.
 			GameHarness.Play("tap HudController/modalDialog ModalDialogController.OnClickOKButton", "frames 30", "tap ContactsHudController.OnClickGift", "frames 60");
-			Assert.Contains(Hair + "/ownCountText: x0", GameHarness.Screen());
+			Assert.Contains(Hair + "/baseObject/ownCountText: x0", GameHarness.Screen());
 			GameHarness.Play("tap " + Hair + " GiftSelectContentButtonController.OnClickAction", "frames 10");
 			Assert.Contains("このアイテムはギフトできません", GameHarness.Screen());
 			SocialTests.NoException();

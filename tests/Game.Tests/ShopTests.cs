@@ -11,7 +11,7 @@ namespace Game.Tests
 	/// </summary>
 	public class ShopTests
 	{
-		const string Row = "shopScene/shopScreen/itemCategory/contentList/_parent/item/parent/buttonPrefab(Clone)";
+		const string Row = "shopScene/shopScreen/itemCategory/contentList/_parent/item/baseObject/parent/buttonPrefab(Clone)";
 		const string ErrorOK = "tap HudController/modalDialog ModalDialogController.OnClickOKButton";
 
 		static string[] Lines(string text)
@@ -81,8 +81,8 @@ namespace Game.Tests
 			GameHarness.Play(Cart);
 			int cash = user.Cash, shirts = user.Closet.GetValueOrDefault(8), eyes = user.Closet.GetValueOrDefault(14);
 			Assert.Contains("itemExplainText: Pleated Skirt", GameHarness.Screen());
-			Assert.Contains("cartBuyNumberUI/numberText: 3", GameHarness.Screen());
-			Assert.Contains("shopConfirmMessage/cashNumberText: 900", GameHarness.Screen());
+			Assert.Contains("cartBuyNumberUI/baseObject/numberText: 3", GameHarness.Screen());
+			Assert.Contains("shopConfirmMessage/baseObject/cashNumberText: 900", GameHarness.Screen());
 
 			GameHarness.Play(BuyAndLeave[0], BuyAndLeave[1]);
 			Assert.Equal(cash - 900, user.Cash);
@@ -123,7 +123,7 @@ namespace Game.Tests
 				tap " + Row + @" ShopContentButtonController.OnClickAction
 				frames 30"));
 			Assert.Contains("この商品はレベル 2 で購入できます。", GameHarness.Screen());
-			Assert.Contains("cartBuyNumberUI/numberText: 0", GameHarness.Screen());
+			Assert.DoesNotContain("cartBuyNumberUI", GameHarness.Screen());
 			GameHarness.Play(ErrorOK, "frames 30", "tap ShopScreenController.OnClickCartBuyButton", "frames 30");
 			Assert.Contains("カートの中に商品がありません", GameHarness.Screen());
 			Assert.DoesNotContain("shop/purchase", Log());
@@ -250,8 +250,8 @@ namespace Game.Tests
 			return Lines(@"
 				tap HudController.OnClickAddDiamondButton false
 				frames 30
-				type HudController/inputUserBirthdayDialog/yearInputField " + year + @"
-				type HudController/inputUserBirthdayDialog/monthInputField " + month + @"
+				type HudController/inputUserBirthdayDialog/parentObject/yearInputField " + year + @"
+				type HudController/inputUserBirthdayDialog/parentObject/monthInputField " + month + @"
 				tap HudController/inputUserBirthdayDialog InputUserBirthdayModalDialogController.OnClickOKButton
 				frames 60");
 		}
@@ -299,9 +299,9 @@ namespace Game.Tests
 			var user = GameHarness.PlayerOnServer();
 			GameHarness.Play("tap TopHudController.OnClickPopOptionDialog", "frames 30", "tap OptionDialogController.OnClickDiamondAmount", "frames 60");
 			Assert.Contains("wallet/balance", Log());
-			Assert.Contains("DiamondAmountDialogController/currentAmountText: " + user.Diamond, GameHarness.Screen());
-			Assert.Contains("DiamondAmountDialogController/paidAmountText: 0", GameHarness.Screen());
-			Assert.Contains("DiamondAmountDialogController/freeAmountText: " + user.Diamond, GameHarness.Screen());
+			Assert.Contains("DiamondAmountDialogController/baseObject/currentAmountText: " + user.Diamond, GameHarness.Screen());
+			Assert.Contains("DiamondAmountDialogController/baseObject/paidAmountText: 0", GameHarness.Screen());
+			Assert.Contains("DiamondAmountDialogController/baseObject/freeAmountText: " + user.Diamond, GameHarness.Screen());
 		}
 
 		// ---- J15: gacha ----

@@ -25,7 +25,7 @@ namespace Game.Tests
 			Assert.DoesNotContain("[Exception]", GameHarness.Log.ToString());
 		}
 
-		const string Row = "HudController/popupParent/giftBoxPrefab(Clone)/giftBoxContentListController/";
+		const string Row = "HudController/popupParent/giftBoxPrefab(Clone)/baseObject/giftBoxContentListController/";
 
 		[Fact]
 		public void GiftBoxReceivesOneThenAllAndSendsOneBack()
@@ -36,7 +36,7 @@ namespace Game.Tests
 			foreach (int item in new[] { 3, 4 })
 				GameHarness.Api(bea.Device, "POST", "gift?type=avatar&quantity=1&item_id=" + item + "&to=" + me.Uid);
 			GameHarness.Play("tap TopHudController.OnClickPopOptionDialog", "frames 30", "tap OptionDialogController.OnClickShowGiftBox", "frames 60");
-			Assert.Contains("giftBoxNumberUI/numberText: 2", GameHarness.Screen());
+			Assert.Contains("giftBoxNumberUI/baseObject/numberText: 2", GameHarness.Screen());
 			Assert.Contains(Row + "1/fromPlayerMessage: Beaさんからプレゼントが届きました", GameHarness.Screen());
 
 			GameHarness.Play("tap " + Row + "1 GiftBoxItemController.OnClickReceiveButton", "frames 30", "tap GiftReceivedPopupController.OnClickOK", "frames 30");
@@ -52,7 +52,7 @@ namespace Game.Tests
 
 			// Sent back to Bea: the item she can be given (her own Short Bob is in the closet once), then OK.
 			GameHarness.Play("tap GiftMultiReceivedPopupController.OnClickOK", "frames 30", "tap " + Row + "0 GiftBoxItemController.OnClickSendBackButton", "frames 30",
-				"tap HudController/sendGiftParent/_sendGiftPrefab(Clone)/itemCategoryController/contentListController/_parent/item/parent/buttonPrefab(Clone)[1] GiftSelectContentButtonController.OnClickAction",
+				"tap HudController/sendGiftParent/_sendGiftPrefab(Clone)/itemCategoryController/contentListController/_parent/item/baseObject/parent/buttonPrefab(Clone)[1] GiftSelectContentButtonController.OnClickAction",
 				"frames 30", "tap GiftSelectDialogController.OnClickSendButton", "frames 30", "tap SendGiftConfirmPopupController.OnClickOK", "frames 60");
 			Assert.Contains(Row + "0/giftSendBackButtonView/buttonText: お返し済み", GameHarness.Screen());
 			Assert.Contains(bea.Gifts, g => (int)g["from"] == me.Uid && (int)g["item_id"] == 2);
@@ -69,14 +69,14 @@ namespace Game.Tests
 			var bea = Follower("Bea");
 			var cy = GameHarness.OtherPlayer("Cy");
 			GameHarness.Play("tap HudController.ShowContactsUI", "frames 60");
-			Assert.Contains(Item0 + "/_txtName: Bea", GameHarness.Screen());
+			Assert.Contains(Item0 + "/baseObject/_txtName: Bea", GameHarness.Screen());
 			Assert.Contains("/_txtNpcName: Mina", GameHarness.Screen());
 			Assert.Contains("/_txtNpcName: Ken", GameHarness.Screen());
 
 			// Bea follows me: followed back from the followers, then unfollowed from the followings.
 			GameHarness.Play("tap ContactsHudController.OnClickFollowerTabButton", "frames 30", "tap " + Item0 + " ContactsContentController.OnClickFollow", "frames 30");
 			Assert.Contains(bea.Uid, me.Followings);
-			Assert.Contains(Item0 + "/_txtFriendStatus: Acquaintance", GameHarness.Screen());
+			Assert.Contains(Item0 + "/baseObject/_txtFriendStatus: Acquaintance", GameHarness.Screen());
 			GameHarness.Play("tap ContactsHudController.OnClickFollowingTabButton", "frames 30", "tap " + Item0 + " ContactsContentController.OnClickUnFollow",
 				"frames 30", "tap ContactPopupController.OnClickOK", "frames 30");
 			Assert.DoesNotContain(bea.Uid, me.Followings);
@@ -94,7 +94,7 @@ namespace Game.Tests
 			{
 				BluetoothRadio.Clear();
 			}
-			GameHarness.Play("tap HudController/sendGiftParent/contactRequestPopupPrefab(Clone)/_parent/ContactFriend 0 ContactRequestFriendItemController.OnClickFollow", "frames 30");
+			GameHarness.Play("tap HudController/sendGiftParent/contactRequestPopupPrefab(Clone)/baseObject/_parent/ContactFriend 0 ContactRequestFriendItemController.OnClickFollow", "frames 30");
 			Assert.Contains(cy.Uid, me.Followings);
 			NoException();
 		}

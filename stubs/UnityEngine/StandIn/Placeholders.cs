@@ -3,7 +3,8 @@
 // field named as a prefab, a prefab outside the scene), blank art (and the engine's other assets), and the empty
 // strings, arrays, lists and serializable objects that loading a scene gives. Fields the inspector does not show
 // ([HideInInspector], [NonSerialized], non-public without [SerializeField]) get no object. Placeholders nest to a
-// small depth.
+// small depth. A script's content object that it shows and hides (a dialog's or a list row's parentObject,
+// baseObject, _baseObject) holds the script's other placeholders.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -23,12 +24,29 @@ namespace UnityEngine.StandIn
 			s_Depth++;
 			try
 			{
-				FillFields(c, c.GetType(), c.m_GameObject, 0);
+				FieldInfo content = ContentField(c.GetType());
+				if (content != null && content.GetValue(c) == null)
+					content.SetValue(c, NewObject(content.Name, c.m_GameObject));
+				FillFields(c, c.GetType(), content != null ? (GameObject)content.GetValue(c) : c.m_GameObject, 0);
 			}
 			finally
 			{
 				s_Depth--;
 			}
+		}
+
+		private static FieldInfo ContentField(Type type)
+		{
+			for (Type t = type; t != null && !Cloner.IsEngineType(t); t = t.BaseType)
+			{
+				foreach (string name in new[] { "parentObject", "baseObject", "_baseObject" })
+				{
+					FieldInfo f = t.GetField(name, BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+					if (f != null && f.FieldType == typeof(GameObject) && Cloner.IsSerialized(f))
+						return f;
+				}
+			}
+			return null;
 		}
 
 		private static void FillFields(object target, Type type, GameObject owner, int plainDepth)
