@@ -70,7 +70,7 @@ namespace Game.Tests
 		{
 			KensCallAccepted();
 			GameHarness.Play("tap HudController/bottomHudController BottomHudController.OnClickEventButton", "frames 60",
-				"tap HudController/popupParent/eventViewPrefab(Clone)/contentTop/prefab(Clone)[1] EventItemController.OnClickDetail", "frames 60");
+				"tap HudController/popupParent/eventViewPrefab(Clone)/baseObject/contentTop/prefab(Clone)[1] EventItemController.OnClickDetail", "frames 60");
 			Assert.Contains("    link LIKE: uniwebview://PostFeatureLike?event_key=improve_cafe&shop_id=1", GameHarness.Screen());
 			GameHarness.Play("link LIKE", "frames 30");
 			Assert.Contains("SetShopInviteCallStatus id: 1 , status: 10", GameHarness.Log.ToString());

@@ -70,7 +70,7 @@ namespace Game.Tests
 				Shows("rankUpPopupPrefab(Clone)/baseObject/_txtContent: おめでとう！ファンが100人を越えたよ☆");
 				Shows("_currentRankUpItem/_txtRewardValue: +10");
 				Assert.All(new[] { me, server.Users.Values.Single(u => u.Uid == ann) }, u => Assert.Equal((2, 60), (u.Rank, u.Diamond)));
-				GameHarness.Play("tap HudController/popupHudBase/rankUpPopupPrefab(Clone)/_currentRankUpItem RankUpItemPopupController.OnClickRecieve", "frames 30",
+				GameHarness.Play("tap HudController/popupHudBase/rankUpPopupPrefab(Clone)/baseObject/_currentRankUpItem RankUpItemPopupController.OnClickRecieve", "frames 30",
 					"tap RankUpSNSPopupController.OnClickOK", "frames 30");
 				var tweet = GameHarness.Find<TwitterUIController>();
 				Assert.NotNull(tweet);
