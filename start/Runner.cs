@@ -159,16 +159,11 @@ namespace Start
 			string where = Player.PathOf(component.transform);
 			// A player can't press a button that is switched off or not interactable (the one on the object, or the
 			// nearest above): an open chat switches the walkways' buttons off.
-			for (Transform t = component.transform; t != null; t = t.parent)
+			var button = (Selectable)Player.FindAbove(component.gameObject, typeof(Selectable));
+			if (button != null && (!button.enabled || !button.interactable))
 			{
-				var button = t.gameObject.GetComponents<Selectable>().FirstOrDefault();
-				if (button == null) continue;
-				if (!button.enabled || !button.interactable)
-				{
-					output.WriteLine("[start] " + Player.PathOf(t) + " can't be pressed: its " + button.GetType().Name + " is " + (button.enabled ? "not interactable" : "switched off"));
-					return;
-				}
-				break;
+				output.WriteLine("[start] " + Player.PathOf(button.transform) + " can't be pressed: its " + button.GetType().Name + " is " + (button.enabled ? "not interactable" : "switched off"));
+				return;
 			}
 			try
 			{

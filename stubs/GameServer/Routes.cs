@@ -97,13 +97,11 @@ namespace GameServer
 		{
 			if (user == null) return;
 			user.Add("fans", fans);
-			var ranks = Table("rank").OfType<JsonObject>().ToList();
-			int rank = ranks.Where(r => user.Fans < (int)r["fans"]).Select(r => (int)r["rank"]).DefaultIfEmpty(ranks.Select(r => (int)r["rank"]).DefaultIfEmpty(user.Rank).Max()).Min();
+			var ranks = Table("rank").OfType<JsonObject>().OrderBy(r => (int)r["rank"]).ToList();
+			var reached = ranks.FirstOrDefault(r => user.Fans < (int)r["fans"]) ?? ranks.LastOrDefault();
+			int rank = reached == null ? user.Rank : (int)reached["rank"];
 			foreach (JsonObject row in ranks.Where(r => (int)r["rank"] > user.Rank && (int)r["rank"] <= rank))
-			{
-				if ((string)row["reward_type"] == "avatar") user.Closet[(int)row["reward_id"]] = user.Closet.GetValueOrDefault((int)row["reward_id"]) + (int)row["reward_amount"];
-				else user.Add((string)row["reward_type"], (int)row["reward_amount"]);
-			}
+				user.Give((string)row["reward_type"], (int)row["reward_id"], (int)row["reward_amount"]);
 			user.Rank = Math.Max(user.Rank, rank);
 		}
 
@@ -655,15 +653,7 @@ namespace GameServer
 				? (package["params"] as JsonArray ?? new JsonArray()).OfType<JsonObject>().Select(c => ((string)c["type"], (int?)c["id"] ?? 0, (int?)c["amount"] ?? 1)).ToList()
 				: new List<(string, int, int)> { (type, id, 1) };
 			foreach (var (itemType, itemId, amount) in contents)
-			{
-				if (itemType != "avatar" && itemType != "interior")
-				{
-					user.Add(itemType, amount);
-					continue;
-				}
-				var items = itemType == "interior" ? user.Interiors : user.Closet;
-				items[itemId] = items.GetValueOrDefault(itemId) + amount;
-			}
+				user.Give(itemType, itemId, amount);
 			return Ok(new JsonObject { ["type"] = type, ["id"] = id, ["rarity"] = pick["rarity"]?.ToString() ?? "normal", ["now_diamond"] = user.Diamond });
 		}
 

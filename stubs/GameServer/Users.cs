@@ -54,6 +54,18 @@ namespace GameServer
 			}
 		}
 
+		/// <summary>A reward: an avatar item into the closet, an interior into the interiors, anything else through Add.</summary>
+		public void Give(string type, int id, int amount)
+		{
+			if (type != "avatar" && type != "interior")
+			{
+				Add(type, amount);
+				return;
+			}
+			var items = type == "interior" ? Interiors : Closet;
+			items[id] = items.GetValueOrDefault(id) + amount;
+		}
+
 		public static JsonArray Quantities(Dictionary<int, int> items, IEnumerable<int> only = null)
 		{
 			var list = new JsonArray();

@@ -22,6 +22,16 @@ namespace Game.Tests
 			return Enumerable.Repeat(new[] { "tap " + anchor + "/UICanvas/task_object KwTaskUIObject.OnClick", "frames 30" }, steps + 1).SelectMany(l => l).ToArray();
 		}
 
+		/// <summary>The cafe's serve task to its end: the rewards picked up, "cafe_serve" cleared, that project finished on the server.</summary>
+		static void ServeTheShift(string project)
+		{
+			GameHarness.Play(Task("task_serve", 3));
+			GameHarness.PickUp();
+			Assert.Contains("\"cafe_serve\" をクリアしました", GameHarness.Screen());
+			GameHarness.Play(GameHarness.ClearPopupOK);
+			Assert.Equal(project, (string)Me().Actions.Last(a => (string)a["type"] == "pf")["related_id"]);
+		}
+
 		static GameServer.User Me()
 		{
 			return GameHarness.PlayerOnServer();
@@ -177,11 +187,7 @@ namespace Game.Tests
 			// Alone: Ken's shift.
 			GameHarness.Play("tap " + Bubble + " KwChatUIObject.OnClick", "frames 30");
 			GameHarness.Play(Option(1));
-			GameHarness.Play(Task("task_serve", 3));
-			GameHarness.PickUp();
-			Assert.Contains("\"cafe_serve\" をクリアしました", GameHarness.Screen());
-			GameHarness.Play(GameHarness.ClearPopupOK);
-			Assert.Equal("date_cafe", (string)Me().Actions.Last(a => (string)a["type"] == "pf")["related_id"]);
+			ServeTheShift("date_cafe");
 
 			// With an NPC: the date button, Mina from the picker.
 			GameHarness.Play(GameHarness.ToMyRoom);
@@ -191,11 +197,7 @@ namespace Game.Tests
 			var date = Me().Actions.Last(a => (string)a["type"] == "ps");
 			Assert.Equal("date_cafe_id0", (string)date["related_id"]);
 			Assert.Equal(1, (int)date["partner"]);
-			GameHarness.Play(Task("task_serve", 3));
-			GameHarness.PickUp();
-			Assert.Contains("\"cafe_serve\" をクリアしました", GameHarness.Screen());
-			GameHarness.Play(GameHarness.ClearPopupOK);
-			Assert.Equal("date_cafe_id0", (string)Me().Actions.Last(a => (string)a["type"] == "pf")["related_id"]);
+			ServeTheShift("date_cafe_id0");
 
 			// With a friend: the room's party button, the friend from the invite picker.
 			GameHarness.Play(GameHarness.ToMyRoom);

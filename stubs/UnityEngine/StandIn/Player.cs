@@ -308,13 +308,19 @@ namespace UnityEngine.StandIn
 		// placeholder.
 		public static Component FindNear(GameObject go, Type type, bool includeInactiveBelow)
 		{
+			return FindAbove(go, type) ?? Array.Find(go.GetComponentsInChildren<Component>(includeInactiveBelow), type.IsInstanceOfType);
+		}
+
+		// The component of that type on the object, or else on the nearest object above it; null if none has one.
+		public static Component FindAbove(GameObject go, Type type)
+		{
 			for (Transform t = go.m_Transform; t != null; t = t.m_Parent)
 			{
 				Component own = FindOwn(t.m_GameObject, type);
 				if (own != null)
 					return own;
 			}
-			return Array.Find(go.GetComponentsInChildren<Component>(includeInactiveBelow), type.IsInstanceOfType);
+			return null;
 		}
 
 		// A typed argument as the parameter's type: an object or live component named by its path or (a single
