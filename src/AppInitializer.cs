@@ -314,6 +314,7 @@ public class AppInitializer : MonoBehaviour
                     ShowErrorDialog(title, message, () => {
                         phase = Phase.AuthUser;
                     });
+                    response = err;
                 },
                 (e) => { 
                     commException = e;
@@ -341,7 +342,8 @@ public class AppInitializer : MonoBehaviour
                 yield break;
             }
 
-            phase = Phase.AuthUser;
+            if (phase != Phase.Pause)
+                phase = Phase.AuthUser;
 
             yield break;
         } else if (response.IsError) {
@@ -357,6 +359,7 @@ public class AppInitializer : MonoBehaviour
                     ShowErrorDialog (title, message, () => {
                         phase = Phase.AuthUser;
                     });
+                    yield break;
                 }
         } else if (IsNotRegister && !isRegisteredThisTime) {
             Dictionary<string, object> content = (Dictionary<string, object>) response.Content;
@@ -376,7 +379,7 @@ public class AppInitializer : MonoBehaviour
             });
         }
 
-        // Parsed on every path that reaches here, including error responses.
+        // Parsed on every path that reaches here, including the update-needed (9999) error response.
         KwGameManager.closeStatus = JsonReader.CoerceType<CloseStatus>(response.Content);
         // stop_service is Unix seconds. For example, 86400 gives 1970-01-02 00:00 UTC, which is
         // then converted to local time.
