@@ -203,8 +203,9 @@ public class AvatarWearManager
 							}
 
 							// 입고 있는 의상이랑 같은걸 벗는경우. => 입고 있는 의상 벗기기. 기본 의상을 입히기
+							_returnData[ category] = 0;
 							_avatarData = GetDefaultAvatar( category);
-							_returnData[ category] = _avatarData.ID;
+							_returnData[ _avatarData.Category] = _avatarData.ID;
 						}
 						else
 						{
