@@ -29,7 +29,7 @@ public class ButtonScale : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
 		}
 	}
 
-	void OnEnable() {}
+	void OnEnable() { waitClick = false; }
 
 	void OnDisable ()
 	{
