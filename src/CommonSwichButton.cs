@@ -26,7 +26,8 @@ public class CommonSwichButton : MonoBehaviour
     	
     	
     	isOn = _isOn;
-    	OnToggleEvent.Invoke (isOn);
+    	if (OnToggleEvent != null)
+    		OnToggleEvent.Invoke (isOn);
     	UpdateUI ();
     }
     
