@@ -40,11 +40,12 @@ public class ContactRequestPopupController : ListController {
         }
 		
         _onClose = onClose;
-        // The shield is turned on here and is only turned off in RemoveItem, so it stays up until
-        // a follow succeeds.
+        // The shield is turned on here and is turned off once the open animation ends and the
+        // rows are built.
         shield.SetActive(true);
         ShowPopup(0.3f, () => {
             InitWithTotalElement(_lstFriendResult.Count);
+            shield.SetActive(false);
         });
     }
 
