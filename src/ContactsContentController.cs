@@ -196,6 +196,14 @@ public class ContactsContentController : ListItemController {
     {
         pellaNo.Manager.gtFileManager.LoadExternalTexture("NPC", npcId.ToString(), (obj) =>
         {
+            if (this.cachedTexture != null && _imgAvata.sprite != null && _imgAvata.sprite.texture == this.cachedTexture)
+            {
+                Destroy(_imgAvata.sprite);
+            }
+            if (this.cachedTexture != null && this.cachedTexture != obj)
+            {
+                Destroy(this.cachedTexture);
+            }
             _imgAvata.sprite = AppUtility.CreateSpriteByTexture2D(obj);
             // A texture created at runtime is not freed on its own, so it is kept for OnDestroy.
             this.cachedTexture = obj;
@@ -224,24 +232,31 @@ public class ContactsContentController : ListItemController {
         {
             _btnUnfollow.gameObject.SetActive(contactData.IsMutual);
             _btnFollow.gameObject.SetActive(!contactData.IsMutual);
+            _btnInvite.gameObject.SetActive(false);
         }
         else if(mode == ContactMode.ContactModeFollow)
         {
             _btnUnfollow.gameObject.SetActive(true);
             _btnFollow.gameObject.SetActive(false);
+            _btnInvite.gameObject.SetActive(false);
         }
         else if(mode == ContactMode.ContactModeCommon)
         {
             _btnUnfollow.gameObject.SetActive(false);
             _btnFollow.gameObject.SetActive(false);
+            _btnInvite.gameObject.SetActive(false);
         }
         else if(mode == ContactMode.ContactModeInviteFriend)
         {
             _btnInvite.gameObject.SetActive(true);
+            _btnUnfollow.gameObject.SetActive(false);
+            _btnFollow.gameObject.SetActive(false);
         }
         else if(mode == ContactMode.ContactModeInviteNPC)
         {
             _btnInvite.gameObject.SetActive(true);
+            _btnUnfollow.gameObject.SetActive(false);
+            _btnFollow.gameObject.SetActive(false);
         }
         else if(mode == ContactMode.ContactModeMutualFriend)
         {
