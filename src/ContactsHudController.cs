@@ -256,8 +256,7 @@ public class ContactsHudController : HudControllerBase {
 
 	private void OnClickVisit () {
         KwAudioManager.GetInstance().PlayAudioByName("button_positive");
-        // This uses the contact chosen through OnSelectPlayer. Follow and unfollow taps do not
-        // change it.
+        // This uses the contact last shown by UpdateSelectedState.
         RoomService.GetInstance().TravelToFriendRoom (currentRelatedDataModel.UId, "1");
 	}
 
@@ -275,6 +274,7 @@ public class ContactsHudController : HudControllerBase {
 			dt.IsMutual = true;
 			contactListCtrl.ReloadMyList(_currentLstData);
 			StartCoroutine(HudController.GetInstance().WaitForSomeSeconds(0.3f, delegate {
+				selectedIndex = -1;
 				StartCoroutine (UpdateSelectedState (selectedObject,dt));
 			}));
 		},
@@ -315,10 +315,14 @@ public class ContactsHudController : HudControllerBase {
 					// by the index captured before the popup opened.
 					_currentLstData.Remove (dt);
 					contactListCtrl.RemoveItem(index,_currentLstData);
+					selectedIndex = -1;
+					_btnGift.gameObject.SetActive (false);
+					_btnVisit.gameObject.SetActive (false);
 				}
 				else {
 					contactListCtrl.ReloadMyList(_currentLstData);
 					StartCoroutine (HudController.GetInstance().WaitForSomeSeconds (0.3f, delegate {
+						selectedIndex = -1;
 						StartCoroutine (UpdateSelectedState (selectedObject,dt));
 					}));
 				}
@@ -358,6 +362,7 @@ public class ContactsHudController : HudControllerBase {
 			yield break;
 		}
 		selectedIndex = selectedObject.indexRow;
+		currentRelatedDataModel = data;
 		contactListCtrl.ReloadData(false);
 		// Gifts need a mutual follow. Visits are only for real players, not NPCs.
 		_btnGift.gameObject.SetActive (data.IsMutual);
