@@ -101,6 +101,9 @@ public class ContactsHudController : HudControllerBase {
 			MoveFlashPlayerToOriginParent (HudController.GetInstance ().FlashPlayer);
 			RemoveCurrentContents();
 			this.gameObject.SetActive(false);
+			if (onFinish != null) {
+				onFinish ();
+			}
 		});
 	}
 

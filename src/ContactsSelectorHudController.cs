@@ -53,6 +53,10 @@ public class ContactsSelectorHudController : HudControllerBase {
             HudController.GetInstance().FlashPlayer.transform.parent = HudController.GetInstance().flashPlayerParent.transform;
             this.RemoveCurrentContents();
             this.gameObject.SetActive(false);
+            if (onFinish != null)
+            {
+                onFinish();
+            }
         });
         
     }

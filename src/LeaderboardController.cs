@@ -365,6 +365,10 @@ public class LeaderboardController : HudControllerBase {
                                                         HudController.GetInstance().FlashPlayer.transform.parent = HudController.GetInstance().flashPlayerParent.transform;
                                                         _baseObject.SetActive(false);
                                                         RemoveCurrentContents();
+                                                        if (onFinish != null)
+                                                        {
+                                                            onFinish();
+                                                        }
                                                     }
                      )
         );
