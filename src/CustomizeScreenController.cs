@@ -406,8 +406,12 @@ public class CustomizeScreenController : MonoBehaviour
                 avatarSlot.UpdateUI();
                 KwAvatarData avatarData = avatarSlot.GetItemData();
 
-                // This indexes the category with no ContainsKey check, unlike InitButtonItem, so
-                // every listed category must be present in newAvatarData.
+                // Like InitButtonItem, padding and banner cells (Id 0) and categories missing from
+                // newAvatarData are skipped.
+                if (avatarData == null || avatarData.Id == 0 || !newAvatarData.ContainsKey(avatarData.Category))
+                {
+                    continue;
+                }
                 if (newAvatarData[avatarData.Category].ToString() != avatarData.Id.ToString())
                 {
                     avatarSlot.UpdateChecked(false);
