@@ -36,7 +36,7 @@ public class DebugTool_InteriorBl2dManager : MonoBehaviour
             {
                 Debug.LogWarning(element.id);
             }
-            indexedDictionary.Add(element.id, element);
+            indexedDictionary[element.id] = element;
         }
 
         // Kept across scene loads along with its lookup tables.
