@@ -50,6 +50,7 @@ public class DebugTool_NoticeViewer : MonoBehaviour {
 	private List<DebugNoticeContents> noticeList = new List<DebugNoticeContents>();
 
 	private void Awake() {
+		sharedInstance = this;
 	}
 
 	private static DebugTool_NoticeViewer GetInstance() {
