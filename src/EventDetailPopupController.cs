@@ -34,6 +34,7 @@ public class EventDetailPopupController : PopupBase
 	private GameObject bottomRight;
 	[SerializeField]
 	private GameObject noTabButtonTopLeft;
+	private GameObject defaultTopLeft;
 	
 	private int top;
 	private int left;
@@ -75,12 +76,22 @@ public class EventDetailPopupController : PopupBase
         _urlTimeLimit = urlTimeLimit;
         // Only "mission" events keep the tab row; all other types anchor the web view to the
         // no-tab corner so it takes the space the tabs would use.
+        if(defaultTopLeft == null)
+        {
+            defaultTopLeft = topLeft;
+        }
         if(featureData.Type.Equals("mission") == false)
         {
 
 			topLeft = noTabButtonTopLeft;
             btnTab.SetActive(false);
             tabLine.SetActive(false);
+        }
+        else
+        {
+            topLeft = defaultTopLeft;
+            btnTab.SetActive(true);
+            tabLine.SetActive(true);
         }
 
 		
@@ -129,8 +140,10 @@ public class EventDetailPopupController : PopupBase
 
         webView.SetShowSpinnerWhenLoading(true);
         webView.bouncesEnable = true;
-        // These handlers are added on every call, so after several tab changes one message or load
-        // event reaches the handler once per call made.
+        // These handlers are removed before being added, so each message or load event reaches
+        // the handler once however many calls are made.
+        webView.OnReceivedMessage -= OnReceivedMessage;
+        webView.OnLoadComplete -= OnLoadComplete;
         webView.OnReceivedMessage += OnReceivedMessage;
         webView.OnLoadComplete += OnLoadComplete;
 		
