@@ -42,7 +42,7 @@ public class EventViewController : MonoBehaviour
     private string noEvent = "開催中のイベントはありません";
 
 	/// <summary>
-	/// Grid x offset of the first card; positions are mapped to index as (|x| - topX) / cell width.
+	/// Grid x offset of the first card; positions are mapped to index as (|x| - topX) / len.
 	/// </summary>
 	private float topX = 532.0f;	
 	
@@ -245,9 +245,9 @@ public class EventViewController : MonoBehaviour
 		x -= topX;
 		
 		
-        // Dividing by len minus spacing, which is the cell width, truncates toward the current
-        // card; e.g. x 1032, topX 532, cell 500 gives index 1.
-        currIndex = (int)(x / (len - grid.spacing.x));
+        // Dividing by len, one step of cell plus spacing, truncates toward the current
+        // card; e.g. x 1032, topX 532, step 500 gives index 1.
+        currIndex = (int)(x / len);
         
         ScrollAnime();
 
@@ -263,13 +263,12 @@ public class EventViewController : MonoBehaviour
 		// 1個目だから0
 		x -= topX;
 		
-        currIndex = (int)(x / (len - grid.spacing.x));
+        currIndex = (int)(x / len);
 
         currIndex++;
 
-        // The cap is Count, not Count - 1, so from the last card the index can reach Count and
-        // scroll one step past the end.
-        if(currIndex > lstFeatureEventData.Count)
+        // The cap is Count - 1, so Next from the last card stays on that card.
+        if(currIndex > lstFeatureEventData.Count - 1)
         {
             currIndex = lstFeatureEventData.Count - 1;
             UpdateButton();
@@ -288,7 +287,7 @@ public class EventViewController : MonoBehaviour
 		// 1個目だから0
 		x -= topX;
 		
-        currIndex = (int)(x / (len - grid.spacing.x));
+        currIndex = (int)(x / len);
         
         currIndex--;
 
