@@ -360,7 +360,8 @@ public class ExampleNavBtnOptions : NavButtonOptions
         option.mainBackground.image.color = chatOptionColours[(int)type];
 
         // Lock text is always filled with the level; it is only shown when Lock is called.
-        option.lockText.text.text = "lvl " + level.ToString();
+        if (option.lockText != null)
+            option.lockText.text.text = "lvl " + level.ToString();
 
         return new ChatOption()
         {
