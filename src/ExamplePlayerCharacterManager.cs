@@ -162,12 +162,12 @@ public class ExamplePlayerCharacterManager : gtStaticComponent<ExamplePlayerChar
                 {
                     for (int j = 0; j < meta.slots[i].customizations.Count; ++j)
                     {                        
-                        // Every slot customization is added as locked, after whatever the save
-                        // data already holds.
-                        m_saveData.BoyCustomizationList.Add(new CustomizationState(meta.slots[i].customizations[j].name, meta.slots[i].customizations[j].uuid, true));
+                        // Every slot customization reuses its saved state, or is added as locked
+                        // when the save data holds none for it.
+                        CustomizationState boyState = FindOrAddState(m_saveData.BoyCustomizationList, meta.slots[i].customizations[j].name, meta.slots[i].customizations[j].uuid);
                         // Dictionary.Add throws on a repeated uuid, including one shared between
                         // boy and girl.
-                        CustomizationLookup.Add(meta.slots[i].customizations[j].uuid, m_saveData.BoyCustomizationList[m_saveData.BoyCustomizationList.Count - 1]);
+                        CustomizationLookup.Add(meta.slots[i].customizations[j].uuid, boyState);
                     }
                 }
             }
@@ -188,12 +188,23 @@ public class ExamplePlayerCharacterManager : gtStaticComponent<ExamplePlayerChar
                 {
                     for (int j = 0; j < meta.slots[i].customizations.Count; ++j)
                     {
-                        m_saveData.GirlCustomizationList.Add(new CustomizationState(meta.slots[i].customizations[j].name, meta.slots[i].customizations[j].uuid, true));
-                        CustomizationLookup.Add(meta.slots[i].customizations[j].uuid, m_saveData.GirlCustomizationList[m_saveData.GirlCustomizationList.Count - 1]);
+                        CustomizationState girlState = FindOrAddState(m_saveData.GirlCustomizationList, meta.slots[i].customizations[j].name, meta.slots[i].customizations[j].uuid);
+                        CustomizationLookup.Add(meta.slots[i].customizations[j].uuid, girlState);
                     }
                 }
             }
         }
+    }
+
+    private static CustomizationState FindOrAddState(List<CustomizationState> list, string name, int uuid)
+    {
+        CustomizationState state = list.Find(s => s != null && s.uuid == uuid);
+        if (state == null)
+        {
+            state = new CustomizationState(name, uuid, true);
+            list.Add(state);
+        }
+        return state;
     }
 
     /// <summary>
