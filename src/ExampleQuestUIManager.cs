@@ -11,7 +11,7 @@ using KWProject;
 /// Singleton that mirrors active quests as a vertical stack of goal panels on the "questUI" canvas
 /// and forwards quest callbacks to game systems.
 /// </summary>
-public class ExampleQuestUIManager : gtSingleton<QuestUIManager> {
+public class ExampleQuestUIManager : gtSingleton<ExampleQuestUIManager> {
 
   private class GoalItem
   {
@@ -33,7 +33,7 @@ public class ExampleQuestUIManager : gtSingleton<QuestUIManager> {
   private List<GoalItem> m_goals = new List<GoalItem>();
 
   /// <summary>
-  /// Completed but not yet collected quests, oldest first; QuestCollected always removes index 0.
+  /// Completed but not yet collected quests, oldest first; QuestCollected removes the collected one.
   /// </summary>
   private List<ActiveQuest> m_completedQuests = new List<ActiveQuest>();
 
@@ -59,6 +59,11 @@ public class ExampleQuestUIManager : gtSingleton<QuestUIManager> {
       for (int i = 0; i < quests.Count; ++i)
       {
         QuestGotStarted(quests[i]);
+
+        if (QuestDataManager.Instance.GetNumGoalsCompleted(quests[i].idHash) >= quests[i].activeGoals.Count && !m_completedQuests.Contains(quests[i]))
+        {
+          m_completedQuests.Add(quests[i]);
+        }
 
         for (int j = 0; j < quests[i].activeGoals.Count; ++j)
         {
@@ -298,8 +303,15 @@ public class ExampleQuestUIManager : gtSingleton<QuestUIManager> {
       }
     }
 
-    // Assumes the collected quest is the oldest completed one; throws if the queue is empty.
-    m_completedQuests.RemoveAt(0);
+    // Removes the collected quest from the completed queue, matched by id hash.
+    for (int i = 0; i < m_completedQuests.Count; ++i)
+    {
+      if (m_completedQuests[i] != null && m_completedQuests[i].idHash == quest.idHash)
+      {
+        m_completedQuests.RemoveAt(i);
+        break;
+      }
+    }
 
     // Re-lays the remaining panels from the top: closed panels take 80 units each, open ones their
     // full height.

@@ -74,6 +74,10 @@ public class QuestUIManager : gtSingleton<QuestUIManager>
             for (int i = 0; i < quests.Count; i++)
             {
                 QuestGotStarted(quests[i]);
+                if (gtSingleton<QuestDataManager>.Instance.GetNumGoalsCompleted(quests[i].idHash) >= quests[i].activeGoals.Count && !m_completedQuests.Contains(quests[i]))
+                {
+                    m_completedQuests.Add(quests[i]);
+                }
 
                 // Refresh goal chackbox status for each goal of each quest
                 for (int g = 0; g < quests[i].activeGoals.Count; g++)
@@ -329,10 +333,8 @@ public class QuestUIManager : gtSingleton<QuestUIManager>
                 break;
             }
         }
-        // This always removes the oldest entry, never the one matching the collected quest, so it
-        // stays right only when quests are collected in the order they completed. On an empty list
-        // it throws.
-        m_completedQuests.RemoveAt(0);
+        // Removes the collected quest; nothing happens if it was never queued.
+        m_completedQuests.Remove(quest);
         RefreshPosition();
     }
 
