@@ -165,6 +165,12 @@ public class FeedContentController : ListItemController
             _objFan.gameObject.SetActive(false);
         }
         UpdateColorState(_btnLike, _txtBtnLike, _txtBtnLikeTotal, data.IsMyFavorite);
+        if (data.feedParams == null)
+        {
+            _txtDetailText.text = data.Content;
+            _txtBtnLikeTotal.text = data.TotalFavorite > 0 ? data.TotalFavorite.ToString() : string.Empty;
+            return;
+        }
         KwNPCData npcData = KwMasterData.GetNPCDataById(data.feedParams.NpcId);
 
         _txtFeedName.text = npcData.Name;
