@@ -142,7 +142,7 @@ public class FeedDetailController : MonoBehaviour {
 
     void ShowQuestFeed(KwFeedDataModel data) {
         _btnLike.gameObject.SetActive(true);
-        // When feedParams is null, execution still reaches data.feedParams.NpcId below.
+        // When feedParams is null, the NPC name, location and avatar are skipped below.
         if (data.feedParams == null) {
             _objFan.gameObject.SetActive(false);
         } else if (data.feedParams.FanUpAmount > 0) {
@@ -159,21 +159,25 @@ public class FeedDetailController : MonoBehaviour {
 
         UpdateColorState(_btnLike, _txtBtnLike, _txtBtnLikeTotal, data.IsMyFavorite);
 
-        KwNPCData npcObj = KwMasterData.GetNPCDataById(data.feedParams.NpcId);
-        _txtFeedName.text = npcObj.Name;
+        if (data.feedParams != null) {
+            KwNPCData npcObj = KwMasterData.GetNPCDataById(data.feedParams.NpcId);
+            _txtFeedName.text = npcObj.Name;
+        }
 
         _txtDetailText.text = data.Content;
 
         // Location is shown only for a non-empty RealLocation; the reset in UpdateUI leaves it
         // hidden otherwise.
-        if (data.feedParams.RealLocation.Length > 0) {
+        if (data.feedParams != null && data.feedParams.RealLocation.Length > 0) {
             _objLocation.gameObject.SetActive(true);
             _txtLocation.text = data.feedParams.RealLocation;
         }
 
         _txtBtnLikeTotal.text = data.TotalFavorite > 0 ? data.TotalFavorite.ToString() : string.Empty;
 
-        SetNpcAvatar(data.feedParams.NpcId);
+        if (data.feedParams != null) {
+            SetNpcAvatar(data.feedParams.NpcId);
+        }
     }
 
     void ShowNormalFeed(KwFeedDataModel data) {
