@@ -215,9 +215,9 @@ public class FeedFriendListPopupController : MonoBehaviour
 		if (isSelectedIndex) 
 		{
 			KwAudioManager.GetInstance ().PlayAudioByName ("selection");
-			// Remove matches by reference; this works because selected entries are the same
-			// objects as those in lstData.
-			_lstSelectedUserId.Remove (data);
+			// Remove matches by UId, since a replyToId entry may be a different object from the
+			// one in lstData.
+			_lstSelectedUserId.RemoveAll (x => x.UId == userId);
 		} 
 		else 
 		{
