@@ -56,7 +56,7 @@ public class FeedFriendTimelineController : MonoBehaviour
 	private int iCurrentIndex;
 	private PlayerRelationShipEnum currentReleation;
 	/// <summary>
-	/// Following list of the shown player, fetched once and reused while it is not empty; ResetData
+	/// Following list of the current user, fetched once and reused while it is not empty; ResetData
 	/// empties it so the next open fetches it again.
 	/// </summary>
 	public List<KwPlayerRelationDataModel> lstCacheFollowingPlayer;
@@ -409,9 +409,8 @@ public class FeedFriendTimelineController : MonoBehaviour
 		if (lstCacheFollowingPlayer == null || lstCacheFollowingPlayer.Count == 0) 
 		{
 			HudController.GetInstance().LoadingObj.SetActive(true);
-			// The fetch uses playerData.UId, while the lookup uses userId; UpdateUI passes the
-			// same id for both.
-			KwSystemManager.Instance.GetFollowingOfUserId (playerData.UId, delegate(List<KwPlayerRelationDataModel> lst) {
+			// The fetch uses the current user's id, while the lookup uses userId, the shown player.
+			KwSystemManager.Instance.GetFollowingOfUserId (KwGameManager.Instance.PlayerInfo.UId, delegate(List<KwPlayerRelationDataModel> lst) {
 				HudController.GetInstance().LoadingObj.SetActive(false);
 				lstCacheFollowingPlayer = new List<KwPlayerRelationDataModel>(lst);
 				bool isMutual = IsMutualUser (userId);
