@@ -90,6 +90,10 @@ public class FeedHudController : HudControllerBase
             {
                 RemoveCurrentContents();
                 gameObject.SetActive(false);
+                if (onFinish != null)
+                {
+                    onFinish();
+                }
             }
         );
     }
@@ -298,6 +302,7 @@ public class FeedHudController : HudControllerBase
     {
         KwAudioManager.GetInstance().PlayAudioByName("gift_present");
         // Reloads the current tab so the new post appears.
+        _feedDetailCtrl.gameObject.SetActive(false);
         InitDataWithMode(currentFeedMode);
     }
 
