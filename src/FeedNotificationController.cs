@@ -110,9 +110,9 @@ public class FeedNotificationController : MonoBehaviour
 		_txtDetailText.text = pellaNo.gtVariableTable.FillInString(content.detail_text);
 		_txtLocation.text = content.location;
 
-		// For Activity notifications whose from_type is not "user", the name and thumbnail of
+		// For Activity notifications whose from_type is "user", the name and thumbnail of
 		// from_id load asynchronously. They may fill in after the popup is already shown.
-		if(_content.notificationType == GameNotificationType.Activity && _content.from_type != "user")
+		if(_content.notificationType == GameNotificationType.Activity && _content.from_type == "user")
 		{
 			KwSystemManager.Instance.GetUserInfo(false, _content.from_id,
 				delegate(KwPlayerDataModel obj)
