@@ -257,8 +257,8 @@ public class FlickContentUI : MonoBehaviour {
 		int minPage = 0;
 		//页数变化后检查范围			
 		int newPage = nowPage + pageChange;
-		// Clamped to 0..maxPage inclusive. On page 0 a change of -1 stays 0.
-		newPage = Mathf.Clamp(newPage, minPage, maxPage);
+		// Clamped to 0..maxPage-1 inclusive. On page 0 a change of -1 stays 0.
+		newPage = Mathf.Clamp(newPage, minPage, Mathf.Max(maxPage - 1, minPage));
 		//更新页数并翻页
 		SetNewPage(newPage);
 	}
