@@ -574,9 +574,8 @@ public class GachaHudController : HudControllerBase
 		num -= topX;
 		currIndex = (int)(num / (topX + grid.spacing.x));
 		currIndex++;
-		// The bound compares against Count rather than Count - 1, so Next from the last card still
-		// scrolls one step further.
-		if (currIndex > lstFeatureGachaData.Count)
+		// The bound compares against Count - 1, so Next from the last card stays on that card.
+		if (currIndex > lstFeatureGachaData.Count - 1)
 		{
 			currIndex = lstFeatureGachaData.Count - 1;
 			UpdateButton();
