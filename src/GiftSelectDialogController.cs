@@ -273,7 +273,7 @@ public class GiftSelectDialogController : MonoBehaviour
     private void GenerateItemByItemCache(string itemType, string categoryTabType)
     {
         var typeList = ItemCategoryTabTypeManager.Instance.GetTabTypeList(itemType, categoryTabType);
-        if (avatarLst == null)
+        if (itemType == "avatar" ? avatarLst == null : interiorLst == null)
         {
             return;
         }
