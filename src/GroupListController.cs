@@ -8,6 +8,8 @@ public class GroupListController : ListController {
 
     int iTotalElement = 0;
 
+    List<int> listData = new List<int>();
+
     public int numberItemInLine = 3;
 
     void OnGUI()
@@ -37,14 +39,17 @@ public class GroupListController : ListController {
 
     public void SetListData(List<int> lstData)
     {
-        // Initialises 100 rows regardless of lstData's length.
-        InitWithTotalElement(100);
+        // Initialises one row per numberItemInLine items of lstData.
+        listData = lstData;
+        iTotalElement = lstData.Count;
+        InitWithTotalElement((iTotalElement + numberItemInLine - 1) / numberItemInLine);
 
 
     }
 
     public override void UpdateItemInfo(int indexRow, GameObject objItem)
     {
+        objItem.GetComponent<GroupListItemController>().SetData(listData, OnSelectItemAtIndex);
     }
 
     void OnSelectItemAtIndex(GroupListItemController groupItem, CellItemController cellItem)
