@@ -32,13 +32,17 @@ public class GroupListItemController : ListItemController {
         for (int i = 0; i < 3;i++)
         {
             CellItemController currentItem = lstCell[i];
-            // Cells past the end of lstData are left untouched here.
+            // Cells past the end of lstData are hidden here.
             if (baseIndex < lstData.Count)
             {
                 currentItem.baseObject.SetActive(true);
                 currentItem.SetData(baseIndex, OnSelectItemAtIndex);
                 baseIndex++;
-            }            
+            }
+            else
+            {
+                currentItem.baseObject.SetActive(false);
+            }
         }
     }
 
