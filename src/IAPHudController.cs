@@ -288,6 +288,7 @@ public class IAPHudController : HudControllerBase
 				ShowStateMessage("制限により現在購入できる商品はありません");
 			}
 		}, (error) => {
+			HudController.GetInstance().LoadingObj.gameObject.SetActive(false);
 			string logStr = string.Empty;
 			foreach (string key in error.Payload.Keys) {
 				logStr += error.Payload[key] + "\n";
