@@ -39,12 +39,9 @@ public class InheritDetailCodeDialog : PopupBase
 	public void OnClickSaveCodeToMail()
 	{
 		KwAudioManager.GetInstance().PlayAudioByName("button_positive");
-		// The subject is escaped for this call, while the first mail request below uses the plain
-		// subject.
+		// The subject is escaped here; ComposeMail escapes only the body.
 		string toMailName = Uri.EscapeDataString("データ引き継ぎ");
 		string body = "・引き継ぎコード：" + this.txtCode.text + "\n・パスワード：" + this.txtPass.text;
-		string toMailAddress = "Please enter your email address";
-		HudController.GetInstance().ComposeMail("データ引き継ぎ", string.Empty, "・引き継ぎコード：" + this.txtCode.text + "\n・パスワード：" + this.txtPass.text);
-		HudController.GetInstance().ComposeMail(toMailName, toMailAddress, body);
+		HudController.GetInstance().ComposeMail(toMailName, string.Empty, body);
 	}
 }
