@@ -70,13 +70,25 @@ public class KwActionService : ServiceBase {
 			}
 		}
 		if(!string.IsNullOrEmpty(currentSaveQueue)) {
+			// The saved actions are also kept in the main queue so they stay stored until the server
+			// accepts them.
+			List<object> restoredList = Json.Deserialize(currentSaveQueue) as List<object>;
+			if(restoredList != null) {
+				foreach(object restoredItem in restoredList) {
+					Dictionary<string, object> restoredAction = restoredItem as Dictionary<string, object>;
+					if(restoredAction == null) continue;
+					Dictionary<object, object> act = new Dictionary<object, object>();
+					foreach(KeyValuePair<string, object> pair in restoredAction) act.Add(pair.Key, pair.Value);
+					KwActionService.sharedInstance.actionQueue.Add(act);
+				}
+			}
 			KwActionService.request.Clear();
 			KwActionService.request.Method = HTTPMethods.Post;
 			KwActionService.request.Category = "scenario";
 			KwActionService.request.Action = "action";
-			// The stored string is already the serialized action array and is sent as it is,
-			// without parsing it again.
+			// The stored string is already the serialized action array and is sent as it is.
 			KwActionService.request.Query.Add("chunk", currentSaveQueue);
+			KwActionService.sharedInstance.isSending = true;
 			KwGameManager.BeginCoroutine(KwActionService.request.SendRequest(
 				(KwServerResponse obj) => {
 					Dictionary<string, System.Object> dicParam = (Dictionary<string, System.Object>)obj.Content;
@@ -91,13 +103,18 @@ public class KwActionService : ServiceBase {
 						KwActionService.sharedInstance.RunCallback(KwActionService.sharedInstance.GetActionCallbackQueue());
 						KwActionService.sharedInstance.ClearActionCallbackQueue();
 					}
+					KwActionService.sharedInstance.actionQueue.Clear();
 					PlayerPrefs.SetString("actionQueue", string.Empty);
 					PlayerPrefs.SetString("actionCallbackQueue", string.Empty);
 					PlayerPrefs.Save();
+					KwActionService.sharedInstance.isSending = false;
+					KwActionService.sharedInstance.MoveTempQueues();
 				}, (KwServerResponse obj) => {
-					
+					KwActionService.sharedInstance.isSending = false;
+					KwActionService.sharedInstance.MoveTempQueues();
 				}, (System.Exception obj) => {
-					
+					KwActionService.sharedInstance.isSending = false;
+					KwActionService.sharedInstance.MoveTempQueues();
 				}
 			));
 		}
@@ -116,6 +133,21 @@ public class KwActionService : ServiceBase {
 	
 	public void ClearActionCallbackQueue() {
 		this.actionCallbackQueue.Clear();
+	}
+	
+	private void MoveTempQueues() {
+		if(this.tempActionQueue.Count > 0) {
+			this.actionQueue.AddRange(this.tempActionQueue.ToArray());
+			this.tempActionQueue.Clear();
+			PlayerPrefs.SetString("actionQueue", Json.Serialize(this.actionQueue.ToArray()));
+			PlayerPrefs.Save();
+		}
+		if(this.tempActionCallbackQueue.Count > 0) {
+			this.actionCallbackQueue.AddRange(this.tempActionCallbackQueue.ToArray());
+			this.tempActionCallbackQueue.Clear();
+			PlayerPrefs.SetString("actionCallbackQueue", Json.Serialize(this.actionCallbackQueue.ToArray()));
+			PlayerPrefs.Save();
+		}
 	}
 	
 	/// <summary>
@@ -231,18 +263,7 @@ public class KwActionService : ServiceBase {
 				PlayerPrefs.Save();
 				// Entries queued during the send are moved back into the main queues and saved,
 				// but they are not posted until a later AddAction or PostAction.
-				if(this.tempActionQueue.Count > 0) {
-					this.actionQueue.AddRange(this.tempActionQueue.ToArray());
-					this.tempActionQueue.Clear();
-					PlayerPrefs.SetString("actionQueue", Json.Serialize(this.actionQueue.ToArray()));
-					PlayerPrefs.Save();
-				}
-				if(this.tempActionCallbackQueue.Count > 0) {
-					this.actionCallbackQueue.AddRange(this.tempActionCallbackQueue.ToArray());
-					this.tempActionCallbackQueue.Clear();
-					PlayerPrefs.SetString("actionCallbackQueue", Json.Serialize(this.actionCallbackQueue.ToArray()));
-					PlayerPrefs.Save();
-				}
+				this.MoveTempQueues();
 			}, onError, onException
 		));
 	}
