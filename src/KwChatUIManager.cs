@@ -58,8 +58,10 @@ public class KwChatUIManager : gtSingleton<KwChatUIManager> {
 				);
 				return false;
 			}
+		case("diamond"):
+			return KwGameManager.Instance.PlayerInfo.Diamond >= CostItem.costValue;
 		}
-		// Only "cash" is ever checked; any other cost name, "diamond" included, returns false.
+		// Any cost name other than "cash" or "diamond" returns false.
 		return false;
 	}
 	
