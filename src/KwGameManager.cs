@@ -935,7 +935,7 @@ public class KwGameManager : gtGameManager
 		   HudController.GetInstance() != null)
 		{
 			HudController.GetInstance().ShowLocationHud();
-			KwMapData locationData = KwMasterData.GetMapDataBySceneName(gtGameManager.currentLocation.SceneName);
+			KwMapData locationData = gtGameManager.currentLocation != null ? KwMasterData.GetMapDataBySceneName(gtGameManager.currentLocation.SceneName) : null;
 			if(locationData != null)
 			{
 				HudController.GetInstance().ChangeLocationName(locationData.name);
