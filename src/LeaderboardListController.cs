@@ -40,6 +40,7 @@ public class LeaderboardListController : ListController
         shield.SetActive(false);
         // After 0.3 s the first row is auto-selected, which highlights it and loads the preview.
         // This requires at least one item in lstItems.
+        if (lstData.Count > 0)
         StartCoroutine(WaitForSomeSeconds(0.3f, () =>
         {
             GameObject item = lstItems[0].gameObject;
