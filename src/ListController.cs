@@ -262,6 +262,7 @@ public class ListController : MonoBehaviour
                 }
             }
 
+            _totalElement = newTotal;
             ReloadData(false);
 
             if (onFinish != null)
@@ -337,7 +338,7 @@ public class ListController : MonoBehaviour
     void ReIndex(float yBegin, float yEnd)
     {
         // Example: scroll 480 with cellSize 160 gives first index 3.
-        int iFirstIndex = (int)(yBegin / cellSize);
+        int iFirstIndex = Math.Max(0, (int)(yBegin / cellSize));
 
         // Full rebuild: every pooled row is hidden and queued, then up to _numDisplay rows from
         // the top index are placed, stopping at _totalElement.
