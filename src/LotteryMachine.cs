@@ -55,20 +55,20 @@ public class LotteryMachine
 		// total is 100.
 		var totalWeight = pool.Values.Sum ();
 		// The int overload of Random.Range excludes its upper bound, so value lies in
-		// 0..totalWeight inclusive (0..100 in the example).
-		var value = UnityEngine.Random.Range (0, totalWeight + 1);
+		// 0..totalWeight-1 (0..99 in the example).
+		var value = UnityEngine.Random.Range (0, totalWeight);
 		object result = null;
 		// Keys are shuffled by sorting on fresh Guids, so the cumulative ranges fall in a random
 		// order on each draw.
 		var array = pool.Keys.OrderBy (i => Guid.NewGuid ()).ToArray ();
 		var sum = 0;
 		
-		// Running sums are compared against value. The first key whose cumulative weight reaches
+		// Running sums are compared against value. The first key whose cumulative weight exceeds
 		// value wins. On an empty pool, result stays null.
 		foreach (var i in array) {
 			result = i;
 			sum += pool [i];
-			if (sum >= value) {
+			if (sum > value) {
 				break;
 			}
 		}
@@ -90,7 +90,7 @@ public class LotteryMachine
 		// once, in weighted random order.
 		while (pool.Count > 0) {
 			var totalWeight = pool.Values.Sum ();
-			var value = UnityEngine.Random.Range (0, totalWeight + 1);
+			var value = UnityEngine.Random.Range (0, totalWeight);
 			object result = null;
 			var keyArray = pool.Keys.OrderBy (i => Guid.NewGuid ()).ToArray ();
 			var sum = 0;
@@ -98,7 +98,8 @@ public class LotteryMachine
 			foreach (var i in keyArray) {
 				result = i;
 				sum += pool [i];
-				if (sum >= value) {
+				// A pool left with zero weights only takes its first key.
+				if (sum > value || sum == totalWeight) {
 					array.Add ((T)result);
 					// Removing the winner shrinks totalWeight for the next round.
 					pool.Remove (i);
