@@ -145,7 +145,10 @@ public class ModalDialogController : MonoBehaviour
 			}
 			component.anchoredPosition = new Vector2(100f, anchoredPosition.y);
 			// Spins the loading icon endlessly. The tween is started on every setup as Loading.
-			iTween.RotateAdd(this.loadingIcon, iTween.Hash("islocal", true, "z", 360f, "easetype", iTween.EaseType.linear, "looptype", iTween.LoopType.loop));
+			if (this.loadingIcon != null)
+			{
+				iTween.RotateAdd(this.loadingIcon, iTween.Hash("islocal", true, "z", 360f, "easetype", iTween.EaseType.linear, "looptype", iTween.LoopType.loop));
+			}
 			break;
 		}
 	}
