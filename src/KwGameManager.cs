@@ -250,7 +250,7 @@ public class KwGameManager : gtGameManager
 		if(Camera.main != null)
 		{
 			SceneCamera sc = Camera.main.GetComponent<SceneCamera>();
-			sc.constrainX = false;
+			if(sc != null) sc.constrainX = false;
 		}
 	}
 
@@ -259,7 +259,7 @@ public class KwGameManager : gtGameManager
 		if(Camera.main != null)
 		{
 			SceneCamera sc = Camera.main.GetComponent<SceneCamera>();
-			sc.constrainX = true;
+			if(sc != null) sc.constrainX = true;
 		}
 	}
 

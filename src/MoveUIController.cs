@@ -226,7 +226,10 @@ public class MoveUIController : MonoBehaviour
 	public void StartHide()
 	{
 		SceneCamera component = Camera.main.GetComponent<SceneCamera>();
-		component.constrainX = false;
+		if (component != null)
+		{
+			component.constrainX = false;
+		}
 		this.isShow = false;
 		iTween.ScaleTo(base.gameObject, iTween.Hash(new object[]
 		{
