@@ -79,6 +79,7 @@ public class OptionDialogController : PopupBase {
 	/// </summary>
 	private string[] contents;		
 	List<string> pathList = new List<string>();
+	private bool assetListFailed;
 	/// <summary>
 	/// The asset list is split into lines on '\n' and each line into columns on ','.
 	/// </summary>
@@ -463,10 +464,14 @@ public class OptionDialogController : PopupBase {
 		
 		//Thiết lập thread, xóa data
 		Thread t = new Thread (() => {
+			try {
 			if (Directory.Exists (path)) {
 				// Recursive delete removes every downloaded file under the root. A missing
 				// directory is skipped without error.
 				Directory.Delete (path, true);	//Xóa đệ quy
+			}
+			} catch (Exception e) {
+				Debug.LogException (e);
 			}
 			// The coroutine below polls this flag every frame. Downloading starts only after it is
 			// cleared, which happens once deletion has finished.
@@ -488,6 +493,10 @@ public class OptionDialogController : PopupBase {
 		HudController.GetInstance ().HideLoadingDialog ();
 
 		yield return new WaitForSeconds (0.3f);
+		if (assetListFailed) {
+			HudController.GetInstance ().ShowModalDialog ("エラー", "ダウンロードに失敗しました", null, null, "はい");
+			yield break;
+		}
 		//Hiển thị popup thông báo download thành công
 		HudController.GetInstance ().ShowModalDialog ("完了", "ダウンロードが完了しました", null, null, "はい");
 	}
@@ -502,6 +511,9 @@ public class OptionDialogController : PopupBase {
 
 		// Asset definitions and pathList must be filled before Download is called with pathList.
 		yield return StartCoroutine (GenerateAssetDefinition ());
+		if (assetListFailed) {
+			yield break;
+		}
 
 		int downloadID = downloader.Download (pathList);
 		// Waits frame by frame until no files from this download request remain.
@@ -523,13 +535,16 @@ public class OptionDialogController : PopupBase {
 		using (WWW www = new WWW (KwServerRequest.ImageServerUrl + "/s/ExternalAssetsList.txt?m=" + KwGameManager.MasterVersion + "&u=YOUR_ASSET_ACCESS_ID")) {
 			yield return www;
 			
-			if (!string.IsNullOrEmpty (www.error)) {
+			assetListFailed = !string.IsNullOrEmpty (www.error);
+			if (assetListFailed) {
 				Debug.LogError (www.error);
+				yield break;
 			}
 
 			// Definitions are cleared first, so after parsing they hold only the entries of the
 			// list just fetched.
 			AssetDownloader.Instance.AssetDefinitions.Clear ();
+			pathList.Clear ();
 
 			//Lấy thông tin ExternalAssetsList.txt
 			foreach( string line in www.text.Split(lineend, System.StringSplitOptions.None) ) {
