@@ -64,10 +64,11 @@ public class PhotoBGController
 		// The capture runs in LateUpdate, one frame after ToTakePictute, once SetShootView has
 		// recentred and rescaled the frame.
 		if (takeHiResShot) {
-			// Without write permission the request is dropped and the shoot view is never
-			// restored.
+			// Without write permission the request is dropped and the shoot view is restored.
 			if (!cameraRollAccessObject.GetEnableWriteExternalStorage()) {
 				takeHiResShot = false;
+				photoRectTransform.anchoredPosition = originPos;
+				SetShootView(false);
 				return;
 			}
 			
@@ -128,9 +129,10 @@ public class PhotoBGController
 		if (!cameraRollAccessObject.GetEnableWriteExternalStorage()) {
 			
 			gtLogger.Log(">>>>> android EnableWriteExternalStorage false");
-			// This yields once and carries on, so the wait loop below still runs without
-			// permission.
-			yield return null;
+			// Without permission the file is never written: the wait ends here, and the save
+			// that the callback starts reports the failure.
+			callback();
+			yield break;
 		}
 		
 		// Polls every frame and never times out; the callback runs only once the file exists.
