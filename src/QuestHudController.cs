@@ -119,7 +119,7 @@ public class QuestHudController : HudControllerBase {
 		// Fills the root with 20 copies of the prefab.
 		for(int i = 0; i < 20; i++){
 			GameObject obj = (GameObject)Instantiate(goalContentPrefab.gameObject);
-			obj.transform.SetParent(contentTop);
+			obj.transform.SetParent(contentTop, false);
 		}
 	}
 	
@@ -130,7 +130,7 @@ public class QuestHudController : HudControllerBase {
 	void DebugInitializeAchievements() {
 		for(int i = 0; i < 20; i++){
 			GameObject obj = (GameObject)Instantiate(achievementsContentPrefab.gameObject);
-			obj.transform.SetParent(contentTop);
+			obj.transform.SetParent(contentTop, false);
 		}
 	}
 	
