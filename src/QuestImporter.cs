@@ -295,6 +295,8 @@ public class QuestImporter : gtStaticComponent<QuestImporter>
             node.isCall = call;
             node.autoOpen = autoOpen;
             node.startSoundId = startSound;
+            node.lot_weight = lot_weight;
+            node.lot_category = lot_category;
             // All top-level nodes of the tree share this one list instance, and the avatar list
             // below.
             node.requirements = requirements;
