@@ -160,7 +160,8 @@ public class QuestUIController : HudControllerBase
     /// </summary>
     private string UpdateRemainTime(uint span)
     {
-        span -= (uint)gtHelpers.SecondsSince1970(false);
+        uint now = (uint)gtHelpers.SecondsSince1970(false);
+        span = span > now ? span - now : 0;
 
         string time = string.Empty;
         uint h = span / 3600;
@@ -192,6 +193,10 @@ public class QuestUIController : HudControllerBase
         base.HudHideAnimation(time, () =>
                               {
             RemoveCurrentContents();
+            if (onFinish != null)
+            {
+                onFinish();
+            }
         });
     }
 
