@@ -46,8 +46,10 @@ public class RefundCanvasController : MonoBehaviour {
 		delegate(Sollevik.Balance balance) {
 			// Kept so that OnClickRefundPageButton can check the paid amount.
 			_balance = balance;
-			mainText.text = string.Format(mainTextOnTitleString, KwGameManager.closeStatus.stop_serviceDate.Year, KwGameManager.closeStatus.stop_serviceDate.Month, KwGameManager.closeStatus.stop_serviceDate.Day, balance.PaidCurrency + balance.FreeCurrency, balance.PaidCurrency, balance.FreeCurrency);
-			subText.text = subTextOnTitleString;
+			// After the stop-service time the notice says the service has ended.
+			bool ended = (KwGameManager.closeStatus.stop_serviceDate - System.DateTime.UtcNow).TotalSeconds < 0;
+			mainText.text = string.Format(ended ? mainTextOnTitleString : mainTextString, KwGameManager.closeStatus.stop_serviceDate.Year, KwGameManager.closeStatus.stop_serviceDate.Month, KwGameManager.closeStatus.stop_serviceDate.Day, balance.PaidCurrency + balance.FreeCurrency, balance.PaidCurrency, balance.FreeCurrency);
+			subText.text = string.Format(subTextString, KwGameManager.closeStatus.stop_refundDate.Year, KwGameManager.closeStatus.stop_refundDate.Month, KwGameManager.closeStatus.stop_refundDate.Day, KwGameManager.closeStatus.stop_refundDate.Hour);
 			rect.verticalNormalizedPosition = 1;
 		},
 		delegate(Sollevik.Error obj) {
