@@ -240,8 +240,8 @@ public class RoomInitializer : MonoBehaviour {
 				InitializeInterior(roomData[1]);
 				KwGameManager.Instance.FadeInScreen(1.5f);
 			}, () => {
-				// Retries on every failure with no limit while the screen stays faded out.
-				ResetRoom();
+				// On failure the screen is faded back in with the current layout kept.
+				KwGameManager.Instance.FadeInScreen(1.5f);
 			});
 		});
 	}
