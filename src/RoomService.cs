@@ -62,8 +62,10 @@ public class RoomService : ServiceBase {
 			},
 			(KwServerResponse obj) => {
                             
+				if(onError != null) onError();
 			},
 			(Exception obj) => {
+				if(onError != null) onError();
 			}
 			)
 		);
@@ -92,7 +94,7 @@ public class RoomService : ServiceBase {
 			}else{
 				HudController.GetInstance().ShowModalDialog("検索結果", "みんなお出かけ中みたい！\nしばらく時間をおいてから試してみてね。", null, null, "はい");
 			}
-		},()=>TravelRandomUserRoom());
+		},()=>HudController.GetInstance().ShowModalDialog("通信エラー", "部屋情報の取得に失敗しました", null, null, "はい"));
 	}
 	
 	/// <summary>
