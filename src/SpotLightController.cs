@@ -25,6 +25,8 @@ public class SpotLightController : MonoBehaviour
 	
 	bool closing = false;
 	
+	bool initialized = false;
+	
 	void Awake()
 	{
         images = GetComponentsInChildren<Image>();
@@ -63,11 +65,13 @@ public class SpotLightController : MonoBehaviour
 	
 	void Start()
 	{
-		Initialize(new UnityEngine.Vector2(300, 300), 30, string.Empty);
+		if(!initialized)
+			Initialize(new UnityEngine.Vector2(300, 300), 30, string.Empty);
 	}
 	
 	public void Initialize(UnityEngine.Vector2 position, float scale, string text = "", int isSquare = 0)
 	{
+		initialized = true;
 		this.gameObject.SetActive(true);
 		this.label.text = text;
 	
