@@ -168,7 +168,6 @@ public class TopHudController : HudControllerBase, NoticeListenerInterface {
 						xpText.text.text = "Level" + gameManager.PlayerInfo.Level;
 						currentXp = -1;
 						_progressEnergyCtrl.SetMaxValue(nextLevel.Vitality);
-						_progressXpCtrl.SetMaxValue(nextLevel.Xp - currentLevel.Xp);
 						// update vitality UI
 						energyText.text.text = currentVitality + " / " + nextLevel.Vitality;
 						// Arguments are the level before the increment, then the next and current
@@ -181,6 +180,10 @@ public class TopHudController : HudControllerBase, NoticeListenerInterface {
 						if(nextLevel == null)
 						{
 							isMaxLevel = true;
+						}
+						else
+						{
+							_progressXpCtrl.SetMaxValue(nextLevel.Xp - currentLevel.Xp);
 						}
 					}
 				}, null, 0.1f);
