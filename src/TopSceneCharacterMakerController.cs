@@ -328,8 +328,12 @@ public class TopSceneCharacterMakerController : MonoBehaviour
 				itemController.UpdateUI();
 				data = itemController.GetGoods();
 
-				// Unlike InitButtonItem, this has no ContainsKey check, so a category missing from
-				// avatarData throws.
+				// Like InitButtonItem, entries with no data, no category, or a category missing
+				// from avatarData are skipped.
+				if (data == null || data.Category == null || !topCtrl.avatarData.ContainsKey(data.Category))
+				{
+					continue;
+				}
 				if (topCtrl.avatarData[data.Category].ToString() != data.ID.ToString())
 				{
 					itemController.UpdateChecked(false);
