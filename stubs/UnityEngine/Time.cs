@@ -16,6 +16,8 @@ namespace UnityEngine
 
 		public static float time { get { return s_Time; } }
 
+		public static int frameCount { get { return StandIn.Player.FrameCount; } }
+
 		public static float deltaTime { get { return s_DeltaTime; } }
 
 		public static float realtimeSinceStartup { get { return (float)(s_Clock.Elapsed.TotalSeconds + s_Ahead); } }

@@ -30,6 +30,9 @@ namespace pellaNo.GameSystems
 		/// The name of the location as listed in the <see cref="pellaNo.Manager.gtGameManager"/> list
 		/// </summary>
 		public string LocationName { get { return locationName; } }
+
+		private static Location claimedBy;
+		private static int claimedFrame = -1;
 		#endregion
 
 		#region Public methods
@@ -50,6 +53,10 @@ namespace pellaNo.GameSystems
 			// Only one Location may live at a time; every other Location object, along with its
 			// whole GameObject, is destroyed so this one owns currentLocation.
 			if(locs != null && locs.Length > 1) {
+				// Another Location already claimed this frame and marked this one for destruction.
+				if(claimedFrame == Time.frameCount && claimedBy != null && claimedBy != this) return;
+				claimedBy = this;
+				claimedFrame = Time.frameCount;
 				for(int i=0; i<locs.Length; i++) {
 					if(locs[i]==this) continue;
 					Destroy(locs[i].gameObject);//just kill locs thats not mine
