@@ -186,9 +186,9 @@ namespace pellaNo.GameSystems
 				}
 			}
 
-			// A "_locked" variable set to 1 overrides every choice above, even when lockedButton
-			// is unassigned.
-			if (gtVariableTable.GetValue(gtGameManager.currentLocation.SceneName + transform.parent.gameObject.name + "_locked") == 1)
+			// A "_locked" variable set to 1 overrides every choice above when a lockedButton is
+			// assigned.
+			if (lockedButton && gtVariableTable.GetValue(gtGameManager.currentLocation.SceneName + transform.parent.gameObject.name + "_locked") == 1)
 			{
 				btnType = ButtonTypes.LOCKED;
 			}
@@ -327,7 +327,7 @@ namespace pellaNo.GameSystems
 				return;
 			}
 
-			locked = _locked;
+			locked = startLocked = _locked;
 
 			//destroy old button
 			if(entranceButtonFlashScene) {
@@ -400,9 +400,19 @@ namespace pellaNo.GameSystems
                 
 			//if only 1 option, just change scene (C-A-N)
 			if(numOptions == 1) {
-				// A single option always leads to the first target name, even when a later target
-				// was the open one or the count came only from an event.
-				ChangeScene(gtGameManager.GetLocationDataFromSceneName(targetLocationNames[0]));
+				// A single option leads to the open target, or to the event scene when the count
+				// came only from an event.
+				LocationData openLocation;
+				GetNumAvailableOptions(out openLocation);
+				if(openLocation == null) {
+					foreach(string name in targetLocationNames) {
+						if(GameEventManager.Instance.CheckNormalSceneEventEnterable(name)) {
+							openLocation = gtGameManager.GetLocationDataFromSceneName(GameEventManager.ImproveInstance.GetEventSceneName(name));
+							break;
+						}
+					}
+				}
+				ChangeScene(openLocation);
 			}
 			//either the user is on the region screen and there are more options
 			//or ambiguous location with original navigation
