@@ -6,6 +6,7 @@ namespace UnityEngine
 	{
 		[System.NonSerialized] private bool playing;
 		[System.NonSerialized] private float startedAt;
+		[System.NonSerialized] private float pausedAfter = -1f;
 
 		public AudioClip clip { get; set; }
 		public bool loop { get; set; }
@@ -27,19 +28,32 @@ namespace UnityEngine
 
 		public void Play()
 		{
+			pausedAfter = -1f;
 			playing = true;
 			startedAt = Time.time;
 		}
 
 		public void Stop()
 		{
+			pausedAfter = -1f;
 			playing = false;
 		}
 
-		// Paused is not playing; a later Play starts the clip again.
+		// Paused is not playing; a later Play starts the clip again, UnPause goes on where it stopped.
 		public void Pause()
 		{
+			if (playing)
+				pausedAfter = Time.time - startedAt;
 			playing = false;
+		}
+
+		public void UnPause()
+		{
+			if (playing || pausedAfter < 0f)
+				return;
+			playing = true;
+			startedAt = Time.time - pausedAfter;
+			pausedAfter = -1f;
 		}
 	}
 }

@@ -26,6 +26,7 @@ namespace pellaNo.Manager
         // AudioSource is attached to a gameObject. gameobject is attached to the object. 
         // Key is audioID, Value is audioSource for easy searching. 
         private static Dictionary<string, AudioResource> audioSources = new Dictionary<string, AudioResource>();
+        private static HashSet<AudioSource> pausedSources = new HashSet<AudioSource>();
 
         protected override void OnAwake()
         {
@@ -43,9 +44,9 @@ namespace pellaNo.Manager
             {
                 AudioResource r = temp[i];
                 // Fires every frame for each registered source that is not playing, including
-                // paused or stopped ones, so callbacks that must run once rely on the source being
-                // destroyed on the first call.
-                if (r != null && r.audioSource && !r.audioSource.isPlaying)
+                // stopped ones but not paused ones, so callbacks that must run once rely on the
+                // source being destroyed on the first call.
+                if (r != null && r.audioSource && !r.audioSource.isPlaying && !pausedSources.Contains(r.audioSource))
                 {
                     r.RaiseEvent(EAudioEvent_Type.AudioComplete);
                 }
@@ -125,8 +126,8 @@ namespace pellaNo.Manager
                     // skips.
                     var filename = GetSoundFileName(data.musicId);
                     var audioClip = Resources.Load("audio/" + filename) as AudioClip;
-                    // Music and ambience share the category id as key, so when both are set the
-                    // ambient Play finds the live music entry and returns without playing.
+                    // Music uses the category id as key and ambience a suffixed key, so both can
+                    // play together.
                     Play(categoryId.ToString(), audioClip, Vector3.zero,
                          true, null, true, 1f, 1f);
                 }
@@ -134,7 +135,7 @@ namespace pellaNo.Manager
                 {
                     var filename = GetSoundFileName(data.ambientId);
                     var audioClip = Resources.Load("audio/" + filename) as AudioClip;
-                    Play(categoryId.ToString(), audioClip, Vector3.zero,
+                    Play(categoryId.ToString() + "_ambient", audioClip, Vector3.zero,
                          true, null, true, 1f, 1f);
                 }
             }
@@ -163,10 +164,10 @@ namespace pellaNo.Manager
             // The entry exists only if Play registered it; a null clip or a reused live key leaves
             // nothing to wait on, so the others are resumed at once instead of staying paused
             // forever.
-            if (audioSources.TryGetValue(audioKeyName, out audio))
+            if (audioSources.TryGetValue(audioKeyName, out audio) && !pausedSources.Contains(audio.audioSource))
             {
-                // UnpauseAll also calls Play on this finished source, so if the interrupt was
-                // looping or kept, it restarts with the rest.
+                // UnpauseAll also reaches this finished source, but a finished sound is not
+                // paused, so it stays stopped.
                 audio.AddCallback(EAudioEvent_Type.AudioComplete, UnpauseAll);
             }
             else
@@ -303,6 +304,7 @@ namespace pellaNo.Manager
             // briefly after the entry is removed.
             if (result.audioSource)
             {
+                pausedSources.Remove(result.audioSource);
                 GameObject goHandle = result.audioSource.transform.gameObject;
                 UnityEngine.Object.Destroy(result.audioSource);
 
@@ -351,6 +353,7 @@ namespace pellaNo.Manager
                 return;
             }
             result.audioSource.Pause();
+            pausedSources.Add(result.audioSource);
         }
 
         public void Unpause(string audioKeyName)
@@ -366,9 +369,9 @@ namespace pellaNo.Manager
                 Destroy(audioKeyName);
                 return;
             }
-            // Resumes from the paused position; a sound that was stopped restarts from the
-            // beginning.
-            result.audioSource.Play();
+            // Resumes from the paused position; a sound that was stopped stays stopped.
+            result.audioSource.UnPause();
+            pausedSources.Remove(result.audioSource);
         }
 
         public void PauseAll()
@@ -413,6 +416,7 @@ namespace pellaNo.Manager
 
             else if (stopResume)
             {
+                pausedSources.Remove(result.audioSource);
                 result.audioSource.Play();
             }
         }
