@@ -454,13 +454,12 @@ namespace pellaNo.Manager
 
         private void RemoveActiveChatTree(ChatNodeData chatNode)
         {
-            for (int i = 0; i < m_saveData.m_activeChatTrees.Count; ++i)
+            for (int i = m_saveData.m_activeChatTrees.Count - 1; i >= 0; --i)
             {
                 ActiveChatTree actives = m_saveData.m_activeChatTrees[i];
                 if (actives.chatTreeName == gtHelpers.Hash(chatNode.chatTreeName))
                 {
-                    m_saveData.m_activeChatTrees.Remove(actives);
-                    return;
+                    m_saveData.m_activeChatTrees.RemoveAt(i);
                 }
             }
         }
@@ -476,6 +475,11 @@ namespace pellaNo.Manager
         private ChatNodeData GetChatNodeForEntity(int locationName, int entityName, int anchorName, int uniqueId, bool callChats)
         {
             ChatNodeData activeChatNode = GetActiveChatNode(locationName, entityName, anchorName, uniqueId, callChats);
+            // A call goes on to the refusal wait below.
+            if (activeChatNode != null && !callChats)
+            {
+                return activeChatNode;
+            }
             List<ChatTreeData> applicableChatTrees = GetAllChatTrees(locationName, entityName, anchorName, callChats);
 
             if (activeChatNode == null && applicableChatTrees.Count == 0)
