@@ -9,7 +9,7 @@ namespace pellaNo.Manager
 	/// <summary>
 	/// Holds the quest definitions and the player's active quests, and sends every state change to
 	/// the registered callbacks. Active quests live inside the save data, so they only exist after
-	/// Initialize has registered it.
+	/// Initialize has run.
 	/// </summary>
 	public class QuestDataManager : gtSingleton<QuestDataManager>
 	{
@@ -257,6 +257,10 @@ namespace pellaNo.Manager
 			if (manager != null)
 			{
 				manager.RegisterSerializedData(kQuestDataId, kQuestDataName, kQuestDataVersion, out m_saveData);
+			}
+			else
+			{
+				m_saveData = new SSaveData();
 			}
 			
 			for (int i = 0; i < m_activeQuests.Count; ++i)
