@@ -300,8 +300,9 @@ namespace pellaNo.Manager
 				if (string.IsNullOrEmpty(www.error))
 				{
 					byteArray = www.bytes;
+					string targetDir = path != null ? path : Application.temporaryCachePath;
 					System.Threading.Thread t = new System.Threading.Thread(delegate() { 
-						WriteToDisk(path, fileName, byteArray);
+						WriteToDisk(targetDir, fileName, byteArray);
 					});
 					t.Start();
 				}
