@@ -223,8 +223,8 @@ namespace pellaNo.Manager
 				string unitySceneName = gameScenes[i].GetUnitySceneName();
 				if(sceneName == gtHelpers.Hash(unitySceneName))
 				{
-					instance.BeginSceneTransition(unitySceneName);
 					StartAsyncLoad(unitySceneName);
+					instance.BeginSceneTransition(unitySceneName);
 					return;
 				}
 			}
@@ -249,11 +249,11 @@ namespace pellaNo.Manager
 					KwActionService.GetInstance().AddOpenAction(sceneName);
 				}
 			}
-			// After the first call, every later transition goes through the move branch. The fade
-			// starts before the async load is queued.
+			// After the first call, every later transition goes through the move branch. The async
+			// load is queued before the fade starts.
 			isFirstTransition = false;
-			instance.BeginSceneTransition(sceneName);
 			StartAsyncLoad(sceneName);
+			instance.BeginSceneTransition(sceneName);
 		}
 
 		public static void EndSceneTransition()
@@ -834,10 +834,16 @@ namespace pellaNo.Manager
 					if (!AssetBundleManager.HasBundle(def.url, def.version))
 					{
 						WWW req = new WWW(def.url);
-						AssetBundleManager.AddBundle(def, req.assetBundle);
+						StartCoroutine(AddLocalBundleWhenDone(def, req));
 					}
 				}
 			}
+		}
+
+		private IEnumerator AddLocalBundleWhenDone(gtBundleDef def, WWW req)
+		{
+			yield return req;
+			AssetBundleManager.AddBundle(def, req.assetBundle);
 		}
 
 		protected virtual bool OnLoad()
