@@ -68,7 +68,7 @@ namespace pellaNo.Manager
     public void Destroy()
     {
       gtLocalizationManager.RemoveLanguageChangeListener(OnLanguageChange);
-      lists.Clear();
+      if (lists != null) lists.Clear();
       lists = null;
       loadedFile = null;
       lastCategoryRefAnchor = null;
