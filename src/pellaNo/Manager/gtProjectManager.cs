@@ -934,10 +934,10 @@ namespace pellaNo.Manager
             var projectReward = new T();
 
             projectReward.Name = gtConvert.ConvertJsonValue (projectRewardJson, "name", (string)null);
-            // Missing reward values fall back to int.MinValue or int.MaxValue rather than zero.
-            projectReward.BaseValue = gtConvert.ConvertJsonValue (projectRewardJson, "base_value", int.MinValue);
-            projectReward.BonusValue = gtConvert.ConvertJsonValue (projectRewardJson, "bonus_value", int.MaxValue);
-            projectReward.CompleteValue = gtConvert.ConvertJsonValue (projectRewardJson, "complete_value", int.MaxValue);
+            // Missing reward values fall back to zero.
+            projectReward.BaseValue = gtConvert.ConvertJsonValue (projectRewardJson, "base_value", 0);
+            projectReward.BonusValue = gtConvert.ConvertJsonValue (projectRewardJson, "bonus_value", 0);
+            projectReward.CompleteValue = gtConvert.ConvertJsonValue (projectRewardJson, "complete_value", 0);
 
             return projectReward;
         }
@@ -1160,8 +1160,7 @@ namespace pellaNo.Manager
 
         /// <summary>
         /// Rebuilds a running project from server values without HUD or start callbacks. The
-        /// instance still gets a fresh start time from CreateProjectInstance, because ts is not
-        /// applied, and partnerList is not used.
+        /// instance takes its start time from ts, and partnerList is not used.
         /// </summary>
         public void RestartProject(string name, uint ts, int progress ,List<KwProjectPartner> partnerList)
         {
@@ -1186,6 +1185,7 @@ namespace pellaNo.Manager
             }
 
             ProjectInstance projectInstance = CreateProjectInstance<ProjectInstance>(projectDefinition);
+            projectInstance.StartTime = ts;
             ProjectInstances.Add(projectInstance);
             SetProjectVariable(projectDefinition.Name, ProjectVariable.InProgress);
             // Progress is assigned directly, so values at or above the target are not clamped and
@@ -1710,12 +1710,11 @@ namespace pellaNo.Manager
             List<Dictionary<object, object>> rewards = new List<Dictionary<object, object>> ();
             List<ProjectReward> projectRewards = new List<ProjectReward>(projectInstance.ProjectRole.ProjectRewards);
             // A prefix can be null when the definition lists no prefixes or none pass their
-            // requirements, so one is picked again here. The next line dereferences it, so this
-            // step still needs a non-null result.
+            // requirements, so one is picked again here. If it is still null, no scales apply.
             if (projectInstance.ProjectPrefix == null) {
                 projectInstance.ProjectPrefix = this.GetPrefixForProject (projectInstance.ProjectDefinition);
             }
-            List<ProjectRewardScale> projectRewardScales = projectInstance.ProjectPrefix.ProjectRewardScales;
+            List<ProjectRewardScale> projectRewardScales = projectInstance.ProjectPrefix == null ? new List<ProjectRewardScale> () : projectInstance.ProjectPrefix.ProjectRewardScales;
             // With no role rewards the method returns null rather than an empty list, and the
             // "help" energy bonus below is skipped.
             if (projectRewards.Count == 0) {
