@@ -1296,7 +1296,7 @@ namespace pellaNo.Rendering
 						currentSceneCamera = FindObjectOfType<SceneCamera>() as SceneCamera;
 					}
 
-					if(currentSceneCamera.isMoving == true)
+					if(currentSceneCamera == null || currentSceneCamera.isMoving == true)
 					{
 						DrawCurrentFrames();
 					}
