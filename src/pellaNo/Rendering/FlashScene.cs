@@ -1942,6 +1942,7 @@ namespace pellaNo.Rendering
 				for (int i = 0; i < storedSpriteRefs.Length; i++)
 				{
 					StoredSprite reference = storedSpriteRefs[i];
+					if (reference == null) continue;
 					reference.RemoveReference();
 					if (reference.numRefs == 0 && reference.persistThroughClear == false && pellaNo.Manager.gtGameManager.instance != null)
 					{

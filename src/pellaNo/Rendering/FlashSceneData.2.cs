@@ -101,6 +101,13 @@ namespace pellaNo.Rendering
 			{
 				byte[] bytes = null;
 				spriteList[i] = null;
+				// A LinearGradient entry gets an empty sprite, which draws nothing.
+				if( defaultSprites[i] == null )
+				{
+					spriteList[i] = new SSpriteInfo();
+					spriteList[i].name = string.Empty;
+					continue;
+				}
 				
 				if(spriteList[i] == null)
 				{
