@@ -260,7 +260,10 @@ namespace pellaNo.Rendering
 
             buffer.BeginRead();
             SSpriteInfo si = CreateFromExternalSpriteData(buffer, out imageData);
-            gtBufferManager.FreeBuffer(buffer);
+            if (si != null)
+            {
+                gtBufferManager.FreeBuffer(buffer);
+            }
 
             return si;
         }
