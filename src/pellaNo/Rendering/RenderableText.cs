@@ -298,6 +298,20 @@ namespace pellaNo.Rendering
                 }
             }
 
+            // text can grow while parsing, so size the mesh to its final length
+            if (4 * text.Length > textMeshFilter.mesh.vertices.Length)
+            {
+                textMeshFilter.mesh.vertices = new Vector3[(4 * text.Length)];
+                textMeshFilter.mesh.colors = new Color[(4 * text.Length)];
+                textMeshFilter.mesh.uv = new Vector2[(4 * text.Length)];
+                for (int i = indicies.Count / 6; i < text.Length; i++)
+                {
+                    indicies.AddRange(new int[] { 0 + (i * 4), 2 + (i * 4), 1 + (i * 4), 2 + (i * 4), 3 + (i * 4), 1 + (i * 4) });
+                }
+                textMeshFilter.mesh.triangles = indicies.ToArray();
+                textMeshFilter.mesh.RecalculateBounds();
+            }
+
             // text is passed by ref into ConsumeCharacter, so an error message inserted for a
             // missing sprite becomes part of currText.
             currText = text;
@@ -466,9 +480,10 @@ namespace pellaNo.Rendering
 
                     // start looking for a sprite name, it ends in a space     
                     int count = 0;
-                    // The icon name ends at the next space. The code expects that space to be
-                    // there, since a missing one makes IndexOf return -1.
+                    // The icon name ends at the next space, or at the end of the string when
+                    // there is none.
                     int end = charString.IndexOf(' ', start);
+                    if (end < 0) { end = charString.Length; }
                     count = end - start;
                     char[]  charArray = new char[count];
                     charString.CopyTo(start, charArray, 0, count);
@@ -609,7 +624,7 @@ namespace pellaNo.Rendering
                 }
 
                 // check to make sure we have enough chars for the control code
-                if (start > charString.Length)
+                if (start >= charString.Length)
                 {
                     characterInfo = null;
                     return (start);
