@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
@@ -72,10 +73,12 @@ namespace Game.Tests
 			GameHarness.Play("tap HudController/bottomHudController BottomHudController.OnClickEventButton", "frames 60",
 				"tap HudController/popupParent/eventViewPrefab(Clone)/baseObject/contentTop/prefab(Clone)[1] EventItemController.OnClickDetail", "frames 60");
 			Assert.Contains("    link LIKE: uniwebview://PostFeatureLike?event_key=improve_cafe&shop_id=1", GameHarness.Screen());
-			GameHarness.Play("link LIKE", "frames 30");
-			Assert.Contains("SetShopInviteCallStatus id: 1 , status: 10", GameHarness.Log.ToString());
+			// After a refresh of the page, each link is taken once.
+			GameHarness.Play("tap EventDetailPopupController.OnClickRefresh", "frames 30", "link LIKE", "frames 30");
+			Assert.Single(Regex.Matches(GameHarness.Log.ToString(), "SetShopInviteCallStatus id: 1 , status: 10"));
 			GameHarness.Play("link Gift box", "frames 60");
 			Assert.NotNull(GameHarness.Find<GiftBoxDialogController>());
+			Assert.DoesNotContain("[Exception]", GameHarness.Log.ToString());
 			Assert.DoesNotContain("[web view]", GameHarness.Screen());
 		}
 

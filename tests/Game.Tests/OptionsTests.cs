@@ -171,6 +171,8 @@ namespace Game.Tests
 				GameHarness.Play(OpenOptions);
 				GameHarness.Play("tap " + Options + "/refundButton OptionDialogController.OnClickRefundButton", "frames 30");
 				Shows("dialogController/parentObject/titleText: 返金の受付に関して");
+				// Before the stop-service date the notice says the service will end.
+				Shows("サービス終了致します。");
 				GameHarness.Play("tap RefundCanvasController.OnClickRefundPageButton", "frames 30");
 				Shows("有償ダイヤがありません");
 				Assert.Empty(Player.OpenedUrls);

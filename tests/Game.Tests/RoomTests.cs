@@ -173,6 +173,10 @@ namespace Game.Tests
 			GameHarness.Play("tap MyRoomHudController.HideEditUI", Open("room_wall"), Content, "frames 10", Content, "frames 10");
 			Assert.Equal(101, Slot("room_wall").CurrentData.Id);
 			Assert.Equal(1, RoomInitializer.ownedInteriorData[101].put_quantity);
+			// A reset while the owned items can't be read: its error shows, and the wall stays.
+			GameHarness.WhileServerFails(() => GameHarness.Play("tap MyRoomHudController.HideEditUI", "tap MyRoomHudController.OnClickResetButton", "frames 60"));
+			Assert.Contains("所持しているインテリアの取得に失敗しました", GameHarness.Screen());
+			Assert.Equal(101, Slot("room_wall").CurrentData.Id);
 		}
 	}
 }

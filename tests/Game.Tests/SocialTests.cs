@@ -65,6 +65,7 @@ namespace Game.Tests
 		}
 
 		const string Item0 = "HudController/contactsHudController/contactListCtrl/_parent/ContactItem 0";
+		const string Item1 = "HudController/contactsHudController/contactListCtrl/_parent/ContactItem 1";
 
 		[Fact]
 		public void ContactsListTheNpcsFollowUnfollowAndFindANearbyPlayer()
@@ -102,6 +103,18 @@ namespace Game.Tests
 			GameHarness.Play("tap HudController/sendGiftParent/contactRequestPopupPrefab(Clone)/baseObject/_parent/ContactFriend 0 ContactRequestFriendItemController.OnClickFollow", "frames 30");
 			Assert.Contains(cy.Uid, me.Followings);
 			NoException();
+		}
+
+		[Fact]
+		public void AFollowBackFromTheFollowersThenAVisitGoesToThatPlayersRoom()
+		{
+			GameHarness.NewPlayer();
+			Follower("Bea");
+			Follower("Dan");
+			GameHarness.Play("tap HudController.ShowContactsUI", "frames 60", "tap ContactsHudController.OnClickFollowerTabButton", "frames 30");
+			Assert.Contains(Item1 + "/baseObject/_txtName: Dan", GameHarness.Screen());
+			GameHarness.Play("tap " + Item1 + " ContactsContentController.OnClickFollow", "frames 30", "tap ContactsHudController.OnClickVisit", "frames 400");
+			Assert.Contains("myRoomHudController/ownerName: Dan", GameHarness.Screen());
 		}
 	}
 }

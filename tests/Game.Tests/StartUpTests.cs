@@ -31,6 +31,8 @@ namespace Game.Tests
 			GameHarness.Server.ErrorCodeForAll = 500;
 			Assert.False(GameHarness.Start(maxFrames: 300, keepServerState: true));
 			Assert.Contains("server error", GameHarness.Log.ToString() + GameHarness.Screen());
+			// It stops at the error: the error's answer is not read as the player.
+			Assert.DoesNotContain("[Exception]", GameHarness.Log.ToString());
 		}
 
 		[Fact]
@@ -56,6 +58,7 @@ namespace Game.Tests
 				server.StopService = stop;
 			}
 			Assert.Contains("返金の受付に関して", GameHarness.Screen());
+			Assert.Contains("サービス終了致しました。", GameHarness.Screen());
 			Assert.DoesNotContain("Load AvatarCloset", GameHarness.Log.ToString());
 		}
 
