@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>The first avatar (J2), the dressing room and greeting (J8), the photo booth (J9), by typed commands.</summary>
+	/// <summary>The first avatar, the dressing room and greeting, the photo booth, by typed commands.</summary>
 	public class AvatarTests
 	{
 		const string MakerRow = "TopScene/clothChange/itemCategory/contentList/_parent/item/baseObject/parent/buttonPrefab(Clone)";

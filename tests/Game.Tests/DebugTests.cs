@@ -8,7 +8,7 @@ using Xunit;
 namespace Game.Tests
 {
 	/// <summary>
-	/// J35's debug tools in a debug build, played by typed commands: the debug menu, the console, the HUD's debug
+	/// The debug tools in a debug build, played by typed commands: the debug menu, the console, the HUD's debug
 	/// button to the avatar tool and, there, the auth button's raw calls.
 	/// </summary>
 	public class DebugTests

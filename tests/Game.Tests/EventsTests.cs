@@ -8,8 +8,8 @@ using Xunit;
 namespace Game.Tests
 {
 	/// <summary>
-	/// Played by typed commands: timed events (J31), tutorials (J32), local notifications (J33), the save, the
-	/// action log and resync (J34).
+	/// Played by typed commands: timed events, tutorials, local notifications, the save, the
+	/// action log and resync.
 	/// </summary>
 	public class EventsTests
 	{
@@ -20,7 +20,7 @@ namespace Game.Tests
 			return GameHarness.PlayerOnServer();
 		}
 
-		// J31 (issue 13): Ken's phone call (the phone rings one of the calls due: Yui's is answered until Ken's comes)
+		// Ken's phone call (the phone rings one of the calls due: Yui's is answered until Ken's comes)
 		// accepts the improve event and takes the player to its shop; Ken's event project there, three regulars served,
 		// gives the event's EP on the server and ends with the event's clear popup; the shop's back button returns.
 		[Fact]
@@ -64,7 +64,7 @@ namespace Game.Tests
 			GameHarness.Play("frames 60", "tap " + Phone + "/optionsButtonContainer/chatOptionBtnPrefab(Clone)[1] KwChatOptionUIObject.OnClick", "frames 400");
 		}
 
-		// Issue 21: the event page's links, followed by their text. After Ken's call is accepted, its LIKE sets the
+		// The event page's links, followed by their text. After Ken's call is accepted, its LIKE sets the
 		// shop's invite status to 10; its gift-box link opens the gift box and closes the page.
 		[Fact]
 		public void TheEventPagesLikeLinkSetsTheShopsInviteStatusAndItsGiftBoxLinkOpensTheGiftBox()
@@ -82,7 +82,7 @@ namespace Game.Tests
 			Assert.DoesNotContain("[web view]", GameHarness.Screen());
 		}
 
-		// J32 (issue 14): the tutorial's quests (a top bought, the tutorial draw) end with the photo studio's directive
+		// The tutorial's quests (a top bought, the tutorial draw) end with the photo studio's directive
 		// tutorial and the tutorial's end, after which the running events' list opens on the next place, its card
 		// opening the event's page.
 		[Fact]
@@ -112,7 +112,7 @@ namespace Game.Tests
 			Assert.EndsWith("/s/feature/improve_cafe/play.html", GameHarness.Find<UniWebView>().url);
 		}
 
-		// J33 (issue 12): to the background and back, the energy-full and fan reminders are scheduled on the phone, then
+		// To the background and back, the energy-full and fan reminders are scheduled on the phone, then
 		// cancelled.
 		[Fact]
 		public void PauseSchedulesTheRemindersAndResumeCancelsThem()
@@ -130,7 +130,7 @@ namespace Game.Tests
 			Assert.Contains("LocalNotify.cancel(3)", GameHarness.Log.ToString().Substring(paused.Length));
 		}
 
-		// J34 (issue 14): the local save deleted, as a player clearing the app's save does, the next start's resync
+		// The local save deleted, as a player clearing the app's save does, the next start's resync
 		// brings back the welcome chat's outcome; a server error on the action log offers a restart that syncs and quits.
 		[Fact]
 		public void ResyncBringsBackTheWelcomeChatAfterTheSaveIsLostAndAnActionLogErrorSyncsAndQuits()

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>The feed (J21), played by typed commands.</summary>
+	/// <summary>The feed, played by typed commands.</summary>
 	public class FeedTests
 	{
 		const string Rows = "HudController/feedHudController/_feedListCtrl/_parent/";

@@ -7,8 +7,8 @@ using Xunit;
 namespace Game.Tests
 {
 	/// <summary>
-	/// The option menu (J26) and what it opens: news (J24), help (J25), name (J27), serial code (J28), transfer code
-	/// (J29), refund (J30); and what a restart of the server keeps. Played by typed commands.
+	/// The option menu and what it opens: news, help, name, serial code, transfer code, refund; and what a restart
+	/// of the server keeps. Played by typed commands.
 	/// </summary>
 	public class OptionsTests
 	{

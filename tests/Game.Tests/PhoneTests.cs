@@ -2,7 +2,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>Phone calls (J4), and the dressing room's ways out that save nothing (J8), by typed commands.</summary>
+	/// <summary>Phone calls, and the dressing room's ways out that save nothing, by typed commands.</summary>
 	public class PhoneTests
 	{
 		const string Bubble = "HudController/phone_chat_window/phoneBubble";

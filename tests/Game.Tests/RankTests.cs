@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>Level-up, the ranking, fan rank and rank-up (J22), played by typed commands.</summary>
+	/// <summary>Level-up, the ranking, fan rank and rank-up, played by typed commands.</summary>
 	public class RankTests
 	{
 		/// <summary>The screen shows that text (the screen printed when not).</summary>

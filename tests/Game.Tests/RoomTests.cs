@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>Sending a gift (J17), visiting rooms and following their owners (J19), editing one's own room (J20), by typed commands.</summary>
+	/// <summary>Sending a gift, visiting rooms and following their owners, editing one's own room, by typed commands.</summary>
 	public class RoomTests
 	{
 		const string Item0 = "HudController/contactsHudController/contactListCtrl/_parent/ContactItem 0";
@@ -16,7 +16,7 @@ namespace Game.Tests
 			"tap " + Item0 + " ContactsContentController.OnSelectPlayer", "frames 10",
 		};
 
-		// ---- J17: send a gift ----
+		// ---- send a gift ----
 
 		const string Hair = "HudController/sendGiftParent/_sendGiftPrefab(Clone)/itemCategoryController/contentListController/_parent/item/baseObject/parent/buttonPrefab(Clone)[1]";
 
@@ -51,7 +51,7 @@ namespace Game.Tests
 			SocialTests.NoException();
 		}
 
-		// ---- J19: visit a friend's or a random room, become friends ----
+		// ---- visit a friend's or a random room, become friends ----
 
 		static InteriorSelectorMarker Slot(string name)
 		{
@@ -118,7 +118,7 @@ namespace Game.Tests
 			}
 		}
 
-		// ---- J20: editing my room ----
+		// ---- editing my room ----
 
 		static string Open(string slot)
 		{

@@ -36,7 +36,7 @@ namespace Game.Tests
 			return Regex.Matches(text, Regex.Escape(part)).Count;
 		}
 
-		// ---- J10: the shop and its cart (the tutorial's "buy a new top"); leaving the shop ----
+		// ---- the shop and its cart (the tutorial's "buy a new top"); leaving the shop ----
 
 		// A new player walks to the own room (its quest's clear popup closed), opens the shop and tries on the striped
 		// shirt, the almond eyes and the pleated skirt, all three in the cart, to buy for coins.
@@ -131,7 +131,7 @@ namespace Game.Tests
 			Assert.DoesNotContain("shop/purchase", Log());
 		}
 
-		// ---- J11: diamonds to coins, when coins are short ----
+		// ---- diamonds to coins, when coins are short ----
 
 		[Fact]
 		public void TooFewCoinsExchangeDiamondsForTheMissingCoinsThenTheItemIsBought()
@@ -184,7 +184,7 @@ namespace Game.Tests
 			Assert.DoesNotContain("[Exception]", Played());
 		}
 
-		// ---- J12: energy and coin packs for diamonds ----
+		// ---- energy and coin packs for diamonds ----
 
 		// The energy or coin button of the top bar opens the pack shop; its first pack, bought.
 		static string[] BuyPack(string open, string tab, string pack)
@@ -244,7 +244,7 @@ namespace Game.Tests
 			Assert.Contains("energyText: " + energy + " /", GameHarness.Screen());
 		}
 
-		// ---- J13: buying diamonds (billing answers unpaid); the age gate ----
+		// ---- buying diamonds (billing answers unpaid); the age gate ----
 
 		// The diamond button of the top bar asks the birthday first.
 		static string[] Birthday(string year, string month)
@@ -290,7 +290,7 @@ namespace Game.Tests
 			Assert.DoesNotContain("Add Diamond", Log());
 		}
 
-		// ---- J14: diamond balance ----
+		// ---- diamond balance ----
 
 		[Fact]
 		public void TheDiamondBalanceShowsThePlayersDiamonds()
@@ -304,7 +304,7 @@ namespace Game.Tests
 			Assert.Contains("DiamondAmountDialogController/baseObject/freeAmountText: " + user.Diamond, GameHarness.Screen());
 		}
 
-		// ---- J15: gacha ----
+		// ---- gacha ----
 
 		// The gacha from the bottom bar, its card tapped.
 		static readonly string[] Gacha = Lines(@"

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>Sharing a photo booth shot on Twitter (J23), by typed commands.</summary>
+	/// <summary>Sharing a photo booth shot on Twitter, by typed commands.</summary>
 	public class SnsTests
 	{
 		const string Panel = "HudController/twitterUI/tweetPanel(Clone)";

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>The gift box (J16) and the contacts (J18), played by typed commands.</summary>
+	/// <summary>The gift box and the contacts, played by typed commands.</summary>
 	public class SocialTests
 	{
 		/// <summary>

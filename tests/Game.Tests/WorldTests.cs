@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>The town, played by typed commands: travel, NPC chats, quests, scene tasks and mini-game projects (jobs J3-J7).</summary>
+	/// <summary>The town, played by typed commands: travel, NPC chats, quests, scene tasks and mini-game projects.</summary>
 	public class WorldTests
 	{
 		const string Bubble = "npc01/chat_window_canvas/chatPrefab(Clone)";
@@ -45,7 +45,7 @@ namespace Game.Tests
 			GameHarness.Play(GameHarness.ClearPopupOK);
 		}
 
-		// J5: the quest list, its row opening the goal panel; My Room clears the room quest, whose popup pays, gives the
+		// The quest list, its row opening the goal panel; My Room clears the room quest, whose popup pays, gives the
 		// next quest and shows its hint.
 		[Fact]
 		public void GoalListOpensTheQuestAndTheRoomQuestPaysGivesTheNextQuestAndAHint()
@@ -69,7 +69,7 @@ namespace Game.Tests
 			Assert.Contains("hintUI/hintPanel(Clone)/background/hintText(Clone): Buy a Striped Shirt in the shop", GameHarness.Screen());
 		}
 
-		// J6: watering the plant takes an energy a tap and pays on the last; the server is told each step.
+		// Watering the plant takes an energy a tap and pays on the last; the server is told each step.
 		[Fact]
 		public void WateringThePlantTakesEnergyPerTapAndPaysOnTheLast()
 		{
@@ -87,7 +87,7 @@ namespace Game.Tests
 			Assert.Equal(KwGameManager.Instance.PlayerInfo.Coin, Me().Cash);
 		}
 
-		// J4 (issue 15): the welcome chat pays and starts the room quest (its walkway can't be pressed before); Ken's
+		// The welcome chat pays and starts the room quest (its walkway can't be pressed before); Ken's
 		// "Maybe later." costs nothing and goes to its own answer, sent as his second option; his first option costs
 		// 20 coins and starts his shift.
 		[Fact]
@@ -126,7 +126,7 @@ namespace Game.Tests
 			Assert.Contains("miniGameHudController/title: cafe_serve", GameHarness.Screen());
 		}
 
-		// J3 (issue 13): Seaside Station is locked below level 2; Ken's shift brings a new player there, the travel menu
+		// Seaside Station is locked below level 2; Ken's shift brings a new player there, the travel menu
 		// takes them for its fare, and the station's walkway leads back to the cafe for free.
 		[Fact]
 		public void TravelTakesThePlayerToSeasideStationFromLevel2ForItsFareAndTheWalkwayLeadsBack()
@@ -165,7 +165,7 @@ namespace Game.Tests
 			Assert.Equal(cash - 50, Me().Cash);
 		}
 
-		// J7 (issue 13): Ken's shift alone, then the cafe's date button with an NPC partner from the picker, then the
+		// Ken's shift alone, then the cafe's date button with an NPC partner from the picker, then the
 		// room's party with a mutual friend (another phone) from the invite picker: each ends with its clear popup.
 		[Fact]
 		public void ProjectsAloneWithAnNpcAndWithAFriendEndWithTheirClearPopups()
