@@ -105,8 +105,8 @@ public class KwAvatarMarkerComponent : MonoBehaviour {
 
 								FlashScene extraAvatarFlash = extraAvatar.GetComponent<FlashScene>();
 
-								// The avatar's data is loaded only when it has none yet. The load
-								// is asynchronous, and the clone below is made before it finishes.
+								// The avatar's data is loaded only when it has none yet. The file is
+								// read at once, so the clone below is made with the data.
 								if(extraAvatarFlash.dataBytes == null || extraAvatarFlash.DataBytes.Length == 0)
 								{
 									pellaNo.Manager.gtFileManager.LoadExternalBl2DText("BL2D.zip", extraAvatar.gameObject.name + ".bl2d",
