@@ -60,12 +60,12 @@ public class LotteryMachine
 		object result = null;
 		// Keys are shuffled by sorting on fresh Guids, so the cumulative ranges fall in a random
 		// order on each draw.
-		var array = pool.Keys.OrderBy (i => Guid.NewGuid ()).ToArray ();
+		var shuffledKeys = pool.Keys.OrderBy (i => Guid.NewGuid ()).ToArray ();
 		var sum = 0;
 		
 		// Running sums are compared against value. The first key whose cumulative weight exceeds
 		// value wins. On an empty pool, result stays null.
-		foreach (var i in array) {
+		foreach (var i in shuffledKeys) {
 			result = i;
 			sum += pool [i];
 			if (sum > value) {
@@ -84,7 +84,7 @@ public class LotteryMachine
 	/// <returns> An array of a specified type. </returns>
 	public static List<T> LotContentsArray<T> ()
 	{
-		var array = new List<T> ();
+		var drawnContents = new List<T> ();
 
 		// Draws without replacement until the pool is empty. The returned list holds every content
 		// once, in weighted random order.
@@ -100,7 +100,7 @@ public class LotteryMachine
 				sum += pool [i];
 				// A pool left with zero weights only takes its first key.
 				if (sum > value || sum == totalWeight) {
-					array.Add ((T)result);
+					drawnContents.Add ((T)result);
 					// Removing the winner shrinks totalWeight for the next round.
 					pool.Remove (i);
 					break;
@@ -109,6 +109,6 @@ public class LotteryMachine
 		}
 		
 		ClearContent ();
-		return array;
+		return drawnContents;
 	}
 }
