@@ -10,7 +10,7 @@ public class KwPhotoBoothHandler
 {
 	public static List<KwMyPhotoBoothData> GetListPhotoBooth(object jsonContent)
 	{
-		List<KwMyPhotoBoothData> list = new List<KwMyPhotoBoothData>();
+		List<KwMyPhotoBoothData> photoBooths = new List<KwMyPhotoBoothData>();
 		foreach (object entry in (IEnumerable)jsonContent)
 		{
 			Dictionary<string, object> item = (Dictionary<string, object>)entry;
@@ -18,8 +18,8 @@ public class KwPhotoBoothHandler
 			data.Id = Convert.ToInt32(item["id"]);
 			data.Quantity = Convert.ToInt32(item["quantity"]);
 			data.GiftAbleQuatity = Convert.ToInt32(item["giftable_quantity"]);
-			list.Add(data);
+			photoBooths.Add(data);
 		}
-		return list;
+		return photoBooths;
 	}
 }
