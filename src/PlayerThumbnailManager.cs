@@ -68,15 +68,15 @@ public class PlayerThumbnailManager
 	public void GetNPCThumbnail(int uid, Action<Sprite> completeCallback)
 	{
 		// NPC images are not kept in the memory cache, so each call reads the file again.
-		pellaNo.Manager.gtFileManager.LoadExternalTexture("NPC", uid.ToString(), delegate(Texture2D obj)
+		pellaNo.Manager.gtFileManager.LoadExternalTexture("NPC", uid.ToString(), delegate(Texture2D texture)
 		{
-			completeCallback(Sprite.Create(obj, new Rect(0f, 0f, obj.width, obj.height), Vector2.one * 0.5f));
+			completeCallback(Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), Vector2.one * 0.5f));
 		}, delegate
 		{
 			gtLogger.Log("npc_thumbnail: " + uid + " file dont exist,use default image");
-			GetDefaultSprite(delegate(Sprite obj)
+			GetDefaultSprite(delegate(Sprite sprite)
 			{
-				completeCallback(obj);
+				completeCallback(sprite);
 			});
 		}, ".png");
 	}
@@ -196,10 +196,10 @@ public class PlayerThumbnailManager
 			gtLogger.Log("load player thumbnail error:" + www.error);
 			return null;
 		}
-		Texture2D texture2D = new Texture2D(130, 130, TextureFormat.RGB24, false);
-		texture2D.LoadImage(www.bytes);
-		texture2D.Apply(false, false);
-		Sprite result = Sprite.Create(texture2D, new Rect(0f, 0f, 130f, 130f), new Vector2(0.5f, 0.5f));
+		Texture2D texture = new Texture2D(130, 130, TextureFormat.RGB24, false);
+		texture.LoadImage(www.bytes);
+		texture.Apply(false, false);
+		Sprite result = Sprite.Create(texture, new Rect(0f, 0f, 130f, 130f), new Vector2(0.5f, 0.5f));
 		try
 		{
 			// A failed write is only logged; the sprite is still returned and the version still
@@ -223,20 +223,20 @@ public class PlayerThumbnailManager
 
 	public string GetPlayerThumbnailPath()
 	{
-		string text = "Thumb";
-		string text2 = Application.persistentDataPath + "/" + text;
-		text2 = text2.Replace("mnt/sdcard/Android", "data");
+		string folderName = "Thumb";
+		string thumbnailPath = Application.persistentDataPath + "/" + folderName;
+		thumbnailPath = thumbnailPath.Replace("mnt/sdcard/Android", "data");
 		// The directory check runs once per instance, so a directory removed later is not
 		// recreated.
 		if (!everCheckPlayerThumbnailPath)
 		{
-			if (!Directory.Exists(text2))
+			if (!Directory.Exists(thumbnailPath))
 			{
-				Directory.CreateDirectory(text2);
+				Directory.CreateDirectory(thumbnailPath);
 			}
 			everCheckPlayerThumbnailPath = true;
 		}
-		return text2;
+		return thumbnailPath;
 	}
 
 	public string GetPlayerThumbnailFilePath(string playerUid)
