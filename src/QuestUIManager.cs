@@ -225,11 +225,11 @@ public class QuestUIManager : gtSingleton<QuestUIManager>
         } else {
             // Each new panel is stacked below the hints and below every existing panel, so its y
             // drops by the sum of their current UI heights.
-            float nexts = panelTop - allHintHeight;
+            float nextY = panelTop - allHintHeight;
             for(int i = 0; i < m_goals.Count; i++) {
-                nexts -= m_goals[i].goalDisplayObject.GetUiHeight();
+                nextY -= m_goals[i].goalDisplayObject.GetUiHeight();
             }
-            Vector2 pos = Reposition(new Vector3(15, nexts));
+            Vector2 pos = Reposition(new Vector3(15, nextY));
             newItem.goalItem.transform.localPosition = new Vector3(pos.x, pos.y, 0);
         }
 
@@ -385,13 +385,13 @@ public class QuestUIManager : gtSingleton<QuestUIManager>
         gtGameManager.instance.MarkForSave(false);
     }
     // </callback系>
-    private Vector2 Reposition(Vector2 vector) {
+    private Vector2 Reposition(Vector2 position) {
         // Converts a position measured from the canvas top-left into one relative to its centre:
         // with a 640 by 1136 canvas, (15, -50) becomes (-305, 518).
-        vector.x -= m_questUICanvas.Dimensions.x/2.0f;
-        vector.y += m_questUICanvas.Dimensions.y/2.0f;
+        position.x -= m_questUICanvas.Dimensions.x/2.0f;
+        position.y += m_questUICanvas.Dimensions.y/2.0f;
 
-        return vector;
+        return position;
     }
     private float GetAllHintDisplayHeight() {
         float height = 0.0f;
@@ -415,22 +415,22 @@ public class QuestUIManager : gtSingleton<QuestUIManager>
         // The extra 15 is added both to the hint offset and between panels, so layout here differs
         // from the placement used when a panel is first created.
         float allHintHeight = GetAllHintDisplayHeight() + 15.0f;
-        float next = panelTop - allHintHeight;
+        float nextY = panelTop - allHintHeight;
 
         for(int i = 0; i < m_goals.Count; i++) {
             GoalItem goal = m_goals[i];
-            Vector3 vec;
-            Vector2 pos = Reposition(new Vector2(15, next));
-            vec = new Vector3(pos.x, pos.y, 0);
+            Vector3 targetPosition;
+            Vector2 pos = Reposition(new Vector2(15, nextY));
+            targetPosition = new Vector3(pos.x, pos.y, 0);
 
             // Only the Y position is tweened over 400 units of time with ease-in-out, so panels
             // slide vertically while their X stays where it was first set.
             gtTweener.AddTween(goal.goalDisplayObject.uiObjectRoot, 400, gtTweener.EProgressStyle.EaseInOut, true)
-            .TweenY(vec.y,true);
+            .TweenY(targetPosition.y,true);
 
             // Consecutive panels overlap by 15 units, since each step subtracts the panel height
             // minus 15.
-            next -= goal.goalDisplayObject.GetUiHeight()-15.0f;
+            nextY -= goal.goalDisplayObject.GetUiHeight()-15.0f;
         }
     }
     public void OpenBox(int index) {
