@@ -166,17 +166,17 @@ namespace pellaNo.Manager
 
         public void StopHint(string hintId = "")
         {
-            int num = -1;
+            int removedIndex = -1;
             for (int i = 0; i < m_activeHints.Count; i++)
             {
-                ActiveHint Hint = m_activeHints[i];
-                if (Hint.hintId == hintId)
+                ActiveHint hint = m_activeHints[i];
+                if (hint.hintId == hintId)
                 {
-                    m_activeHints.Remove(Hint);
-                    num = i;
+                    m_activeHints.Remove(hint);
+                    removedIndex = i;
                 }
             }
-            gtSingleton<HintUIManager>.instance.HiddenHint(num);
+            gtSingleton<HintUIManager>.instance.HiddenHint(removedIndex);
             gtGameManager.instance.MarkForSave();
         }
 
