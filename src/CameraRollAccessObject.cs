@@ -79,18 +79,18 @@ public class CameraRollAccessObject : MonoBehaviour
 		{
 			return;
 		}
-		using (AndroidJavaClass androidJavaClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+		using (AndroidJavaClass unityPlayerClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
 		{
-			using (AndroidJavaObject androidJavaObject = androidJavaClass.GetStatic<AndroidJavaObject>("currentActivity"))
+			using (AndroidJavaObject currentActivity = unityPlayerClass.GetStatic<AndroidJavaObject>("currentActivity"))
 			{
-				using (AndroidJavaObject androidJavaObject2 = androidJavaObject.Call<AndroidJavaObject>("getApplicationContext", new object[0]))
+				using (AndroidJavaObject applicationContext = currentActivity.Call<AndroidJavaObject>("getApplicationContext", new object[0]))
 				{
-					using (AndroidJavaClass androidJavaClass2 = new AndroidJavaClass("android.media.MediaScannerConnection"))
+					using (AndroidJavaClass mediaScannerClass = new AndroidJavaClass("android.media.MediaScannerConnection"))
 					{
 						// MediaScannerConnection.scanFile()
-						androidJavaClass2.CallStatic("scanFile", new object[]
+						mediaScannerClass.CallStatic("scanFile", new object[]
 							{
-								androidJavaObject2,
+								applicationContext,
 								new string[]
 							{
 								filePath
@@ -114,30 +114,30 @@ public class CameraRollAccessObject : MonoBehaviour
 			return;
 		}
 
-		using (AndroidJavaClass androidJavaClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+		using (AndroidJavaClass unityPlayerClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
 		{
-			using (AndroidJavaObject androidJavaObject = androidJavaClass.GetStatic<AndroidJavaObject>("currentActivity"))
+			using (AndroidJavaObject currentActivity = unityPlayerClass.GetStatic<AndroidJavaObject>("currentActivity"))
 			{
-				using (AndroidJavaObject androidJavaObject2 = androidJavaObject.Call<AndroidJavaObject>("getApplicationContext", new object[0]))
+				using (AndroidJavaObject applicationContext = currentActivity.Call<AndroidJavaObject>("getApplicationContext", new object[0]))
 				{
-					using (AndroidJavaClass androidJavaClass2 = new AndroidJavaClass("android.os.Environment"))
+					using (AndroidJavaClass environmentClass = new AndroidJavaClass("android.os.Environment"))
 					{
 						string saveFolder = this.GetSaveFolder();
-						using (AndroidJavaObject androidJavaObject3 = androidJavaClass2.CallStatic<AndroidJavaObject>("getExternalStoragePublicDirectory", new object[]
+						using (AndroidJavaObject publicDirectory = environmentClass.CallStatic<AndroidJavaObject>("getExternalStoragePublicDirectory", new object[]
 						{
 							saveFolder
 						}))
 						{
 							// 外部ストレージマウントOK?
-							bool flag = androidJavaClass2.CallStatic<bool>("isExternalStorageEmulated", new object[0]);
-							this.AddLog("isExternalStorageEmulated : " + flag.ToString());
-							if (flag)
+							bool isEmulated = environmentClass.CallStatic<bool>("isExternalStorageEmulated", new object[0]);
+							this.AddLog("isExternalStorageEmulated : " + isEmulated.ToString());
+							if (isEmulated)
 							{
 								// 直接ExternalStorageDirectory使ってOKならここで保存先を得る。
-								this.savePath = androidJavaObject3.Call<string>("toString", new object[0]);
-								string text = androidJavaClass2.CallStatic<string>("getExternalStorageState", new object[0]);
-								this.AddLog("externalStorageState : " + text);
-								if (text == "mounted")
+								this.savePath = publicDirectory.Call<string>("toString", new object[0]);
+								string externalStorageState = environmentClass.CallStatic<string>("getExternalStorageState", new object[0]);
+								this.AddLog("externalStorageState : " + externalStorageState);
+								if (externalStorageState == "mounted")
 								{
 									if (!Directory.Exists(this.savePath))
 									{
@@ -189,8 +189,8 @@ public class CameraRollAccessObject : MonoBehaviour
 		}
 		if (this.logText != null)
 		{
-			Text text = this.logText;
-			text.text = text.text + newLog + "\n";
+			Text logLabel = this.logText;
+			logLabel.text = logLabel.text + newLog + "\n";
 		}
 	}
 
