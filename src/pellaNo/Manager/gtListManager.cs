@@ -211,31 +211,31 @@ namespace pellaNo.Manager
 
     		foreach (var category in list.Value.AsObject)
     		{
-    			int cat = (int)gtHelpers.Hash(category.Key);
-    			JSONArray ji = category.Value.AsArray;
+    			int categoryHash = gtHelpers.Hash(category.Key);
+    			JSONArray itemArray = category.Value.AsArray;
 
     			// An empty or non-array category adds no list, so GetList returns null for that
     			// name.
-    			if (ji == null || ji.Count == 0)
+    			if (itemArray == null || itemArray.Count == 0)
     			{
     				gtLogger.LogWarning("managers", "In your JSON lists file there is a list with no items at [" + list.Key + "][" + category.Key + "]");
     			}
     			else
     			{
-    				SList sl = new SList();
+    				SList newList = new SList();
     				// A list's name is the hash of "listKey:categoryKey", and its category is the
     				// hash of the category key alone, so lists with the same category key under
     				// different list keys share random indices.
-    				sl.name = (int)gtHelpers.Hash(list.Key + ":" + category.Key);
-    				sl.category = cat;
-    				sl.numItems = ji.Count;
-    				sl.items = new string[ji.Count];
+    				newList.name = gtHelpers.Hash(list.Key + ":" + category.Key);
+    				newList.category = categoryHash;
+    				newList.numItems = itemArray.Count;
+    				newList.items = new string[itemArray.Count];
 
-    				for (int i = 0; i < ji.Count; ++i)
+    				for (int i = 0; i < itemArray.Count; ++i)
     				{
     					// A null element leaves its slot null while numItems still counts it, so
     					// lookups at that index return null.
-    					if (ji[i] == null)
+    					if (itemArray[i] == null)
     					{
     						gtLogger.LogWarning("managers", "In your JSON lists file there is a null element at [" + list.Key + "][" + category.Key + "][" + i + "]");
     					}
@@ -244,12 +244,12 @@ namespace pellaNo.Manager
 								// Without a localization manager the raw JSON strings are stored
 								// untranslated.
 								if(gtLocalizationManager.Exists())
-    							sl.items[i] = gtLocalizationManager.Instance.GetLocalizedString(ji[i]);
+    							newList.items[i] = gtLocalizationManager.Instance.GetLocalizedString(itemArray[i]);
 								else
-									sl.items[i] = ji[i];
+									newList.items[i] = itemArray[i];
     					}
     				}
-    				lists.Add(sl);
+    				lists.Add(newList);
     			}
     		}
     	}
@@ -278,36 +278,36 @@ namespace pellaNo.Manager
 
         foreach (var category in list.Value.AsObject)
         {
-          int cat = (int)gtHelpers.Hash(category.Key);
-          JSONArray ji = category.Value.AsArray;
+          int categoryHash = gtHelpers.Hash(category.Key);
+          JSONArray itemArray = category.Value.AsArray;
 
-          if (ji == null || ji.Count == 0)
+          if (itemArray == null || itemArray.Count == 0)
           {
             gtLogger.LogWarning("managers", "In your JSON lists file there is a list with no items at [" + list.Key + "][" + category.Key + "]");
           }
           else
           {
-            SList sl = new SList();
-            sl.name = (int)gtHelpers.Hash(list.Key + ":" + category.Key);
-            sl.category = cat;
-            sl.numItems = ji.Count;
-            sl.items = new string[ji.Count];
+            SList newList = new SList();
+            newList.name = gtHelpers.Hash(list.Key + ":" + category.Key);
+            newList.category = categoryHash;
+            newList.numItems = itemArray.Count;
+            newList.items = new string[itemArray.Count];
 
-            for (int i = 0; i < ji.Count; ++i)
+            for (int i = 0; i < itemArray.Count; ++i)
             {
-              if (ji[i] == null)
+              if (itemArray[i] == null)
               {
                 gtLogger.LogWarning("managers", "In your JSON lists file there is a null element at [" + list.Key + "][" + category.Key + "][" + i + "]");
               }
               else
               {
                 if(gtLocalizationManager.Exists())
-                  sl.items[i] = gtLocalizationManager.Instance.GetLocalizedString(ji[i]);
+                  newList.items[i] = gtLocalizationManager.Instance.GetLocalizedString(itemArray[i]);
                 else
-                  sl.items[i] = ji[i];
+                  newList.items[i] = itemArray[i];
               }
             }
-            lists.Add(sl);
+            lists.Add(newList);
           }
         }
       }
