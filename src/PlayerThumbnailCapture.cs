@@ -117,13 +117,13 @@ public class PlayerThumbnailCapture : MonoBehaviour
 
 			// Full-screen target so the screen-space crop rectangle below lines up with the
 			// camera's pixels.
-			RenderTexture rt = new UnityEngine.RenderTexture(Screen.width, Screen.height, 24);
-			renderedCamera.targetTexture = rt;
+			RenderTexture renderTarget = new UnityEngine.RenderTexture(Screen.width, Screen.height, 24);
+			renderedCamera.targetTexture = renderTarget;
 			// captureSize comes from photoRectTransform.sizeDelta with the CanvasScaler off, so UI
 			// units equal screen pixels here.
 			var screenShot = new Texture2D(Convert.ToInt32(captureSize.x), Convert.ToInt32(captureSize.y), TextureFormat.RGB24, true);
 			renderedCamera.Render();
-			RenderTexture.active = rt;
+			RenderTexture.active = renderTarget;
 
 			Vector2 cameraFrameCenter = RectTransformUtility.WorldToScreenPoint(Camera.main, photoRectTransform.position);
 			// Converts the frame's centre to its lower-left corner; a 260x260 frame centred at
@@ -141,20 +141,19 @@ public class PlayerThumbnailCapture : MonoBehaviour
 
 			// The RenderTexture is released before encoding; pixels were already copied into
 			// screenShot.
-			Destroy(rt);
+			Destroy(renderTarget);
 
 			bytes = croppedScreen.EncodeToJPG();
 
 			if(playerImage != null)
 			{
 				gtLogger.Log(string.Format("Took screenshot Texture2D"));
-				Texture2D tex = new Texture2D(130,130, TextureFormat.RGB24, false);
+				Texture2D previewTexture = new Texture2D(130,130, TextureFormat.RGB24, false);
 				// LoadImage replaces the 130x130 size and format with those of the decoded JPG.
-				tex.LoadImage(bytes);
-				tex.Apply (false, false);
+				previewTexture.LoadImage(bytes);
+				previewTexture.Apply (false, false);
 				gtLogger.Log(string.Format("Took screenshot Sprite.Create"));
-				var sp = Sprite.Create(tex, new Rect(0, 0,130,130), new Vector2(0.5f, 0.5f));
-				playerImage.sprite = sp;
+				playerImage.sprite = Sprite.Create(previewTexture, new Rect(0, 0,130,130), new Vector2(0.5f, 0.5f));
 			}
 
 			// Cleared before restoring the view so the capture runs once per request.
