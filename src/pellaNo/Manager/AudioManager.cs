@@ -37,18 +37,18 @@ namespace pellaNo.Manager
         protected override void OnUpdate()
         {
             // Raise the completion event for every sound that has stopped playing. 
-            List<AudioResource> temp = new List<AudioResource>(audioSources.Values);
+            List<AudioResource> resources = new List<AudioResource>(audioSources.Values);
             // Works on a copy of the values because the AudioComplete callbacks remove entries
             // from the dictionary while this loop runs.
-            for (int i = 0; i < temp.Count; i++)
+            for (int i = 0; i < resources.Count; i++)
             {
-                AudioResource r = temp[i];
+                AudioResource resource = resources[i];
                 // Fires every frame for each registered source that is not playing, including
                 // stopped ones but not paused ones, so callbacks that must run once rely on the
                 // source being destroyed on the first call.
-                if (r != null && r.audioSource && !r.audioSource.isPlaying && !pausedSources.Contains(r.audioSource))
+                if (resource != null && resource.audioSource && !resource.audioSource.isPlaying && !pausedSources.Contains(resource.audioSource))
                 {
-                    r.RaiseEvent(EAudioEvent_Type.AudioComplete);
+                    resource.RaiseEvent(EAudioEvent_Type.AudioComplete);
                 }
             }
         }
@@ -65,12 +65,12 @@ namespace pellaNo.Manager
 
         public void AddSoundCategory(int categoryId)
         {
-            var data = new SoundCategory();
-            data.id = categoryId;
+            var category = new SoundCategory();
+            category.id = categoryId;
             // Zero means no music or ambience, so PlayCategory skips that part.
-            data.musicId = 0;
-            data.ambientId = 0;
-            soundCategories.Add(data);
+            category.musicId = 0;
+            category.ambientId = 0;
+            soundCategories.Add(category);
         }
 
         /// <summary>
@@ -81,10 +81,10 @@ namespace pellaNo.Manager
         {
             for (int index = 0; index < soundCategories.Count; index++)
             {
-                SoundCategory data = soundCategories[index];
-                if (data.id == categoryId)
+                SoundCategory category = soundCategories[index];
+                if (category.id == categoryId)
                 {
-                    data.musicId = musicId;
+                    category.musicId = musicId;
                     break;
                 }
             }
@@ -94,10 +94,10 @@ namespace pellaNo.Manager
         {
             for (int index = 0; index < soundCategories.Count; index++)
             {
-                SoundCategory data = soundCategories[index];
-                if (data.id == categoryId)
+                SoundCategory category = soundCategories[index];
+                if (category.id == categoryId)
                 {
-                    data.ambientId = ambientId;
+                    category.ambientId = ambientId;
                     break;
                 }
             }
@@ -116,24 +116,24 @@ namespace pellaNo.Manager
 
         public void PlayCategory(int categoryId)
         {
-            var data = GetSoundCategory(categoryId);
-            if (data != null)
+            var category = GetSoundCategory(categoryId);
+            if (category != null)
             {
-                if (data.musicId != 0)
+                if (category.musicId != 0)
                 {
                     // Assumes the music id was registered with AddLoadedSound; an unknown id gives
                     // a null name and Resources.Load of "audio/" then yields no clip, which Play
                     // skips.
-                    var filename = GetSoundFileName(data.musicId);
+                    var filename = GetSoundFileName(category.musicId);
                     var audioClip = Resources.Load("audio/" + filename) as AudioClip;
                     // Music uses the category id as key and ambience a suffixed key, so both can
                     // play together.
                     Play(categoryId.ToString(), audioClip, Vector3.zero,
                          true, null, true, 1f, 1f);
                 }
-                if (data.ambientId != 0)
+                if (category.ambientId != 0)
                 {
-                    var filename = GetSoundFileName(data.ambientId);
+                    var filename = GetSoundFileName(category.ambientId);
                     var audioClip = Resources.Load("audio/" + filename) as AudioClip;
                     Play(categoryId.ToString() + "_ambient", audioClip, Vector3.zero,
                          true, null, true, 1f, 1f);
@@ -201,17 +201,17 @@ namespace pellaNo.Manager
             }
 
             // Attach the sound to an empty gameobject and location, like an object. 
-            GameObject gameObject = new GameObject(audioKeyName + "_" + clip.name);
-            gameObject.transform.position = position;
+            GameObject soundObject = new GameObject(audioKeyName + "_" + clip.name);
+            soundObject.transform.position = position;
 
             if (parent)
             {
-                gameObject.transform.parent = parent;
+                soundObject.transform.parent = parent;
             }
 
 
-            // Add the audioSource and clip each for each gameObject 
-            AudioSource audioSource = gameObject.AddComponent<AudioSource>();
+            // Add the audioSource and clip each for each soundObject 
+            AudioSource audioSource = soundObject.AddComponent<AudioSource>();
             audioSource.clip = clip;
             // While muted the source plays at zero volume, but the requested volume is kept in the
             // AudioResource so SoundOn can restore it.
@@ -261,19 +261,19 @@ namespace pellaNo.Manager
             }
 
             // Attach the sound to an empty gameobject, like an object. 
-            GameObject gameObject = new GameObject(audioKeyName + "_" + clip.name);
-            gameObject.transform.position = emitter.position;
+            GameObject soundObject = new GameObject(audioKeyName + "_" + clip.name);
+            soundObject.transform.position = emitter.position;
             // The sound follows the emitter; a non-null parent overrides this while keeping the
             // emitter's start position.
-            gameObject.transform.parent = emitter;
+            soundObject.transform.parent = emitter;
 
             if (parent)
             {
-                gameObject.transform.parent = parent;
+                soundObject.transform.parent = parent;
             }
 
-            // Add the audioSource and clip each for each gameObject 
-            AudioSource audioSource = gameObject.AddComponent<AudioSource>();
+            // Add the audioSource and clip each for each soundObject 
+            AudioSource audioSource = soundObject.AddComponent<AudioSource>();
             audioSource.clip = clip;
             audioSource.volume = m_soundOn ? volume : 0.0f;
             audioSource.pitch = pitch;
@@ -528,13 +528,13 @@ namespace pellaNo.Manager
         {
             // Sounds started later read this flag and begin muted too.
             m_soundOn = false;
-            List<AudioResource> temp = new List<AudioResource>(audioSources.Values);
-            for (int i = 0; i < temp.Count; i++)
+            List<AudioResource> resources = new List<AudioResource>(audioSources.Values);
+            for (int i = 0; i < resources.Count; i++)
             {
-                AudioResource r = temp[i];
-                if (r != null && r.audioSource && r != null)
+                AudioResource resource = resources[i];
+                if (resource != null && resource.audioSource && resource != null)
                 {
-                    r.audioSource.volume = 0.0f;
+                    resource.audioSource.volume = 0.0f;
                 }
             }
         }
@@ -542,13 +542,13 @@ namespace pellaNo.Manager
         public void SoundOn()
         {
             m_soundOn = true;
-            List<AudioResource> temp = new List<AudioResource>(audioSources.Values);
-            for (int i = 0; i < temp.Count; i++)
+            List<AudioResource> resources = new List<AudioResource>(audioSources.Values);
+            for (int i = 0; i < resources.Count; i++)
             {
-                AudioResource r = temp[i];
-                if (r != null && r.audioSource && r != null)
+                AudioResource resource = resources[i];
+                if (resource != null && resource.audioSource && resource != null)
                 {
-                    r.audioSource.volume = r.volume;
+                    resource.audioSource.volume = resource.volume;
                 }
             }
         }
@@ -556,11 +556,11 @@ namespace pellaNo.Manager
         private string GetSoundFileName(int soundID)
         {
             // Returns the first match; files whose names hash to the same id shadow later ones.
-            foreach (SoundFile data in soundFiles)
+            foreach (SoundFile soundFile in soundFiles)
             {
-                if (data.soundId == soundID)
+                if (soundFile.soundId == soundID)
                 {
-                    return data.name;
+                    return soundFile.name;
                 }
             }
             return null;
@@ -571,10 +571,10 @@ namespace pellaNo.Manager
             // Search for the category 
             for (int index = 0; index < soundCategories.Count; index++)
             {
-                SoundCategory data = soundCategories[index];
-                if (data.id == categoryId)
+                SoundCategory category = soundCategories[index];
+                if (category.id == categoryId)
                 {
-                    return data;
+                    return category;
                 }
             }
             return null;
