@@ -63,7 +63,7 @@ public class SystemNotificationController : MonoBehaviour
     /// </summary>
     public bool CheckShowNotifi()
     {
-        bool id = true;
+        bool canShow = true;
         if(isShowingNotification || Instance.isInShop || Instance.isInCustomize ||
             (KwGameManager.GetInstance().IsCharacterTalking) ||
             RankingController.Instance.IsShowRankPopup ||
@@ -71,9 +71,9 @@ public class SystemNotificationController : MonoBehaviour
             GameNotificationController.Instance.IsShowGameNotifi ||
             HudController.GetInstance().bottomHudController.phoneChatOpened)
         {
-            id = false;
+            canShow = false;
         }
-        return id;
+        return canShow;
     }
 
     /// <summary>
@@ -185,12 +185,12 @@ public class SystemNotificationController : MonoBehaviour
 
     private GameObject CreateObject(GameObject prefab, GameObject parent, Vector3 pos )
     {
-        var obj = GameObject.Instantiate(prefab);
-        obj.transform.SetParent(parent.transform);
-        RectTransform rect = obj.GetComponent<RectTransform>();
+        var newObject = GameObject.Instantiate(prefab);
+        newObject.transform.SetParent(parent.transform);
+        RectTransform rect = newObject.GetComponent<RectTransform>();
         rect.offsetMin = new Vector2(pos.x, 0);
         rect.offsetMax = new Vector2(pos.x, 0);
-        return obj;
+        return newObject;
     }
 
 }
