@@ -71,8 +71,7 @@ public class RankingController : MonoBehaviour
 
 		// The cap is one below rank id 5's MaxFan, so the total never reaches that bound. Rank id
 		// 5 must exist in master data.
-		KwRankingData rakingData = KwMasterData.GetRankByRankId(5);
-        limitFan = rakingData.MaxFan - 1;
+        limitFan = KwMasterData.GetRankByRankId(5).MaxFan - 1;
 
 		// The highest rank reached survives restarts. It is 0 when nothing is stored.
 		highestRank = PlayerPrefs.GetInt(CURRENT_HIGHEST_RANK, 0);
@@ -364,8 +363,7 @@ public class RankingController : MonoBehaviour
         KwGameManager.GetInstance().PlayerInfo.Rank = currentRank.RankId;
 
 		rankUpPopupCtrl.SetData(currentRank, () => {
-			var popup = rankUpPopupCtrl.gameObject;
-			Destroy(popup);
+			Destroy(rankUpPopupCtrl.gameObject);
 			rankUpPopupCtrl = null;
 
 			IsShowRankPopup = false;
@@ -379,15 +377,14 @@ public class RankingController : MonoBehaviour
 	{
 		if (rankupSNSCtrl == null)
 		{
-			GameObject prefab = HudController.GetInstance().CreateObject(rankupSNSPrefab, PopupHudBase.Instance.gameObject, Vector3.zero);
-			rankupSNSCtrl = prefab.GetComponent<RankUpSNSPopupController>();
+			GameObject popup = HudController.GetInstance().CreateObject(rankupSNSPrefab, PopupHudBase.Instance.gameObject, Vector3.zero);
+			rankupSNSCtrl = popup.GetComponent<RankUpSNSPopupController>();
 		}
 
 		// Share and cancel both destroy the popup, then show the system notification if it has not
 		// been shown yet. Only share opens Twitter with the previous rank's MaxFan.
 		rankupSNSCtrl.ShowSNS(() => {
-			var popup = rankupSNSCtrl.gameObject;
-			Destroy(popup);
+			Destroy(rankupSNSCtrl.gameObject);
 			rankupSNSCtrl = null;
 
 			KwRankingData previousRank = KwMasterData.GetRankByRankId(currentRank.RankId - 1);
@@ -401,8 +398,7 @@ public class RankingController : MonoBehaviour
 			}
 
 		}, ()=> {
-			var popup = rankupSNSCtrl.gameObject;
-			Destroy(popup);
+			Destroy(rankupSNSCtrl.gameObject);
 			rankupSNSCtrl = null;
 
 			if (SystemNotificationController.Instance != null
