@@ -103,11 +103,11 @@ public class ListController : MonoBehaviour
     {
         for (int i = 0; i < _numCache; i++)
         {
-            var obj = CreateObject(_prefab, _parent);
-            ListItemController item = obj.GetComponent<ListItemController>();
+            var rowObject = CreateObject(_prefab, _parent);
+            ListItemController item = rowObject.GetComponent<ListItemController>();
             item.SetVisible(false);
 
-            queueCache.Enqueue(obj);
+            queueCache.Enqueue(rowObject);
             lstCachesItems.Add(item);
         }
 
@@ -124,13 +124,13 @@ public class ListController : MonoBehaviour
 
         // Each shown row takes one from the pool, so _numCache must be at least _numDisplay or
         // UpdateItemStateAtIndex logs an error.
-        int iIter = _numDisplay;
+        int shownCount = _numDisplay;
         if (_numDisplay > _totalElement)
         {
-            iIter = _totalElement;
+            shownCount = _totalElement;
         }
 
-        for (int i = 0; i < iIter; i++)
+        for (int i = 0; i < shownCount; i++)
         {
             UpdateItemStateAtIndex(i);
         }
@@ -150,11 +150,11 @@ public class ListController : MonoBehaviour
     //Instantiate an object from source
     GameObject CreateObject(GameObject prefab, GameObject parent)
     {
-        var obj = Instantiate(prefab) as GameObject;
-        obj.transform.SetParent(parent.transform);
-        obj.transform.localScale = Vector3.one;
+        var instance = Instantiate(prefab);
+        instance.transform.SetParent(parent.transform);
+        instance.transform.localScale = Vector3.one;
 
-        return obj;
+        return instance;
     }
 
     //Reset the current List
@@ -168,8 +168,7 @@ public class ListController : MonoBehaviour
 
         for (var i = 0; i < lstItems.Count; i++)
         {
-            GameObject obj = lstItems[i].gameObject;
-            Destroy(obj);
+            Destroy(lstItems[i].gameObject);
         }
 
         lstItems.Clear();
@@ -181,8 +180,7 @@ public class ListController : MonoBehaviour
 
         while (queueCache.Count > 0)
         {
-            GameObject obj = queueCache.Dequeue();
-            Destroy(obj);
+            Destroy(queueCache.Dequeue());
         }
 
         queueCache.Clear();
@@ -196,8 +194,7 @@ public class ListController : MonoBehaviour
         // queueCache.
         for (var i = 0; i < lstCachesItems.Count; i++)
         {
-            GameObject obj = lstCachesItems[i].gameObject;
-            Destroy(obj);
+            Destroy(lstCachesItems[i].gameObject);
         }
 
         lstCachesItems.Clear();
@@ -222,17 +219,17 @@ public class ListController : MonoBehaviour
 
         for (var i = 0; i < lstItems.Count; i++)
         {
-            GameObject obj = lstItems[i].gameObject;
+            GameObject rowObject = lstItems[i].gameObject;
 
-            ListItemController item = obj.GetComponent<ListItemController>();
+            ListItemController item = rowObject.GetComponent<ListItemController>();
 
             if (item.indexRow == index)
             {
                 // The row slides 600 units left in 0.1s, then goes back to the pool, and the rows
                 // below it shift up one cell.
-                DoRemoveItemAnime(obj, 0.1f, () =>
+                DoRemoveItemAnime(rowObject, 0.1f, () =>
                 {
-                    queueCache.Enqueue(obj);
+                    queueCache.Enqueue(rowObject);
                     lstItems.Remove(item);
                     _totalElement = newTotal;
                     item.SetVisible(false);
@@ -255,10 +252,10 @@ public class ListController : MonoBehaviour
             {
                 // Example: with top index 5 and 6 displayed rows, this is row 10, the last visible
                 // slot.
-                int tmpIndex = currentIndex + _numDisplay - 1;
-                if (tmpIndex < newTotal)
+                int lastVisibleIndex = currentIndex + _numDisplay - 1;
+                if (lastVisibleIndex < newTotal)
                 {
-                    UpdateItemStateAtIndex(tmpIndex);
+                    UpdateItemStateAtIndex(lastVisibleIndex);
                 }
             }
 
@@ -280,12 +277,12 @@ public class ListController : MonoBehaviour
     }
 
     //Create scroll animation when remove item
-    void DoRemoveItemAnime(GameObject obj, float time, Action onFinish = null)
+    void DoRemoveItemAnime(GameObject rowObject, float time, Action onFinish = null)
     {
-        Vector3 currentPos = obj.transform.localPosition;
+        Vector3 currentPos = rowObject.transform.localPosition;
         Vector3 resultPos = new Vector3(currentPos.x - 600, currentPos.y, currentPos.z);
 
-        HOTween.To(obj.transform, time, new TweenParms().Prop("localPosition", resultPos).Ease(EaseType.EaseOutSine).OnComplete(()=> {
+        HOTween.To(rowObject.transform, time, new TweenParms().Prop("localPosition", resultPos).Ease(EaseType.EaseOutSine).OnComplete(()=> {
             if (onFinish != null)
             {
                 onFinish();
@@ -299,23 +296,23 @@ public class ListController : MonoBehaviour
     {
         for (var i = 0; i < lstItems.Count; i++)
         {
-            GameObject obj = lstItems[i].gameObject;
-            ListItemController item = obj.GetComponent<ListItemController>();
+            GameObject rowObject = lstItems[i].gameObject;
+            ListItemController item = rowObject.GetComponent<ListItemController>();
             if (item.indexRow > indexRemove)
             {
-                DoScrollAnime(obj, 0.1f);
+                DoScrollAnime(rowObject, 0.1f);
             }
         }
     }
 
     //Create scroll animation when refresh item position
-    void DoScrollAnime(GameObject obj, float time)
+    void DoScrollAnime(GameObject rowObject, float time)
     {
-        Vector3 currentPos = obj.transform.localPosition;
+        Vector3 currentPos = rowObject.transform.localPosition;
         // Rows sit at negative y, so adding one cell moves a row up into the freed slot.
         Vector3 resultPos = new Vector3(currentPos.x, currentPos.y + cellSize, currentPos.z);
 
-        HOTween.To(obj.transform, time, new TweenParms().Prop("localPosition", resultPos).Ease(EaseType.Linear));
+        HOTween.To(rowObject.transform, time, new TweenParms().Prop("localPosition", resultPos).Ease(EaseType.Linear));
     }
 
     //Update all display items in list
@@ -347,18 +344,18 @@ public class ListController : MonoBehaviour
 
         for (int cache = 0; cache < lstCachesItems.Count; cache++)
         {
-            var obj = lstCachesItems[cache].gameObject;
-            ListItemController item = obj.GetComponent<ListItemController>();
+            var rowObject = lstCachesItems[cache].gameObject;
+            ListItemController item = rowObject.GetComponent<ListItemController>();
             item.SetVisible(false);
-            queueCache.Enqueue(obj);
+            queueCache.Enqueue(rowObject);
         }
 
         if (lstItems.Count < _numDisplay)
         {
-            int iCount = _numDisplay - lstItems.Count;
-            if (iCount > 0)
+            int missingCount = _numDisplay - lstItems.Count;
+            if (missingCount > 0)
             {
-                for (int k = 0; k < iCount; k++)
+                for (int k = 0; k < missingCount; k++)
                 {
                     if (iFirstIndex < _totalElement)
                     {
@@ -439,10 +436,10 @@ public class ListController : MonoBehaviour
 
 			if (isSwipeUp)
 			{
-				int iTmpIndex = currentIndex + _numDisplay - 1;
+				int lastVisibleIndex = currentIndex + _numDisplay - 1;
 
 				// Example: top 10, 6 displayed, moved by 2: rows 14 and 15 are filled.
-				for (int i = iTmpIndex - count + 1; i <= iTmpIndex; i++)
+				for (int i = lastVisibleIndex - count + 1; i <= lastVisibleIndex; i++)
 				{
 					if (i >= 0 && i < _totalElement)
 					{
@@ -451,7 +448,7 @@ public class ListController : MonoBehaviour
 				}
 
 				// This is skipped once the last visible slot passes the final element.
-				if (iTmpIndex < _totalElement)
+				if (lastVisibleIndex < _totalElement)
 				{
 					UpdateLayout(this.currentScrollPos, this.currentScrollPos + cellSize * _numDisplay);
 				}
@@ -478,19 +475,19 @@ public class ListController : MonoBehaviour
         // With an empty pool, the row at index is not shown and only an error is logged.
         if (queueCache.Count > 0)
         {
-            var obj = queueCache.Dequeue();
-            ListItemController item = obj.GetComponent<ListItemController>();
+            var rowObject = queueCache.Dequeue();
+            ListItemController item = rowObject.GetComponent<ListItemController>();
 
             item.SetVisible(true);
 
             item.indexRow = index;
 
             // Example: row 3 with cellSize 160 sits at y -480.
-            obj.transform.localPosition = new Vector3(0, -index * cellSize, 0);
+            rowObject.transform.localPosition = new Vector3(0, -index * cellSize, 0);
 
             lstItems.Add(item);
 
-            UpdateItemInfo(index, obj);
+            UpdateItemInfo(index, rowObject);
         }
         else
         {
@@ -502,18 +499,18 @@ public class ListController : MonoBehaviour
     void UpdateLayout(float from, float to)
 	{
 		// Example: from 320 to 1280 with cellSize 160 gives indices 2 to 8, so count is 6.
-		int fIndex = (int)(from / cellSize);
+		int fromIndex = (int)(from / cellSize);
 		int toIndex = (int)(to / cellSize);
 
-		int count = toIndex - fIndex;
+		int count = toIndex - fromIndex;
 
 		lstItems.Clear();
 		queueCache.Clear();
 
 		for (int cache = 0; cache < lstCachesItems.Count; cache++)
 		{
-			var obj = lstCachesItems[cache].gameObject;
-			ListItemController item = obj.GetComponent<ListItemController>();
+			var rowObject = lstCachesItems[cache].gameObject;
+			ListItemController item = rowObject.GetComponent<ListItemController>();
 
 			float itemPos = -item.transform.localPosition.y;
             item.SetBaseVisible(false);
@@ -533,13 +530,13 @@ public class ListController : MonoBehaviour
 				else
 				{
 					item.SetVisible(false);
-                    queueCache.Enqueue(obj);
+                    queueCache.Enqueue(rowObject);
 				}
 			}
 			else
 			{
                 item.SetVisible(false);
-				queueCache.Enqueue(obj);
+				queueCache.Enqueue(rowObject);
 			}
 		}
 
