@@ -440,21 +440,21 @@ public class KwChatUIObject : gtUIObject
 			m_chatOptionObjects[i].gameObject.SetActive(true);
 
 			// Tween the options as a squiggle this time.
-			gtTweenObject t  = gtTweener.AddTween(m_chatOptionObjects[i], OptionBtnTweenTime, gtTweener.EProgressStyle.Linear, true);
+			gtTweenObject tween  = gtTweener.AddTween(m_chatOptionObjects[i], OptionBtnTweenTime, gtTweener.EProgressStyle.Linear, true);
 			if(!gtHelpers.GetIs2xDevice()){
 				// The curve area and radius depend on the device. The 2x branch doubles each of
 				// them: 410x65 becomes 820x130, and 450 becomes 900.
-				t.TweenCurved(i, 0.0f, 0.0f,new Rect(0, 0, 410, 65), 450, hide, false);
+				tween.TweenCurved(i, 0.0f, 0.0f,new Rect(0, 0, 410, 65), 450, hide, false);
 			}
 			else{
-				t.TweenCurved(i, 0.0f , 0.0f, new Rect(0, 0, 820, 130), 900, hide, false);
+				tween.TweenCurved(i, 0.0f , 0.0f, new Rect(0, 0, 820, 130), 900, hide, false);
 			}
 			
 			// The callback goes on the first button's tween only, so it fires once per batch and
 			// not once per button. All buttons share OptionBtnTweenTime, so they all finish
 			// together.
 			if(i == 0)
-			t.WithCallback(callback);
+			tween.WithCallback(callback);
 		}
 	}
 
@@ -538,8 +538,8 @@ public class KwChatUIObject : gtUIObject
 		// Each flag becomes one bit, with isRight as bit 1 and isQuest as bit 0. For example,
 		// right and quest gives 2 | 1 = 3, which is Quest. If isRight is false, the result is
 		// always one of the Left styles.
-		int test = (isRight ? 1 : 0 ) << 1 | (isQuest ? 1 : 0); // Just take each bool as 1's and 0's and flip direction.
-		switch(test)
+		int styleBits = (isRight ? 1 : 0 ) << 1 | (isQuest ? 1 : 0); // Just take each bool as 1's and 0's and flip direction.
+		switch(styleBits)
 		{
 			// isRight = 0
 			case 0: //isQuest = 0
