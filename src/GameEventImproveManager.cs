@@ -255,25 +255,25 @@ public class GameEventImproveManager : GameEventInstanceBase
 
         if (featureData.Params != null)
         {
-            Dictionary<string, object> params_ = featureData.Params;
-            if (params_.ContainsKey("shops"))
+            Dictionary<string, object> featureParams = featureData.Params;
+            if (featureParams.ContainsKey("shops"))
             {
                 GameEventShopSettingData shopSettingCell;
                 GameEventShopRegularnessData regularnessData;
 
-                object shopSettingValue = params_["shops"];
+                object shopSettingValue = featureParams["shops"];
 
-                foreach (Dictionary<string, object> meat in (Dictionary<string, object>[])shopSettingValue)
+                foreach (Dictionary<string, object> shopEntry in (Dictionary<string, object>[])shopSettingValue)
                 {
-                    shopSettingCell = new GameEventShopSettingData(Convert.ToString(meat["scene_name"]));
-                    shopSettingCell.shopID = Convert.ToInt32(meat["id"]);
-                    shopSettingCell.group = Convert.ToInt32(meat["group"]);
+                    shopSettingCell = new GameEventShopSettingData(Convert.ToString(shopEntry["scene_name"]));
+                    shopSettingCell.shopID = Convert.ToInt32(shopEntry["id"]);
+                    shopSettingCell.group = Convert.ToInt32(shopEntry["group"]);
 
-                    object regularnessStepArr = meat["regularness_step"];
+                    object regularnessStepArr = shopEntry["regularness_step"];
                     shopSettingCell.regularnessList = new List<GameEventShopRegularnessData>();
-                    foreach (Dictionary<string, object> regularnesValue in (Dictionary<string, object>[])regularnessStepArr)
+                    foreach (Dictionary<string, object> stepEntry in (Dictionary<string, object>[])regularnessStepArr)
                     {
-                        regularnessData = new GameEventShopRegularnessData(Convert.ToInt32(regularnesValue["regularness"]), Convert.ToInt32(regularnesValue["value"]));
+                        regularnessData = new GameEventShopRegularnessData(Convert.ToInt32(stepEntry["regularness"]), Convert.ToInt32(stepEntry["value"]));
                         shopSettingCell.regularnessList.Add(regularnessData);
                     }
 
@@ -307,12 +307,12 @@ public class GameEventImproveManager : GameEventInstanceBase
                 int point = 0;
                 string sceneName = string.Empty;
 
-                foreach (Dictionary<string, object> meat in (Dictionary<string, object>[])shopsData)
+                foreach (Dictionary<string, object> shopEntry in (Dictionary<string, object>[])shopsData)
                 {
                     id = 0;
-                    if (meat.ContainsKey("shop_id"))
+                    if (shopEntry.ContainsKey("shop_id"))
                     {
-                        id = Convert.ToInt32(meat["shop_id"]);
+                        id = Convert.ToInt32(shopEntry["shop_id"]);
                     }
 
                     sceneName = GetSceneNameByID(id);
@@ -322,8 +322,8 @@ public class GameEventImproveManager : GameEventInstanceBase
 
                     // These two fields have no ContainsKey guard, so a known shop entry without
                     // them throws.
-                    lv = Convert.ToInt32(meat["regularness_lv"]);
-                    point = Convert.ToInt32(meat["regularness_point"]);
+                    lv = Convert.ToInt32(shopEntry["regularness_lv"]);
+                    point = Convert.ToInt32(shopEntry["regularness_point"]);
 
                     if(shopDic.ContainsKey(sceneName))
                     {
