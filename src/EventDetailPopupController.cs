@@ -277,9 +277,9 @@ public class EventDetailPopupController : PopupBase
     {
         if(success)
         {
-            foreach(EventDetaiWebViewCommand c in webViewCommandList)
+            foreach(EventDetaiWebViewCommand command in webViewCommandList)
             {
-                CallWebviewFunction(c);
+                CallWebviewFunction(command);
             }
 
             // クリア
