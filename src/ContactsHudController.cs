@@ -247,8 +247,8 @@ public class ContactsHudController : HudControllerBase {
 		}
 		// selectedIndex must point to a row here. At -1 the indexer throws
 		// ArgumentOutOfRangeException.
-		KwPlayerRelationDataModel dt = _currentLstData [selectedIndex];
-		_giftSendCtrl.Initialize (dt.UId, delegate {
+		KwPlayerRelationDataModel contact = _currentLstData [selectedIndex];
+		_giftSendCtrl.Initialize (contact.UId, delegate {
 			_giftSendCtrl.HideUI(0.3f);
 			StartCoroutine(HudController.GetInstance().WaitForSomeSeconds(0.3f, delegate {
 				Destroy (_giftSendCtrl.gameObject);
@@ -266,19 +266,19 @@ public class ContactsHudController : HudControllerBase {
 	private void OnClickFollow (ContactsContentController selectedObject) {
         KwAudioManager.GetInstance().PlayAudioByName("button_positive");
         int index = selectedObject.indexRow;
-		KwPlayerRelationDataModel dt = _currentLstData [index];
-		StartCoroutine (UpdateSelectedState (selectedObject,dt));
+		KwPlayerRelationDataModel contact = _currentLstData [index];
+		StartCoroutine (UpdateSelectedState (selectedObject,contact));
 		HudController.GetInstance().LoadingObj.SetActive(true);
 
-		KwSystemManager.Instance.SetFollowingUser (dt.UId, delegate {
+		KwSystemManager.Instance.SetFollowingUser (contact.UId, delegate {
 			HudController.GetInstance().LoadingObj.SetActive(false);
 			// The follow succeeded, so IsMutual is set. UpdateSelectedState uses that flag to show
 			// the gift button.
-			dt.IsMutual = true;
+			contact.IsMutual = true;
 			contactListCtrl.ReloadMyList(_currentLstData);
 			StartCoroutine(HudController.GetInstance().WaitForSomeSeconds(0.3f, delegate {
 				selectedIndex = -1;
-				StartCoroutine (UpdateSelectedState (selectedObject,dt));
+				StartCoroutine (UpdateSelectedState (selectedObject,contact));
 			}));
 		},
 			delegate (KwServerResponse err) {
@@ -296,11 +296,11 @@ public class ContactsHudController : HudControllerBase {
 
 	private void OnClickUnFollow (ContactsContentController selectedObject) {
 		int index = selectedObject.indexRow;
-		KwPlayerRelationDataModel dt = _currentLstData [index];
+		KwPlayerRelationDataModel contact = _currentLstData [index];
 		KwAudioManager.GetInstance().PlayAudioByName("button_negative");
-		ShowPopupUnfollow (dt,delegate {
+		ShowPopupUnfollow (contact,delegate {
 			HudController.GetInstance().LoadingObj.SetActive(true);
-			KwSystemManager.Instance.RemoveFollowingUser (dt.UId, delegate {
+			KwSystemManager.Instance.RemoveFollowingUser (contact.UId, delegate {
 				HudController.GetInstance().LoadingObj.SetActive(false);
 				bool isRemove = false;
 				// In the follower tab the contact still follows the player, so the row stays and
@@ -312,11 +312,11 @@ public class ContactsHudController : HudControllerBase {
 					isRemove = true;
 				else if (currentContactMode == ContactMode.ContactModeNPC)
 					isRemove = true;
-				dt.IsMutual = false;
+				contact.IsMutual = false;
 				if (isRemove) {
 					// The row is removed from _currentLstData by reference and from the list view
 					// by the index captured before the popup opened.
-					_currentLstData.Remove (dt);
+					_currentLstData.Remove (contact);
 					contactListCtrl.RemoveItem(index,_currentLstData);
 					selectedIndex = -1;
 					_btnGift.gameObject.SetActive (false);
@@ -326,7 +326,7 @@ public class ContactsHudController : HudControllerBase {
 					contactListCtrl.ReloadMyList(_currentLstData);
 					StartCoroutine (HudController.GetInstance().WaitForSomeSeconds (0.3f, delegate {
 						selectedIndex = -1;
-						StartCoroutine (UpdateSelectedState (selectedObject,dt));
+						StartCoroutine (UpdateSelectedState (selectedObject,contact));
 					}));
 				}
 			},
@@ -339,15 +339,15 @@ public class ContactsHudController : HudControllerBase {
 			});
 		});
 		// This runs at once, so the row is selected while the confirm popup is still open.
-		StartCoroutine (UpdateSelectedState (selectedObject,dt));
+		StartCoroutine (UpdateSelectedState (selectedObject,contact));
 	}
 
 	private void OnSelectPlayer (ContactsContentController selectedObject) {
 		KwAudioManager.GetInstance().PlayAudioByName("button_positive");
 		int index = selectedObject.indexRow;
-		KwPlayerRelationDataModel dt = _currentLstData [index];
-		currentRelatedDataModel = dt;
-		StartCoroutine (UpdateSelectedState (selectedObject,dt));
+		KwPlayerRelationDataModel contact = _currentLstData [index];
+		currentRelatedDataModel = contact;
+		StartCoroutine (UpdateSelectedState (selectedObject,contact));
 	}
 
 	/// <summary>
@@ -399,16 +399,16 @@ public class ContactsHudController : HudControllerBase {
 		fp.gameObject.SetActive (true);
 		// Copying the preview parent's layer makes the avatar render with the preview.
 		fp.layer = _flashPlayerParent.layer;
-		pellaNo.Rendering.FlashScene fs = fp.GetComponent<pellaNo.Rendering.FlashScene>();
-		fs.isPlayer = false;
-		fs.isReleaseMap = true;
-		fs.SetSortingOrder (1);
-		fs.SetSortingLayer ("Default");
+		pellaNo.Rendering.FlashScene flashScene = fp.GetComponent<pellaNo.Rendering.FlashScene>();
+		flashScene.isPlayer = false;
+		flashScene.isReleaseMap = true;
+		flashScene.SetSortingOrder (1);
+		flashScene.SetSortingLayer ("Default");
 		// There are two 0.1 s steps. The avatar data loads after the first, and the loading
 		// overlay hides there. The scale and parent are set after the second.
 		StartCoroutine (WaitForSomeSeconds(0.1f, delegate {
 			string avataJson = data.AvatarJson;
-			AvatarService.GetInstance().LoadAvatarData(fs, avataJson, false);
+			AvatarService.GetInstance().LoadAvatarData(flashScene, avataJson, false);
 			HudController.GetInstance().LoadingObj.SetActive(false);
 			StartCoroutine (WaitForSomeSeconds (0.1f, delegate {
 				Vector3 rootScale = HudController.GetInstance ().gameObject.transform.localScale;
@@ -523,10 +523,10 @@ public class ContactsHudController : HudControllerBase {
 	/// one.
 	/// </summary>
 	private GameObject CreateObject (GameObject prefab, GameObject parent) {
-		GameObject obj = Instantiate (prefab) as GameObject;
-		obj.transform.SetParent (parent.transform);
-		obj.transform.localScale = Vector3.one;
-		return obj;
+		GameObject instance = Instantiate (prefab);
+		instance.transform.SetParent (parent.transform);
+		instance.transform.localScale = Vector3.one;
+		return instance;
 	}
 
 	/// <summary>
