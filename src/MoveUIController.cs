@@ -44,10 +44,10 @@ public class MoveUIController : MonoBehaviour
 	{
 		// Removes any Canvas on the content parent, so its entries draw under the menu's own
 		// canvas.
-		Canvas component = this.contentParent.GetComponent<Canvas>();
-		if (component != null)
+		Canvas canvas = this.contentParent.GetComponent<Canvas>();
+		if (canvas != null)
 		{
-			UnityEngine.Object.Destroy(component);
+			UnityEngine.Object.Destroy(canvas);
 		}
 	}
 
@@ -83,54 +83,54 @@ public class MoveUIController : MonoBehaviour
 			{
 				base.transform.parent.gameObject.SetActive(false);
 			}
-			foreach (KwMapConnection current in this.mapData.ListConnection)
+			foreach (KwMapConnection connection in this.mapData.ListConnection)
 			{
-				KwMapData mapDataBySpotId = KwMasterData.GetMapDataBySpotId(current.MapId);
+				KwMapData targetMap = KwMasterData.GetMapDataBySpotId(connection.MapId);
 				// Walking, date, event and entrance links are left out of the normal travel list.
-				if (!(mapDataBySpotId.way2go == "walk") && !(mapDataBySpotId.way2go == "date") && !(mapDataBySpotId.way2go == "event") && !(mapDataBySpotId.way2go == "entrance"))
+				if (!(targetMap.way2go == "walk") && !(targetMap.way2go == "date") && !(targetMap.way2go == "event") && !(targetMap.way2go == "entrance"))
 				{
-					GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.moveUIContentPrefab);
-					MoveUIContentController component = gameObject.GetComponent<MoveUIContentController>();
-					component.Initialize(mapDataBySpotId, current.Coin);
-					gameObject.transform.SetParent(this.contentParent);
-					gameObject.transform.localScale = Vector3.one;
-					this.scrollContentList.Add(gameObject);
+					GameObject entry = UnityEngine.Object.Instantiate<GameObject>(this.moveUIContentPrefab);
+					MoveUIContentController entryController = entry.GetComponent<MoveUIContentController>();
+					entryController.Initialize(targetMap, connection.Coin);
+					entry.transform.SetParent(this.contentParent);
+					entry.transform.localScale = Vector3.one;
+					this.scrollContentList.Add(entry);
 				}
 			}
 		}
 		else
 		{
-			KwMapData[] array = this.targetMapArray;
-			for (int i = 0; i < array.Length; i++)
+			KwMapData[] targetMaps = this.targetMapArray;
+			for (int i = 0; i < targetMaps.Length; i++)
 			{
-				KwMapData kwMapData = array[i];
-				GameObject gameObject2 = UnityEngine.Object.Instantiate<GameObject>(this.moveUIContentPrefab);
-				MoveUIContentController component2 = gameObject2.GetComponent<MoveUIContentController>();
+				KwMapData targetMap = targetMaps[i];
+				GameObject entry = UnityEngine.Object.Instantiate<GameObject>(this.moveUIContentPrefab);
+				MoveUIContentController entryController = entry.GetComponent<MoveUIContentController>();
 				// Sets way2go on the passed map data itself, so this kind is seen by anyone else
 				// holding the same object.
-				kwMapData.way2go = "entrance";
-				if (kwMapData.scene_name.Contains("date"))
+				targetMap.way2go = "entrance";
+				if (targetMap.scene_name.Contains("date"))
 				{
-					kwMapData.way2go = "date";
+					targetMap.way2go = "date";
 				}
 				else
 				{
-					if (kwMapData.scene_name.Contains("event"))
+					if (targetMap.scene_name.Contains("event"))
 					{
 						// Event scenes that cannot be entered now get no entry at all.
-						if (!GameEventManager.Instance.CheckEventSceneEnterable(kwMapData.scene_name))
+						if (!GameEventManager.Instance.CheckEventSceneEnterable(targetMap.scene_name))
 						{
-							UnityEngine.Object.Destroy(gameObject2);
+							UnityEngine.Object.Destroy(entry);
 							continue;
 						}
-						kwMapData.way2go = "event";
+						targetMap.way2go = "event";
 					}
 				}
 				// Entrance entries are always free.
-				component2.Initialize(kwMapData, 0);
-				gameObject2.transform.SetParent(this.contentParent);
-				gameObject2.transform.localScale = Vector3.one;
-				this.scrollContentList.Add(gameObject2);
+				entryController.Initialize(targetMap, 0);
+				entry.transform.SetParent(this.contentParent);
+				entry.transform.localScale = Vector3.one;
+				this.scrollContentList.Add(entry);
 			}
 		}
 		this.initialized = true;
@@ -143,20 +143,20 @@ public class MoveUIController : MonoBehaviour
 			return;
 		}
 		// Entries are hidden while the menu grows and shown again in OnCompleteShow.
-		foreach (GameObject current in this.scrollContentList)
+		foreach (GameObject entry in this.scrollContentList)
 		{
-			current.SetActive(false);
+			entry.SetActive(false);
 		}
-		SceneCamera component = Camera.main.GetComponent<SceneCamera>();
-		if (component != null)
+		SceneCamera sceneCamera = Camera.main.GetComponent<SceneCamera>();
+		if (sceneCamera != null)
 		{
-			component.constrainX = true;
+			sceneCamera.constrainX = true;
 			Vector3 position = base.transform.position;
 			position.y = 0f;
 			position.z = -10f;
 			// Pans the camera 300 units right of the menu, with the camera's X limit turned on
 			// while the menu is open.
-			component.PanCameraTo(position + Vector3.right * 300f, 0.5f);
+			sceneCamera.PanCameraTo(position + Vector3.right * 300f, 0.5f);
 		}
 		this.isShow = true;
 		base.transform.localScale = Vector3.zero;
@@ -193,10 +193,10 @@ public class MoveUIController : MonoBehaviour
 		{
 			// The navigation buttons found here are the ones turned back on at close.
 			this.buttons = UnityEngine.Object.FindObjectsOfType<NavigationButton>();
-			NavigationButton[] array = this.buttons;
-			for (int i = 0; i < array.Length; i++)
+			NavigationButton[] navigationButtons = this.buttons;
+			for (int i = 0; i < navigationButtons.Length; i++)
 			{
-				NavigationButton navigationButton = array[i];
+				NavigationButton navigationButton = navigationButtons[i];
 				navigationButton.gameObject.SetActive(false);
 			}
 		}
@@ -213,10 +213,10 @@ public class MoveUIController : MonoBehaviour
 		this.StartHide();
 		if (!this.isEntranceUI)
 		{
-			NavigationButton[] array = this.buttons;
-			for (int i = 0; i < array.Length; i++)
+			NavigationButton[] navigationButtons = this.buttons;
+			for (int i = 0; i < navigationButtons.Length; i++)
 			{
-				NavigationButton navigationButton = array[i];
+				NavigationButton navigationButton = navigationButtons[i];
 				navigationButton.gameObject.SetActive(true);
 			}
 		}
@@ -225,10 +225,10 @@ public class MoveUIController : MonoBehaviour
 
 	public void StartHide()
 	{
-		SceneCamera component = Camera.main.GetComponent<SceneCamera>();
-		if (component != null)
+		SceneCamera sceneCamera = Camera.main.GetComponent<SceneCamera>();
+		if (sceneCamera != null)
 		{
-			component.constrainX = false;
+			sceneCamera.constrainX = false;
 		}
 		this.isShow = false;
 		iTween.ScaleTo(base.gameObject, iTween.Hash(new object[]
@@ -260,9 +260,9 @@ public class MoveUIController : MonoBehaviour
 		}
 		this.scrollRect.normalizedPosition = Vector2.zero;
 		this.Initialize();
-		foreach (GameObject current in this.scrollContentList)
+		foreach (GameObject entry in this.scrollContentList)
 		{
-			current.SetActive(true);
+			entry.SetActive(true);
 		}
 	}
 
