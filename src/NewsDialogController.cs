@@ -67,20 +67,20 @@ public class NewsDialogController : PopupBase
 		});
 		// Stored as comma-separated ids, e.g. "12,15,20"; empty entries are skipped, but a
 		// non-numeric entry makes int.Parse throw.
-		string @string = PlayerPrefs.GetString("KwNewsDataRead", string.Empty);
+		string readIds = PlayerPrefs.GetString("KwNewsDataRead", string.Empty);
 		if (lstNewsRead == null)
 		{
 			lstNewsRead = new List<int>();
 		}
 		lstNewsRead.Clear();
-		if (@string.Length > 0)
+		if (readIds.Length > 0)
 		{
-			string[] array = @string.Split(',');
-			for (int i = 0; i < array.Length; i++)
+			string[] ids = readIds.Split(',');
+			for (int i = 0; i < ids.Length; i++)
 			{
-				if (array[i].Length > 0)
+				if (ids[i].Length > 0)
 				{
-					lstNewsRead.Add(int.Parse(array[i]));
+					lstNewsRead.Add(int.Parse(ids[i]));
 				}
 			}
 		}
@@ -91,8 +91,8 @@ public class NewsDialogController : PopupBase
 		bool result = false;
 		for (int i = 0; i < lstNewsRead.Count; i++)
 		{
-			int num = lstNewsRead[i];
-			if (newsId == num)
+			int readId = lstNewsRead[i];
+			if (newsId == readId)
 			{
 				result = true;
 				break;
@@ -215,21 +215,21 @@ public class NewsDialogController : PopupBase
 
 	private void SaveData()
 	{
-		string text = string.Empty;
+		string readIds = string.Empty;
 		for (int i = 0; i < lstNewsRead.Count; i++)
 		{
-			int num = lstNewsRead[i];
+			int readId = lstNewsRead[i];
 			// No trailing comma, e.g. ids 3, 7, 9 give "3,7,9".
 			if (i == lstNewsRead.Count - 1)
 			{
-				text += num;
+				readIds += readId;
 			}
 			else
 			{
-				text = text + num + ",";
+				readIds = readIds + readId + ",";
 			}
 		}
-		PlayerPrefs.SetString("KwNewsDataRead", text);
+		PlayerPrefs.SetString("KwNewsDataRead", readIds);
 		PlayerPrefs.Save();
 	}
 
@@ -239,9 +239,9 @@ public class NewsDialogController : PopupBase
 		// One detail view is created lazily and reused for every item, and destroyed on close.
 		if (_newsDetailCtrl == null)
 		{
-			GameObject gameObject = HudController.GetInstance().CreateObject(detailPrefab, detailParent, Vector3.zero);
-			gameObject.transform.localScale = Vector3.one;
-			_newsDetailCtrl = gameObject.GetComponent<NewsDetailController>();
+			GameObject detailObject = HudController.GetInstance().CreateObject(detailPrefab, detailParent, Vector3.zero);
+			detailObject.transform.localScale = Vector3.one;
+			_newsDetailCtrl = detailObject.GetComponent<NewsDetailController>();
 		}
 		SaveReadNews(selectedItem.newsData.Id, selectedItem.newsData.IsOverTime);
 		selectedItem.UpdateReadState();
