@@ -14,16 +14,16 @@ public class HelpMarker : MonoBehaviour
 		gameObject.SetActive(false);
 		
 		KwSystemManager.Instance.GetAllMutualUserID(KwGameManager.Instance.PlayerInfo.UId,
-		(obj)=>{
-			bool flag = false;
-			foreach (var item in obj) {
+		(mutualUsers)=>{
+			bool isMutualFriend = false;
+			foreach (var mutualUser in mutualUsers) {
 				// Only acts when the current room owner is a mutual friend of the player.
-				if (item.UId == RoomInitializer.friendID){
-					flag = true;
+				if (mutualUser.UId == RoomInitializer.friendID){
+					isMutualFriend = true;
 					break;
 				}
 			}
-			if(flag)
+			if(isMutualFriend)
 			{
 				HudController.GetInstance().HideCurrentShownHud();
 				if(gtProjectManager.Instance.CurrentActiveProject == null)
@@ -37,18 +37,18 @@ public class HelpMarker : MonoBehaviour
 
 	public void OnClick()
 	{
-		var flag = false;
+		var isProjectRunning = false;
 		foreach (var item in gtProjectManager.Instance.ProjectInstances)
 		{
 			if(item.ProjectDefinition.Name == projectID)
 			{
-				flag = true;
+				isProjectRunning = true;
 				break;
 			}
 		}				
 		// Starts only if this project is not already running and no help game is marked; otherwise
 		// the marker just hides.
-		if(!flag && gtVariableTable.GetValue("help") == 0)
+		if(!isProjectRunning && gtVariableTable.GetValue("help") == 0)
 		{
 			StartHelpMiniGame();
 		}
