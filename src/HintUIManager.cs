@@ -130,7 +130,7 @@ public class HintUIManager : gtSingleton<HintUIManager> {
 
 		for(int i = 0; i < m_hints.Count; i++)
 		{
-			HintItem temp = m_hints[i];
+			HintItem hint = m_hints[i];
 
 			if(i != 0)
 			{
@@ -138,9 +138,9 @@ public class HintUIManager : gtSingleton<HintUIManager> {
 				// this total.
 				height -= uiPadding;
 			}
-			if (temp != null)
+			if (hint != null)
 			{
-				height += temp.hintDisplayObject.GetUiHeight();
+				height += hint.hintDisplayObject.GetUiHeight();
 			}
 		}
 
@@ -232,17 +232,17 @@ public class HintUIManager : gtSingleton<HintUIManager> {
 
 		for(int i = 0; i < m_hints.Count; i++)
 		{
-			HintItem temp = m_hints[i];
+			HintItem hint = m_hints[i];
 
 			Vector3 newPos;
 			Vector2 pos = Reposition(new Vector2(15, height));
 			newPos = new Vector3( pos.x, pos.y, 0 );
 
-			gtTweener.AddTween(temp.hintDisplayObject.uiObjectRoot, 400, gtTweener.EProgressStyle.EaseInOut, true).TweenY(newPos.y, true);
+			gtTweener.AddTween(hint.hintDisplayObject.uiObjectRoot, 400, gtTweener.EProgressStyle.EaseInOut, true).TweenY(newPos.y, true);
 
 			// Each later hint is moved down by the height of the previous one minus 10, so the
 			// bubbles overlap slightly.
-			height -= temp.hintDisplayObject.GetUiHeight() - uiPadding;
+			height -= hint.hintDisplayObject.GetUiHeight() - uiPadding;
 		}
 
 	}
