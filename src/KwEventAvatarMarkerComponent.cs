@@ -50,31 +50,31 @@ public class KwEventAvatarMarkerComponent : MonoBehaviour
 		{
 			return;
 		}
-		Marker component = base.GetComponent<Marker>();
-		int value = gtVariableTable.GetValue(currentActiveProject.ProjectDefinition.Name + "_eventnpc_" + this.index.ToString());
-		// A value of 0 means no NPC is set for this spot, and nothing is placed.
-		if (value != 0)
+		Marker marker = base.GetComponent<Marker>();
+		int npcId = gtVariableTable.GetValue(currentActiveProject.ProjectDefinition.Name + "_eventnpc_" + this.index.ToString());
+		// An npcId of 0 means no NPC is set for this spot, and nothing is placed.
+		if (npcId != 0)
 		{
-			KwNPCData npcDataById = KwMasterData.GetNPCDataById(value);
-			if (npcDataById == null)
+			KwNPCData npcData = KwMasterData.GetNPCDataById(npcId);
+			if (npcData == null)
 			{
 				return;
 			}
-			GameObject npcCache = KwGameManager.Instance.GetNPCCache(npcDataById.IsFemale);
+			GameObject npcCache = KwGameManager.Instance.GetNPCCache(npcData.IsFemale);
 			if (npcCache == null)
 			{
 				return;
 			}
 			this.PositionAvatar(npcCache);
-			FlashScene component2 = npcCache.GetComponent<FlashScene>();
-			AvatarService.GetInstance().LoadAvatarData(component2, npcDataById.AvatarData, false);
+			FlashScene flashScene = npcCache.GetComponent<FlashScene>();
+			AvatarService.GetInstance().LoadAvatarData(flashScene, npcData.AvatarData, false);
 			npcCache.GetComponent<FlashScene>().flipX = this.flipX;
 			// Poped is set only after the avatar has been positioned and loaded.
 			this.poped = true;
-			if (component != null)
+			if (marker != null)
 			{
-				component2.LayerSortingOrder = component.sortOrder;
-				component2.SetSortingLayer(component.sortingLayer);
+				flashScene.LayerSortingOrder = marker.sortOrder;
+				flashScene.SetSortingLayer(marker.sortingLayer);
 			}
 		}
 	}
@@ -86,15 +86,15 @@ public class KwEventAvatarMarkerComponent : MonoBehaviour
 		// The local y of -world y puts the avatar's origin at world height 0 under this marker.
 		avatarObject.transform.localPosition = new Vector3(0f, -base.transform.position.y, avatarObject.transform.position.z);
 		avatarObject.transform.localScale = Vector3.one * this.scaleRatio;
-		Marker componentInChildren = avatarObject.GetComponentInChildren<Marker>();
+		Marker innerMarker = avatarObject.GetComponentInChildren<Marker>();
 		// Then moves the whole avatar so that its inner Marker lands exactly on this object.
-		Vector3 b = base.transform.position - componentInChildren.transform.position;
-		avatarObject.transform.position += b;
-		KwChatWindow componentInChildren2 = avatarObject.GetComponentInChildren<KwChatWindow>();
-		if (componentInChildren2 != null)
+		Vector3 offset = base.transform.position - innerMarker.transform.position;
+		avatarObject.transform.position += offset;
+		KwChatWindow chatWindow = avatarObject.GetComponentInChildren<KwChatWindow>();
+		if (chatWindow != null)
 		{
 			// A null node clears any bubble left in the reused cached avatar.
-			componentInChildren2.RefreshUI(null);
+			chatWindow.RefreshUI(null);
 		}
 	}
 }
