@@ -38,9 +38,9 @@ public class NewsListItemController : MonoBehaviour
 		// state.
 		if (!_newsData.IsOverTime)
 		{
-			bool flag = NewsDialogController.IsReadNewsOrNot(_newsData.Id);
-			_newIcon.SetActive(!flag);
-			_readObject.SetActive(!flag);
+			bool isRead = NewsDialogController.IsReadNewsOrNot(_newsData.Id);
+			_newIcon.SetActive(!isRead);
+			_readObject.SetActive(!isRead);
 		}
 		else
 		{
