@@ -496,11 +496,11 @@ namespace pellaNo.Rendering
                     if (sprite == null)
                     {
                         // texture didn't exist? return to revert to escape code skip , so we draw the sprite name, maybe it will realize there is an issue?
-                        string t = " ***Error. Couldn't load sprite: \"";
+                        string errorPrefix = " ***Error. Couldn't load sprite: \"";
                         // The sprite name is wrapped in an error message and parsing resumes at
                         // the name, so the message is drawn as ordinary glyphs.
-                        charString = charString.Insert(start, t);
-                        charString = charString.Insert(start + count + t.Length, "\"***");
+                        charString = charString.Insert(start, errorPrefix);
+                        charString = charString.Insert(start + count + errorPrefix.Length, "\"***");
                         return (start);
                     }
 
