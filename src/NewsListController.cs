@@ -40,8 +40,8 @@ public class NewsListController : MonoBehaviour
 	{
 		if (lstItems.Count < total)
 		{
-			int num = total - lstItems.Count;
-			for (int i = 0; i < num; i++)
+			int missingCount = total - lstItems.Count;
+			for (int i = 0; i < missingCount; i++)
 			{
 				NewsListItemController newsListItemController = UnityEngine.Object.Instantiate(prefab);
 				// Names restart at 0 on each growth, so pooled items can share names.
@@ -53,8 +53,8 @@ public class NewsListController : MonoBehaviour
 		}
 		for (int j = 0; j < lstItems.Count; j++)
 		{
-			NewsListItemController newsListItemController2 = lstItems[j];
-			newsListItemController2.gameObject.SetActive(false);
+			NewsListItemController pooledItem = lstItems[j];
+			pooledItem.gameObject.SetActive(false);
 		}
 	}
 
@@ -65,8 +65,7 @@ public class NewsListController : MonoBehaviour
 	{
 		for (int i = 0; i < lstItems.Count; i++)
 		{
-			GameObject gameObject = lstItems[i].gameObject;
-			UnityEngine.Object.Destroy(gameObject);
+			UnityEngine.Object.Destroy(lstItems[i].gameObject);
 		}
 		lstItems.Clear();
 	}
