@@ -249,8 +249,8 @@ public class KwGameManager : gtGameManager
 	{
 		if(Camera.main != null)
 		{
-			SceneCamera sc = Camera.main.GetComponent<SceneCamera>();
-			if(sc != null) sc.constrainX = false;
+			SceneCamera sceneCamera = Camera.main.GetComponent<SceneCamera>();
+			if(sceneCamera != null) sceneCamera.constrainX = false;
 		}
 	}
 
@@ -258,8 +258,8 @@ public class KwGameManager : gtGameManager
 	{
 		if(Camera.main != null)
 		{
-			SceneCamera sc = Camera.main.GetComponent<SceneCamera>();
-			if(sc != null) sc.constrainX = true;
+			SceneCamera sceneCamera = Camera.main.GetComponent<SceneCamera>();
+			if(sceneCamera != null) sceneCamera.constrainX = true;
 		}
 	}
 
@@ -269,10 +269,10 @@ public class KwGameManager : gtGameManager
 	/// </summary>
 	private string FindCostStringFromCurrencyTypes(int costType)
 	{
-		foreach(string value in currencyTypes)
+		foreach(string currencyType in currencyTypes)
 		{
-			if(costType == gtHelpers.Hash(value))
-				return value;
+			if(costType == gtHelpers.Hash(currencyType))
+				return currencyType;
 		}
 		gtLogger.LogWarning("Can't find a matching cost type!");
 		return string.Empty;
@@ -389,9 +389,9 @@ public class KwGameManager : gtGameManager
 
 		Camera.main.cullingMask = (int)Instance.mainCameraLayerMask;
 
-		Resolution r = DeviceType.GetDeviceResolution();
+		Resolution resolution = DeviceType.GetDeviceResolution();
 
-		Screen.SetResolution(r.width, r.height, true);
+		Screen.SetResolution(resolution.width, resolution.height, true);
 
 
 		if (gtStaticComponent<gtCommandBufferManager>.Exists())
@@ -820,26 +820,26 @@ public class KwGameManager : gtGameManager
 		else
 		{
 			//get randam user list from server
-			KwUserDataService.GetInstance().GetRandomUser(obj =>  {
+			KwUserDataService.GetInstance().GetRandomUser(randomUsers =>  {
 				//when return 0 user
-				if(obj.Count == 0) {
+				if(randomUsers.Count == 0) {
 					onComplete(null);
 				} else {
-					randomUserList = obj;
+					randomUserList = randomUsers;
 
 					int index = UnityEngine.Random.Range(0, randomUserList.Count);
 					onComplete(randomUserList[index]);
 
 					randomUserList.RemoveAt(index);
 				}
-			}, obj =>  {
+			}, error =>  {
 				if(onError != null)
 					onError();
-				Debug.LogError("[" + obj.ErrorCode + "]" + obj.Content);
-			}, obj =>  {
+				Debug.LogError("[" + error.ErrorCode + "]" + error.Content);
+			}, exception =>  {
 				if(onError != null)
 					onError();
-				Debug.LogException(obj);
+				Debug.LogException(exception);
 			});
 		}
 	}
@@ -864,9 +864,9 @@ public class KwGameManager : gtGameManager
 		if(KwUserDataService.GetInstance() == null)
 			return;
 
-		GetRandomUser(obj =>
+		GetRandomUser(randomUser =>
 		{
-			if(obj != null)
+			if(randomUser != null)
 			{
 				foreach(KwAvatarMarkerComponent npc in avatarMarkers)
 				{
@@ -876,7 +876,7 @@ public class KwGameManager : gtGameManager
 					if(npc.Poped)
 						continue;
 
-					npc.PopOtherUser(obj);
+					npc.PopOtherUser(randomUser);
 				}
 			}
 		});
