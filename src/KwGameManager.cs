@@ -421,7 +421,7 @@ public class KwGameManager : gtGameManager
 		}
 		else if (debugMenuObject == null && debugMenu != null)
 		{
-			debugMenuObject = Instantiate(debugMenu) as DebugMenu;
+			debugMenuObject = Instantiate(debugMenu);
 			debugMenuObject.transform.SetParent(transform);
 
 			DontDestroyOnLoad(debugMenuObject);
@@ -510,7 +510,7 @@ public class KwGameManager : gtGameManager
 		// The flag is set on the prefab itself so the copy inherits it. GetFriendAvatarCache sets
 		// it to true, so set it again before each Instantiate.
 		player_AvatarPrefab.GetComponent<PlayerAvatarController>().isFriendPrefab = false;
-		playerAvatarCache = Instantiate(player_AvatarPrefab) as GameObject;
+		playerAvatarCache = Instantiate(player_AvatarPrefab);
 		DontDestroyOnLoad(playerAvatarCache);
 
 		EscapeAvatarCache();
@@ -587,7 +587,7 @@ public class KwGameManager : gtGameManager
 		{
 			if(FemaleNPCCache == null)
 			{
-				femaleNPCCache = Instantiate(female_AvatarPrefab) as GameObject;
+				femaleNPCCache = Instantiate(female_AvatarPrefab);
 				femaleNPCCache.gameObject.SetActive(false);
 
 				DontDestroyOnLoad(femaleNPCCache);
@@ -597,7 +597,7 @@ public class KwGameManager : gtGameManager
 
 			if(FemaleNPCCache2 == null)
 			{
-				femaleNPCCache2 = Instantiate(female_AvatarPrefab) as GameObject;
+				femaleNPCCache2 = Instantiate(female_AvatarPrefab);
 				femaleNPCCache2.gameObject.SetActive(false);
 
 				DontDestroyOnLoad(femaleNPCCache2);
@@ -609,7 +609,7 @@ public class KwGameManager : gtGameManager
 		{
 			if(MaleNPCCache == null)
 			{
-				maleNPCCache = Instantiate(male_AvatarPrefab) as GameObject;
+				maleNPCCache = Instantiate(male_AvatarPrefab);
 				maleNPCCache.gameObject.SetActive(false);
 
 				DontDestroyOnLoad(maleNPCCache);
@@ -619,7 +619,7 @@ public class KwGameManager : gtGameManager
 
 			if(MaleNPCCache2 == null)
 			{
-				maleNPCCache2 = Instantiate(male_AvatarPrefab) as GameObject;
+				maleNPCCache2 = Instantiate(male_AvatarPrefab);
 				maleNPCCache2.gameObject.SetActive(false);
 
 				DontDestroyOnLoad(maleNPCCache2);
@@ -637,7 +637,7 @@ public class KwGameManager : gtGameManager
 		if (NPCAvatarObject == null) {
 			
 			player_AvatarPrefab.GetComponent<PlayerAvatarController>().isFriendPrefab = true;
-			npcAvatarCache = Instantiate(player_AvatarPrefab) as GameObject;
+			npcAvatarCache = Instantiate(player_AvatarPrefab);
 			npcAvatarCache.gameObject.SetActive(false);
 		}
 
@@ -990,7 +990,7 @@ public class KwGameManager : gtGameManager
 	{
 		if(loadingUIObject == null && loadingUI != null)
 		{
-			loadingUIObject = Instantiate(loadingUI) as LoadingUIController;
+			loadingUIObject = Instantiate(loadingUI);
 			loadingUIObject.transform.SetParent(transform);
 
 			DontDestroyOnLoad(loadingUIObject);
