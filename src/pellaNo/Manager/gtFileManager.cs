@@ -140,9 +140,9 @@ namespace pellaNo.Manager
         {
             if (uncompressByteCache.ContainsKey(hash))
             {
-                byte[] bs = uncompressByteCache[hash];
-                buffer.EnsureCapacity(bs.Length);
-                if (bs != null) buffer.AppendData(bs, 0, bs.Length);
+                byte[] cachedBytes = uncompressByteCache[hash];
+                buffer.EnsureCapacity(cachedBytes.Length);
+                if (cachedBytes != null) buffer.AppendData(cachedBytes, 0, cachedBytes.Length);
                 return true;
             }
 
@@ -301,10 +301,10 @@ namespace pellaNo.Manager
 				{
 					byteArray = www.bytes;
 					string targetDir = path != null ? path : Application.temporaryCachePath;
-					System.Threading.Thread t = new System.Threading.Thread(delegate() { 
+					System.Threading.Thread writeThread = new System.Threading.Thread(delegate() { 
 						WriteToDisk(targetDir, fileName, byteArray);
 					});
-					t.Start();
+					writeThread.Start();
 				}
 				else
 				{
@@ -329,10 +329,10 @@ namespace pellaNo.Manager
 			if (string.IsNullOrEmpty(www.error))
 			{
 				byteArray = www.bytes;
-				System.Threading.Thread t = new System.Threading.Thread(delegate() { 
+				System.Threading.Thread writeThread = new System.Threading.Thread(delegate() { 
 					WriteToDisk(AssetDownloader.Instance.RootDirectory + "/" + "ExternalSprites", fileName, byteArray);
 				});
-				t.Start();
+				writeThread.Start();
 			}
 			else
 			{
@@ -388,10 +388,10 @@ namespace pellaNo.Manager
 			{
 				using(FileStream stream = new FileStream(path + "/" + fileName, FileMode.Open, FileAccess.Read))
 				{
-					BinaryFormatter bf = new BinaryFormatter();
+					BinaryFormatter formatter = new BinaryFormatter();
 
 					if(stream != null && stream.CanRead)
-						onLoadAction.Invoke(bf.Deserialize(stream));
+						onLoadAction.Invoke(formatter.Deserialize(stream));
 					else if(onErrorAction != null)
 						onErrorAction.Invoke();
 				}
@@ -410,8 +410,8 @@ namespace pellaNo.Manager
 
 			using(FileStream stream = new FileStream(path + "/" + fileName, FileMode.Create, FileAccess.Write))
 			{
-				BinaryFormatter bf = new BinaryFormatter();
-				bf.Serialize(stream, obj);
+				BinaryFormatter formatter = new BinaryFormatter();
+				formatter.Serialize(stream, obj);
 			}
 		}
 		
@@ -422,9 +422,9 @@ namespace pellaNo.Manager
 				Directory.CreateDirectory(path);
 			}
 
-			using(FileStream s = new FileStream(path + "/" + fileName, FileMode.Create, FileAccess.Write))
+			using(FileStream stream = new FileStream(path + "/" + fileName, FileMode.Create, FileAccess.Write))
 			{
-				if(bs != null) s.Write(bs, 0, bs.Length);
+				if(bs != null) stream.Write(bs, 0, bs.Length);
 			}
 		}
 
@@ -435,12 +435,12 @@ namespace pellaNo.Manager
 			
 			if(File.Exists(path))
 			{
-				using(FileStream s = new FileStream(path, FileMode.Open, FileAccess.Read))
+				using(FileStream stream = new FileStream(path, FileMode.Open, FileAccess.Read))
 				{
-					if(s != null) 
+					if(stream != null) 
 					{
-						byteArray = new byte[s.Length];
-						s.Read(byteArray, 0, (int)s.Length);
+						byteArray = new byte[stream.Length];
+						stream.Read(byteArray, 0, (int)stream.Length);
 					}
 				}
 			}
@@ -462,10 +462,10 @@ namespace pellaNo.Manager
 			if (string.IsNullOrEmpty(www.error))
 			{
 				byte[] byteArray = www.bytes;
-				System.Threading.Thread t = new System.Threading.Thread(delegate() { 
+				System.Threading.Thread writeThread = new System.Threading.Thread(delegate() { 
 					WriteToDisk(path, fileName, byteArray);
 				});
-				t.Start();
+				writeThread.Start();
 			}
 			else
 			{
@@ -627,9 +627,9 @@ namespace pellaNo.Manager
 
 			extractingZip = true;
 
-			System.Threading.Thread t = new System.Threading.Thread(delegate() {
-				ICSharpCode.SharpZipLib.Zip.FastZip Fz = new ICSharpCode.SharpZipLib.Zip.FastZip();
-				Fz.ExtractZip(zippath, path, string.Empty);
+			System.Threading.Thread extractThread = new System.Threading.Thread(delegate() {
+				ICSharpCode.SharpZipLib.Zip.FastZip fastZip = new ICSharpCode.SharpZipLib.Zip.FastZip();
+				fastZip.ExtractZip(zippath, path, string.Empty);
 				File.Delete(zippath);
 
 				lock(threadList) {
@@ -638,11 +638,11 @@ namespace pellaNo.Manager
 
 				extractingZip = false;
 			});
-			t.Priority = System.Threading.ThreadPriority.Highest;
+			extractThread.Priority = System.Threading.ThreadPriority.Highest;
 			lock(threadList) {
-				threadList.Add(t);
+				threadList.Add(extractThread);
 			}
-			t.Start();
+			extractThread.Start();
 		}
 		#endregion
 	}
