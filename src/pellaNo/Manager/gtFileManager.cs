@@ -571,7 +571,7 @@ namespace pellaNo.Manager
 			textAsset = AssetBundleManager.LoadFile<TextAsset>(fileName);
 
 			if(textAsset == null)
-				textAsset = (TextAsset)Resources.Load<TextAsset>(resourcePath);
+				textAsset = Resources.Load<TextAsset>(resourcePath);
 
 
 			if (textAsset == null)
