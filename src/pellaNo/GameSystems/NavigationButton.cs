@@ -108,11 +108,11 @@ namespace pellaNo.GameSystems
 		}
 
 		void UpdateMapListWithEvent() {
-			foreach(string name in targetLocationNames)
+			foreach(string locationName in targetLocationNames)
 			{
-				if(GameEventManager.Instance.CheckNormalSceneEventEnterable(name))
+				if(GameEventManager.Instance.CheckNormalSceneEventEnterable(locationName))
 				{
-					mapList.Add(KwMasterData.GetMapDataBySceneName(GameEventManager.ImproveInstance.GetEventSceneName(name)));
+					mapList.Add(KwMasterData.GetMapDataBySceneName(GameEventManager.ImproveInstance.GetEventSceneName(locationName)));
 				}
 			}
 		}
@@ -195,7 +195,7 @@ namespace pellaNo.GameSystems
 
 			bool buttonExists = false;
 			gtButton newButton = null;
-			NavButtonBalloon _navButtonBalloon = null;
+			NavButtonBalloon navButtonBalloon = null;
 
 			//create initial button
 			if(!buttonCanvas) {
@@ -299,19 +299,19 @@ namespace pellaNo.GameSystems
 			buttonType = btnType;
 
 			//Add Notice Only In Single Location Mode
-			if(_navButtonBalloon==null){
+			if(navButtonBalloon==null){
 				if(buttonType==ButtonTypes.NORMAL||buttonType==ButtonTypes.MULTI) {
-					_navButtonBalloon = GetNavButtonBalloon(newButton.gameObject);
+					navButtonBalloon = GetNavButtonBalloon(newButton.gameObject);
 				}
 			}
 			//NoticeNavButtonEvents
-			if(_navButtonBalloon!=null){
+			if(navButtonBalloon!=null){
 				// The balloon is looked up only on normal or multi buttons, and it shows whenever
 				// any target has an enterable event.
 				if(GameEventManager.Instance.CheckAnyOneEventEnterable(targetLocationNames,true)){
-					_navButtonBalloon.ShowBalloon(true);
+					navButtonBalloon.ShowBalloon(true);
 				}else{
-					_navButtonBalloon.ShowBalloon(false);
+					navButtonBalloon.ShowBalloon(false);
 				}
 			}
 		}
@@ -405,9 +405,9 @@ namespace pellaNo.GameSystems
 				LocationData openLocation;
 				GetNumAvailableOptions(out openLocation);
 				if(openLocation == null) {
-					foreach(string name in targetLocationNames) {
-						if(GameEventManager.Instance.CheckNormalSceneEventEnterable(name)) {
-							openLocation = gtGameManager.GetLocationDataFromSceneName(GameEventManager.ImproveInstance.GetEventSceneName(name));
+					foreach(string locationName in targetLocationNames) {
+						if(GameEventManager.Instance.CheckNormalSceneEventEnterable(locationName)) {
+							openLocation = gtGameManager.GetLocationDataFromSceneName(GameEventManager.ImproveInstance.GetEventSceneName(locationName));
 							break;
 						}
 					}
@@ -443,13 +443,13 @@ namespace pellaNo.GameSystems
 			
 			for(int i=0; i<targetLocationNames.Length; i++) {
 				
-				LocationData data = gtGameManager.GetLocationDataFromSceneName(targetLocationNames[i]);
-				if(data == null) {
+				LocationData location = gtGameManager.GetLocationDataFromSceneName(targetLocationNames[i]);
+				if(location == null) {
 					continue;
 				}
 				
-				if(!data.locked && data.levelReq <= gtGameManager.instance.PlayerLevel) {
-					if(string.IsNullOrEmpty(data.varLock) || gtVariableTable.GetValue(gtHelpers.Hash(data.varLock)) == 1) {
+				if(!location.locked && location.levelReq <= gtGameManager.instance.PlayerLevel) {
+					if(string.IsNullOrEmpty(location.varLock) || gtVariableTable.GetValue(gtHelpers.Hash(location.varLock)) == 1) {
 						//can enter the location
 						count++;
 					}
@@ -474,16 +474,16 @@ namespace pellaNo.GameSystems
 			
 			for(int i=0; i<targetLocationNames.Length; i++) {
 				
-				LocationData data = gtGameManager.GetLocationDataFromSceneName(targetLocationNames[i]);
-				if(data == null) {
+				LocationData location = gtGameManager.GetLocationDataFromSceneName(targetLocationNames[i]);
+				if(location == null) {
 					continue;
 				}
 				
-				if(!data.locked && data.levelReq <= gtGameManager.instance.PlayerLevel) {
-					if(string.IsNullOrEmpty(data.varLock) || gtVariableTable.GetValue(gtHelpers.Hash(data.varLock)) == 1) {
+				if(!location.locked && location.levelReq <= gtGameManager.instance.PlayerLevel) {
+					if(string.IsNullOrEmpty(location.varLock) || gtVariableTable.GetValue(gtHelpers.Hash(location.varLock)) == 1) {
 						//can enter the location
 						count++;
-						locationOut = data;
+						locationOut = location;
 					}
 				}
 			}
@@ -495,30 +495,30 @@ namespace pellaNo.GameSystems
 			return count;
 		}
 
-		private void ChangeScene(LocationData loc) {
-			if(loc != null) {
+		private void ChangeScene(LocationData location) {
+			if(location != null) {
 				// A null location changes nothing.
-				gtGameManager.StartSceneTransition(loc.GetUnitySceneName(), null, true);
+				gtGameManager.StartSceneTransition(location.GetUnitySceneName(), null, true);
 			}
 		}
 		
-		private NavButtonBalloon GetNavButtonBalloon(GameObject obj) {
-			if(obj == null)
+		private NavButtonBalloon GetNavButtonBalloon(GameObject buttonObject) {
+			if(buttonObject == null)
 			{
 				return null;
 			}
 			
-			if(obj.transform.childCount == 0)
+			if(buttonObject.transform.childCount == 0)
 			{
 				return null;
 			}
 			
-			for(int i=0; i<obj.transform.childCount; i++)
+			for(int i=0; i<buttonObject.transform.childCount; i++)
 			{
-				Transform chd =  obj.transform.GetChild(i);
-				if(chd.name == "NavButtonBalloon")
+				Transform child =  buttonObject.transform.GetChild(i);
+				if(child.name == "NavButtonBalloon")
 				{
-					return chd.GetComponent<NavButtonBalloon>();
+					return child.GetComponent<NavButtonBalloon>();
 				}
 			}
 			
