@@ -16,15 +16,15 @@ public class PlayerBehaviour:StateMachineBehaviour
         // Throws if the Animator has no PlayerAvatarController, since the component is used
         // without a null check.
         PlayerAvatarController playerCharactor = animator.GetComponent<PlayerAvatarController>();
-        int types = playerCharactor.motionLevel;
-        int RrightHandType = playerCharactor.rightHandMotionLevel;
+        int motionLevel = playerCharactor.motionLevel;
+        int rightHandType = playerCharactor.rightHandMotionLevel;
         int leftHandType = playerCharactor.leftHandMotionLevel;
 
-        if (types == 2)
+        if (motionLevel == 2)
         {
             defaultClipName = "7";
         }
-        else if (types == 1)
+        else if (motionLevel == 1)
         {
             defaultClipName = "7";
         }
@@ -36,7 +36,7 @@ public class PlayerBehaviour:StateMachineBehaviour
 
         // Hand levels override the body-level choice. A right hand outside 0..3, or right 0 with
         // left 0, keeps the body-level clip.
-        if (RrightHandType == 0)
+        if (rightHandType == 0)
         {
             if (leftHandType == 1)
             {
@@ -49,7 +49,7 @@ public class PlayerBehaviour:StateMachineBehaviour
             }
         }
         else
-            if (RrightHandType == 1)
+            if (rightHandType == 1)
         {
             if (leftHandType == 0)
             {
@@ -67,7 +67,7 @@ public class PlayerBehaviour:StateMachineBehaviour
             }
         }
         else
-            if (RrightHandType == 2)
+            if (rightHandType == 2)
         {
             if (leftHandType == 0 || leftHandType == 1)
             {
@@ -80,7 +80,7 @@ public class PlayerBehaviour:StateMachineBehaviour
             }
         }
         else
-            if (RrightHandType == 3)
+            if (rightHandType == 3)
         {
             if (leftHandType == 0 || leftHandType == 1)
             {
@@ -102,16 +102,16 @@ public class PlayerBehaviour:StateMachineBehaviour
 	{
 		defaultClipName = "1";
 		PlayerAvatarController playerCharactor = animator.GetComponent<PlayerAvatarController>();
-		int types = playerCharactor.motionLevel;
-		int RrightHandType = playerCharactor.rightHandMotionLevel;
+		int motionLevel = playerCharactor.motionLevel;
+		int rightHandType = playerCharactor.rightHandMotionLevel;
 		int leftHandType = playerCharactor.leftHandMotionLevel;
 		// Each list holds the random variants for the chosen base clip, so the two are always set
 		// together.
 		List<int> clipList = new List<int>();
-		if (types == 2) {
+		if (motionLevel == 2) {
 			defaultClipName = "7";
 			clipList = new List<int>{11};
-		} else if (types == 1) {
+		} else if (motionLevel == 1) {
 			defaultClipName = "7";
 			clipList = new List<int>{7,8,9,10};
 		} else {
@@ -120,7 +120,7 @@ public class PlayerBehaviour:StateMachineBehaviour
 		}
 
 
-		if (RrightHandType == 0) {
+		if (rightHandType == 0) {
 			if (leftHandType == 1) {
 					defaultClipName = "7";
 					clipList = new List<int>{11};
@@ -128,7 +128,7 @@ public class PlayerBehaviour:StateMachineBehaviour
 					defaultClipName = "12";
 					clipList = new List<int>{13};
 			}
-		} else if (RrightHandType == 1) {
+		} else if (rightHandType == 1) {
 				if (leftHandType == 0) {
 						defaultClipName = "7";
 						clipList = new List<int>{11};
@@ -139,7 +139,7 @@ public class PlayerBehaviour:StateMachineBehaviour
 						defaultClipName = "12";
 						clipList = new List<int>{13};
 				}
-		} else if (RrightHandType == 2) {
+		} else if (rightHandType == 2) {
 				if (leftHandType == 0 || leftHandType == 1){
 						defaultClipName = "14";
 						clipList = new List<int>{15};
@@ -147,7 +147,7 @@ public class PlayerBehaviour:StateMachineBehaviour
 						defaultClipName = "16";
 						clipList = new List<int>{17};
 				}
-		} else if (RrightHandType == 3) {
+		} else if (rightHandType == 3) {
 				if (leftHandType == 0 || leftHandType == 1){
 						defaultClipName = "18";
 						clipList = new List<int>{19};
