@@ -254,9 +254,9 @@ public class LeaderboardController : HudControllerBase {
         if (mode == LeaderBoardMode.StarRanking)
         {
             KwSystemManager.Instance.GetTopStarRanking(0, 100, 0,
-                (List<KwLeaderboardData> lst) =>
+                (List<KwLeaderboardData> rankingList) =>
                 {
-                    InitContactsList(mode, lst);
+                    InitContactsList(mode, rankingList);
                 },
                 (KwServerResponse err) =>
                 {
@@ -271,9 +271,9 @@ public class LeaderboardController : HudControllerBase {
         else if (mode == LeaderBoardMode.EventRanking)
         {
             KwSystemManager.Instance.GetTopStarRanking(0, 100, 0,
-            (List<KwLeaderboardData> lst) =>
+            (List<KwLeaderboardData> rankingList) =>
             {
-                InitContactsList(mode, lst);
+                InitContactsList(mode, rankingList);
             },
             (KwServerResponse err) =>
             {
@@ -330,11 +330,11 @@ public class LeaderboardController : HudControllerBase {
 
     private GameObject CreateObject(GameObject prefab, GameObject parent)
     {
-        GameObject obj = Instantiate(prefab);
+        GameObject newObject = Instantiate(prefab);
         // SetParent keeps world position, so scale is reset to 1 to undo the parent's scaling.
-        obj.transform.SetParent(parent.transform);
-        obj.transform.localScale = Vector3.one;
-        return obj;
+        newObject.transform.SetParent(parent.transform);
+        newObject.transform.localScale = Vector3.one;
+        return newObject;
     }
 
     public override void StartShowAnimation(float time = 0.5f)
