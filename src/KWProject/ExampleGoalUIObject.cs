@@ -226,10 +226,10 @@ namespace KWProject
 
 		public void OnTouchDown()
 		{
-			gtTouchEvent tEvent = new gtTouchEvent(ETouchEvent_Type.Down,
+			gtTouchEvent touchEvent = new gtTouchEvent(ETouchEvent_Type.Down,
 	                                       Vector3.zero,
 	                                       gameObject);
-			Raise(tEvent);
+			Raise(touchEvent);
 		}
 
 		public void SetGoalCompleted(int index, bool complete = true)
