@@ -157,19 +157,19 @@ namespace KWProject
 			// across all of them.
 			for(int i=0;i < quest.activeGoals.Count;++i)
 			{
-				GameObject newCheckBox = UnityEngine.Object.Instantiate(this.checkbox.gameObject) as GameObject;
+				GameObject newCheckBox = UnityEngine.Object.Instantiate(this.checkbox.gameObject);
 				newCheckBox.transform.SetParent(this.background.transform, false);
 				gtImage checkBoxImage = newCheckBox.GetComponent<gtImage>();
 				checkBoxImage.Start();
 				m_goalCheckboxes.Add(checkBoxImage);
 
-				GameObject newCheckMark = UnityEngine.Object.Instantiate(this.checkmark.gameObject) as GameObject;
+				GameObject newCheckMark = UnityEngine.Object.Instantiate(this.checkmark.gameObject);
 				newCheckMark.transform.SetParent(this.background.transform, false);
 				gtImage checkMarkImage = newCheckMark.GetComponent<gtImage>();
 				checkMarkImage.Start();
 				m_goalCheckmarks.Add(checkMarkImage);
 
-				GameObject newGoalText = UnityEngine.Object.Instantiate(this.goalText.gameObject) as GameObject;
+				GameObject newGoalText = UnityEngine.Object.Instantiate(this.goalText.gameObject);
 				newGoalText.transform.SetParent(this.background.transform, false);
 				gtUIText goalTextUI = newGoalText.GetComponent<gtUIText>();
 				goalTextUI.Start();
