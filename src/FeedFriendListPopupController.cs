@@ -62,8 +62,8 @@ public class FeedFriendListPopupController : MonoBehaviour
 		inputSearchField.onValueChange.AddListener (OnInputSomething);
 
 		// Parks the panel below the screen so the first ShowPopup slides it up from the same spot.
-		Vector3 pos = new Vector3 (0, -1000, 0);
-		_baseObject.transform.localPosition = pos;
+		Vector3 offScreenPosition = new Vector3 (0, -1000, 0);
+		_baseObject.transform.localPosition = offScreenPosition;
 	}
 
 	/// <summary>
@@ -80,14 +80,14 @@ public class FeedFriendListPopupController : MonoBehaviour
 		//Move users in list receiver to top
 		for (int i = 0; i < lstData.Count; i++) 
 		{
-			KwPlayerRelationDataModel it = lstData [i];
-			bool isSelectedIndex = IsSelectedIndex (it.UId);
+			KwPlayerRelationDataModel user = lstData [i];
+			bool isSelectedIndex = IsSelectedIndex (user.UId);
 			// After RemoveAt and Insert at 0, the items before i shift down by one and index i
 			// holds a new item, so the loop does not skip anything; a selected item is moved to
 			// the top and later selected items end up above it.
 			if (isSelectedIndex) {
 				lstData.RemoveAt (i);
-				lstData.Insert (0, it);
+				lstData.Insert (0, user);
 			}
 		}
 	}
@@ -126,10 +126,10 @@ public class FeedFriendListPopupController : MonoBehaviour
 		ShowPopup (0.3f);
 	}
 
-	private void OnInputSomething(string val)
+	private void OnInputSomething(string searchText)
 	{
 		// An empty field leaves search mode and shows the full list again.
-		if (val.Equals (string.Empty) || val.Length == 0) 
+		if (searchText.Equals (string.Empty) || searchText.Length == 0) 
 		{
 			isSearching = false;
 			_feedFriendListController.ReloadMyList (lstData);
@@ -144,12 +144,12 @@ public class FeedFriendListPopupController : MonoBehaviour
 		lstSearchResult.Clear ();
 		for (int i = 0; i < lstData.Count; i++) 
 		{
-			KwPlayerRelationDataModel data = lstData [i];
+			KwPlayerRelationDataModel user = lstData [i];
 			// Matching is a case-sensitive substring test on Name; users with a repeated UId are
 			// added only once.
-			if (!IsHaveUser (lstSearchResult, data) && data.Name.Contains(val)) 
+			if (!IsHaveUser (lstSearchResult, user) && user.Name.Contains(searchText)) 
 			{
-				lstSearchResult.Add (data);
+				lstSearchResult.Add (user);
 			}
 		}
 		_feedFriendListController.ReloadMyList (lstSearchResult);
@@ -157,17 +157,17 @@ public class FeedFriendListPopupController : MonoBehaviour
 
 	private bool IsHaveUser(List<KwPlayerRelationDataModel> lstCheck, KwPlayerRelationDataModel userCheck)
 	{
-		bool ret = false;
+		bool hasUser = false;
 		for (int i = 0; i < lstCheck.Count; i++) 
 		{
-			KwPlayerRelationDataModel data = lstCheck[i];
-			if (data.UId == userCheck.UId) 
+			KwPlayerRelationDataModel user = lstCheck[i];
+			if (user.UId == userCheck.UId) 
 			{
-				ret = true;
+				hasUser = true;
 				break;
 			}
 		}
-		return ret;
+		return hasUser;
 	}
 
 	private void OnClickOK()
@@ -201,16 +201,16 @@ public class FeedFriendListPopupController : MonoBehaviour
 	private void OnSelectItem(int index)
 	{
 		int userId;
-		KwPlayerRelationDataModel data = null;
+		KwPlayerRelationDataModel user = null;
 		if (isSearching) 
 		{
-			data = lstSearchResult [index];
+			user = lstSearchResult [index];
 		}
 		else
 		{
-			data = lstData [index];
+			user = lstData [index];
 		}
-		userId = data.UId;
+		userId = user.UId;
 		bool isSelectedIndex = IsSelectedIndex (userId);
 		if (isSelectedIndex) 
 		{
@@ -224,7 +224,7 @@ public class FeedFriendListPopupController : MonoBehaviour
 			// A sixth pick is refused with a dialog and nothing is added.
 			if (_lstSelectedUserId.Count < 5) {
 				KwAudioManager.GetInstance ().PlayAudioByName ("selection_tap");
-				_lstSelectedUserId.Add (data);
+				_lstSelectedUserId.Add (user);
 			} else {
 				KwAudioManager.GetInstance ().PlayAudioByName ("erorr");
 				HudController.GetInstance ().ShowModalDialog ("フレンド",
@@ -251,23 +251,23 @@ public class FeedFriendListPopupController : MonoBehaviour
 	/// </summary>
 	public bool IsSelectedIndex(int userId)
 	{
-		bool ret = false;
+		bool isSelected = false;
 		for (int i = 0; i < _lstSelectedUserId.Count; i++) 
 		{
-			KwPlayerRelationDataModel it = _lstSelectedUserId [i];
-			if (it.UId == userId) 
+			KwPlayerRelationDataModel user = _lstSelectedUserId [i];
+			if (user.UId == userId) 
 			{
-				ret = true;
+				isSelected = true;
 				break;
 			}
 		}
-		return ret;
+		return isSelected;
 	}
 
 	private void ShowPopup(float time, Action onFinish = null)
 	{
-		Vector3 pos = new Vector3 (0, -1000, 0);
-		_baseObject.transform.localPosition = pos;
+		Vector3 offScreenPosition = new Vector3 (0, -1000, 0);
+		_baseObject.transform.localPosition = offScreenPosition;
 
 		HOTween.To (_baseObject.transform, time, new TweenParms ().Prop ("localPosition", Vector3.zero).Ease (EaseType.EaseInBack).OnComplete (delegate
 		{
@@ -281,8 +281,8 @@ public class FeedFriendListPopupController : MonoBehaviour
 	private void HidePopup(float time, Action onFinish = null)
 	{
 		_baseObject.transform.localPosition = Vector3.zero;
-		Vector3 pos = new Vector3 (0, -1000, 0);
-		HOTween.To (_baseObject.transform, time, new TweenParms ().Prop ("localPosition", pos).Ease (EaseType.EaseOutBack).OnComplete (delegate
+		Vector3 offScreenPosition = new Vector3 (0, -1000, 0);
+		HOTween.To (_baseObject.transform, time, new TweenParms ().Prop ("localPosition", offScreenPosition).Ease (EaseType.EaseOutBack).OnComplete (delegate
 		{
 			_alpha.SetActive (false);
 			_baseObject.SetActive (false);
