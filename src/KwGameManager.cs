@@ -249,8 +249,8 @@ public class KwGameManager : gtGameManager
 	{
 		if(Camera.main != null)
 		{
-			SceneCamera sc = Camera.main.GetComponent<SceneCamera>();
-			if(sc != null) sc.constrainX = false;
+			SceneCamera sceneCamera = Camera.main.GetComponent<SceneCamera>();
+			if(sceneCamera != null) sceneCamera.constrainX = false;
 		}
 	}
 
@@ -258,8 +258,8 @@ public class KwGameManager : gtGameManager
 	{
 		if(Camera.main != null)
 		{
-			SceneCamera sc = Camera.main.GetComponent<SceneCamera>();
-			if(sc != null) sc.constrainX = true;
+			SceneCamera sceneCamera = Camera.main.GetComponent<SceneCamera>();
+			if(sceneCamera != null) sceneCamera.constrainX = true;
 		}
 	}
 
@@ -269,10 +269,10 @@ public class KwGameManager : gtGameManager
 	/// </summary>
 	private string FindCostStringFromCurrencyTypes(int costType)
 	{
-		foreach(string value in currencyTypes)
+		foreach(string currencyType in currencyTypes)
 		{
-			if(costType == gtHelpers.Hash(value))
-				return value;
+			if(costType == gtHelpers.Hash(currencyType))
+				return currencyType;
 		}
 		gtLogger.LogWarning("Can't find a matching cost type!");
 		return string.Empty;
@@ -389,9 +389,9 @@ public class KwGameManager : gtGameManager
 
 		Camera.main.cullingMask = (int)Instance.mainCameraLayerMask;
 
-		Resolution r = DeviceType.GetDeviceResolution();
+		Resolution resolution = DeviceType.GetDeviceResolution();
 
-		Screen.SetResolution(r.width, r.height, true);
+		Screen.SetResolution(resolution.width, resolution.height, true);
 
 
 		if (gtStaticComponent<gtCommandBufferManager>.Exists())
@@ -421,7 +421,7 @@ public class KwGameManager : gtGameManager
 		}
 		else if (debugMenuObject == null && debugMenu != null)
 		{
-			debugMenuObject = Instantiate(debugMenu) as DebugMenu;
+			debugMenuObject = Instantiate(debugMenu);
 			debugMenuObject.transform.SetParent(transform);
 
 			DontDestroyOnLoad(debugMenuObject);
@@ -510,7 +510,7 @@ public class KwGameManager : gtGameManager
 		// The flag is set on the prefab itself so the copy inherits it. GetFriendAvatarCache sets
 		// it to true, so set it again before each Instantiate.
 		player_AvatarPrefab.GetComponent<PlayerAvatarController>().isFriendPrefab = false;
-		playerAvatarCache = Instantiate(player_AvatarPrefab) as GameObject;
+		playerAvatarCache = Instantiate(player_AvatarPrefab);
 		DontDestroyOnLoad(playerAvatarCache);
 
 		EscapeAvatarCache();
@@ -587,7 +587,7 @@ public class KwGameManager : gtGameManager
 		{
 			if(FemaleNPCCache == null)
 			{
-				femaleNPCCache = Instantiate(female_AvatarPrefab) as GameObject;
+				femaleNPCCache = Instantiate(female_AvatarPrefab);
 				femaleNPCCache.gameObject.SetActive(false);
 
 				DontDestroyOnLoad(femaleNPCCache);
@@ -597,7 +597,7 @@ public class KwGameManager : gtGameManager
 
 			if(FemaleNPCCache2 == null)
 			{
-				femaleNPCCache2 = Instantiate(female_AvatarPrefab) as GameObject;
+				femaleNPCCache2 = Instantiate(female_AvatarPrefab);
 				femaleNPCCache2.gameObject.SetActive(false);
 
 				DontDestroyOnLoad(femaleNPCCache2);
@@ -609,7 +609,7 @@ public class KwGameManager : gtGameManager
 		{
 			if(MaleNPCCache == null)
 			{
-				maleNPCCache = Instantiate(male_AvatarPrefab) as GameObject;
+				maleNPCCache = Instantiate(male_AvatarPrefab);
 				maleNPCCache.gameObject.SetActive(false);
 
 				DontDestroyOnLoad(maleNPCCache);
@@ -619,7 +619,7 @@ public class KwGameManager : gtGameManager
 
 			if(MaleNPCCache2 == null)
 			{
-				maleNPCCache2 = Instantiate(male_AvatarPrefab) as GameObject;
+				maleNPCCache2 = Instantiate(male_AvatarPrefab);
 				maleNPCCache2.gameObject.SetActive(false);
 
 				DontDestroyOnLoad(maleNPCCache2);
@@ -637,7 +637,7 @@ public class KwGameManager : gtGameManager
 		if (NPCAvatarObject == null) {
 			
 			player_AvatarPrefab.GetComponent<PlayerAvatarController>().isFriendPrefab = true;
-			npcAvatarCache = Instantiate(player_AvatarPrefab) as GameObject;
+			npcAvatarCache = Instantiate(player_AvatarPrefab);
 			npcAvatarCache.gameObject.SetActive(false);
 		}
 
@@ -820,26 +820,26 @@ public class KwGameManager : gtGameManager
 		else
 		{
 			//get randam user list from server
-			KwUserDataService.GetInstance().GetRandomUser(obj =>  {
+			KwUserDataService.GetInstance().GetRandomUser(randomUsers =>  {
 				//when return 0 user
-				if(obj.Count == 0) {
+				if(randomUsers.Count == 0) {
 					onComplete(null);
 				} else {
-					randomUserList = obj;
+					randomUserList = randomUsers;
 
 					int index = UnityEngine.Random.Range(0, randomUserList.Count);
 					onComplete(randomUserList[index]);
 
 					randomUserList.RemoveAt(index);
 				}
-			}, obj =>  {
+			}, error =>  {
 				if(onError != null)
 					onError();
-				Debug.LogError("[" + obj.ErrorCode + "]" + obj.Content);
-			}, obj =>  {
+				Debug.LogError("[" + error.ErrorCode + "]" + error.Content);
+			}, exception =>  {
 				if(onError != null)
 					onError();
-				Debug.LogException(obj);
+				Debug.LogException(exception);
 			});
 		}
 	}
@@ -864,9 +864,9 @@ public class KwGameManager : gtGameManager
 		if(KwUserDataService.GetInstance() == null)
 			return;
 
-		GetRandomUser(obj =>
+		GetRandomUser(randomUser =>
 		{
-			if(obj != null)
+			if(randomUser != null)
 			{
 				foreach(KwAvatarMarkerComponent npc in avatarMarkers)
 				{
@@ -876,7 +876,7 @@ public class KwGameManager : gtGameManager
 					if(npc.Poped)
 						continue;
 
-					npc.PopOtherUser(obj);
+					npc.PopOtherUser(randomUser);
 				}
 			}
 		});
@@ -990,7 +990,7 @@ public class KwGameManager : gtGameManager
 	{
 		if(loadingUIObject == null && loadingUI != null)
 		{
-			loadingUIObject = Instantiate(loadingUI) as LoadingUIController;
+			loadingUIObject = Instantiate(loadingUI);
 			loadingUIObject.transform.SetParent(transform);
 
 			DontDestroyOnLoad(loadingUIObject);
