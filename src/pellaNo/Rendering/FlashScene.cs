@@ -901,7 +901,7 @@ namespace pellaNo.Rendering
 						// scene on the object.
 						meshVertices[v] = new Vector3(p.x - gameObjectOffset.x, p.y + gameObjectOffset.y, 0.0f);
 
-						meshColours[v] = (Color)currentFrame.colour * tintColor;
+						meshColours[v] = currentFrame.colour * tintColor;
 
 						meshUVs[v] = spriteInfo.uvs[j];
 						v = v + 1;
@@ -1145,12 +1145,12 @@ namespace pellaNo.Rendering
 				// Random.Range with ints excludes the maximum, so the pick runs from minValue up
 				// to customizations.Count.
 				int minValue = slot.isMandatory ? 1 : 0; // 0 is usually none
-				int rand = UnityEngine.Random.Range(minValue, (slot.customizations.Count+1));
+				int randomSelection = UnityEngine.Random.Range(minValue, (slot.customizations.Count+1));
 				// Only changed slots are re-applied, and local sprites and the material are
 				// refreshed just once at the end.
-				if(rand != slot.selectedCustomization || currentCol != slot.custColor)
+				if(randomSelection != slot.selectedCustomization || currentCol != slot.custColor)
 				{
-					slot.ChangeCustomization(rand, this, currentCol);
+					slot.ChangeCustomization(randomSelection, this, currentCol);
 					selectedCustomizations[i] = slot.selectedCustomization;
 					didChangeCustomization = true;
 				}
@@ -1293,7 +1293,7 @@ namespace pellaNo.Rendering
 				{
 					if(currentSceneCamera == null)
 					{
-						currentSceneCamera = FindObjectOfType<SceneCamera>() as SceneCamera;
+						currentSceneCamera = FindObjectOfType<SceneCamera>();
 					}
 
 					if(currentSceneCamera == null || currentSceneCamera.isMoving == true)
@@ -2452,7 +2452,7 @@ namespace pellaNo.Rendering
 						Vector2 p = transform * spriteInfo.verts[j];
 
 						meshVertices[v] = new Vector3(p.x - gameObjectOffset.x, p.y + gameObjectOffset.y, 0.0f);
-						meshColours[v] = (Color)currentFrame.colour * tintColor;
+						meshColours[v] = currentFrame.colour * tintColor;
 
 						if(meshUVs.Length <= v)
 						{
@@ -3190,15 +3190,15 @@ namespace pellaNo.Rendering
 							if(marker.HasOriginalPosition == false)
 							{
 								Vector2 p = Vector2.zero;
-								Matrix2x3 transform2 = Matrix2x3.zero;
+								Matrix2x3 originalTransform = Matrix2x3.zero;
 
-								Matrix2x3.Matrix2x3Multiply(ref transform2, defaultTransform, currentFrame.transform);
+								Matrix2x3.Matrix2x3Multiply(ref originalTransform, defaultTransform, currentFrame.transform);
 								
 								if(flipTransform != Matrix2x3.identity)
 								{
-									Matrix2x3.Matrix2x3Multiply (ref transform2, flipTransform, transform);
+									Matrix2x3.Matrix2x3Multiply (ref originalTransform, flipTransform, transform);
 								}
-								Matrix2x3.Vector2Multiply(ref p, transform2, Vector2.zero);
+								Matrix2x3.Vector2Multiply(ref p, originalTransform, Vector2.zero);
 
 								p.x -= gameObjectOffset.x;
 								p.y += gameObjectOffset.y;
