@@ -38,10 +38,10 @@ public class KwChatWindow : pellaNo.GameSystems.BaseChatWindow
 	/// </summary>
 	public static void SearchAndPlayAutoOpenNode()
 	{
-		KwChatWindow[] array = UnityEngine.Object.FindObjectsOfType<KwChatWindow>();
-		for (int i = 0; i < array.Length; i++)
+		KwChatWindow[] chatWindows = UnityEngine.Object.FindObjectsOfType<KwChatWindow>();
+		for (int i = 0; i < chatWindows.Length; i++)
 		{
-			KwChatWindow kwChatWindow = array[i];
+			KwChatWindow kwChatWindow = chatWindows[i];
 			if (kwChatWindow.ActiveChatNode != null && kwChatWindow.ActiveChatNode.autoOpen)
 			{
 				kwChatWindow.Open();
@@ -147,13 +147,13 @@ public class KwChatWindow : pellaNo.GameSystems.BaseChatWindow
 			{
 				bool active = chatNode.style == "exclamation";
 				this.m_chatWindow.SetSpeakerName(chatNode.speakerName);
-				int num = 0;
+				int npcId = 0;
 				this.ChatWindow.StyleForNPC(0);
 				// entityName counts as an NPC id only when it parses as an int; otherwise the
 				// rank-0 style set just above remains.
-				if (int.TryParse(chatNode.entityName, out num))
+				if (int.TryParse(chatNode.entityName, out npcId))
 				{
-					KwNPCData npcDataById = KwMasterData.GetNPCDataById(num);
+					KwNPCData npcDataById = KwMasterData.GetNPCDataById(npcId);
 					if (npcDataById != null)
 					{
 						this.ChatWindow.StyleForNPC(npcDataById.Rank);
@@ -255,10 +255,10 @@ public class KwChatWindow : pellaNo.GameSystems.BaseChatWindow
 		this.m_chatWindow.Open();
 		pellaNo.Objects.gtSingleton<HintUIManager>.Instance.HideAllHint();
 		pellaNo.Objects.gtSingleton<QuestUIManager>.Instance.HideAllHint();
-		JumpObjectController[] array = UnityEngine.Object.FindObjectsOfType<JumpObjectController>();
-		for (int i = 0; i < array.Length; i++)
+		JumpObjectController[] jumpObjects = UnityEngine.Object.FindObjectsOfType<JumpObjectController>();
+		for (int i = 0; i < jumpObjects.Length; i++)
 		{
-			JumpObjectController jumpObjectController = array[i];
+			JumpObjectController jumpObjectController = jumpObjects[i];
 			jumpObjectController.DisableTouch();
 		}
 		this.ZoomCameraToChat();
@@ -271,8 +271,8 @@ public class KwChatWindow : pellaNo.GameSystems.BaseChatWindow
 
 	public void ZoomCameraToChat()
 	{
-		pellaNo.Objects.SceneCamera component = UnityEngine.Camera.main.GetComponent<pellaNo.Objects.SceneCamera>();
-		if (component != null)
+		pellaNo.Objects.SceneCamera sceneCamera = UnityEngine.Camera.main.GetComponent<pellaNo.Objects.SceneCamera>();
+		if (sceneCamera != null)
 		{
 			pellaNo.Objects.Marker marker = null;
 			// Phone chats centre on the player avatar's parent marker, not on this object.
@@ -292,7 +292,7 @@ public class KwChatWindow : pellaNo.GameSystems.BaseChatWindow
 				pos.z = -10f;
 				// The pan goes 300 units toward the bubble's side at zoom 50 over 0.5 s; Close
 				// reverses it with zoom 0.
-				component.PanCameraToAndZoom(pos + UnityEngine.Vector3.right * ((!this.onRight) ? -300f : 300f), 50f, 0.5f);
+				sceneCamera.PanCameraToAndZoom(pos + UnityEngine.Vector3.right * ((!this.onRight) ? -300f : 300f), 50f, 0.5f);
 			}
 		}
 	}
@@ -312,8 +312,8 @@ public class KwChatWindow : pellaNo.GameSystems.BaseChatWindow
 		{
 			jumpObjectController.DisableTouch();
 		}
-		pellaNo.Objects.SceneCamera component = UnityEngine.Camera.main.GetComponent<pellaNo.Objects.SceneCamera>();
-		if (component != null)
+		pellaNo.Objects.SceneCamera sceneCamera = UnityEngine.Camera.main.GetComponent<pellaNo.Objects.SceneCamera>();
+		if (sceneCamera != null)
 		{
 			pellaNo.Objects.Marker marker = null;
 			if (base.gameObject.GetComponent<KwPhoneChatWindow>() != null)
@@ -330,7 +330,7 @@ public class KwChatWindow : pellaNo.GameSystems.BaseChatWindow
 				UnityEngine.Vector3 pos = marker.transform.position;
 				pos.y = 0f;
 				pos.z = -10f;
-				component.PanCameraToAndZoom(pos + UnityEngine.Vector3.right * ((!this.onRight) ? -300f : 300f), 0f, 0.5f);
+				sceneCamera.PanCameraToAndZoom(pos + UnityEngine.Vector3.right * ((!this.onRight) ? -300f : 300f), 0f, 0.5f);
 			}
 		}
 		// IsCharacterTalking clears 0.5 s after the 0.5 s camera pan. Pending notifications are
