@@ -159,11 +159,11 @@ public class ExampleQuestUIManager : gtSingleton<ExampleQuestUIManager> {
   /// Converts a top-left based offset to the canvas-centred local space: with a 1000x600 canvas,
   /// (15, -80) becomes (-485, 220).
   /// </summary>
-  private Vector2 Reposition(Vector2 vector)
+  private Vector2 Reposition(Vector2 position)
   {
-    vector.x -= m_questUICanvas.Dimensions.x / 2.0f;
-    vector.y += m_questUICanvas.Dimensions.y / 2.0f;
-    return vector;
+    position.x -= m_questUICanvas.Dimensions.x / 2.0f;
+    position.y += m_questUICanvas.Dimensions.y / 2.0f;
+    return position;
   }
 
   /// <summary>
@@ -184,7 +184,7 @@ public class ExampleQuestUIManager : gtSingleton<ExampleQuestUIManager> {
     if (m_questUIObject == null) return;
 
     GoalItem item = new GoalItem();
-    item.goalItem = (GameObject)UnityEngine.Object.Instantiate(m_questUIObject);
+    item.goalItem = UnityEngine.Object.Instantiate(m_questUIObject);
     item.goalItem.transform.SetParent(m_questUICanvas.transform);
     
     if (m_goals.Count == 0)
@@ -195,8 +195,8 @@ public class ExampleQuestUIManager : gtSingleton<ExampleQuestUIManager> {
     {
       // Stacks under the previous panel: its y minus its background height minus a 25 unit gap.
       float yOffset = m_goals[m_goals.Count - 1].goalItem.transform.localPosition.y - m_goals[m_goals.Count - 1].goalDisplayObject.background.Dimensions.y - 25.0f;
-      Vector2 vector = Reposition(new Vector3(15.0f, 0.0f));
-      item.goalItem.transform.localPosition = new Vector3(vector.x, yOffset, 0.0f);
+      Vector2 panelPosition = Reposition(new Vector3(15.0f, 0.0f));
+      item.goalItem.transform.localPosition = new Vector3(panelPosition.x, yOffset, 0.0f);
     }
 
     item.goalDisplayObject = item.goalItem.GetComponent<ExampleGoalUIObject>();
