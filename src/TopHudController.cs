@@ -211,8 +211,8 @@ public class TopHudController : HudControllerBase, NoticeListenerInterface {
 			_progressEnergyCtrl.UpdateValue(currentVitality, true, () => {
 				isRunningVitality = false;
 				energyText.text.text = currentVitality + " / " + currentLevel.Vitality;
-			}, (float val) => {
-				energyText.text.text = ((int)val) + " / " + currentLevel.Vitality;
+			}, (float shownVitality) => {
+				energyText.text.text = ((int)shownVitality) + " / " + currentLevel.Vitality;
 			}, 0.1f);
 			
 		}
@@ -390,13 +390,13 @@ public class TopHudController : HudControllerBase, NoticeListenerInterface {
 		}
 	}
 	
-	private void IconPopTween(GameObject obj) {
-		// Stops the named tweens on this HUD object, not on obj, before starting the scale-up and
+	private void IconPopTween(GameObject icon) {
+		// Stops the named tweens on this HUD object, not on icon, before starting the scale-up and
 		// the overlapping shrink back to normal size.
 		iTween.StopByName(gameObject, "pop");
 		iTween.StopByName(gameObject, "shrink");
-		iTween.ScaleTo(obj, iTween.Hash("name", "pop", "islocal", true, "time", 0.2f, "scale", Vector3.one * 1.3f));
-		iTween.ScaleTo(obj, iTween.Hash("name", "shrink", "delay", 0.1f, "islocal", true, "time", 0.2f, "scale", Vector3.one));
+		iTween.ScaleTo(icon, iTween.Hash("name", "pop", "islocal", true, "time", 0.2f, "scale", Vector3.one * 1.3f));
+		iTween.ScaleTo(icon, iTween.Hash("name", "shrink", "delay", 0.1f, "islocal", true, "time", 0.2f, "scale", Vector3.one));
 	}
 
 	//option dialog
@@ -465,9 +465,9 @@ public class TopHudController : HudControllerBase, NoticeListenerInterface {
 		numNews = PlayerPrefs.GetInt("NewsNotificationNum", 0);
 		if(numNews < 0) numNews = 0;
 		int currentId = PlayerPrefs.GetInt("NewsLastId", 0);
-		KwSystemManager.Instance.GetNewsNotification(currentId, (int num) => {
+		KwSystemManager.Instance.GetNewsNotification(currentId, (int serverCount) => {
 			// Adds the server count to the locally stored news count.
-			numNews += num;
+			numNews += serverCount;
 			totalNotification += numNews;
 			onFinish();
 		}, (KwServerResponse err) => {
@@ -540,8 +540,8 @@ public class TopHudController : HudControllerBase, NoticeListenerInterface {
 			int recoverVitality = 0;
 			if(gameManager.PlayerInfo.Vitality < currentLevel.Vitality)
 			{
-				int num = currentLevel.Vitality - gameManager.PlayerInfo.Vitality;
-				int totalTimeFull = num * TIME_RECOVER_STAMINA;
+				int missingVitality = currentLevel.Vitality - gameManager.PlayerInfo.Vitality;
+				int totalTimeFull = missingVitality * TIME_RECOVER_STAMINA;
 				if(deltaTime >= totalTimeFull)
 				{
 					gameManager.PlayerInfo.Vitality = currentLevel.Vitality;
