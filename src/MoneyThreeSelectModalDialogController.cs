@@ -57,29 +57,29 @@ public class MoneyThreeSelectModalDialogController : ModalDialogController
 	/// </summary>
 	public override void SetMenuButtonType()
 	{
-		RectTransform component = this.okButton.GetComponent<RectTransform>();
-		RectTransform component2 = this.cancelButton.GetComponent<RectTransform>();
-		Vector2 anchoredPosition = component.anchoredPosition;
+		RectTransform okButtonRect = this.okButton.GetComponent<RectTransform>();
+		RectTransform cancelButtonRect = this.cancelButton.GetComponent<RectTransform>();
+		Vector2 anchoredPosition = okButtonRect.anchoredPosition;
 		switch (this.buttonType)
 		{
 		case ModalDialogButtonType.OK:
 			this.cancelButton.gameObject.SetActive(false);
 			this.thirdButton.gameObject.SetActive(false);
-			component.anchoredPosition = new Vector2(0f, anchoredPosition.y);
+			okButtonRect.anchoredPosition = new Vector2(0f, anchoredPosition.y);
 			break;
 		case ModalDialogButtonType.OKCancel:
 			this.cancelButton.gameObject.SetActive(true);
 			this.thirdButton.gameObject.SetActive(false);
-			component.anchoredPosition = new Vector2(100f, anchoredPosition.y);
-			component2.anchoredPosition = new Vector2(-100f, anchoredPosition.y);
+			okButtonRect.anchoredPosition = new Vector2(100f, anchoredPosition.y);
+			cancelButtonRect.anchoredPosition = new Vector2(-100f, anchoredPosition.y);
 			break;
 		case ModalDialogButtonType.OKCancelOther:
 			this.cancelButton.gameObject.SetActive(true);
 			this.thirdButton.gameObject.SetActive(true);
 			// With three buttons, OK sits at 210, Cancel at the centre, and the third button keeps
 			// its designed place.
-			component.anchoredPosition = new Vector2(210f, anchoredPosition.y);
-			component2.anchoredPosition = new Vector2(0f, anchoredPosition.y);
+			okButtonRect.anchoredPosition = new Vector2(210f, anchoredPosition.y);
+			cancelButtonRect.anchoredPosition = new Vector2(0f, anchoredPosition.y);
 			break;
 		}
 	}
