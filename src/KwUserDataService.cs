@@ -69,12 +69,12 @@ public class KwUserDataService : ServiceBase
 		request.Method = HTTPMethods.Get;
 		request.Category = "account";
 		request.Action = "random";
-		KwGameManager.BeginCoroutine(request.SendRequest((KwServerResponse obj) =>
+		KwGameManager.BeginCoroutine(request.SendRequest((KwServerResponse response) =>
 		{
 			List<KwRandomUserData> users = new List<KwRandomUserData>();
-			if (obj.Content != null)
+			if (response.Content != null)
 			{
-				foreach (object entry in (IEnumerable)obj.Content)
+				foreach (object entry in (IEnumerable)response.Content)
 				{
 					Dictionary<string, object> item = (Dictionary<string, object>)entry;
 					KwRandomUserData user = new KwRandomUserData();
