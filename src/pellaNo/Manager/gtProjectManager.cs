@@ -646,21 +646,21 @@ namespace pellaNo.Manager
             {
                 var filename = definitionFiles[i].name;
 
-                var obj = Json.Deserialize(definitionFiles[i].text);
-                if (obj == null)
+                var parsedJson = Json.Deserialize(definitionFiles[i].text);
+                if (parsedJson == null)
                 {
                     gtLogger.LogError("managers", "Project Manager failed to parse JSON in file: {0}", filename);
                     continue;
                 }
 
                 // Only a top-level JSON object is accepted; other files are logged and skipped.
-                if (obj.GetType() != typeof(Dictionary<string, object>))
+                if (parsedJson.GetType() != typeof(Dictionary<string, object>))
                 {
                     gtLogger.LogError("managers", "Project Manager expects project definition JSON files to start with a dictonary: {0}", filename);
                     continue;
                 }
 
-                ProjectDefinition projectDefinition = ParseProjectFile<ProjectDefinition>(filename, (Dictionary<string, object>)obj);
+                ProjectDefinition projectDefinition = ParseProjectFile<ProjectDefinition>(filename, (Dictionary<string, object>)parsedJson);
                 if (projectDefinition != null)
                 {
                     projectDefinitions.Add(projectDefinition);
@@ -680,9 +680,9 @@ namespace pellaNo.Manager
             {
                 var filename = (string)projectData["name"];
 
-                var obj = Json.Deserialize(projectData.ToString());
+                var parsedJson = Json.Deserialize(projectData.ToString());
 
-                ProjectDefinition projectDefinition = ParseProjectFile<ProjectDefinition>(filename, (Dictionary<string, object>)obj);
+                ProjectDefinition projectDefinition = ParseProjectFile<ProjectDefinition>(filename, (Dictionary<string, object>)parsedJson);
                 if (projectDefinition != null)
                 {
                     projectDefinitions.Add(projectDefinition);
@@ -1012,20 +1012,20 @@ namespace pellaNo.Manager
         /// </summary>
         private List<object> GetJsonList(string jsonStr, string fileName)
 		{
-			var obj = Json.Deserialize(jsonStr);
-			if (obj == null)
+			var parsedJson = Json.Deserialize(jsonStr);
+			if (parsedJson == null)
 			{
 				gtLogger.LogError("managers", "Project Manager failed to parse JSON in file: {0}", fileName);
 				return null;
 			}
 
-			if (obj.GetType() != typeof(List<object>))
+			if (parsedJson.GetType() != typeof(List<object>))
 			{
 				gtLogger.LogError("managers", "Project Manager expected JSON file to start with a list, file: {0}", fileName);
 				return null;
 			}
 
-			return (List<object>)obj;
+			return (List<object>)parsedJson;
 		}
 
         public List<ProjectDefinition> ProjectDefinitions
@@ -1228,9 +1228,9 @@ namespace pellaNo.Manager
 
             uint timeEnd = projectInstance.StartTime + (uint)projectInstance.ProjectRole.TimeSeconds;
 
-            var x = projectInstance.ProjectDefinition.Variables[0].Value;
-            var p = projectInstance.Progress;
-            var t = projectInstance.ProjectRole.TargetPerformance;
+            var minigameTitle = projectInstance.ProjectDefinition.Variables[0].Value;
+            var progress = projectInstance.Progress;
+            var target = projectInstance.ProjectRole.TargetPerformance;
             List<Dictionary<object, object>> rewards = GenerateProjectRewards (projectInstance); 
             string qid = gtSingleton<QuestDataManager>.Instance.GetQuestIDByProject (projectInstance);
 
@@ -1240,15 +1240,16 @@ namespace pellaNo.Manager
             {
                 if (activeQuest.linkedQuest.id == qid)
                 {
-                    QuestOutcome succ = activeQuest.linkedQuest.successOutcome;
-                    // The fan gain mirrors the reward formula: base + round(bonus × p/t) +
-                    // complete value when p reaches t. Example: base 10, bonus 20, p 3, t 4 gives
-                    // 10 + 15 = 25. Unlike the reward, p/t is not capped at 1 here.
-                    succ.feedUpdate.total_FanUp = (succ.feedUpdate.base_value + Mathf.RoundToInt (succ.feedUpdate.bonus_value * ((float)p / (float)t)) + (p >= t? succ.feedUpdate.complete_value : 0));
+                    QuestOutcome successOutcome = activeQuest.linkedQuest.successOutcome;
+                    // The fan gain mirrors the reward formula: base + round(bonus × progress/target)
+                    // + complete value when progress reaches target. Example: base 10, bonus 20,
+                    // progress 3, target 4 gives 10 + 15 = 25. Unlike the reward, progress/target is
+                    // not capped at 1 here.
+                    successOutcome.feedUpdate.total_FanUp = (successOutcome.feedUpdate.base_value + Mathf.RoundToInt (successOutcome.feedUpdate.bonus_value * ((float)progress / (float)target)) + (progress >= target? successOutcome.feedUpdate.complete_value : 0));
                 }
             }
 
-            HudController.GetInstance().SetMinigameClearData(x, timeEnd, p, t, rewards, projectInstance.ProjectDefinition.Type);
+            HudController.GetInstance().SetMinigameClearData(minigameTitle, timeEnd, progress, target, rewards, projectInstance.ProjectDefinition.Type);
 
             // Only names containing date_, party_ or help_ show the clear popup and record the
             // location/type flag. Other projects skip both.
@@ -1414,20 +1415,20 @@ namespace pellaNo.Manager
         /// </summary>
         public uint GetLastTimeOfActiveProject()
         {
-            uint t = 999999;
+            uint minRemaining = 999999;
             for(int i = 0; i < ProjectInstances.Count; i++)
             {
                 for(int j = 0; j < ProjectInstances[i].ProjectDefinition.ProjectScenes.Count; j++)
                 {
-                    uint tempT = ProjectInstances[i].StartTime + (uint)ProjectInstances[i].ProjectRole.TimeSeconds - gtHelpers.SecondsSince1970();
-                    if(t > tempT)
+                    uint remaining = ProjectInstances[i].StartTime + (uint)ProjectInstances[i].ProjectRole.TimeSeconds - gtHelpers.SecondsSince1970();
+                    if(minRemaining > remaining)
                     {
-                        t = tempT;
+                        minRemaining = remaining;
                     }
                 }
             }
 
-            return t;
+            return minRemaining;
         }
 
         public void ProgressActiveProject(int amount)
@@ -1571,10 +1572,10 @@ namespace pellaNo.Manager
 
             for (int i = 0; i < reqs.Count; i++)
             {
-                int var = gtVariableTable.GetValue(reqs[i].Name);
+                int variableValue = gtVariableTable.GetValue(reqs[i].Name);
                 for (int j = 0; j < reqs[i].Ranges.Count; j+=2)
                 {
-                    if (var < reqs[i].Ranges[j] || var > reqs[i].Ranges[j+1])
+                    if (variableValue < reqs[i].Ranges[j] || variableValue > reqs[i].Ranges[j+1])
                     {
                         return false;
                     }
@@ -1746,10 +1747,10 @@ namespace pellaNo.Manager
                 // Applies a random factor between 0.99 and 1.01 and rounds, so the same inputs can
                 // differ by about one percent. A reward that rounds to zero is dropped from the
                 // list.
-                int rv = Mathf.RoundToInt (reward_value * UnityEngine.Random.Range (0.99f, 1.01f));
+                int rewardAmount = Mathf.RoundToInt (reward_value * UnityEngine.Random.Range (0.99f, 1.01f));
                 reward.Add ("name", projectRewards [i].Name);
-                reward.Add ("amount", rv);
-                if (rv != 0) {
+                reward.Add ("amount", rewardAmount);
+                if (rewardAmount != 0) {
                     rewards.Add (reward);
                 }
             }
@@ -1758,8 +1759,8 @@ namespace pellaNo.Manager
             // a 10 percent chance (Range 0..99 below 10) of one extra energy.
             if(projectInstance.ProjectDefinition.Name.Contains("help"))
             {
-                int energyEx = UnityEngine.Random.Range (0, 100);
-                if(energyEx < 10)
+                int energyRoll = UnityEngine.Random.Range (0, 100);
+                if(energyRoll < 10)
                 {
                     Dictionary<object, object> reward = new Dictionary<object, object> ();
                     reward.Add ("name", "energy");
