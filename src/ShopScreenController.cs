@@ -156,14 +156,14 @@ private Image bgImage;
 		// 背景をロードする
 		pellaNo.Manager.gtFileManager.LoadExternalTexture(
 			"BG", "ui_background_02",
-				obj => {
-					bgMaterial.mainTexture = obj;
+				texture => {
+					bgMaterial.mainTexture = texture;
 					// Kept so OnDestroy can free it, because the material and the sprite both
 					// point at this texture.
-					textureCache = obj;
+					textureCache = texture;
 					// The 1136x640 rect must fit inside the loaded texture, and the pivot is the
 					// centre.
-					bgImage.sprite = Sprite.Create(obj, new Rect(0f, 0f, 1136f, 640f), Vector2.one * 0.5f);
+					bgImage.sprite = Sprite.Create(texture, new Rect(0f, 0f, 1136f, 640f), Vector2.one * 0.5f);
 				},
 				null, ".jpg");
 
@@ -406,11 +406,11 @@ private Image bgImage;
 		flashScene.BroadcastMessage("RepositionShadow", SendMessageOptions.DontRequireReceiver);
 
 		//画面の拡大比「X,Y,Z」の値はもっと違ったら、キャラの大きさもここで戻す
-		Vector3 scalevect = HudController.GetInstance().gameObject.transform.localScale;
+		Vector3 hudScale = HudController.GetInstance().gameObject.transform.localScale;
 		// Inverse of the HUD scale. Example: a HUD scale of (0.5, 0.5, 1) gives the avatar (2, 2,
 		// 1), so their product is 1 when the avatar sits under the HUD. A zero HUD component
 		// yields infinity.
-		this.playerAvatar.gameObject.transform.localScale = new Vector3(1/scalevect.x,1f/scalevect.y,1/scalevect.z);
+		this.playerAvatar.gameObject.transform.localScale = new Vector3(1/hudScale.x,1f/hudScale.y,1/hudScale.z);
 	}
 
 	/// <summary>
@@ -572,13 +572,13 @@ private Image bgImage;
 	public void DoClearCartBuyList()
 	{
 		//元の番組に戻る(CHECKを解除させる)
-		foreach(KeyValuePair<int,int> vals in this.cartOrderList) 
+		foreach(KeyValuePair<int,int> cartEntry in this.cartOrderList) 
 		{
 			// Unchecks only entries with a count above zero that have a button. The cart is
 			// cleared after this loop because it is the collection being iterated.
-			if (vals.Value > 0 && buttonDic.ContainsKey(vals.Key))
+			if (cartEntry.Value > 0 && buttonDic.ContainsKey(cartEntry.Key))
 			{
-				buttonDic[vals.Key].UpdateChecked(false);
+				buttonDic[cartEntry.Key].UpdateChecked(false);
 			}
 		}
 		
@@ -797,10 +797,10 @@ private Image bgImage;
 			{
 				// Without a given button, the list is searched by id. An item with no button there
 				// gets only the cart and avatar updates.
-				ItemCategoryContentButton tmpBut = contentListController.GetButton(shopItem.Id);
-				if (tmpBut != null)
+				ItemCategoryContentButton listButton = contentListController.GetButton(shopItem.Id);
+				if (listButton != null)
 				{
-					tmpBut.UpdateChecked(true);
+					listButton.UpdateChecked(true);
 				}
 			}
 			
@@ -823,10 +823,10 @@ private Image bgImage;
 			}
 			else
 			{
-				ItemCategoryContentButton tmpBut = contentListController.GetButton(shopItem.Id);
-				if (tmpBut != null)
+				ItemCategoryContentButton listButton = contentListController.GetButton(shopItem.Id);
+				if (listButton != null)
 				{
-					tmpBut.UpdateChecked(false);
+					listButton.UpdateChecked(false);
 				}
 			}
 			
@@ -868,11 +868,11 @@ private Image bgImage;
 				Dictionary<string, object> checkAllDict = AvatarWearManager.Instance.GetChangeAvatar(kwItem.Category, kwItem.Id, this.newAvatarData, false, toWear);
 				
 				//New Avatarのデータを作る
-				foreach(KeyValuePair<string, object> vals in checkAllDict) 
+				foreach(KeyValuePair<string, object> change in checkAllDict) 
 				{
 					// Changes are merged into the full try-on data, but only the changed entries
 					// are loaded onto the avatar.
-					this.newAvatarData[vals.Key] = vals.Value;
+					this.newAvatarData[change.Key] = change.Value;
 				}
 				
 				AvatarService.GetInstance().SetMinNeedAvatarData(checkAllDict, this.newAvatarData);
@@ -895,14 +895,14 @@ private Image bgImage;
 		ShowConfirmMsgUI();
 
 		//「ショッピングブロック」で「購入」ボタンをやったら、カゴのデータは既存のデータがあったら、それはチェック済み扱いする
-		ShopOrderList tmpOrder = new ShopOrderList();
+		ShopOrderList buyOneOrder = new ShopOrderList();
 
 		//種別は「ショッピングブロック」から来る、行き先を渡す
-		tmpOrder.SetItemType(shopItem.Type);
+		buyOneOrder.SetItemType(shopItem.Type);
 
-		tmpOrder.Add(shopItem.Id, 1);
+		buyOneOrder.Add(shopItem.Id, 1);
 
-		shopConfirmMessage.Initialize(ShopConfirmMsgType.BuyOne, tmpOrder);
+		shopConfirmMessage.Initialize(ShopConfirmMsgType.BuyOne, buyOneOrder);
 	}
 	
 	
@@ -993,19 +993,19 @@ private Image bgImage;
 			//商品をカテゴリー毎に振り分ける
 			foreach(KeyValuePair<int, KwShopItemData> valPair in lstShopData) 
 			{
-				KwShopItemData tmpShop = valPair.Value;
+				KwShopItemData shopItem = valPair.Value;
 				
-				if (tmpShop.Type != itemType)
+				if (shopItem.Type != itemType)
 				{
 					continue;
 				}
 				
-				KwItemData checkIt = KwMasterData.GetItemDataById(itemType, tmpShop.ItemId);
+				KwItemData itemData = KwMasterData.GetItemDataById(itemType, shopItem.ItemId);
 				
 				//もしカテゴリーが今のカテゴリーではないなら、次のループへ
 				foreach(string categoryType in categoryTypeList)
 				{
-					if (checkIt.Category != categoryType)
+					if (itemData.Category != categoryType)
 						continue;
 					
 					List<KwShopItemData> lstItem;
@@ -1019,7 +1019,7 @@ private Image bgImage;
 						lstItem = typeIdListDict[categoryType];
 					}
 					
-					lstItem.Add(tmpShop);
+					lstItem.Add(shopItem);
 					
 					break;
 				}
@@ -1047,8 +1047,8 @@ private Image bgImage;
 					// GetListAlignmentExtraAdd gives for the current length.
 					if (categoryTabType == "face") {
 						//行に満たさなかったら、空データを追加する
-						int counterPoints = this.contentListController.GetListAlignmentExtraAdd(lstPathItem.Count);
-						for (int i = 0; i < counterPoints; i ++) {
+						int alignmentExtra = this.contentListController.GetListAlignmentExtraAdd(lstPathItem.Count);
+						for (int i = 0; i < alignmentExtra; i ++) {
 							lstPathItem.Add(new KwShopItemData());
 						}
 					}
@@ -1058,10 +1058,10 @@ private Image bgImage;
 			//広告枠がある場合、末尾に空データを追加する
 			if (itemCategoryController.IsToSetBannerAD()) {
 				//行に満たさなかったら、空データを追加する
-				int counterPoints = this.contentListController.GetListAlignmentExtraAdd(lstPathItem.Count);
+				int alignmentExtra = this.contentListController.GetListAlignmentExtraAdd(lstPathItem.Count);
 				// Example: with 4 items per line and 1 alignment extra, 5 placeholders are
 				// appended.
-				for (int i = 0; i < numberItemInLine + counterPoints; i ++) {
+				for (int i = 0; i < numberItemInLine + alignmentExtra; i ++) {
 					lstPathItem.Add(new KwShopItemData());
 				}
 			}
@@ -1069,10 +1069,10 @@ private Image bgImage;
 			dataDic.Add(categoryTabType, lstPathItem);
 		}
 
-		List<KwShopItemData> lstItem2 = dataDic[categoryTabType];
+		List<KwShopItemData> tabItems = dataDic[categoryTabType];
 		
 		//注文データ処理
-		InitListData(lstItem2);
+		InitListData(tabItems);
 		
 		//もし「広告remainder欄」あったら、位置を更新します。
 		if (itemCategoryController.IsToSetBannerAD()) {
@@ -1112,9 +1112,9 @@ private Image bgImage;
 	{
 		// Assumes every button is a ShopContentButtonController. Any other type gives null and
 		// fails on the next line.
-		ShopContentButtonController tmpButton = button as ShopContentButtonController; 
+		ShopContentButtonController shopButton = button as ShopContentButtonController; 
 
-		KwShopItemData shopItem = tmpButton.GetShopItem();
+		KwShopItemData shopItem = shopButton.GetShopItem();
 		
 		if (shopItem == null)
 			return;
@@ -1124,13 +1124,13 @@ private Image bgImage;
 			return;
 		
 		//ボタンのクリック購入の時に、そっち購入の(メッセージを発生する)
-		tmpButton.SetItemBtnCallBack(this.OnClickItemButton);
+		shopButton.SetItemBtnCallBack(this.OnClickItemButton);
 		
 		// ボタンのデータを一時に保存しておく、メッセージのコールバックで使える
-		tmpButton.SethopContentBuyBtnCallBack(this.OnClickBuyButton);
+		shopButton.SethopContentBuyBtnCallBack(this.OnClickBuyButton);
 		
 		// ボタンのデータを一時に保存しておく、メッセージのコールバックで使える
-		tmpButton.SethopContentLockBtnCallBack(this.OnClickLockButton);
+		shopButton.SethopContentLockBtnCallBack(this.OnClickLockButton);
 
 		if (GetShopOrderList().GetOrderCount(shopItem.Id) == 0)
 		{
@@ -1158,29 +1158,29 @@ private Image bgImage;
 	/// <param name="contentList"></param>
 	public void ShopUpdateContentItem(ItemCategoryContentListController contentList)
 	{
-		ShopContentButtonController tmpButton;
+		ShopContentButtonController shopButton;
 		
 		// GetComponentsInChildren skips inactive children, so only active buttons are refreshed.
-		foreach(Transform trans in contentList.GetComponentsInChildren<Transform>()) {
+		foreach(Transform child in contentList.GetComponentsInChildren<Transform>()) {
 			//もし自分のときに、ショップ向けのボタンではなくて、ContentListController向けのボタンですけど、スキップする
-			if (this.transform == trans)
+			if (this.transform == child)
 			{
 				continue;
 			}
 			
-			tmpButton = trans.gameObject.GetComponent<ShopContentButtonController>();
-			if (tmpButton != null)
+			shopButton = child.gameObject.GetComponent<ShopContentButtonController>();
+			if (shopButton != null)
 			{
-				tmpButton.UpdateUI();
+				shopButton.UpdateUI();
 				
 				//もしこの商品がショッピングブロックのに存在するなら、チェックボックス出る
-				if (cartOrderList.GetOrderCount(tmpButton.GetShopItem().Id) == 0)
+				if (cartOrderList.GetOrderCount(shopButton.GetShopItem().Id) == 0)
 				{
-					tmpButton.UpdateChecked(false);
+					shopButton.UpdateChecked(false);
 				}
 				else
 				{
-					tmpButton.UpdateChecked(true);
+					shopButton.UpdateChecked(true);
 				}
 			}
 		}
