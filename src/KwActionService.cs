@@ -63,9 +63,9 @@ public class KwActionService : ServiceBase {
 		// Saved callbacks are loaded before the saved actions are resent, so they can run once the
 		// server accepts that batch.
 		if(!string.IsNullOrEmpty(currentSaveCallbackQueue)) {
-			var cscbObject = Json.Deserialize(currentSaveCallbackQueue);
-			if(cscbObject != null) {
-				List<object> jsonList = cscbObject as List<object>;
+			var parsedCallbackQueue = Json.Deserialize(currentSaveCallbackQueue);
+			if(parsedCallbackQueue != null) {
+				List<object> jsonList = parsedCallbackQueue as List<object>;
 				KwActionService.sharedInstance.GetActionCallbackQueue().AddRange(jsonList);
 			}
 		}
@@ -77,9 +77,9 @@ public class KwActionService : ServiceBase {
 				foreach(object restoredItem in restoredList) {
 					Dictionary<string, object> restoredAction = restoredItem as Dictionary<string, object>;
 					if(restoredAction == null) continue;
-					Dictionary<object, object> act = new Dictionary<object, object>();
-					foreach(KeyValuePair<string, object> pair in restoredAction) act.Add(pair.Key, pair.Value);
-					KwActionService.sharedInstance.actionQueue.Add(act);
+					Dictionary<object, object> action = new Dictionary<object, object>();
+					foreach(KeyValuePair<string, object> pair in restoredAction) action.Add(pair.Key, pair.Value);
+					KwActionService.sharedInstance.actionQueue.Add(action);
 				}
 			}
 			KwActionService.request.Clear();
@@ -90,8 +90,8 @@ public class KwActionService : ServiceBase {
 			KwActionService.request.Query.Add("chunk", currentSaveQueue);
 			KwActionService.sharedInstance.isSending = true;
 			KwGameManager.BeginCoroutine(KwActionService.request.SendRequest(
-				(KwServerResponse obj) => {
-					Dictionary<string, System.Object> dicParam = (Dictionary<string, System.Object>)obj.Content;
+				(KwServerResponse response) => {
+					Dictionary<string, System.Object> dicParam = (Dictionary<string, System.Object>)response.Content;
 					KwGameManager.GetInstance().PlayerInfo.Coin = System.Convert.ToInt32(dicParam["cash"]);
 					KwGameManager.GetInstance().PlayerInfo.Vitality = System.Convert.ToInt32(dicParam["energy"]);
 					KwGameManager.GetInstance().PlayerInfo.XP = System.Convert.ToInt32(dicParam["xp"]);
@@ -109,10 +109,10 @@ public class KwActionService : ServiceBase {
 					PlayerPrefs.Save();
 					KwActionService.sharedInstance.isSending = false;
 					KwActionService.sharedInstance.MoveTempQueues();
-				}, (KwServerResponse obj) => {
+				}, (KwServerResponse response) => {
 					KwActionService.sharedInstance.isSending = false;
 					KwActionService.sharedInstance.MoveTempQueues();
-				}, (System.Exception obj) => {
+				}, (System.Exception exception) => {
 					KwActionService.sharedInstance.isSending = false;
 					KwActionService.sharedInstance.MoveTempQueues();
 				}
@@ -163,16 +163,16 @@ public class KwActionService : ServiceBase {
 		// A move changes stats on the server, so a batch holding one always syncs coin, energy and
 		// XP even when syncStatus is false.
 		bool hasMoveAction = false;
-		foreach(Dictionary<object,object> act in this.actionQueue) {
+		foreach(Dictionary<object,object> action in this.actionQueue) {
 			// This compares object with string by reference, so it only matches when both refer to
 			// the same string instance.
-			if(act["type"] == "mv") {
+			if(action["type"] == "mv") {
 				hasMoveAction = true;
 			}
 		}
 		
-		this.PostScenarioAction((KwServerResponse obj) => {
-			Dictionary<string, System.Object> dicStatus = (Dictionary<string, System.Object>)obj.Content;
+		this.PostScenarioAction((KwServerResponse response) => {
+			Dictionary<string, System.Object> dicStatus = (Dictionary<string, System.Object>)response.Content;
 			if(syncStatus == true || hasMoveAction == true) {
 				KwGameManager.GetInstance().PlayerInfo.Coin = System.Convert.ToInt32(dicStatus["cash"]);
 				KwGameManager.GetInstance().PlayerInfo.Vitality = System.Convert.ToInt32(dicStatus["energy"]);
@@ -180,12 +180,12 @@ public class KwActionService : ServiceBase {
 			}
 			this.ParseFeatureProjectEndData(dicStatus);
 			this.isSending = false;
-		}, (KwServerResponse obj) => {
+		}, (KwServerResponse response) => {
 			// A server error response restarts the game; a thrown exception only clears the
 			// sending flag and keeps the queue for a later send.
 			KwSystemManager.Instance.RestartGame();
 			this.isSending = false;
-		}, (Exception obj) => {
+		}, (Exception exception) => {
 			this.isSending = false;
 		});
 	}
@@ -244,17 +244,16 @@ public class KwActionService : ServiceBase {
 		KwActionService.request.Method = HTTPMethods.Post;
 		KwActionService.request.Category = "scenario";
 		KwActionService.request.Action = "action";
-		string json = Json.Serialize(this.actionQueue.ToArray());
-		KwActionService.request.Query.Add("chunk", json);
+		KwActionService.request.Query.Add("chunk", Json.Serialize(this.actionQueue.ToArray()));
 		
 		// Set before the coroutine starts so that AddAction and AddCallbackQueue send new entries
 		// to the temp queues from here on.
 		this.isSending = true;
 		KwGameManager.BeginCoroutine(KwActionService.request.SendRequest(
-			(KwServerResponse obj) => {
+			(KwServerResponse response) => {
 				// The caller's handler runs first, then the queued callbacks, then both queues and
 				// their saved copies are cleared.
-				onSuccess(obj);
+				onSuccess(response);
 				this.RunCallback(this.actionCallbackQueue);
 				this.actionQueue.Clear();
 				this.actionCallbackQueue.Clear();
@@ -276,8 +275,8 @@ public class KwActionService : ServiceBase {
 		if(callbackQueue == null) return;
 		if(callbackQueue.Count == 0) return;
 		
-		foreach(object obj in callbackQueue) {
-			Dictionary<string, object> dicActionParam = (Dictionary<string, object>)obj;
+		foreach(object entry in callbackQueue) {
+			Dictionary<string, object> dicActionParam = (Dictionary<string, object>)entry;
 			if(dicActionParam == null) continue;
 			if(!dicActionParam.ContainsKey("func_name")) continue;
 			string func_name = System.Convert.ToString(dicActionParam["func_name"]);
@@ -309,8 +308,7 @@ public class KwActionService : ServiceBase {
 		}
 		// Only the main queue is saved, so entries held in the temp queue during a send are not
 		// stored until that send succeeds.
-		string json = Json.Serialize(this.actionQueue.ToArray());
-		PlayerPrefs.SetString("actionQueue", json);
+		PlayerPrefs.SetString("actionQueue", Json.Serialize(this.actionQueue.ToArray()));
 		PlayerPrefs.Save();
 		if(this.isSending == false) {
 			// Sends at once when step sending is on, the type is qf, ps, pf or if, or the queue
@@ -551,11 +549,11 @@ public class KwActionService : ServiceBase {
 	/// </summary>
 	public object GetCallbackParam(string type) {
 		if(this.actionCallbackQueue.Count == 0) return null;
-		foreach(object obj in this.actionCallbackQueue) {
-			Dictionary<string, object> dicActionParam = (Dictionary<string, object>)obj;
+		foreach(object entry in this.actionCallbackQueue) {
+			Dictionary<string, object> dicActionParam = (Dictionary<string, object>)entry;
 			if(dicActionParam.ContainsKey("type")) {
-				string objType = System.Convert.ToString(dicActionParam["type"]);
-				if(objType == type) {
+				string entryType = System.Convert.ToString(dicActionParam["type"]);
+				if(entryType == type) {
 					if(dicActionParam.ContainsKey("param")) {
 						return dicActionParam["param"];
 					}
@@ -575,8 +573,7 @@ public class KwActionService : ServiceBase {
 		} else {
 			this.actionCallbackQueue.Add(dicActionData);
 		}
-		string json = Json.Serialize(this.actionCallbackQueue.ToArray());
-		PlayerPrefs.SetString("actionCallbackQueue", json);
+		PlayerPrefs.SetString("actionCallbackQueue", Json.Serialize(this.actionCallbackQueue.ToArray()));
 		PlayerPrefs.Save();
 	}
 }
