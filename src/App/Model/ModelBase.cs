@@ -85,15 +85,15 @@ namespace App.Model
         public void setFieledVal(string key, object val)
         {
             Type type = this.GetType();
-            FieldInfo membaInfo = type.GetField(key);
-            membaInfo.SetValue(this, val);
+            FieldInfo fieldInfo = type.GetField(key);
+            fieldInfo.SetValue(this, val);
         }
 
         public object getFieledVal(string key)
         {
             Type type = this.GetType();
-            FieldInfo membaInfo = type.GetField(key);
-            return membaInfo.GetValue(this);
+            FieldInfo fieldInfo = type.GetField(key);
+            return fieldInfo.GetValue(this);
         }
 
     }
