@@ -95,8 +95,7 @@ namespace pellaNo.Manager
 			param.Add("chat_node_name", chatNodeName);
 			param.Add("event_param", MiniJSON.Json.Serialize(data.eventParams.ToArray()));
 			
-			KwActionService serviceInsance = KwActionService.GetInstance();
-			serviceInsance.AddChatEventToCallbackQueue(param);
+			KwActionService.GetInstance().AddChatEventToCallbackQueue(param);
 		}
 
 		public void AddGoalCompleteCallback(GoalCompleteCallback callback) { m_goalCompleteCallbacks.Add(callback); }
@@ -266,12 +265,12 @@ namespace pellaNo.Manager
 			for (int i = 0; i < m_activeQuests.Count; ++i)
 			{
 				ActiveQuest quest = m_activeQuests[i];
-				bool removed = false;
+				bool matched = false;
 				for (int j = 0; j < m_quests.Count; ++j)
 				{
 					if (quest.idHash == gtHelpers.Hash(m_quests[j].id))
 					{
-						removed = true;
+						matched = true;
 						quest.linkedQuest = m_quests[j];
 						for (int k = 0; k < quest.activeGoals.Count; ++k)
 						{
@@ -283,7 +282,7 @@ namespace pellaNo.Manager
 					}
 				}
 				
-				if (!removed)
+				if (!matched)
 				{
 					UnityEngine.Debug.Log("まっちしなかったぞい");
 					// A saved quest with no matching definition is dropped. The i-- keeps the next
@@ -389,15 +388,15 @@ namespace pellaNo.Manager
 			{
 				if (m_activeQuests[i].idHash == questId)
 				{
-					int numComp = 0;
+					int completedGoals = 0;
 					for (int j = 0; j < m_activeQuests[i].activeGoals.Count; ++j)
 					{
 						if (m_activeQuests[i].activeGoals[j].currentStatus == GoalStatus.Complete)
 						{
-							numComp++;
+							completedGoals++;
 						}
 					}
-					return numComp;
+					return completedGoals;
 				}
 			}
 			
@@ -431,13 +430,12 @@ namespace pellaNo.Manager
 			}
 			if (linked == null) { return; }
 			
-			KwAudioManager audio = KwAudioManager.GetInstance();
-			audio.PlayAudioByName("quest_get");
+			KwAudioManager.GetInstance().PlayAudioByName("quest_get");
 			
-			ActiveQuest aq = new ActiveQuest();
-			aq.linkedQuest = linked;
-			aq.idHash = gtHelpers.Hash(linked.id);
-			aq.startTime = gtHelpers.SecondsSince1970();
+			ActiveQuest newQuest = new ActiveQuest();
+			newQuest.linkedQuest = linked;
+			newQuest.idHash = gtHelpers.Hash(linked.id);
+			newQuest.startTime = gtHelpers.SecondsSince1970();
 			
 			for (int i = 0; i < linked.questGoals.Count; ++i)
 			{
@@ -447,19 +445,19 @@ namespace pellaNo.Manager
 				newActive.progressCount = 0;
 				newActive.optionalNPCIndex = 0;
 				
-				aq.activeGoals.Add(newActive);
+				newQuest.activeGoals.Add(newActive);
 			}
 			
 			for (int i = 0; i < m_questStartCallbacks.Count; ++i)
 			{
-				m_questStartCallbacks[i](aq);
+				m_questStartCallbacks[i](newQuest);
 			}
 
 
 
 
 			gtSingleton<QuestUIManager>.Instance.ChangeOverflow();
-			m_activeQuests.Add(aq);
+			m_activeQuests.Add(newQuest);
 			for (int j = 0; j < m_saveTriggerCallbacks.Count; ++j)
 			{
 				m_saveTriggerCallbacks[j]();
@@ -492,10 +490,10 @@ namespace pellaNo.Manager
 			}
 			if (linked == null) { return; }
 			
-			ActiveQuest aq = new ActiveQuest();
-			aq.linkedQuest = linked;
-			aq.idHash = gtHelpers.Hash(linked.id);
-			aq.startTime = startTime;
+			ActiveQuest newQuest = new ActiveQuest();
+			newQuest.linkedQuest = linked;
+			newQuest.idHash = gtHelpers.Hash(linked.id);
+			newQuest.startTime = startTime;
 			
 			for (int i = 0; i < linked.questGoals.Count; ++i)
 			{
@@ -505,12 +503,12 @@ namespace pellaNo.Manager
 				newActive.progressCount = 0;
 				newActive.optionalNPCIndex = 0;
 				
-				aq.activeGoals.Add(newActive);
+				newQuest.activeGoals.Add(newActive);
 			}
 			
 			for (int i = 0; i < m_questStartCallbacks.Count; ++i)
 			{
-				m_questStartCallbacks[i](aq);
+				m_questStartCallbacks[i](newQuest);
 			}
 
 
@@ -518,7 +516,7 @@ namespace pellaNo.Manager
 
 			gtSingleton<QuestUIManager>.Instance.ChangeOverflow();
 			
-			m_activeQuests.Add(aq);
+			m_activeQuests.Add(newQuest);
 			for (int j = 0; j < m_saveTriggerCallbacks.Count; ++j)
 			{
 				m_saveTriggerCallbacks[j]();
@@ -659,10 +657,10 @@ namespace pellaNo.Manager
 		/// for this project, or an empty string.
 		/// </summary>
 		public string GetQuestIDByProject(gtProjectManager.ProjectInstance instance) {
-			foreach (var i in Objects.gtSingleton<QuestDataManager>.Instance.GetActiveQuests()) {
-				foreach (var g in i.activeGoals) {
-					if (g.linkedGoal.goalTypeName == "project" && g.linkedGoal.goalHashValue1 == instance.ProjectDefinition.Name) {
-						return i.linkedQuest.id;
+			foreach (var activeQuest in Objects.gtSingleton<QuestDataManager>.Instance.GetActiveQuests()) {
+				foreach (var goal in activeQuest.activeGoals) {
+					if (goal.linkedGoal.goalTypeName == "project" && goal.linkedGoal.goalHashValue1 == instance.ProjectDefinition.Name) {
+						return activeQuest.linkedQuest.id;
 					}
 				}
 			}
@@ -787,12 +785,11 @@ namespace pellaNo.Manager
 			
 			if (quest == null || GetNumGoalsCompleted(quest.idHash) < quest.activeGoals.Count) { return; }
 			
-			HandleOutcome(quest.linkedQuest.successOutcome, delegate(List<Dictionary<object, object>> obj) {
-				KwActionService.GetInstance().AddQuestFinishAction(quest.linkedQuest.id, "success", obj);
+			HandleOutcome(quest.linkedQuest.successOutcome, delegate(List<Dictionary<object, object>> rewards) {
+				KwActionService.GetInstance().AddQuestFinishAction(quest.linkedQuest.id, "success", rewards);
 			});
 			
-			KwAudioManager audio = KwAudioManager.GetInstance();
-			audio.PlayAudioByName("quest_clear");
+			KwAudioManager.GetInstance().PlayAudioByName("quest_clear");
 			
 			for (int i = 0; i < m_questCollectedCallbacks.Count; ++i)
 			{
@@ -842,41 +839,41 @@ namespace pellaNo.Manager
 		/// <summary>
 		/// uint.MaxValue means there is no deadline: no quest, a failTime of 0, or all goals
 		/// complete. With absoluteTime, failTime is an epoch second. Otherwise it is an offset from
-		/// startTime, for example a start of 1000 and a failTime of 600 leaves 200 at t = 1400.
+		/// startTime, for example a start of 1000 and a failTime of 600 leaves 200 at now = 1400.
 		/// </summary>
 		public uint GetQuestTimeRemaining(ActiveQuest quest)
 		{
 			if (quest == null) { return uint.MaxValue; }
 			
-			int numComp = 0;
+			int completedGoals = 0;
 			for (int i = 0; i < quest.activeGoals.Count; ++i)
 			{
 				if (quest.activeGoals[i].currentStatus == GoalStatus.Complete)
 				{
-					numComp++;
+					completedGoals++;
 				}
 			}
 			
-			if (quest.linkedQuest.failTime == 0 || numComp >= quest.activeGoals.Count) { return uint.MaxValue; }
+			if (quest.linkedQuest.failTime == 0 || completedGoals >= quest.activeGoals.Count) { return uint.MaxValue; }
 			
-			uint t = gtHelpers.SecondsSince1970();
+			uint now = gtHelpers.SecondsSince1970();
 			if (quest.linkedQuest.absoluteTime)
 			{
-				if (t >= (uint)quest.linkedQuest.failTime)
+				if (now >= (uint)quest.linkedQuest.failTime)
 				{
 					return 0;
 				}
 				
-				return (uint)quest.linkedQuest.failTime - t;
+				return (uint)quest.linkedQuest.failTime - now;
 			}
 			else
 			{
-				if (t >= (uint)((int)quest.startTime + quest.linkedQuest.failTime))
+				if (now >= (uint)((int)quest.startTime + quest.linkedQuest.failTime))
 				{
 					return 0;
 				}
 				
-				return quest.startTime + (uint)quest.linkedQuest.failTime - t;
+				return quest.startTime + (uint)quest.linkedQuest.failTime - now;
 			}
 		}
 		
@@ -895,8 +892,8 @@ namespace pellaNo.Manager
 				ActiveQuest quest = m_activeQuests[i];
 				if (GetQuestTimeRemaining(quest) == 0)
 				{
-					HandleOutcome(quest.linkedQuest.failOutcome, delegate(List<Dictionary<object, object>> obj) {
-						KwActionService.GetInstance().AddQuestFinishAction(quest.linkedQuest.id, "failure", obj);
+					HandleOutcome(quest.linkedQuest.failOutcome, delegate(List<Dictionary<object, object>> rewards) {
+						KwActionService.GetInstance().AddQuestFinishAction(quest.linkedQuest.id, "failure", rewards);
 					});
 					
 					for (int j = 0; j < m_questFailedCallbacks.Count; ++j)
@@ -920,8 +917,8 @@ namespace pellaNo.Manager
 			// Each stored event list fires once and is then discarded.
 			if (m_eventAfterParameters.ContainsKey(chatName))
 			{
-				List<QuestEventData> list = m_eventAfterParameters[chatName];
-				foreach(var eventData in list)
+				List<QuestEventData> events = m_eventAfterParameters[chatName];
+				foreach(var eventData in events)
 				{
 					KwQuestEventHandler.QuestEvent(eventData);
 				}
