@@ -112,28 +112,28 @@ public class TopSceneCharacterMakerController : MonoBehaviour
 		}
 
 		//更新原UI按钮
-		ItemCategoryContentButton btn;
+		ItemCategoryContentButton button;
 		// dicChange may hold several category keys for one click. Every entry is applied, not only
 		// itemData.Category.
 		Dictionary<string, object> dicChange = AvatarWearManager.Instance.GetChangeAvatar(itemData.Category, itemData.id, topCtrl.avatarData, true, false);
-		int tempId1 = 0, tempId2 = 0;
+		int oldId = 0, newId = 0;
 		foreach (KeyValuePair<string, object> kv in dicChange)
 		{
 			// The old id is read before the assignment below overwrites it, so its button can be
 			// unchecked. The indexer throws if avatarData lacks the key.
-			tempId1 = Convert.ToInt32(topCtrl.avatarData[kv.Key]);
-			tempId2 = Convert.ToInt32(kv.Value);
-			btn = contentListController.GetButton(tempId1);
-			if (btn != null)
+			oldId = Convert.ToInt32(topCtrl.avatarData[kv.Key]);
+			newId = Convert.ToInt32(kv.Value);
+			button = contentListController.GetButton(oldId);
+			if (button != null)
 			{
-				btn.UpdateChecked(false);
+				button.UpdateChecked(false);
 			}
-			btn = contentListController.GetButton(tempId2);
-			if (btn != null)
+			button = contentListController.GetButton(newId);
+			if (button != null)
 			{
-				btn.UpdateChecked(true);
+				button.UpdateChecked(true);
 			}
-			topCtrl.avatarData[kv.Key] = tempId2;
+			topCtrl.avatarData[kv.Key] = newId;
 		}
 		itemCategoryController.UpdateItemExplain(itemData.Name);
 
@@ -181,11 +181,11 @@ public class TopSceneCharacterMakerController : MonoBehaviour
 
 		buttonDic.Clear();
 		lstItem = new List<ItemData>();
-		List<KwShopItemData> lstItemTemp;
+		List<KwShopItemData> categoryItems;
 		var tabTypeList = ItemCategoryTabTypeManager.Instance.GetTabTypeList(itemType, categoryTabType);
 		if (tabTypeList != null)
 		{
-			Dictionary<int, KwShopItemData> dicShopTemp = KwMasterData.GetLstShopData(itemType);
+			Dictionary<int, KwShopItemData> shopItems = KwMasterData.GetLstShopData(itemType);
 
 			KwShopItemData shopItem;
 			KwItemData itemInfo;
@@ -193,24 +193,24 @@ public class TopSceneCharacterMakerController : MonoBehaviour
 			Dictionary<string, List<KwShopItemData>> dicCategoryShopItem = new Dictionary<string, List<KwShopItemData>>();
 			// Each shop item goes only into the first matching category in tabTypeList. The break
 			// stops it from landing in two categories.
-			foreach (KeyValuePair<int, KwShopItemData> kp in dicShopTemp)
+			foreach (KeyValuePair<int, KwShopItemData> entry in shopItems)
 			{
 				foreach (string category in tabTypeList)
 				{
-					shopItem = kp.Value;
+					shopItem = entry.Value;
 					itemInfo = KwMasterData.GetItemDataById(itemType, shopItem.ItemId);
 					if (shopItem.Type == itemType && itemInfo.Category == category)
 					{
 						if (!dicCategoryShopItem.ContainsKey(category))
 						{
-							lstItemTemp = new List<KwShopItemData>();
-							dicCategoryShopItem.Add(category, lstItemTemp);
+							categoryItems = new List<KwShopItemData>();
+							dicCategoryShopItem.Add(category, categoryItems);
 						}
 						else
 						{
-							lstItemTemp = dicCategoryShopItem[category];
+							categoryItems = dicCategoryShopItem[category];
 						}
-						lstItemTemp.Add(shopItem);
+						categoryItems.Add(shopItem);
 
 						break;
 					}
@@ -223,11 +223,11 @@ public class TopSceneCharacterMakerController : MonoBehaviour
 				{
 					continue;
 				}
-				lstItemTemp = dicCategoryShopItem[category];
+				categoryItems = dicCategoryShopItem[category];
 				// Items within a category are sorted by ascending Order.
-				lstItemTemp.Sort(delegate (KwShopItemData a, KwShopItemData b) { return a.Order - b.Order; });
+				categoryItems.Sort(delegate (KwShopItemData a, KwShopItemData b) { return a.Order - b.Order; });
 
-				foreach (KwShopItemData shopData in lstItemTemp)
+				foreach (KwShopItemData shopData in categoryItems)
 				{
 					// Shop entries with no avatar master data are left out of the list.
 					KwAvatarData avatarData = KwMasterData.GetAvatarDataById(shopData.ItemId);
@@ -280,9 +280,9 @@ public class TopSceneCharacterMakerController : MonoBehaviour
 	}
 	void InitButtonItem(ItemCategoryContentButton button)
 	{
-		TopSceneCharacterMakerItemController newbutton = button as TopSceneCharacterMakerItemController;
+		TopSceneCharacterMakerItemController itemButton = button as TopSceneCharacterMakerItemController;
 
-		ItemData data = newbutton.GetGoods();
+		ItemData data = itemButton.GetGoods();
 
 		if (data == null)
 		{
@@ -294,7 +294,7 @@ public class TopSceneCharacterMakerController : MonoBehaviour
 			return;
 		}
 
-		newbutton.SetItemBtnCallBack(OnClickItemButton);
+		itemButton.SetItemBtnCallBack(OnClickItemButton);
 
 		if (topCtrl.avatarData.ContainsKey(data.Category))
 		{
@@ -315,14 +315,14 @@ public class TopSceneCharacterMakerController : MonoBehaviour
 		Transform[] childrenObjects = contentList.GetComponentsInChildren<Transform>();
 		TopSceneCharacterMakerItemController itemController;
 		ItemData data;
-		foreach (Transform t in childrenObjects)
+		foreach (Transform child in childrenObjects)
 		{
-			if (this.transform == t)
+			if (this.transform == child)
 			{
 				continue;
 			}
 
-			itemController = t.gameObject.GetComponent<TopSceneCharacterMakerItemController>();
+			itemController = child.gameObject.GetComponent<TopSceneCharacterMakerItemController>();
 			if (itemController != null)
 			{
 				itemController.UpdateUI();
@@ -355,11 +355,11 @@ public class TopSceneCharacterMakerController : MonoBehaviour
 		}
 
 		Dictionary<string, int> dicCustomize = new Dictionary<string, int>();
-		foreach (var v in topCtrl.player.GetSceneData().slots)
+		foreach (var slot in topCtrl.player.GetSceneData().slots)
 		{
-			if (tabType.Contains(v.name))
+			if (tabType.Contains(slot.name))
 			{
-				dicCustomize.Add(v.name, v.DisplayedCustomization);
+				dicCustomize.Add(slot.name, slot.DisplayedCustomization);
 			}
 		}
 
@@ -423,10 +423,10 @@ public class TopSceneCharacterMakerController : MonoBehaviour
 	{
 		HudController.GetInstance().LoadingObj.SetActive(true);
 		AvatarService.GetInstance().SendPlayerThumbnail(data,
-			(ret) =>
+			(result) =>
 			{
 				HudController.GetInstance().LoadingObj.SetActive(false);
-				gtLogger.Log("SendPlayerThumbnail result:" + ret);
+				gtLogger.Log("SendPlayerThumbnail result:" + result);
 
 				ToSaveAvartarDataInServer();
 			},
@@ -563,7 +563,7 @@ public class TopSceneCharacterMakerController : MonoBehaviour
 
 	GameObject CreateObject(GameObject prefab, GameObject parent)
 	{
-		GameObject returnValue = Instantiate(prefab) as GameObject;
+		GameObject returnValue = Instantiate(prefab);
 		returnValue.transform.SetParent(parent.transform);
 		returnValue.transform.localScale = Vector3.one;
 		return returnValue;
