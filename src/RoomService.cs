@@ -44,12 +44,12 @@ public class RoomService : ServiceBase {
 		RoomService.request.Category = "room";
 		RoomService.request.Action = "interiors";
 		KwGameManager.BeginCoroutine(RoomService.request.SendRequest(
-			(KwServerResponse obj) => {
+			(KwServerResponse response) => {
 				List<OwndInteriorData> owndIntriorList = new List<OwndInteriorData>();
 				// Assumes the response content is an array of dictionaries; any other shape throws
 				// the cast exception.
-				Dictionary<string, object>[] list = (Dictionary<string, object>[])obj.Content;
-				foreach(Dictionary<string, object> serverData in list){
+				Dictionary<string, object>[] serverItems = (Dictionary<string, object>[])response.Content;
+				foreach(Dictionary<string, object> serverData in serverItems){
 					OwndInteriorData owndInterior = new OwndInteriorData();
 					owndInterior.id = System.Convert.ToInt32(serverData["id"]);
 					owndInterior.quantity = System.Convert.ToInt32(serverData["quantity"]);
@@ -60,11 +60,11 @@ public class RoomService : ServiceBase {
 				}
 				onComplete(owndIntriorList);
 			},
-			(KwServerResponse obj) => {
+			(KwServerResponse response) => {
                             
 				if(onError != null) onError();
 			},
-			(Exception obj) => {
+			(Exception exception) => {
 				if(onError != null) onError();
 			}
 			)
@@ -87,10 +87,10 @@ public class RoomService : ServiceBase {
 	/// ランダムに選ばれたユーザーの部屋に遊びに行きます。
 	/// </summary>
 	public void TravelRandomUserRoom(){
-		KwGameManager.GetInstance().GetRandomUser((KwRandomUserData obj) => {
-			if(obj != null){
+		KwGameManager.GetInstance().GetRandomUser((KwRandomUserData randomUser) => {
+			if(randomUser != null){
 				// Room "1" is used for random visits.
-				TravelToFriendRoom(obj.uid,"1");
+				TravelToFriendRoom(randomUser.uid,"1");
 			}else{
 				HudController.GetInstance().ShowModalDialog("検索結果", "みんなお出かけ中みたい！\nしばらく時間をおいてから試してみてね。", null, null, "はい");
 			}
@@ -104,17 +104,17 @@ public class RoomService : ServiceBase {
 	/// <param name="roomid">ルームのID</param>
 	public void TravelToFriendRoom(int uid, string roomid) {
 		GetRoomData(uid.ToString(), roomid,
-			(KwServerResponse obj) => {
+			(KwServerResponse response) => {
 				// The room data is passed to the next scene through static fields, which must be
 				// set before the scene changes.
-				RoomInitializer.friendRoomJson = Json.Serialize(obj.Content);
+				RoomInitializer.friendRoomJson = Json.Serialize(response.Content);
 				RoomInitializer.friendID = uid;
 				pellaNo.Manager.gtGameManager.StartSceneTransition("Shibuya_Building_3", null, true);
 			},
-			(KwServerResponse obj) => {
+			(KwServerResponse response) => {
 				HudController.GetInstance().ShowModalDialog("通信エラー", "部屋情報の取得に失敗しました", null, null, "はい");
 			},
-			(Exception obj) => {
+			(Exception exception) => {
 				HudController.GetInstance().ShowModalDialog("通信エラー", "部屋情報の取得に失敗しました", null, null, "はい");
 			}
 		);
