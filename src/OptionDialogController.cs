@@ -209,11 +209,11 @@ public class OptionDialogController : PopupBase {
 		//Kiểm tra Component quản lý Popup
 		if (newsDialogController == null) {
 			//Instance Popup lấy từ Prefab
-			GameObject obj = HudController.GetInstance ().CreateObject (newsDialogPrefab, HudController.GetInstance ().popupParent, Vector3.zero);
-			obj.name = "NewsDialogController";
-			obj.gameObject.SetActive (true);
+			GameObject popupObject = HudController.GetInstance ().CreateObject (newsDialogPrefab, HudController.GetInstance ().popupParent, Vector3.zero);
+			popupObject.name = "NewsDialogController";
+			popupObject.gameObject.SetActive (true);
 			//Get component quản lý Popup lấy từ permanent Canvas
-			newsDialogController = obj.GetComponent<NewsDialogController> ();
+			newsDialogController = popupObject.GetComponent<NewsDialogController> ();
 		}
 		//Chuyển đổi button thuộc Popup đang mở
 		SetButtonClick (OptionButtonType.ButtonNews);
@@ -240,11 +240,11 @@ public class OptionDialogController : PopupBase {
 		//Kiểm tra Component quản lý Popup
 		if (helpDialogController == null) {
 			//Instance Popup lấy từ Prefab
-			GameObject obj = HudController.GetInstance ().CreateObject (helpDialogPrefab, HudController.GetInstance ().popupParent, Vector3.zero);
-			obj.name = "HelpDialogController";
-			obj.gameObject.SetActive (true);
+			GameObject popupObject = HudController.GetInstance ().CreateObject (helpDialogPrefab, HudController.GetInstance ().popupParent, Vector3.zero);
+			popupObject.name = "HelpDialogController";
+			popupObject.gameObject.SetActive (true);
 			//Get component quản lý Popup lấy từ permanent Canvas
-			helpDialogController = obj.GetComponent<HelpDialogController> ();
+			helpDialogController = popupObject.GetComponent<HelpDialogController> ();
 		}
 		//Chuyển đổi button thuộc Popup đang mở
 		SetButtonClick (OptionButtonType.ButtonHelp);
@@ -269,11 +269,11 @@ public class OptionDialogController : PopupBase {
 		//Kiểm tra Component quản lý Popup
 		if (creaditDialogController == null) {
 			//Instance Popup lấy từ Prefab
-			GameObject obj = HudController.GetInstance ().CreateObject (creaditDialogPrefab, HudController.GetInstance ().popupParent, Vector3.zero);
-			obj.name = "CreaditDialogController";
-			obj.gameObject.SetActive (true);
+			GameObject popupObject = HudController.GetInstance ().CreateObject (creaditDialogPrefab, HudController.GetInstance ().popupParent, Vector3.zero);
+			popupObject.name = "CreaditDialogController";
+			popupObject.gameObject.SetActive (true);
 			//Get component quản lý Popup lấy từ permanent Canvas
-			creaditDialogController = obj.GetComponent<CreaditDialogController> ();
+			creaditDialogController = popupObject.GetComponent<CreaditDialogController> ();
 		}
 		//Chuyển đổi button thuộc Popup đang mở
 		SetButtonClick (OptionButtonType.ButtonCopyright);
@@ -298,11 +298,11 @@ public class OptionDialogController : PopupBase {
 		//Kiểm tra Component quản lý Popup
 		if (inheritanceDialogController == null) {
 			//Instance Popup lấy từ Prefab
-			GameObject obj = HudController.GetInstance ().CreateObject (inheritDialogPrefab, HudController.GetInstance ().popupParent, Vector3.zero);
-			obj.name = "InheritDialogController";
-			obj.gameObject.SetActive (true);
+			GameObject popupObject = HudController.GetInstance ().CreateObject (inheritDialogPrefab, HudController.GetInstance ().popupParent, Vector3.zero);
+			popupObject.name = "InheritDialogController";
+			popupObject.gameObject.SetActive (true);
 			//Get component quản lý Popup lấy từ permanent Canvas
-			inheritanceDialogController = obj.GetComponent<InheritDialogController> ();
+			inheritanceDialogController = popupObject.GetComponent<InheritDialogController> ();
 		}
 		//Chuyển đổi button thuộc Popup đang mở
 		SetButtonClick (OptionButtonType.ButtonInheritance);
@@ -348,12 +348,12 @@ public class OptionDialogController : PopupBase {
 		//Kiểm tra Component quản lý Popup
 		if (inputSerialCodeController == null) {
 			//Instance Popup lấy từ Prefab
-			GameObject obj = HudController.GetInstance ().CreateObject (inputSerialCodePrefab, HudController.GetInstance ().dialogParent, Vector3.zero);
-			obj.name = "InputSerialCodeDialogController";
-			obj.gameObject.SetActive (true);
+			GameObject popupObject = HudController.GetInstance ().CreateObject (inputSerialCodePrefab, HudController.GetInstance ().dialogParent, Vector3.zero);
+			popupObject.name = "InputSerialCodeDialogController";
+			popupObject.gameObject.SetActive (true);
 			// Unlike the other screens, this one is parented under dialogParent rather than
 			// popupParent.
-			inputSerialCodeController = obj.GetComponent<InputSerialCodeDialogController> ();
+			inputSerialCodeController = popupObject.GetComponent<InputSerialCodeDialogController> ();
 		}
 		//Chuyển đổi button thuộc Popup đang mở
 		SetButtonClick (OptionButtonType.ButtonSerialCode);
@@ -416,11 +416,11 @@ public class OptionDialogController : PopupBase {
 		//Kiểm tra Component quản lý Popup
 		if (pushDialogCtrl == null) {
 			//Instance Popup lấy từ Prefab
-			GameObject obj = HudController.GetInstance ().CreateObject (pushDialogPrefab, HudController.GetInstance ().popupParent, Vector3.zero);
-			obj.name = "PushGuide";
-			obj.gameObject.SetActive (true);
+			GameObject popupObject = HudController.GetInstance ().CreateObject (pushDialogPrefab, HudController.GetInstance ().popupParent, Vector3.zero);
+			popupObject.name = "PushGuide";
+			popupObject.gameObject.SetActive (true);
 			//Get component quản lý Popup lấy từ permanent Canvas
-			pushDialogCtrl = obj.GetComponent<PushDialogController> ();
+			pushDialogCtrl = popupObject.GetComponent<PushDialogController> ();
 		}
 		//Hiển thị Popup, đăng ký sự kiện cho Popup
 		pushDialogCtrl.ShowPushDialog (() => {
@@ -463,7 +463,7 @@ public class OptionDialogController : PopupBase {
 		yield return new WaitForSeconds (0.5f);
 		
 		//Thiết lập thread, xóa data
-		Thread t = new Thread (() => {
+		Thread deleteThread = new Thread (() => {
 			try {
 			if (Directory.Exists (path)) {
 				// Recursive delete removes every downloaded file under the root. A missing
@@ -478,7 +478,7 @@ public class OptionDialogController : PopupBase {
 			deleting = false;	//Thông báo sự kiện xóa xong
 		});
 		//Bắt đầu Thread
-		t.Start ();
+		deleteThread.Start ();
 
 		// The loading dialog stays up through both deletion and download and is hidden only after
 		// the download routine returns.
@@ -580,10 +580,10 @@ public class OptionDialogController : PopupBase {
 		//Kiểm tra Component quản lý Popup
 		if (tokushoDialogController == null) {
 			//Instance Popup lấy từ Prefab
-			GameObject obj = HudController.GetInstance ().CreateObject (tokushoDialogPrefab, HudController.GetInstance ().popupParent, Vector3.zero);
-			obj.name = "TokushoDialogController";
-			obj.gameObject.SetActive (true);
-			tokushoDialogController = obj.GetComponent<TokushoDialogController> ();
+			GameObject popupObject = HudController.GetInstance ().CreateObject (tokushoDialogPrefab, HudController.GetInstance ().popupParent, Vector3.zero);
+			popupObject.name = "TokushoDialogController";
+			popupObject.gameObject.SetActive (true);
+			tokushoDialogController = popupObject.GetComponent<TokushoDialogController> ();
 		}
 		//Chuyển đổi button thuộc Popup đang mở
 		SetButtonClick(OptionButtonType.ButtonTokusho);
@@ -608,11 +608,11 @@ public class OptionDialogController : PopupBase {
 		//Kiểm tra Component quản lý Popup
 		if (diamondAmoundDialogController == null) {
 			//Instance Popup lấy từ Prefab
-			GameObject obj = HudController.GetInstance ().CreateObject (diamondAmountPrefab, HudController.GetInstance ().popupParent, Vector3.zero);
-			obj.name = "DiamondAmountDialogController";
-			diamondAmoundDialogController = obj.GetComponent<DiamondAmountDialogController> ();
+			GameObject popupObject = HudController.GetInstance ().CreateObject (diamondAmountPrefab, HudController.GetInstance ().popupParent, Vector3.zero);
+			popupObject.name = "DiamondAmountDialogController";
+			diamondAmoundDialogController = popupObject.GetComponent<DiamondAmountDialogController> ();
 			// This popup is left inactive after creation, unlike the other sub-screens.
-			obj.gameObject.SetActive (false);
+			popupObject.gameObject.SetActive (false);
 		}
 		//Chuyển đổi button thuộc Popup đang mở
 		SetButtonClick(OptionButtonType.ButtonDiamond);
