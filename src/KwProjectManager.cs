@@ -55,11 +55,11 @@ public class KwProjectManager : gtProjectManager
 	/// </summary>
 	protected override void ProjectStarted(gtProjectManager.ProjectInstance projectInstance, int partner_id = 0)
 	{
-		var qdm = gtSingleton<QuestDataManager>.Instance;
+		var questDataManager = gtSingleton<QuestDataManager>.Instance;
 		
-		var hashName = qdm.GetQuestIDByProject(projectInstance);
+		var questId = questDataManager.GetQuestIDByProject(projectInstance);
 		
-		KwActionService.GetInstance().AddProjectStartAction(projectInstance.ProjectDefinition.Name, gtGameManager.currentLocation.SceneName, hashName, partner_id);
+		KwActionService.GetInstance().AddProjectStartAction(projectInstance.ProjectDefinition.Name, gtGameManager.currentLocation.SceneName, questId, partner_id);
 
 		var projectInviteMarker = FindObjectOfType<ProjectInviteMarker>();
 		if (projectInviteMarker != null)
