@@ -14,14 +14,14 @@ public class KwFeedDataHandler : MonoBehaviour
     {
         List<KwFeedDataModel> listFeed = new List<KwFeedDataModel>();
 
-        Dictionary<string, object>[] data = (Dictionary<string, object>[])jsonContent;
+        Dictionary<string, object>[] feedEntries = (Dictionary<string, object>[])jsonContent;
 
-        foreach (Dictionary<string, object> item in data)
+        foreach (Dictionary<string, object> feedEntry in feedEntries)
         {
             var feedDataModel = new KwFeedDataModel();
 
             //spot data
-            var spotData = (Dictionary<string, object>)item["data"];
+            var spotData = (Dictionary<string, object>)feedEntry["data"];
             feedDataModel.Id = Convert.ToInt32(spotData["id"]);
             feedDataModel.UId = Convert.ToInt32(spotData["uid"]);
             feedDataModel.Category = Convert.ToString(spotData["category"]);
@@ -30,14 +30,14 @@ public class KwFeedDataHandler : MonoBehaviour
             if(feedDataModel.Category == "quest")
             {
 
-                var feeparamsData = (Dictionary<string, object>)spotData["params"];
+                var paramsData = (Dictionary<string, object>)spotData["params"];
                 // A JSON null for params is cast to null and skipped. A missing key still throws.
-                if(feeparamsData != null)
+                if(paramsData != null)
                 {
                     feedDataModel.feedParams = new KwFeedParamsData();
-                    feedDataModel.feedParams.NpcId = Convert.ToInt32(feeparamsData["npc_id"]);
-                    feedDataModel.feedParams.FanUpAmount = Convert.ToInt32(feeparamsData["fans"]);
-                    feedDataModel.feedParams.RealLocation = Convert.ToString(feeparamsData["real_location"]);
+                    feedDataModel.feedParams.NpcId = Convert.ToInt32(paramsData["npc_id"]);
+                    feedDataModel.feedParams.FanUpAmount = Convert.ToInt32(paramsData["fans"]);
+                    feedDataModel.feedParams.RealLocation = Convert.ToString(paramsData["real_location"]);
                 }
             }
             // Convert.ToString of a null value gives null, so empty server fields stay null.
@@ -48,22 +48,22 @@ public class KwFeedDataHandler : MonoBehaviour
             feedDataModel.DeletedAt = Convert.ToString(spotData["deleted_at"]);
 
             // Unix seconds. Values past Int32.MaxValue throw OverflowException.
-            int postedAtUnixTime = Convert.ToInt32(item["posted_at"]);
+            int postedAtUnixTime = Convert.ToInt32(feedEntry["posted_at"]);
 
             feedDataModel.PostedAt = gtHelpers.GetTimeDifferent(postedAtUnixTime);
-            feedDataModel.IsMyFavorite = Convert.ToBoolean(item["is_favorited_by_you"]);
-            feedDataModel.TotalFavorite = Convert.ToInt32(item["num_favorited"]);
-            feedDataModel.UserName = Convert.ToString(item["user_name"]);
+            feedDataModel.IsMyFavorite = Convert.ToBoolean(feedEntry["is_favorited_by_you"]);
+            feedDataModel.TotalFavorite = Convert.ToInt32(feedEntry["num_favorited"]);
+            feedDataModel.UserName = Convert.ToString(feedEntry["user_name"]);
             
             // user_avatar and thumb_last are optional. The other keys must exist or parsing
             // throws.
-            if(item.ContainsKey("user_avatar"))
+            if(feedEntry.ContainsKey("user_avatar"))
             {
-                feedDataModel.avatarJson = Convert.ToString(item["user_avatar"]);
+                feedDataModel.avatarJson = Convert.ToString(feedEntry["user_avatar"]);
             }
-            if(item.ContainsKey("thumb_last"))
+            if(feedEntry.ContainsKey("thumb_last"))
             {
-                feedDataModel.ThumbLast = Convert.ToUInt32(item["thumb_last"]);
+                feedDataModel.ThumbLast = Convert.ToUInt32(feedEntry["thumb_last"]);
             }
 
             listFeed.Add(feedDataModel);
