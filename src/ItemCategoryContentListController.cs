@@ -104,13 +104,13 @@ public class ItemCategoryContentListController : ListController {
     /// <returns></returns>
     public ItemCategoryContentButton GetButton(int id)
     {
-        ItemCategoryGroupListItemController item = null;
+        ItemCategoryGroupListItemController row = null;
         // Searches every cell of every row and returns the first match. Empty cells report id 0,
         // so id 0 can match a hidden cell.
         for (int i = 0; i < this.lstItems.Count; i++)
         {
-            item = this.lstItems[i] as ItemCategoryGroupListItemController;
-            foreach (var cell in item.lstCell)
+            row = this.lstItems[i] as ItemCategoryGroupListItemController;
+            foreach (var cell in row.lstCell)
             {
                 if (id == cell.GetDataId())
                 {
@@ -133,13 +133,13 @@ public class ItemCategoryContentListController : ListController {
         int cols = numberItemInLine;
         // This is the remainder, not a flag. 7 items at 3 per line leave 1 in the last row, so 2
         // blank cells are added. A full last row adds none.
-        int isLineFull = total % cols;
-        if (isLineFull == 0){
+        int remainder = total % cols;
+        if (remainder == 0){
             return 0;
         }
         else
         {
-            return cols - isLineFull;
+            return cols - remainder;
         }
     }
 
