@@ -369,17 +369,17 @@ public class GameEventInstanceBase
             return false;
         }
 
-        string actTag;
-        foreach (string tag in locationNameArray)
+        string checkedName;
+        foreach (string locationName in locationNameArray)
         {
-            actTag = tag;
+            checkedName = locationName;
 
             if (testWithEventTag)
             {
-                actTag = GetEventSceneName(tag);
+                checkedName = GetEventSceneName(locationName);
             }
 
-            if (CheckEventSceneEnterable(actTag))
+            if (CheckEventSceneEnterable(checkedName))
             {
                 return true;
             }
@@ -473,11 +473,11 @@ public class GameEventShopSettingData
             return false;
         }
 
-        foreach(GameEventShopRegularnessData d in regularnessList )
+        foreach(GameEventShopRegularnessData step in regularnessList )
         {
-            if(d.regularness == 2)
+            if(step.regularness == 2)
             {
-                if (regularnessPoint < d.point)
+                if (regularnessPoint < step.point)
                 {
                     return false;
                 }
@@ -498,11 +498,11 @@ public class GameEventShopSettingData
         }
 
         int maxValue = 0;
-        foreach (GameEventShopRegularnessData d in regularnessList)
+        foreach (GameEventShopRegularnessData step in regularnessList)
         {
-            if( d.point > maxValue )
+            if( step.point > maxValue )
             {
-                maxValue = d.point;
+                maxValue = step.point;
             }
         }
 
