@@ -85,8 +85,8 @@ public class ExampleHintUIObject : gtUIObject
 
     public void OnTouchDown()
     {
-        gtTouchEvent evt = new gtTouchEvent(ETouchEvent_Type.Down, Vector3.zero, this.gameObject);
-        this.Raise(evt);
+        gtTouchEvent touchEvent = new gtTouchEvent(ETouchEvent_Type.Down, Vector3.zero, this.gameObject);
+        this.Raise(touchEvent);
     }
 
     IEnumerator OpenBoxAnimation()
@@ -180,8 +180,8 @@ public class ExampleHintUIObject : gtUIObject
     // Looks a bit better when bubble text closes and dissapears before box shrinks
     public void CloseBoxFadeFinished(gtTweenEvent pEvent)
     {
-        GameObject go = (GameObject)pEvent.UserData;
-        go.SetActive(false);
+        GameObject hintTextObject = (GameObject)pEvent.UserData;
+        hintTextObject.SetActive(false);
         // Every text fires this callback; the flag makes the background shrink only once.
         if (!newCloseBg)
         {
