@@ -63,13 +63,13 @@ public class CustomizeScreenController : MonoBehaviour
         greetingDialogController.gameObject.SetActive(false);//挨拶文の変更ダイアログは一部最初消します
 
         pellaNo.Manager.gtFileManager.LoadExternalTexture("BG", "ui_background_02",
-             (obj) =>
+             (texture) =>
              {
-                 bgMaterial.mainTexture = obj;
-                 textureCache = obj;
+                 bgMaterial.mainTexture = texture;
+                 textureCache = texture;
                  // The sprite rect is fixed at 1136x640, so a background texture smaller than that
                  // cannot be turned into a sprite here.
-                 bgImage.sprite = Sprite.Create(obj, new Rect(0, 0, 1136, 640), Vector2.one * 0.5f);//sprite化して
+                 bgImage.sprite = Sprite.Create(texture, new Rect(0, 0, 1136, 640), Vector2.one * 0.5f);//sprite化して
              },
              null, ".jpg"
          );
@@ -169,7 +169,7 @@ public class CustomizeScreenController : MonoBehaviour
                 //Desを保存
                 SaveAvartarDataInServer();
             }
-        }, (obj) =>
+        }, (error) =>
         {
             HudController.GetInstance().LoadingObj.SetActive(false);
             gtLogger.Log("PlayerThumbnail", "PlayerThumbnail error");
@@ -179,7 +179,7 @@ public class CustomizeScreenController : MonoBehaviour
             {
                 SaveAvartarDataInServer();
             }
-        }, (obj) => {
+        }, (exception) => {
 
             //サーバに保存するのは失敗した場合も、Desを保存
             if (doClosingMenu)
@@ -304,9 +304,9 @@ public class CustomizeScreenController : MonoBehaviour
                     // row; the count comes from GetListAlignmentExtraAdd.
                     if (categoryTabType == "face")
                     {
-                        int maxItemCount = contentListController.GetListAlignmentExtraAdd(itemList.Count);
+                        int alignmentExtra = contentListController.GetListAlignmentExtraAdd(itemList.Count);
 
-                        for (int idx = 0; idx < maxItemCount; idx++)
+                        for (int idx = 0; idx < alignmentExtra; idx++)
                         {
                             itemList.Add(new KwAvatarData());
                         }
@@ -318,8 +318,8 @@ public class CustomizeScreenController : MonoBehaviour
         }
 
 
-        List<KwAvatarData> list = dataDic[categoryTabType];
-        this.InitListData(list);
+        List<KwAvatarData> tabItems = dataDic[categoryTabType];
+        this.InitListData(tabItems);
 
         if (itemCategoryController.IsToSetBannerAD())
         {
@@ -392,14 +392,14 @@ public class CustomizeScreenController : MonoBehaviour
     // 表示中リストでアイテムのステーツの更新
     public void CustomizeUpdateContentItem(ItemCategoryContentListController contentList)
     {
-        foreach (Transform t in contentList.GetComponentsInChildren<Transform>())
+        foreach (Transform child in contentList.GetComponentsInChildren<Transform>())
         {
-            if (transform == t)
+            if (transform == child)
             {
                 continue;
             }
 
-            CustomizeContentButtonController avatarSlot = t.gameObject.GetComponent<CustomizeContentButtonController>();
+            CustomizeContentButtonController avatarSlot = child.gameObject.GetComponent<CustomizeContentButtonController>();
 
             if (avatarSlot != null)
             {
@@ -450,18 +450,18 @@ public class CustomizeScreenController : MonoBehaviour
             return null;
         }
 
-        Dictionary<string, int> ret = new Dictionary<string, int>();
+        Dictionary<string, int> displayedIndexes = new Dictionary<string, int>();
 
-        FlashScene playerAvatar = GameObject.FindObjectOfType<FlashScene>();
+        FlashScene playerAvatarScene = GameObject.FindObjectOfType<FlashScene>();
 
-        foreach (SCustomizationSlot slot in playerAvatar.GetSceneData().slots)
+        foreach (SCustomizationSlot slot in playerAvatarScene.GetSceneData().slots)
         {
             if(tabTypeList.Contains(slot.name))
             {
-                ret.Add(slot.name, slot.DisplayedCustomization);
+                displayedIndexes.Add(slot.name, slot.DisplayedCustomization);
             }
         }
-        return ret;
+        return displayedIndexes;
     }
 
     //リストの内容を更新
@@ -589,10 +589,10 @@ public class CustomizeScreenController : MonoBehaviour
 
             KwGameManager.GetInstance().PlayerInfo.avatarJson = JsonFx.JsonWriter.Serialize(avatarCustomizeData);
 
-            foreach (object data in avatarCustomizeData.Values)
+            foreach (object slotValue in avatarCustomizeData.Values)
             {
                 // Every value must parse as an int, and 0 means an empty slot, which is skipped.
-                int slotId = int.Parse(data.ToString());
+                int slotId = int.Parse(slotValue.ToString());
                 if (slotId == 0) {
                     continue;
                 }
@@ -603,17 +603,17 @@ public class CustomizeScreenController : MonoBehaviour
             // The scene closes only on success; on error or exception doClosingMenu is reset so
             // the player can retry.
             CloseMenu();
-        }, (obj) =>
+        }, (error) =>
         {
             HudController.GetInstance().LoadingObj.SetActive(false);
             gtLogger.Log("Customize", "PutAvatarData error");
-            HudController.GetInstance().ShowErrorMsgDialog(obj);
+            HudController.GetInstance().ShowErrorMsgDialog(error);
 
             doClosingMenu = false;
-        }, (obj) => {
+        }, (exception) => {
             HudController.GetInstance().LoadingObj.SetActive(false);
             gtLogger.Log("Customize", "PutAvatarData Exception");
-            HudController.GetInstance().ShowExceptionMsgDialog(obj);
+            HudController.GetInstance().ShowExceptionMsgDialog(exception);
             doClosingMenu = false;
 
         }, false
