@@ -1594,18 +1594,18 @@ namespace pellaNo.Rendering
 				markerVals[i] = true;
 			}
 
-			SSceneFrame _sceneFrame;
+			SSceneFrame sceneFrame;
 			LocalSprite localSprite;
 
 			// calculate origin on this frame for these verts
 			Vector2 zeroVert = Vector2.zero;
 
-			Matrix2x3 _normTranform = Matrix2x3.zero;
+			Matrix2x3 normTransform = Matrix2x3.zero;
 			if(flipTransform != Matrix2x3.identity)
 			{
-				Matrix2x3.Matrix2x3Multiply (ref _normTranform, flipTransform, transform);
+				Matrix2x3.Matrix2x3Multiply (ref normTransform, flipTransform, transform);
 			}
-			Matrix2x3.Vector2Multiply (ref zeroVert, _normTranform, Vector2.zero);
+			Matrix2x3.Vector2Multiply (ref zeroVert, normTransform, Vector2.zero);
 
 			zeroVert.x -= gameObjectOffset.x;
 			zeroVert.y += gameObjectOffset.y;
@@ -1614,11 +1614,11 @@ namespace pellaNo.Rendering
 
 			for (int i = 0; i < sceneData.numSprites; i++)
 			{
-				_sceneFrame = sceneData.GetCurrentTransforms()[i];
+				sceneFrame = sceneData.GetCurrentTransforms()[i];
 
-				Matrix2x3.Matrix2x3Multiply (ref _normTranform, defaultTransform, _sceneFrame.transform );
+				Matrix2x3.Matrix2x3Multiply (ref normTransform, defaultTransform, sceneFrame.transform );
 
-				localSprite = localSprites[_sceneFrame.spriteId];
+				localSprite = localSprites[sceneFrame.spriteId];
 				if(localSprite == null)
 				{
 					break;
@@ -1626,7 +1626,7 @@ namespace pellaNo.Rendering
 
 				if (localSprite.sprite.isMarker == false)
 				{
-					Matrix2x3.Matrix2x3Multiply(ref transform, defaultTransform, _sceneFrame.transform);
+					Matrix2x3.Matrix2x3Multiply(ref transform, defaultTransform, sceneFrame.transform);
 
 					if (Application.isPlaying == true)
 					{
@@ -1655,11 +1655,11 @@ namespace pellaNo.Rendering
 				}
 				else
 				{
-					Matrix2x3.Matrix2x3Multiply(ref transform, defaultTransform, _sceneFrame.transform);
+					Matrix2x3.Matrix2x3Multiply(ref transform, defaultTransform, sceneFrame.transform);
 
 					if (Application.isPlaying == true)
 					{
-						transform.Cw.x = CalcParallaxPos(transform.Cw.x, _sceneFrame.parallax, parallaxBase);
+						transform.Cw.x = CalcParallaxPos(transform.Cw.x, sceneFrame.parallax, parallaxBase);
 					}
 					if(flipTransform != Matrix2x3.identity)
 					{
@@ -1671,7 +1671,7 @@ namespace pellaNo.Rendering
 					for (int m = 0; m < markers.Length; m++)
 					{
 						Marker marker = markers[m];
-						if (marker.spriteID == _sceneFrame.spriteId)
+						if (marker.spriteID == sceneFrame.spriteId)
 						{
 							if(marker.HasOriginalPosition == false)
 							{
@@ -1679,12 +1679,12 @@ namespace pellaNo.Rendering
 							}
 
 							marker.gameObject.transform.localPosition = new Vector3(tempTransform.x - gameObjectOffset.x, tempTransform.y + gameObjectOffset.y, 0.0f);
-							marker.SetSortingOrder(-(int)_sceneFrame.depth);
+							marker.SetSortingOrder(-(int)sceneFrame.depth);
 							marker.SetSortingLayer(SortingLayerName);
 							
 							// A marker shows only if its local sprite and its current frame are
 							// both visible. Unmatched markers stay shown.
-							markerVals[m] = localSprite.isVisible && _sceneFrame.visible;
+							markerVals[m] = localSprite.isVisible && sceneFrame.visible;
 							break;
 						}
 					}
