@@ -901,7 +901,7 @@ namespace pellaNo.Rendering
 						// scene on the object.
 						meshVertices[v] = new Vector3(p.x - gameObjectOffset.x, p.y + gameObjectOffset.y, 0.0f);
 
-						meshColours[v] = (Color)currentFrame.colour * tintColor;
+						meshColours[v] = currentFrame.colour * tintColor;
 
 						meshUVs[v] = spriteInfo.uvs[j];
 						v = v + 1;
@@ -1145,12 +1145,12 @@ namespace pellaNo.Rendering
 				// Random.Range with ints excludes the maximum, so the pick runs from minValue up
 				// to customizations.Count.
 				int minValue = slot.isMandatory ? 1 : 0; // 0 is usually none
-				int rand = UnityEngine.Random.Range(minValue, (slot.customizations.Count+1));
+				int randomSelection = UnityEngine.Random.Range(minValue, (slot.customizations.Count+1));
 				// Only changed slots are re-applied, and local sprites and the material are
 				// refreshed just once at the end.
-				if(rand != slot.selectedCustomization || currentCol != slot.custColor)
+				if(randomSelection != slot.selectedCustomization || currentCol != slot.custColor)
 				{
-					slot.ChangeCustomization(rand, this, currentCol);
+					slot.ChangeCustomization(randomSelection, this, currentCol);
 					selectedCustomizations[i] = slot.selectedCustomization;
 					didChangeCustomization = true;
 				}
@@ -1293,7 +1293,7 @@ namespace pellaNo.Rendering
 				{
 					if(currentSceneCamera == null)
 					{
-						currentSceneCamera = FindObjectOfType<SceneCamera>() as SceneCamera;
+						currentSceneCamera = FindObjectOfType<SceneCamera>();
 					}
 
 					if(currentSceneCamera == null || currentSceneCamera.isMoving == true)
@@ -1594,18 +1594,18 @@ namespace pellaNo.Rendering
 				markerVals[i] = true;
 			}
 
-			SSceneFrame _sceneFrame;
+			SSceneFrame sceneFrame;
 			LocalSprite localSprite;
 
 			// calculate origin on this frame for these verts
 			Vector2 zeroVert = Vector2.zero;
 
-			Matrix2x3 _normTranform = Matrix2x3.zero;
+			Matrix2x3 normTransform = Matrix2x3.zero;
 			if(flipTransform != Matrix2x3.identity)
 			{
-				Matrix2x3.Matrix2x3Multiply (ref _normTranform, flipTransform, transform);
+				Matrix2x3.Matrix2x3Multiply (ref normTransform, flipTransform, transform);
 			}
-			Matrix2x3.Vector2Multiply (ref zeroVert, _normTranform, Vector2.zero);
+			Matrix2x3.Vector2Multiply (ref zeroVert, normTransform, Vector2.zero);
 
 			zeroVert.x -= gameObjectOffset.x;
 			zeroVert.y += gameObjectOffset.y;
@@ -1614,11 +1614,11 @@ namespace pellaNo.Rendering
 
 			for (int i = 0; i < sceneData.numSprites; i++)
 			{
-				_sceneFrame = sceneData.GetCurrentTransforms()[i];
+				sceneFrame = sceneData.GetCurrentTransforms()[i];
 
-				Matrix2x3.Matrix2x3Multiply (ref _normTranform, defaultTransform, _sceneFrame.transform );
+				Matrix2x3.Matrix2x3Multiply (ref normTransform, defaultTransform, sceneFrame.transform );
 
-				localSprite = localSprites[_sceneFrame.spriteId];
+				localSprite = localSprites[sceneFrame.spriteId];
 				if(localSprite == null)
 				{
 					break;
@@ -1626,7 +1626,7 @@ namespace pellaNo.Rendering
 
 				if (localSprite.sprite.isMarker == false)
 				{
-					Matrix2x3.Matrix2x3Multiply(ref transform, defaultTransform, _sceneFrame.transform);
+					Matrix2x3.Matrix2x3Multiply(ref transform, defaultTransform, sceneFrame.transform);
 
 					if (Application.isPlaying == true)
 					{
@@ -1655,11 +1655,11 @@ namespace pellaNo.Rendering
 				}
 				else
 				{
-					Matrix2x3.Matrix2x3Multiply(ref transform, defaultTransform, _sceneFrame.transform);
+					Matrix2x3.Matrix2x3Multiply(ref transform, defaultTransform, sceneFrame.transform);
 
 					if (Application.isPlaying == true)
 					{
-						transform.Cw.x = CalcParallaxPos(transform.Cw.x, _sceneFrame.parallax, parallaxBase);
+						transform.Cw.x = CalcParallaxPos(transform.Cw.x, sceneFrame.parallax, parallaxBase);
 					}
 					if(flipTransform != Matrix2x3.identity)
 					{
@@ -1671,7 +1671,7 @@ namespace pellaNo.Rendering
 					for (int m = 0; m < markers.Length; m++)
 					{
 						Marker marker = markers[m];
-						if (marker.spriteID == _sceneFrame.spriteId)
+						if (marker.spriteID == sceneFrame.spriteId)
 						{
 							if(marker.HasOriginalPosition == false)
 							{
@@ -1679,12 +1679,12 @@ namespace pellaNo.Rendering
 							}
 
 							marker.gameObject.transform.localPosition = new Vector3(tempTransform.x - gameObjectOffset.x, tempTransform.y + gameObjectOffset.y, 0.0f);
-							marker.SetSortingOrder(-(int)_sceneFrame.depth);
+							marker.SetSortingOrder(-(int)sceneFrame.depth);
 							marker.SetSortingLayer(SortingLayerName);
 							
 							// A marker shows only if its local sprite and its current frame are
 							// both visible. Unmatched markers stay shown.
-							markerVals[m] = localSprite.isVisible && _sceneFrame.visible;
+							markerVals[m] = localSprite.isVisible && sceneFrame.visible;
 							break;
 						}
 					}
@@ -2452,7 +2452,7 @@ namespace pellaNo.Rendering
 						Vector2 p = transform * spriteInfo.verts[j];
 
 						meshVertices[v] = new Vector3(p.x - gameObjectOffset.x, p.y + gameObjectOffset.y, 0.0f);
-						meshColours[v] = (Color)currentFrame.colour * tintColor;
+						meshColours[v] = currentFrame.colour * tintColor;
 
 						if(meshUVs.Length <= v)
 						{
@@ -3190,15 +3190,15 @@ namespace pellaNo.Rendering
 							if(marker.HasOriginalPosition == false)
 							{
 								Vector2 p = Vector2.zero;
-								Matrix2x3 transform2 = Matrix2x3.zero;
+								Matrix2x3 originalTransform = Matrix2x3.zero;
 
-								Matrix2x3.Matrix2x3Multiply(ref transform2, defaultTransform, currentFrame.transform);
+								Matrix2x3.Matrix2x3Multiply(ref originalTransform, defaultTransform, currentFrame.transform);
 								
 								if(flipTransform != Matrix2x3.identity)
 								{
-									Matrix2x3.Matrix2x3Multiply (ref transform2, flipTransform, transform);
+									Matrix2x3.Matrix2x3Multiply (ref originalTransform, flipTransform, transform);
 								}
-								Matrix2x3.Vector2Multiply(ref p, transform2, Vector2.zero);
+								Matrix2x3.Vector2Multiply(ref p, originalTransform, Vector2.zero);
 
 								p.x -= gameObjectOffset.x;
 								p.y += gameObjectOffset.y;
