@@ -120,14 +120,13 @@ public class GachaHudController : HudControllerBase
 		// live draws, so the screen has exactly one card.
 		if (pellaNo.gtVariableTable.GetValue("complete_tutorial_gacha") == 0)
 		{
-			KwFeatureData item = new KwFeatureData();
-			lstFeatureGachaData.Add(item);
+			lstFeatureGachaData.Add(new KwFeatureData());
 		}
 		else
 		{
-			foreach (int item2 in KwMasterData.LstFeatureData.Keys)
+			foreach (int featureId in KwMasterData.LstFeatureData.Keys)
 			{
-				KwFeatureData kwFeatureData = KwMasterData.LstFeatureData[item2];
+				KwFeatureData kwFeatureData = KwMasterData.LstFeatureData[featureId];
 				if (kwFeatureData.Type.Equals("gacha"))
 				{
 					// A draw is listed only while the server time lies within its From..To range,
@@ -155,18 +154,18 @@ public class GachaHudController : HudControllerBase
 		for (int i = 0; i < lstFeatureGachaData.Count; i++)
 		{
 			KwFeatureData data = lstFeatureGachaData[i];
-			GameObject gameObject = UnityEngine.Object.Instantiate(gachaContentPrefab);
-			gameObject.transform.SetParent(contentTop);
-			gameObject.transform.localScale = Vector3.one;
-			GachaContentsController component = gameObject.GetComponent<GachaContentsController>();
-			component.Initialize(data, delegate(GachaContentsController c)
+			GameObject contentObject = UnityEngine.Object.Instantiate(gachaContentPrefab);
+			contentObject.transform.SetParent(contentTop);
+			contentObject.transform.localScale = Vector3.one;
+			GachaContentsController contentController = contentObject.GetComponent<GachaContentsController>();
+			contentController.Initialize(data, delegate(GachaContentsController c)
 			{
 				OnClickGachaButton(c);
 			}, delegate(List<GachaItemParam> lstGachaItem)
 			{
 				ShowListGachaItem(lstGachaItem);
 			});
-			gachaContentList.Add(component);
+			gachaContentList.Add(contentController);
 		}
 		// Loads the won-prize table on every open, replacing whatever was in memory.
 		GetAlreadyReceivedGachaList();
@@ -180,8 +179,8 @@ public class GachaHudController : HudControllerBase
 			KwAudioManager.GetInstance().PlayAudioByName("button_positive");
 			if (gachaListPopupCtrl == null)
 			{
-				GameObject gameObject = HudController.GetInstance().CreateObject(gachaListPopupPrefab, HudController.GetInstance().popupParent, Vector3.zero);
-				gachaListPopupCtrl = gameObject.GetComponent<GachaListPopupController>();
+				GameObject popupObject = HudController.GetInstance().CreateObject(gachaListPopupPrefab, HudController.GetInstance().popupParent, Vector3.zero);
+				gachaListPopupCtrl = popupObject.GetComponent<GachaListPopupController>();
 			}
 			gachaListPopupCtrl.ShowGachaList(lstItem, delegate
 			{
@@ -222,22 +221,22 @@ public class GachaHudController : HudControllerBase
 			{
 				// The tutorial response is indexed directly, so a reply without type, id or rarity
 				// throws here.
-				string text = Convert.ToString(content["type"]);
-				int num = Convert.ToInt32(content["id"]);
+				string category = Convert.ToString(content["type"]);
+				int itemId = Convert.ToInt32(content["id"]);
 				string rarity = Convert.ToString(content["rarity"]);
 				if (content.ContainsKey("now_diamond"))
 				{
 					KwGameManager.GetInstance().PlayerInfo.Diamond = Convert.ToInt32(content["now_diamond"]);
 				}
-				if (text == "avatar")
+				if (category == "avatar")
 				{
-					PlayerItemManager.GetItemMgr(text).ChangeItemCount(num);
+					PlayerItemManager.GetItemMgr(category).ChangeItemCount(itemId);
 					CustomizeScreenController.SetClearDataCache();
 				}
-				AddNewGachaToSave(text, num);
+				AddNewGachaToSave(category, itemId);
 				pellaNo.Objects.gtSingleton<pellaNo.Manager.QuestDataManager>.Instance.GoalProgressCheck(gtHelpers.Hash("tutorial_gacha"), gtHelpers.Hash("1"));
 				StartHideAnimation(0f);
-				ShowGachaAnime(rarity, text, num, item, delegate
+				ShowGachaAnime(rarity, category, itemId, item, delegate
 				{
 					playing = false;
 				}, true);
@@ -317,16 +316,16 @@ public class GachaHudController : HudControllerBase
 				// A package grants each avatar entry with its amount; non-avatar entries are
 				// skipped here.
 				KwPackageData packageData = KwMasterData.GetPackageData(itemId);
-				foreach (KwPackageContent item2 in packageData.param)
+				foreach (KwPackageContent packageContent in packageData.param)
 				{
-					if (item2.type == "avatar")
+					if (packageContent.type == "avatar")
 					{
-						PlayerItemManager.GetItemMgr("avatar").ChangeItemCount(item2.id, item2.amount);
-						pellaNo.Manager.gtFileManager.LoadExternalTexture("Avatar", item2.id.ToString(), delegate(Texture2D obj)
+						PlayerItemManager.GetItemMgr("avatar").ChangeItemCount(packageContent.id, packageContent.amount);
+						pellaNo.Manager.gtFileManager.LoadExternalTexture("Avatar", packageContent.id.ToString(), delegate(Texture2D texture)
 						{
 							// Thumbnails arrive through callbacks, so images holds only those
 							// loaded before ToArray runs when the main image finishes.
-							images.Add(AppUtility.CreateSpriteByTexture2D(obj));
+							images.Add(AppUtility.CreateSpriteByTexture2D(texture));
 						});
 						CustomizeScreenController.SetClearDataCache();
 					}
@@ -342,9 +341,9 @@ public class GachaHudController : HudControllerBase
 			}
 			else
 			{
-				KwGameManager.BeginCoroutine(LoadPackageMainImage(item.gachaData.Key, itemId, delegate(Sprite obj)
+				KwGameManager.BeginCoroutine(LoadPackageMainImage(item.gachaData.Key, itemId, delegate(Sprite mainSprite)
 				{
-					ShowPackageGachaAnime(rarity, obj, images.ToArray(), item, delegate
+					ShowPackageGachaAnime(rarity, mainSprite, images.ToArray(), item, delegate
 					{
 						playing = false;
 					}, false);
@@ -374,8 +373,8 @@ public class GachaHudController : HudControllerBase
 	{
 		if (gachaCostConfirmPopupCtrl == null)
 		{
-			GameObject gameObject = HudController.GetInstance().CreateObject(gachaCostPrefab, HudController.GetInstance().popupParent, Vector3.zero);
-			gachaCostConfirmPopupCtrl = gameObject.GetComponent<GachaCostConfrimPopup>();
+			GameObject popupObject = HudController.GetInstance().CreateObject(gachaCostPrefab, HudController.GetInstance().popupParent, Vector3.zero);
+			gachaCostConfirmPopupCtrl = popupObject.GetComponent<GachaCostConfrimPopup>();
 		}
 		// The OK or cancel action runs before the popup is destroyed and the field cleared, so the
 		// next call creates a fresh popup.
@@ -400,18 +399,18 @@ public class GachaHudController : HudControllerBase
 
 	private void ShowGachaAnime(string rare, string category, int itemId, GachaContentsController item, Action onFinish, bool isTutorial)
 	{
-        GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(gachaAnimationPrefab);
-		GachaController component = gameObject.GetComponent<GachaController>();
-		component.Initailzie(rare, category, itemId, item, onFinish, isTutorial);
+        GameObject animationObject = UnityEngine.Object.Instantiate<GameObject>(gachaAnimationPrefab);
+		GachaController gachaController = animationObject.GetComponent<GachaController>();
+		gachaController.Initailzie(rare, category, itemId, item, onFinish, isTutorial);
 	}
 
 	private void ShowPackageGachaAnime(string rare, Sprite mainImage, Sprite[] images, GachaContentsController item, Action onFinish, bool isTutorial)
 	{
-        GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(gachaAnimationPrefab);
-		GachaController component = gameObject.GetComponent<GachaController>();
-		component.isPremiumPackageGacha = true;
-		gameObject.GetComponentInChildren<Animation>().Play("gacha_Premium");
-		component.InitailziePackage(rare, mainImage, images, item, onFinish, isTutorial);
+        GameObject animationObject = UnityEngine.Object.Instantiate<GameObject>(gachaAnimationPrefab);
+		GachaController gachaController = animationObject.GetComponent<GachaController>();
+		gachaController.isPremiumPackageGacha = true;
+		animationObject.GetComponentInChildren<Animation>().Play("gacha_Premium");
+		gachaController.InitailziePackage(rare, mainImage, images, item, onFinish, isTutorial);
 	}
 
 	private void SendGachaRequest(string key, Action<Dictionary<string, object>> onComplete)
@@ -422,18 +421,18 @@ public class GachaHudController : HudControllerBase
 		request.Parameters.Add(key);
 		request.Method = HTTPMethods.Post;
 		HudController.GetInstance().LoadingObj.SetActive(true);
-		StartCoroutine(request.SendRequest(delegate(KwServerResponse obj)
+		StartCoroutine(request.SendRequest(delegate(KwServerResponse response)
 		{
 			HudController.GetInstance().LoadingObj.SetActive(false);
-			onComplete((obj.Content as Dictionary<string, object>));
-		}, delegate(KwServerResponse obj)
+			onComplete((response.Content as Dictionary<string, object>));
+		}, delegate(KwServerResponse response)
 		{
 			// Failure paths clear playing and hide the loading overlay; otherwise the screen would
 			// stay locked.
 			playing = false;
-			HudController.GetInstance().ShowErrorMsgDialog(obj);
+			HudController.GetInstance().ShowErrorMsgDialog(response);
 			HudController.GetInstance().LoadingObj.SetActive(false);
-		}, delegate(Exception obj)
+		}, delegate(Exception exception)
 		{
 			playing = false;
 			HudController.GetInstance().LoadingObj.SetActive(false);
@@ -448,17 +447,16 @@ public class GachaHudController : HudControllerBase
 		request.Parameters.Add(key);
 		request.Method = HTTPMethods.Get;
 		HudController.GetInstance().LoadingObj.SetActive(true);
-		StartCoroutine(request.SendRequest(delegate(KwServerResponse obj)
+		StartCoroutine(request.SendRequest(delegate(KwServerResponse response)
 		{
 			HudController.GetInstance().LoadingObj.SetActive(false);
-			string text = Json.Serialize(obj.Content, true);
-			onComplete(text);
-		}, delegate(KwServerResponse obj)
+			onComplete(Json.Serialize(response.Content, true));
+		}, delegate(KwServerResponse response)
 		{
 			playing = false;
-			HudController.GetInstance().ShowErrorMsgDialog(obj);
+			HudController.GetInstance().ShowErrorMsgDialog(response);
 			HudController.GetInstance().LoadingObj.SetActive(false);
-		}, delegate(Exception obj)
+		}, delegate(Exception exception)
 		{
 			playing = false;
 			HudController.GetInstance().LoadingObj.SetActive(false);
@@ -474,16 +472,16 @@ public class GachaHudController : HudControllerBase
 		request.Parameters.Add("first");
 		request.Method = HTTPMethods.Post;
 		HudController.GetInstance().LoadingObj.SetActive(true);
-		StartCoroutine(request.SendRequest(delegate(KwServerResponse obj)
+		StartCoroutine(request.SendRequest(delegate(KwServerResponse response)
 		{
 			HudController.GetInstance().LoadingObj.SetActive(false);
-			onComplete((obj.Content as Dictionary<string, object>));
-		}, delegate(KwServerResponse obj)
+			onComplete((response.Content as Dictionary<string, object>));
+		}, delegate(KwServerResponse response)
 		{
-			HudController.GetInstance().ShowErrorMsgDialog(obj);
+			HudController.GetInstance().ShowErrorMsgDialog(response);
 			playing = false;
 			HudController.GetInstance().LoadingObj.SetActive(false);
-		}, delegate(Exception obj)
+		}, delegate(Exception exception)
 		{
 			HudController.GetInstance().ShowModalDialog("Error", "通信エラー", null, null, "はい");
 			playing = false;
@@ -557,22 +555,22 @@ public class GachaHudController : HudControllerBase
 		{
 			return;
 		}
-		float num = grid.transform.localPosition.x;
-		num = ((!(num > 0f)) ? (0f - num) : num);
-		num -= topX;
+		float gridX = grid.transform.localPosition.x;
+		gridX = ((!(gridX > 0f)) ? (0f - gridX) : gridX);
+		gridX -= topX;
 		// Example: with topX 536, spacing 20 and grid x at -1648, (1648 - 536) / 556 gives index
 		// 2; the cast truncates toward zero.
-		currIndex = (int)(num / (topX + grid.spacing.x));
+		currIndex = (int)(gridX / (topX + grid.spacing.x));
 		ScrollAnime();
 	}
 
 	public void OnClickNext()
 	{
 		KwAudioManager.GetInstance().PlayAudioByName("button_positive");
-		float num = grid.transform.localPosition.x;
-		num = ((!(num > 0f)) ? (0f - num) : num);
-		num -= topX;
-		currIndex = (int)(num / (topX + grid.spacing.x));
+		float gridX = grid.transform.localPosition.x;
+		gridX = ((!(gridX > 0f)) ? (0f - gridX) : gridX);
+		gridX -= topX;
+		currIndex = (int)(gridX / (topX + grid.spacing.x));
 		currIndex++;
 		// The bound compares against Count - 1, so Next from the last card stays on that card.
 		if (currIndex > lstFeatureGachaData.Count - 1)
@@ -589,10 +587,10 @@ public class GachaHudController : HudControllerBase
 	public void OnClickBack()
 	{
 		KwAudioManager.GetInstance().PlayAudioByName("button_negative");
-		float num = grid.transform.localPosition.x;
-		num = ((!(num > 0f)) ? (0f - num) : num);
-		num -= topX;
-		currIndex = (int)(num / (topX + grid.spacing.x));
+		float gridX = grid.transform.localPosition.x;
+		gridX = ((!(gridX > 0f)) ? (0f - gridX) : gridX);
+		gridX -= topX;
+		currIndex = (int)(gridX / (topX + grid.spacing.x));
 		currIndex--;
 		if (currIndex < 0)
 		{
@@ -633,8 +631,8 @@ public class GachaHudController : HudControllerBase
 	{
 		shield.SetActive(true);
 		// Target x is the negated index times the card step plus topX; index 0 lands at -536.
-		float num = (float)currIndex * len + topX;
-		Vector3 rePos = new Vector3(0f - num, grid.transform.localPosition.y, grid.transform.localPosition.z);
+		float targetX = (float)currIndex * len + topX;
+		Vector3 rePos = new Vector3(0f - targetX, grid.transform.localPosition.y, grid.transform.localPosition.z);
 		UpdateButton();
 		HOTween.To(grid.transform, 0.2f, new TweenParms().Prop("localPosition", rePos).Ease(EaseType.Linear).OnComplete(delegate
 		{
@@ -653,28 +651,26 @@ public class GachaHudController : HudControllerBase
 
 	private void GetAlreadyReceivedGachaList()
 	{
-		string @string = PlayerPrefs.GetString("GOT_GACHA_JSON", string.Empty);
+		string savedJson = PlayerPrefs.GetString("GOT_GACHA_JSON", string.Empty);
 		if (lstGotGachaItem == null)
 		{
 			lstGotGachaItem = new Dictionary<string, List<int>>();
 		}
 		lstGotGachaItem.Clear();
-		if (!@string.Equals(string.Empty))
+		if (!savedJson.Equals(string.Empty))
 		{
 			// A stored value that is not a JSON object, or holds an entry that is not a comma list
 			// of integers, throws here.
-			Dictionary<string, object> dictionary = Json.Deserialize(@string) as Dictionary<string, object>;
-			foreach (string key in dictionary.Keys)
+			Dictionary<string, object> savedTable = Json.Deserialize(savedJson) as Dictionary<string, object>;
+			foreach (string key in savedTable.Keys)
 			{
-				List<int> list = new List<int>();
-				string text = Convert.ToString(dictionary[key]);
-				string[] array = text.Split(',');
-				for (int i = 0; i < array.Length; i++)
+				List<int> ids = new List<int>();
+				string[] idTexts = Convert.ToString(savedTable[key]).Split(',');
+				for (int i = 0; i < idTexts.Length; i++)
 				{
-					int item = int.Parse(array[i]);
-					list.Add(item);
+					ids.Add(int.Parse(idTexts[i]));
 				}
-				lstGotGachaItem.Add(key, list);
+				lstGotGachaItem.Add(key, ids);
 			}
 		}
 	}
@@ -687,10 +683,10 @@ public class GachaHudController : HudControllerBase
 		bool result = false;
 		if (lstGotGachaItem.ContainsKey(type))
 		{
-			List<int> list = lstGotGachaItem[type];
-			for (int i = 0; i < list.Count; i++)
+			List<int> gotIds = lstGotGachaItem[type];
+			for (int i = 0; i < gotIds.Count; i++)
 			{
-				if (list[i] == itemId)
+				if (gotIds[i] == itemId)
 				{
 					result = true;
 					break;
@@ -709,36 +705,36 @@ public class GachaHudController : HudControllerBase
 		// Duplicates are skipped, so a repeat win neither adds an id nor rewrites storage.
 		if (!IsGotGachaItem(type, itemId))
 		{
-			List<int> list = lstGotGachaItem[type];
-			list.Add(itemId);
-			lstGotGachaItem[type] = list;
+			List<int> gotIds = lstGotGachaItem[type];
+			gotIds.Add(itemId);
+			lstGotGachaItem[type] = gotIds;
 			SaveToJsonLocal();
 		}
 	}
 
 	private void SaveToJsonLocal()
 	{
-		string text = string.Empty;
+		string json = string.Empty;
 		if (lstGotGachaItem.Count > 0)
 		{
-			text += "{";
+			json += "{";
 			foreach (string key in lstGotGachaItem.Keys)
 			{
-				string empty = string.Empty;
+				string idList = string.Empty;
 				for (int i = 0; i < lstGotGachaItem[key].Count; i++)
 				{
 					// Ids are comma-joined with no trailing comma, the format
 					// GetAlreadyReceivedGachaList splits on.
-					empty = ((i != lstGotGachaItem[key].Count - 1) ? (empty + lstGotGachaItem[key][i] + ",") : (empty + lstGotGachaItem[key][i]));
+					idList = ((i != lstGotGachaItem[key].Count - 1) ? (idList + lstGotGachaItem[key][i] + ",") : (idList + lstGotGachaItem[key][i]));
 				}
-				text = text + "\"" + key + "\":\"" + empty + "\",";
+				json = json + "\"" + key + "\":\"" + idList + "\",";
 			}
 			// Drops the last comma after the final key; with no keys an empty string is saved,
 			// which the loader reads as nothing won.
-			text = text.Substring(0, text.Length - 1);
-			text += "}";
+			json = json.Substring(0, json.Length - 1);
+			json += "}";
 		}
-		PlayerPrefs.SetString("GOT_GACHA_JSON", text);
+		PlayerPrefs.SetString("GOT_GACHA_JSON", json);
 		PlayerPrefs.Save();
 	}
 
