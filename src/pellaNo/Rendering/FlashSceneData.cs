@@ -359,8 +359,7 @@ namespace pellaNo.Rendering
 					
 					if( !slotExists )
 					{
-						var newSlot = new SCustomizationSlot( cSlotName );
-						slots.Add( newSlot );
+						slots.Add( new SCustomizationSlot( cSlotName ) );
 					}
 					
 					// Read the sprite data
@@ -663,8 +662,7 @@ namespace pellaNo.Rendering
 					
 					if( !slotExists )
 					{
-						var newSlot = new SCustomizationSlot( cSlotName );
-						slots.Add( newSlot );
+						slots.Add( new SCustomizationSlot( cSlotName ) );
 					}
 					
 					// Read the sprite data
