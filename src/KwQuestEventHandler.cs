@@ -322,12 +322,12 @@ public class KwQuestEventHandler
         var eventData = new QuestEventData();
         eventData.eventType = "AFTERDO";
         eventData.eventParams = new List<string>();
-        var dic = (param as Dictionary<string, object>);
+        var callbackData = (param as Dictionary<string, object>);
         // Only read for its side effect of requiring the key: a missing "chat_node_name" throws
         // before any event runs.
-        var text = Convert.ToString(dic["chat_node_name"]); //これでイベント起動したチャット名が取れます
-        var paramss = Convert.ToString(dic["event_param"]); //配列
-        List<object> paramsArray = Json.Deserialize(paramss) as List<object>;
+        var chatNodeName = Convert.ToString(callbackData["chat_node_name"]); //これでイベント起動したチャット名が取れます
+        var eventParamJson = Convert.ToString(callbackData["event_param"]); //配列
+        List<object> paramsArray = Json.Deserialize(eventParamJson) as List<object>;
         // An empty array only logs a warning and runs nothing. A non-array value leaves
         // paramsArray null and throws here.
         if (paramsArray.Count > 0)
@@ -461,17 +461,17 @@ public class KwQuestEventHandler
     private static void VisitFriendHome(QuestEventData eventData)
     {
         RoomService.GetInstance().GetRoomData(eventData.eventParams[0], eventData.eventParams[1],
-                (obj) =>
+                (response) =>
                 {
-                    RoomInitializer.friendRoomJson = Json.Serialize(obj.Content, false);
+                    RoomInitializer.friendRoomJson = Json.Serialize(response.Content, false);
                     RoomInitializer.friendID = Convert.ToInt32(eventData.eventParams[0]);
                     gtGameManager.StartSceneTransition("Shibuya_Building_3", null, true);
                 },
-                (obj) =>
+                (response) =>
                 {
                     HudController.GetInstance().ShowModalDialog("通信エラー", "部屋情報が取得できませんでした", null, null, "はい");
                 },
-                (obj) =>
+                (exception) =>
                 {
                     HudController.GetInstance().ShowModalDialog("通信エラー", "部屋情報が取得できませんでした", null, null, "はい");
                 });
@@ -485,7 +485,7 @@ public class KwQuestEventHandler
     private static void BecomeFriend(QuestEventData eventData)
     {
         KwUserDataService.GetInstance().BecomeFrinend(
-                (obj) =>
+                (response) =>
                 {
                     HudController.GetInstance().ShowYesNoModalDialog(
                             "フォロー完了",
@@ -501,12 +501,12 @@ public class KwQuestEventHandler
                             "部屋に遊びに行く",
                             "OK");
                 },
-                (obj) =>
+                (response) =>
                 {
                     // Error codes 5001 and 5002 each show a fixed message with no retry. Any other
                     // error, and the last callback, offer a retry that calls this method again
                     // with the same event data.
-                    if (obj.ErrorCode == 5001)
+                    if (response.ErrorCode == 5001)
                     {
                         HudController.GetInstance().ShowModalDialog(
                             "確認",
@@ -515,7 +515,7 @@ public class KwQuestEventHandler
                             null,
                             "はい");
                     }
-                    else if (obj.ErrorCode == 5002)
+                    else if (response.ErrorCode == 5002)
                     {
                         HudController.GetInstance().ShowModalDialog(
                             "確認",
@@ -541,7 +541,7 @@ public class KwQuestEventHandler
                             "いいえ");
                     }
                 },
-                (obj) =>
+                (exception) =>
                 {
                     HudController.GetInstance().ShowYesNoModalDialog(
                             "エラー",
