@@ -113,13 +113,13 @@ public class KwSystemManager : MonoBehaviour {
 		gtVariableTable.Create(new VariableTableInfo());
 		
 		foreach (var key in variables.Keys) {
-			int k;
+			int numericKey;
     		// Only integer keys are applied. For example, key "12" with value 3 sets slot 12 to 3;
     		// key "abc" is logged and skipped.
-    		bool isNumeric  = int.TryParse(key, out k);
+    		bool isNumeric  = int.TryParse(key, out numericKey);
     		if(isNumeric) 
 			{
-				gtVariableTable.SetValue(k, System.Convert.ToInt32(variables[key]));
+				gtVariableTable.SetValue(numericKey, System.Convert.ToInt32(variables[key]));
 			} else {
 				Debug.LogWarning("Invalid Value Detected ="+key);
 			}
@@ -142,10 +142,10 @@ public class KwSystemManager : MonoBehaviour {
 			// Each quest entry must be a dictionary holding "ts" and "goals". A missing key or a
 			// wrong type throws, and InitializeSyncValues catches it, so the rest of the quests
 			// are skipped.
-			Dictionary<string, object> v = (Dictionary<string, object>)variables[key];
-			uint timestamp = System.Convert.ToUInt32(v["ts"]);
+			Dictionary<string, object> questEntry = (Dictionary<string, object>)variables[key];
+			uint timestamp = System.Convert.ToUInt32(questEntry["ts"]);
 			// The direct cast only works if the decoded "goals" value is already a bool array.
-			bool[] goalStates = (bool[])v["goals"];
+			bool[] goalStates = (bool[])questEntry["goals"];
 			gtSingleton<QuestDataManager>.Instance.RestartQuest(questId, timestamp, goalStates);
 		}
 	}
@@ -154,20 +154,20 @@ public class KwSystemManager : MonoBehaviour {
 	{
 		foreach (var key in variables.Keys) {
 			string projectId = key;
-			Dictionary<string, object> v = (Dictionary<string, object>)variables[key];
-			uint timestamp = System.Convert.ToUInt32(v["ts"]);
-			int progress = System.Convert.ToInt32(v["progress"]);
+			Dictionary<string, object> projectEntry = (Dictionary<string, object>)variables[key];
+			uint timestamp = System.Convert.ToUInt32(projectEntry["ts"]);
+			int progress = System.Convert.ToInt32(projectEntry["progress"]);
 			// Each partner entry must be a dictionary holding "type", "id" and "scene_name". "id"
 			// is converted to an int uid.
-			object[] partner = (object[])v["partner"];
+			object[] partner = (object[])projectEntry["partner"];
 			
 			List<KwProjectPartner> listPartner = new List<KwProjectPartner>();
 			foreach (Dictionary<string, object> partnerBuff in partner) {
-			    KwProjectPartner p = new KwProjectPartner();
-				p.type = Convert.ToString(partnerBuff["type"]);
-				p.uid = Convert.ToInt32(partnerBuff["id"]);
-				p.scene_name = Convert.ToString(partnerBuff["scene_name"]);
-			    listPartner.Add(p);
+			    KwProjectPartner projectPartner = new KwProjectPartner();
+				projectPartner.type = Convert.ToString(partnerBuff["type"]);
+				projectPartner.uid = Convert.ToInt32(partnerBuff["id"]);
+				projectPartner.scene_name = Convert.ToString(partnerBuff["scene_name"]);
+			    listPartner.Add(projectPartner);
 			}
 			
 			gtStaticComponent<gtProjectManager>.Instance.RestartProject(projectId, timestamp, progress, listPartner);
@@ -183,7 +183,7 @@ public class KwSystemManager : MonoBehaviour {
 		try {
 			// The section is serialised and parsed again only to count its entries. An empty
 			// object gives Count 0, so local variables are left untouched.
-			string variableJsonString = MiniJSON.Json.Serialize((object)contents["variable"], true);
+			string variableJsonString = MiniJSON.Json.Serialize(contents["variable"], true);
 			JSONNode variableNode = SimpleJSON.JSON.Parse(variableJsonString);
 			if (variableNode.Count > 0) {
 				// Unlike "quest" and "project", "variable" is read without a ContainsKey check. If
@@ -199,7 +199,7 @@ public class KwSystemManager : MonoBehaviour {
 		try {
 			if(contents.ContainsKey("quest"))
 			{
-				string questJsonString = MiniJSON.Json.Serialize((object)contents["quest"], true);
+				string questJsonString = MiniJSON.Json.Serialize(contents["quest"], true);
 				JSONNode questNode = SimpleJSON.JSON.Parse(questJsonString);
 				if (questNode.Count > 0) {
 					Dictionary<string, object> questDict = (Dictionary<string, object>)contents["quest"];
@@ -214,7 +214,7 @@ public class KwSystemManager : MonoBehaviour {
 		try {
 			if(contents.ContainsKey("project"))
 			{
-				string projectJsonString = MiniJSON.Json.Serialize((object)contents["project"], true);
+				string projectJsonString = MiniJSON.Json.Serialize(contents["project"], true);
 				JSONNode projectNode = SimpleJSON.JSON.Parse(projectJsonString);
 				if (projectNode.Count > 0) {
 					Dictionary<string, object> projectDict = (Dictionary<string, object>)contents["project"];
@@ -235,7 +235,7 @@ public class KwSystemManager : MonoBehaviour {
 	{
 		// A failed sync calls this method again with no delay and no limit on tries, so the game
 		// waits until the server answers.
-		SyncVariables((obj) => {
+		SyncVariables((response) => {
 			// Local state is wiped only after a successful response, so a failed request leaves
 			// the current save as it is.
 			gtSerializationManager.WipeSave();
@@ -250,13 +250,13 @@ public class KwSystemManager : MonoBehaviour {
 				PlayerPrefs.SetString("actionCallbackQueue", string.Empty);
 				PlayerPrefs.Save();
 			
-			Dictionary<string, object> contents = (Dictionary<string, object>)obj.Content;
+			Dictionary<string, object> contents = (Dictionary<string, object>)response.Content;
 			InitializeSyncValues(contents, onCompleteSync);
-		}, (obj) => { 
+		}, (response) => { 
 			// When error we must re-try sync until sync success
 			// this will to be game stuck until sync success
 			SyncSaveData(onCompleteSync);
-		}, (obj) => {
+		}, (exception) => {
 			// When exception occur we must re-try sync
 			// this will to be game stuck until sync success
 			SyncSaveData(onCompleteSync);});
@@ -276,14 +276,14 @@ public class KwSystemManager : MonoBehaviour {
 				delegate(object a) {
 					// Unlike SyncSaveData, this path does not clear hint data or call the UI
 					// cleanups, because the app quits afterwards.
-					SyncVariables((obj) => {
+					SyncVariables((response) => {
 						gtSerializationManager.WipeSave();
 						gtSingleton<QuestDataManager>.Instance.GetActiveQuests().Clear();
 						gtStaticComponent<gtProjectManager>.Instance.ProjectInstances.Clear();
 							PlayerPrefs.SetString("actionQueue", string.Empty);
 							PlayerPrefs.SetString("actionCallbackQueue", string.Empty);
 							PlayerPrefs.Save();
-						Dictionary<string, object> contents = (Dictionary<string, object>)obj.Content;
+						Dictionary<string, object> contents = (Dictionary<string, object>)response.Content;
 						InitializeSyncValues(contents, () => { //Call Back
 							// HasSaveData is set after the sync, so it is saved as 1 whatever the
 							// server sent.
@@ -295,9 +295,9 @@ public class KwSystemManager : MonoBehaviour {
 					            UnityEngine.Application.Quit();
 					        });
 						});
-					}, (obj) => { 
+					}, (response) => { 
 						RestartGame();
-					}, (obj) => { 
+					}, (exception) => { 
 						RestartGame();
 					});
 				}
@@ -532,7 +532,7 @@ public class KwSystemManager : MonoBehaviour {
 		StartCoroutine(request.SendRequest(
 				response => {
 					List<KwFeedDataModel> lstFeed = null;
-					string json = JsonWriter.Serialize((object)response.Content);
+					string json = JsonWriter.Serialize(response.Content);
 					if(json.Length > 4)
 					{
 						lstFeed = KwFeedDataHandler.GetFeedData(response.Content);
@@ -667,7 +667,7 @@ public class KwSystemManager : MonoBehaviour {
 		StartCoroutine(request.SendRequest(
 				response => {
 					List<KwPlayerRelationDataModel> lstRelation = null;
-					string json = JsonWriter.Serialize((object)response.Content);
+					string json = JsonWriter.Serialize(response.Content);
 					if(json.Length > 4)
 					{
 						lstRelation = KwPlayerDataHandler.GetPlayerRelation(response.Content);
@@ -701,7 +701,7 @@ public class KwSystemManager : MonoBehaviour {
 		StartCoroutine(request.SendRequest(
 				response => {
 					List<KwPlayerRelationDataModel> lstRelation = null;
-					string json = JsonWriter.Serialize((object)response.Content);
+					string json = JsonWriter.Serialize(response.Content);
 					if(json.Length > 4)
 					{
 						lstRelation = KwPlayerDataHandler.GetPlayerRelation(response.Content);
@@ -730,7 +730,7 @@ public class KwSystemManager : MonoBehaviour {
 		StartCoroutine(request.SendRequest(
 				response => {
 					List<KwPlayerRelationDataModel> lstRelation = null;
-					string json = JsonWriter.Serialize((object)response.Content);
+					string json = JsonWriter.Serialize(response.Content);
 					if(json.Length > 4)
 					{
 						lstRelation = KwPlayerDataHandler.GetPlayerRelation(response.Content);
@@ -759,7 +759,7 @@ public class KwSystemManager : MonoBehaviour {
 		StartCoroutine(request.SendRequest(
 				response => {
 					List<KwPlayerRelationDataModel> lstRelation = null;
-					string json = JsonWriter.Serialize((object)response.Content);
+					string json = JsonWriter.Serialize(response.Content);
 					if(json.Length > 4)
 					{
 						lstRelation = KwPlayerDataHandler.GetPlayerRelation(response.Content);
@@ -920,7 +920,7 @@ public class KwSystemManager : MonoBehaviour {
 		StartCoroutine(request.SendRequest(
 				response => {
 					List<KwLeaderboardData> lstLeaderboard = null;
-					string json = JsonWriter.Serialize((object)response.Content);
+					string json = JsonWriter.Serialize(response.Content);
 					if(json.Length > 4)
 					{
 						lstLeaderboard = KwLeaderboardHandler.GetListLeaderboardInfo(response.Content);
@@ -945,8 +945,8 @@ public class KwSystemManager : MonoBehaviour {
 				response => {
 					int nGiftCount;
 					// The handler fills both the list and the total count from one response.
-					List<KwGiftData> lstLeaderboard = KwGiftDataHandler.GetGiftData(response.Content, out nGiftCount);
-					if (OnSucess != null) OnSucess(nGiftCount, lstLeaderboard);
+					List<KwGiftData> lstGift = KwGiftDataHandler.GetGiftData(response.Content, out nGiftCount);
+					if (OnSucess != null) OnSucess(nGiftCount, lstGift);
 				}, 
 				OnError, OnException));
 	}
@@ -1050,7 +1050,7 @@ public class KwSystemManager : MonoBehaviour {
 		
 		StartCoroutine(request.SendRequest(
 				response => {
-                        string json = JsonWriter.Serialize((object)response.Content);
+                        string json = JsonWriter.Serialize(response.Content);
                         List<KwMyPhotoBoothData> lstPhotoBooth = null;
 						// This check uses > 0, not > 4, so empty JSON such as "[]" still goes to
 						// the handler.
