@@ -81,13 +81,13 @@ public class ModalDialogController : MonoBehaviour
 	{
 		// Counts text lines of 36 units each. Each line adds 36 to a 470 base, e.g. a preferred
 		// height of 100 gives 2 lines and a height of 542.
-		int num = (int)(this.mainText.preferredHeight / 36f);
-		if (num < 0)
+		int lineCount = (int)(this.mainText.preferredHeight / 36f);
+		if (lineCount < 0)
 		{
-			num = 1;
+			lineCount = 1;
 		}
-		RectTransform component = base.GetComponent<RectTransform>();
-		component.sizeDelta = new Vector2(component.sizeDelta.x, (float)(470 + 36 * num));
+		RectTransform dialogRect = base.GetComponent<RectTransform>();
+		dialogRect.sizeDelta = new Vector2(dialogRect.sizeDelta.x, (float)(470 + 36 * lineCount));
 	}
 
 	public void SetButtonSizeByText()
@@ -106,15 +106,15 @@ public class ModalDialogController : MonoBehaviour
 
 	public void SetTitleBGByTitleText()
 	{
-		RectTransform component = this.titleBG.GetComponent<RectTransform>();
+		RectTransform titleBGRect = this.titleBG.GetComponent<RectTransform>();
 		// Widens the title background to the title text plus 50 units of padding.
-		component.sizeDelta = new Vector2(this.titleText.preferredWidth + 50f, component.sizeDelta.y);
+		titleBGRect.sizeDelta = new Vector2(this.titleText.preferredWidth + 50f, titleBGRect.sizeDelta.y);
 	}
 
 	public virtual void SetMenuButtonType()
 	{
-		RectTransform component = this.okButton.GetComponent<RectTransform>();
-		Vector2 anchoredPosition = component.anchoredPosition;
+		RectTransform okButtonRect = this.okButton.GetComponent<RectTransform>();
+		Vector2 anchoredPosition = okButtonRect.anchoredPosition;
 		switch (this.buttonType)
 		{
 		case ModalDialogButtonType.OK:
@@ -124,7 +124,7 @@ public class ModalDialogController : MonoBehaviour
 			{
 				this.loadingIcon.SetActive(false);
 			}
-			component.anchoredPosition = new Vector2(0f, anchoredPosition.y);
+			okButtonRect.anchoredPosition = new Vector2(0f, anchoredPosition.y);
 			break;
 		case ModalDialogButtonType.OKCancel:
 			this.okButton.gameObject.SetActive(true);
@@ -134,7 +134,7 @@ public class ModalDialogController : MonoBehaviour
 				this.loadingIcon.SetActive(false);
 			}
 			// With two buttons, OK moves 100 units right of centre. A single OK button is centred.
-			component.anchoredPosition = new Vector2(100f, anchoredPosition.y);
+			okButtonRect.anchoredPosition = new Vector2(100f, anchoredPosition.y);
 			break;
 		case ModalDialogButtonType.Loading:
 			this.okButton.gameObject.SetActive(false);
@@ -143,7 +143,7 @@ public class ModalDialogController : MonoBehaviour
 			{
 				this.loadingIcon.SetActive(true);
 			}
-			component.anchoredPosition = new Vector2(100f, anchoredPosition.y);
+			okButtonRect.anchoredPosition = new Vector2(100f, anchoredPosition.y);
 			// Spins the loading icon endlessly. The tween is started on every setup as Loading.
 			if (this.loadingIcon != null)
 			{
