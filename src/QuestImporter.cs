@@ -81,8 +81,7 @@ public class QuestImporter : gtStaticComponent<QuestImporter>
             // Parse chat list
             if (data.ContainsKey("chat"))
             {
-                string filename =  file.name;
-                ChatTreeData chatData = ParseChatData(filename, data["chat"].AsObject);
+                ChatTreeData chatData = ParseChatData(file.name, data["chat"].AsObject);
                 SetChatNodeInfo(chatData);
                 gtSingleton<ChatDataManager>.Instance.AddChatTreeToList(chatData);
             }
@@ -415,13 +414,13 @@ public class QuestImporter : gtStaticComponent<QuestImporter>
 
         if (data.ContainsKey("fan_update"))
         {
-            JSONClass feedUpdate = data["fan_update"].AsObject;
+            JSONClass fanUpdate = data["fan_update"].AsObject;
             outcome.feedUpdate.isFanBonus = true;
             // These values must be integer strings, or int.Parse throws. Without fan_update the
             // bonus fields are zeroed.
-            outcome.feedUpdate.base_value = int.Parse((string)feedUpdate["base_value"]);
-            outcome.feedUpdate.bonus_value = int.Parse((string)feedUpdate["bonus_value"]);
-            outcome.feedUpdate.complete_value = int.Parse((string)feedUpdate["complete_value"]);
+            outcome.feedUpdate.base_value = int.Parse((string)fanUpdate["base_value"]);
+            outcome.feedUpdate.bonus_value = int.Parse((string)fanUpdate["bonus_value"]);
+            outcome.feedUpdate.complete_value = int.Parse((string)fanUpdate["complete_value"]);
         }
         else
         {
