@@ -124,10 +124,10 @@ namespace veldeRex.DebugTool {
 						// The object[] cast relies on array covariance, so it holds when Content
 						// is a Dictionary<string, object>[]. An empty array logs nothing.
 						if (((object[]) response.Content).Length > 0) {
-							foreach (Dictionary<string, object> r in ((Dictionary<string, object>[]) response.Content)) {
-								gtLogger.Log(r["uid"].ToString());
-								gtLogger.Log(r["mutual"].ToString());
-								gtLogger.Log(r["friendship"].ToString());
+							foreach (Dictionary<string, object> following in ((Dictionary<string, object>[]) response.Content)) {
+								gtLogger.Log(following["uid"].ToString());
+								gtLogger.Log(following["mutual"].ToString());
+								gtLogger.Log(following["friendship"].ToString());
 							}
 						}
 					}
@@ -146,16 +146,16 @@ namespace veldeRex.DebugTool {
 					else {
 						gtLogger.LogSuccess(response.Content.ToString());
 						if (((object[]) response.Content).Length > 0) {
-							foreach (Dictionary<string, object> r in ((Dictionary<string, object>[]) response.Content)) {
+							foreach (Dictionary<string, object> feedEntry in ((Dictionary<string, object>[]) response.Content)) {
 								// Every key of the entry is logged before the named fields, which
 								// shows the full shape of the reply.
-								foreach (string key in r.Keys)
+								foreach (string key in feedEntry.Keys)
 									gtLogger.Log(key);
-								gtLogger.Log("ふぃーど(" + r["posted_at"] + ")");
+								gtLogger.Log("ふぃーど(" + feedEntry["posted_at"] + ")");
 								// Per-post fields come from the nested "data" dictionary, while
 								// posted_at, num_favorited and is_favorited_by_you come from the
 								// outer entry.
-								Dictionary<string, object> data = (Dictionary<string,object>) r["data"];
+								Dictionary<string, object> data = (Dictionary<string,object>) feedEntry["data"];
 								gtLogger.Log(string.Format("投稿ID {0}", data["id"]));
 								gtLogger.Log(string.Format("メンション {0}", data["mentions"]));
 								gtLogger.Log(string.Format("本文「{0}」", data["text"]));
@@ -163,8 +163,8 @@ namespace veldeRex.DebugTool {
 								gtLogger.Log(string.Format("返信先 {0}", data["in_reply_to"]));
 								gtLogger.Log(string.Format("投稿日時 {0}", data["created_at"]));
 
-								gtLogger.Log(string.Format("ファボ数 {0}", r["num_favorited"]));
-								gtLogger.Log(string.Format("自分ファボった?: {0}", r["is_favorited_by_you"]));
+								gtLogger.Log(string.Format("ファボ数 {0}", feedEntry["num_favorited"]));
+								gtLogger.Log(string.Format("自分ファボった?: {0}", feedEntry["is_favorited_by_you"]));
 							}
 						}
 					}
@@ -195,8 +195,8 @@ namespace veldeRex.DebugTool {
 						gtLogger.LogError(response.ErrorCode.ToString(), response.Reason);
 					else
 						gtLogger.LogSuccess(response.Content.ToString());
-					foreach (Dictionary<string, object> r in ((Dictionary<string, object>[]) response.Content)) {
-						gtLogger.Log(string.Format("{0}x{1}({2})", r["id"].ToString(), r["quantity"].ToString(), r["giftable_quantity"].ToString()));
+					foreach (Dictionary<string, object> closetEntry in ((Dictionary<string, object>[]) response.Content)) {
+						gtLogger.Log(string.Format("{0}x{1}({2})", closetEntry["id"].ToString(), closetEntry["quantity"].ToString(), closetEntry["giftable_quantity"].ToString()));
 					}
 				}));
 		}
