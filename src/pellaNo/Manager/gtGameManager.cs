@@ -544,8 +544,8 @@ namespace pellaNo.Manager
 				// Reminder 2 is booked only while at least one project instance exists.
 				// GetLastTimeOfActiveProject is treated as a number of seconds from now.
 				if(projectManager.ProjectInstances.Count != 0){
-					uint times = projectManager.GetLastTimeOfActiveProject();
-					LocalNotificationManager.GetInstance().InitiLocalNotification(DateTime.Now.AddSeconds((double)times), "お仕事が終わったよ！みんなの反応が楽しみだね♪", "time", 2);
+					uint secondsUntilDone = projectManager.GetLastTimeOfActiveProject();
+					LocalNotificationManager.GetInstance().InitiLocalNotification(DateTime.Now.AddSeconds((double)secondsUntilDone), "お仕事が終わったよ！みんなの反応が楽しみだね♪", "time", 2);
 				}
 				//notificationId 3 ~ 8 一定時間経ったらファンの存在をお知らせする
 				LocalNotificationManager.GetInstance().InitiLocalNotification(DateTime.Now.AddHours(24), "ファンのみんながあなたのことを待ってるよ♪", "time", 3);
@@ -1400,12 +1400,12 @@ namespace pellaNo.Manager
 
 		private string MakeBaseWebBuildURL()
 		{
-			string retval = gtStaticComponent<gtNetworkManager>.Instance.webBuildServerAddress;
+			string serverAddress = gtStaticComponent<gtNetworkManager>.Instance.webBuildServerAddress;
 			string dir = PlayerPrefs.GetString("webBuildFolder");
 
-			if (retval[retval.Length - 1] != '/')
+			if (serverAddress[serverAddress.Length - 1] != '/')
 			{
-				retval += '/';
+				serverAddress += '/';
 			}
 
 			if (dir[dir.Length - 1] != '/')
@@ -1413,7 +1413,7 @@ namespace pellaNo.Manager
 				dir += '/';
 			}
 
-			return retval + dir;
+			return serverAddress + dir;
 		}
 
 		private IEnumerator FetchWebBuildAssetBundles()
