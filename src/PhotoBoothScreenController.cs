@@ -378,21 +378,21 @@ public class PhotoBoothScreenController : MonoBehaviour {
 				PlayerPhotoBoothDataManager.Instance.ClearData ();
 				HudController.GetInstance().LoadingObj.gameObject.SetActive (true);
 				KwSystemManager.Instance.GetPhotoBoothData (
-					(List<KwMyPhotoBoothData> lst) => {
+					(List<KwMyPhotoBoothData> photoBoothItems) => {
 						HudController.GetInstance().LoadingObj.gameObject.SetActive (false);
 						updateServerData = true;
-						foreach (KwMyPhotoBoothData serverData in lst) {
+						foreach (KwMyPhotoBoothData serverData in photoBoothItems) {
 							PlayerPhotoBoothDataManager.Instance.AddItem (serverData);
 						}
 						InitBGPoseAllButton ();
 					},
-					(KwServerResponse obj) => {
+					(KwServerResponse response) => {
 						HudController.GetInstance().LoadingObj.gameObject.SetActive (false);
-						HudController.GetInstance ().ShowErrorMsgDialog (obj);
+						HudController.GetInstance ().ShowErrorMsgDialog (response);
 					},
-					(System.Exception obj) => {
+					(System.Exception exception) => {
 						HudController.GetInstance().LoadingObj.gameObject.SetActive (false);
-						HudController.GetInstance ().ShowExceptionMsgDialog (obj);
+						HudController.GetInstance ().ShowExceptionMsgDialog (exception);
 				});
 			} else {
 				InitBGPoseAllButton ();
@@ -406,9 +406,9 @@ public class PhotoBoothScreenController : MonoBehaviour {
 				HudController.GetInstance().LoadingObj.SetActive (true);
 				if (nowCategory == "character") {
 					KwSystemManager.Instance.GetNPCContact (KwGameManager.Instance.PlayerInfo.UId,
-						(List<KwPlayerRelationDataModel> lst) => {
+						(List<KwPlayerRelationDataModel> contacts) => {
 							HudController.GetInstance().LoadingObj.SetActive (false);
-							PhotoBoothDataManager.Instance.InitContactsList (lst, nowCategory);
+							PhotoBoothDataManager.Instance.InitContactsList (contacts, nowCategory);
 							InitPartnerAllButton ();
 							UpdatePartnerView ();
 						}, 
@@ -422,9 +422,9 @@ public class PhotoBoothScreenController : MonoBehaviour {
 						});
 				} else {
 					KwSystemManager.Instance.GetFollowingOfUserId (KwGameManager.Instance.PlayerInfo.UId, 
-						(List<KwPlayerRelationDataModel> lst) => {
+						(List<KwPlayerRelationDataModel> contacts) => {
 							HudController.GetInstance().LoadingObj.SetActive (false);
-							PhotoBoothDataManager.Instance.InitContactsList (lst, nowCategory);
+							PhotoBoothDataManager.Instance.InitContactsList (contacts, nowCategory);
 							InitPartnerAllButton ();
 							UpdatePartnerView ();
 						},
@@ -479,8 +479,8 @@ public class PhotoBoothScreenController : MonoBehaviour {
 				// Background thumbnails are loaded by position in the list, file names "1", "2"
 				// and so on, not by data ID, so the external files must follow the list order. The
 				// load is asynchronous and sets the image whenever it finishes.
-				gtFileManager.LoadExternalTexture ("PhotoBooth", (i + 1).ToString (), (obj) => {
-					button.SetImage (obj);
+				gtFileManager.LoadExternalTexture ("PhotoBooth", (i + 1).ToString (), (texture) => {
+					button.SetImage (texture);
 				}, null, ".jpg");
 			}
 			button.SetCallBack (callback);
@@ -515,12 +515,12 @@ public class PhotoBoothScreenController : MonoBehaviour {
 		//データを表示
 		List<KwPlayerRelationDataModel> playerDataModelList = PhotoBoothDataManager.Instance.GetKwPlayerRelationDataModelList (nowCategory);
 		int i = 0;
-		foreach (KwPlayerRelationDataModel p in playerDataModelList) {
+		foreach (KwPlayerRelationDataModel relation in playerDataModelList) {
 			PhotoBoothData data = photoBoothDataList [i];
 
 			//ボタンインスタンスを生成
 			PhotoBoothListButtonController button = GameObject.Instantiate (listButtonController);
-			button.name = p.UId.ToString(); //ボタン名にユーザーIDを設定
+			button.name = relation.UId.ToString(); //ボタン名にユーザーIDを設定
 			button.transform.SetParent (contentListController.transform);
 			button.transform.localScale = Vector3.one;
 
@@ -528,10 +528,10 @@ public class PhotoBoothScreenController : MonoBehaviour {
 			button.Initialize (data);
 			if (nowCategory == "friend") {
 				button.ClearImage ();
-				InitFriendButtonSprite (button, p.UId, p.ThumbLast);
+				InitFriendButtonSprite (button, relation.UId, relation.ThumbLast);
 			} else if (nowCategory == "character") {
 				button.ClearImage ();
-				PlayerThumbnailManager.Instance.GetNPCThumbnail (p.UId, (playerThumbnail) => {
+				PlayerThumbnailManager.Instance.GetNPCThumbnail (relation.UId, (playerThumbnail) => {
 					button.SetImage (playerThumbnail);
 				});
 			}
@@ -641,8 +641,8 @@ public class PhotoBoothScreenController : MonoBehaviour {
 
 	private void LoadBG()
 	{
-		gtFileManager.LoadExternalTexture("PhotoBooth", "photobooth_" + BgData.FileName, (dt) => {
-			bgImage.sprite = Sprite.Create(dt, new Rect(0f, 0f, dt.width, dt.height), Vector2.one * 0.5f);
+		gtFileManager.LoadExternalTexture("PhotoBooth", "photobooth_" + BgData.FileName, (texture) => {
+			bgImage.sprite = Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), Vector2.one * 0.5f);
 		},null,".jpg");
 	}
 
@@ -739,8 +739,7 @@ public class PhotoBoothScreenController : MonoBehaviour {
 	}
 
 	private PhotoBoothListButtonController GetNowCategoryFirstButton() {
-		Transform child = contentListController.transform.GetChild (0);
-		return child.GetComponent<PhotoBoothListButtonController> ();
+		return contentListController.transform.GetChild (0).GetComponent<PhotoBoothListButtonController> ();
 	}
 
 	/// <summary>
