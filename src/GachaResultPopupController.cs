@@ -42,10 +42,9 @@ public class GachaResultPopupController : PopupBase
 		_onClickContinueGacha = onClickContinueGacha;
 		// All thumbnail slots are hidden first, then one is shown per sprite; more sprites than
 		// slots throws.
-		Image[] array = premiumThumbImages;
-		foreach (Image image2 in array)
+		foreach (Image thumbImage in premiumThumbImages)
 		{
-			image2.transform.parent.parent.gameObject.SetActive(false);
+			thumbImage.transform.parent.parent.gameObject.SetActive(false);
 		}
 		for (int j = 0; j < image.Length; j++)
 		{
