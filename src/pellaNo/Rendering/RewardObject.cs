@@ -329,7 +329,7 @@ public class RewardObject : MonoBehaviour
         // kill object after animation finishes
         if(triggerAnimationPrefab)
         {
-            triggerAnimationInstance = (GameObject)Instantiate(triggerAnimationPrefab.gameObject, transform.position, Quaternion.identity);
+            triggerAnimationInstance = Instantiate(triggerAnimationPrefab.gameObject, transform.position, Quaternion.identity);
             // Rendering and the sprite are switched off so the object stays alive but hidden while
             // Update waits for the animation.
             GetComponent<Renderer>().enabled = false;
