@@ -302,12 +302,12 @@ namespace pellaNo.GameSystems
 			{
 				int index = Random.Range( 0, Definition.PerClickRewards.Count );
 				// The integer Random.Range excludes Max, so amounts run from Min to Max - 1.
-				int amt = Random.Range( Definition.PerClickRewards[index].Min, Definition.PerClickRewards[index].Max );
+				int amount = Random.Range( Definition.PerClickRewards[index].Min, Definition.PerClickRewards[index].Max );
 				
 				Dictionary<object, object> rewardDict = new Dictionary<object, object>();
 				rewardDict.Add( "name", Definition.PerClickRewards[index].Name );
-				rewardDict.Add( "amount", amt );
-				gtRewardManager.Instance.GenerateReward( gameObject.transform.position, Definition.PerClickRewards[index].Name, amt );
+				rewardDict.Add( "amount", amount );
+				gtRewardManager.Instance.GenerateReward( gameObject.transform.position, Definition.PerClickRewards[index].Name, amount );
 				
 				return rewardDict;
 			}
