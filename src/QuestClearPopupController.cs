@@ -121,14 +121,14 @@ public class QuestClearPopupController : PopupBase {
 	public void OnCompleteShow()
 	{
 		contentParent.SetActive(true);
-		foreach(GameObject img in progressImages)
+		foreach(GameObject progressImage in progressImages)
 		{
 			// Each star is switched on just long enough to reach its child Image, then hidden
 			// again so ShowStars can reveal the stars one at a time.
-			img.gameObject.SetActive(true);
-			img.GetComponentInChildren<Image>().sprite = currentSpriteSet.icon;
-			img.GetComponentInChildren<Image>().SetNativeSize();
-			img.gameObject.SetActive(false);
+			progressImage.gameObject.SetActive(true);
+			progressImage.GetComponentInChildren<Image>().sprite = currentSpriteSet.icon;
+			progressImage.GetComponentInChildren<Image>().SetNativeSize();
+			progressImage.gameObject.SetActive(false);
 		}
 		foreach(Image img in progressBGParent.GetComponentsInChildren<Image>())
 		{
@@ -145,7 +145,7 @@ public class QuestClearPopupController : PopupBase {
 	/// </summary>
 	private IEnumerator ShowStars()
 	{
-		int count = (int)Mathf.Min(Mathf.FloorToInt(currentprogress/maxprogress*5f), 5);
+		int count = Mathf.Min(Mathf.FloorToInt(currentprogress/maxprogress*5f), 5);
 		for (int i = 0; i < count; i++) {
 			progressImages[i].SetActive(true);
 			yield return new WaitForSeconds (progressPopDuration);
@@ -175,9 +175,9 @@ public class QuestClearPopupController : PopupBase {
 			alphaBkgr = alpha.GetComponent<Image>();
 		}
 		
-		Color c = alphaBkgr.color;
-		c.a = 0.5f;
-		Holoville.HOTween.HOTween.To(alphaBkgr, 0.5f, new Holoville.HOTween.TweenParms().Prop("color", c).Ease(Holoville.HOTween.EaseType.Linear));
+		Color dimColor = alphaBkgr.color;
+		dimColor.a = 0.5f;
+		Holoville.HOTween.HOTween.To(alphaBkgr, 0.5f, new Holoville.HOTween.TweenParms().Prop("color", dimColor).Ease(Holoville.HOTween.EaseType.Linear));
 		
 		alpha.SetActive(true);
 		if(baseObject != null)
