@@ -62,21 +62,21 @@ public class LevelUpPopupController : PopupBase
             cameraOffset = lastCameraPosition.x - KwGameManager.GetInstance().PlayerAvatarObject.transform.position.x;
 
             animation.enabled = false;
-            float time = 0;
+            float panningDuration = 0;
             // A gap over 250 units pans the camera to exactly 250 beside the avatar, and the popup
             // waits 0.5 s for the 0.3 s pan.
             if (cameraOffset < -250)
             {
                 Camera.main.GetComponent<SceneCamera>().PanCameraTo(KwGameManager.GetInstance().PlayerAvatarObject.transform.position - Vector3.forward * 10 + Vector3.right * 250, .3f);
-                time = 0.5f;
+                panningDuration = 0.5f;
             }
             else if (cameraOffset > 250)
             {
                 Camera.main.GetComponent<SceneCamera>().PanCameraTo(KwGameManager.GetInstance().PlayerAvatarObject.transform.position - Vector3.forward * 10 - Vector3.right * 250, .3f);
-                time = 0.5f;
+                panningDuration = 0.5f;
             }
 
-            KwGameManager.BeginCoroutine(ShowPopupSequence(time, oldLv, nextLevelData, lastLevelData, isMax, OnClickOK));
+            KwGameManager.BeginCoroutine(ShowPopupSequence(panningDuration, oldLv, nextLevelData, lastLevelData, isMax, OnClickOK));
         }));
     }
 
@@ -177,9 +177,9 @@ public class LevelUpPopupController : PopupBase
 
         KwAudioManager.GetInstance().PlayAudioByName("change_tab_big");
         if (alphaBkgr == null) alphaBkgr = alpha.GetComponent<Image>();
-        Color c = alphaBkgr.color;
-        c.a = 0.5f;
-        HOTween.To(alphaBkgr, 0.5f, new TweenParms().Prop("color", c).Ease(EaseType.Linear));
+        Color dimColor = alphaBkgr.color;
+        dimColor.a = 0.5f;
+        HOTween.To(alphaBkgr, 0.5f, new TweenParms().Prop("color", dimColor).Ease(EaseType.Linear));
         alpha.SetActive(true);
 
         if (baseObject != null)
@@ -189,17 +189,17 @@ public class LevelUpPopupController : PopupBase
     }
     private void MovePlayerObject()
     {
-        FlashScene fs = KwGameManager.GetInstance().PlayerAvatarObject.GetComponent<FlashScene>();
-        lastPlayerLocalPosition = fs.transform.localPosition;
+        FlashScene avatarScene = KwGameManager.GetInstance().PlayerAvatarObject.GetComponent<FlashScene>();
+        lastPlayerLocalPosition = avatarScene.transform.localPosition;
         // Places the avatar on the side opposite the camera, clamped to ±250; e.g. offset 100
         // gives x -100.
-        fs.transform.position = new Vector3(Mathf.Max(Mathf.Min(-cameraOffset, 250), -250), fs.transform.position.y, fs.transform.position.z);
-        fs.SetSortingLayer("Hud");
+        avatarScene.transform.position = new Vector3(Mathf.Max(Mathf.Min(-cameraOffset, 250), -250), avatarScene.transform.position.y, avatarScene.transform.position.z);
+        avatarScene.SetSortingLayer("Hud");
         // Keeps the old sorting order so ResetPlayerObject can restore it when OK is pressed.
-        tempSortingOrder = fs.LayerSortingOrder;
-        fs.SetSortingOrder(50);
-        fs.gameObject.layer = LayerMask.NameToLayer("UI");
-        fs.GetComponent<Animator>().Play("22");
+        tempSortingOrder = avatarScene.LayerSortingOrder;
+        avatarScene.SetSortingOrder(50);
+        avatarScene.gameObject.layer = LayerMask.NameToLayer("UI");
+        avatarScene.GetComponent<Animator>().Play("22");
     }
 
     /// <summary>
@@ -247,12 +247,12 @@ public class LevelUpPopupController : PopupBase
         _diamondRewardCtrl.gameObject.SetActive(isHaveDiamond);
     }
 
-    private void AddRewardToList(string rewardName, int val)
+    private void AddRewardToList(string rewardName, int amount)
     {
-        gtProjectManager.ProjectReward data = new gtProjectManager.ProjectReward();
-        data.Name = rewardName;
-        data.BonusValue = val;
-        lstReward.Add(data);
+        gtProjectManager.ProjectReward reward = new gtProjectManager.ProjectReward();
+        reward.Name = rewardName;
+        reward.BonusValue = amount;
+        lstReward.Add(reward);
     }
 
     /// <summary>
@@ -283,10 +283,10 @@ public class LevelUpPopupController : PopupBase
         {
             for (int i = 0; i < lstReward.Count; i++)
             {
-                gtProjectManager.ProjectReward data = lstReward[i];
+                gtProjectManager.ProjectReward reward = lstReward[i];
                 // Each reward is spawned at the world point under the mouse or touch when the hide
                 // finishes.
-                gtRewardManager.Instance.GenerateReward((Vector2)Camera.main.ScreenToWorldPoint(Input.mousePosition), gtHelpers.Hash(data.Name), (int)data.BonusValue);
+                gtRewardManager.Instance.GenerateReward((Vector2)Camera.main.ScreenToWorldPoint(Input.mousePosition), gtHelpers.Hash(reward.Name), (int)reward.BonusValue);
             }
             if (_onClickOK != null)
             {
