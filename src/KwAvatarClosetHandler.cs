@@ -12,15 +12,15 @@ public class KwAvatarClosetHandler
 
         var data = (Dictionary<string, object>[])jsonContent;
 
-        foreach (var obj in data)
+        foreach (var closetEntry in data)
         {
             var avatarCloset = new KwMyAvatarClosetData();
 
 
             // Missing keys throw KeyNotFoundException. Convert.ToInt32 of a null value gives 0.
-            avatarCloset.Id = Convert.ToInt32(obj["id"]);
-            avatarCloset.Quantity = Convert.ToInt32(obj["quantity"]);
-            avatarCloset.GiftAbleQuatity = Convert.ToInt32(obj["giftable_quantity"]);
+            avatarCloset.Id = Convert.ToInt32(closetEntry["id"]);
+            avatarCloset.Quantity = Convert.ToInt32(closetEntry["quantity"]);
+            avatarCloset.GiftAbleQuatity = Convert.ToInt32(closetEntry["giftable_quantity"]);
             listAvatarCloset.Add(avatarCloset);
         }
 
