@@ -24,18 +24,18 @@ public class CartenController : MonoBehaviour
         {
             return;
         }
-        var verts = this.leftCurtainMesh.mesh.vertices;
-        var verts2 = this.RightCurtainMesh.mesh.vertices;
+        var leftVerts = this.leftCurtainMesh.mesh.vertices;
+        var rightVerts = this.RightCurtainMesh.mesh.vertices;
         // Only the first four vertices follow their marker objects, so each vertex array needs at
         // least four entries.
         for (int i = 0; i < 4; ++i)
         {
-            verts[i] = this.leftCurtainVerts[i].transform.localPosition;
-            verts2[i] = this.rightCurtainVerts[i].transform.localPosition;
+            leftVerts[i] = this.leftCurtainVerts[i].transform.localPosition;
+            rightVerts[i] = this.rightCurtainVerts[i].transform.localPosition;
         }
 
-        this.leftCurtainMesh.mesh.vertices = verts;
-        this.RightCurtainMesh.mesh.vertices = verts2;
+        this.leftCurtainMesh.mesh.vertices = leftVerts;
+        this.RightCurtainMesh.mesh.vertices = rightVerts;
 
         // The bounds are recalculated because the vertices moved, which keeps culling correct.
         this.leftCurtainMesh.mesh.RecalculateBounds();
