@@ -115,8 +115,8 @@ public class InheritDialogController : PopupBase {
 	public void ShowAlertDialog(string title, string content, string btnTitle, System.Action onClickOk = null)
 	{
 		if (alertDialog == null) {
-			GameObject l_goAlertDialog = HudController.GetInstance().CreateObject(alertPrefab, PopupHudBase.Instance.gameObject, Vector3.zero);
-			alertDialog = l_goAlertDialog.GetComponent<InheritPublicCodeAlertDialog>();
+			GameObject alertObject = HudController.GetInstance().CreateObject(alertPrefab, PopupHudBase.Instance.gameObject, Vector3.zero);
+			alertDialog = alertObject.GetComponent<InheritPublicCodeAlertDialog>();
 		}
 		alertDialog.Initialize(title, content, btnTitle, onClickOk);
 	}
@@ -124,8 +124,8 @@ public class InheritDialogController : PopupBase {
 	private void ShowDetail(string code, string pass)
 	{
 		if (detailDialog == null) {
-			GameObject l_goDetailDialog = HudController.GetInstance().CreateObject(detailPrefab, PopupHudBase.Instance.gameObject, Vector3.zero);
-			detailDialog = l_goDetailDialog.GetComponent<InheritDetailCodeDialog>();
+			GameObject detailObject = HudController.GetInstance().CreateObject(detailPrefab, PopupHudBase.Instance.gameObject, Vector3.zero);
+			detailDialog = detailObject.GetComponent<InheritDetailCodeDialog>();
 		}
 		// Closing the detail dialog destroys it, so the next issued code instantiates a new one.
 		detailDialog.Initialize(code, pass, () => {
