@@ -115,10 +115,10 @@ public class FeedNotificationController : MonoBehaviour
 		if(_content.notificationType == GameNotificationType.Activity && _content.from_type == "user")
 		{
 			KwSystemManager.Instance.GetUserInfo(false, _content.from_id,
-				delegate(KwPlayerDataModel obj)
+				delegate(KwPlayerDataModel player)
 				{
 					KwGameManager.BeginCoroutine(
-							PlayerThumbnailManager.Instance.GetThumbnail(_content.from_id.ToString(), obj.ThumbLast,
+							PlayerThumbnailManager.Instance.GetThumbnail(_content.from_id.ToString(), player.ThumbLast,
 								delegate(Sprite sprite)
 								{
 									if(sprite != null){
@@ -132,7 +132,7 @@ public class FeedNotificationController : MonoBehaviour
 							)
 					);
 
-					_txtFeedName.text = obj.Name;
+					_txtFeedName.text = player.Name;
 				}, null, null
 			);
 
@@ -156,10 +156,10 @@ public class FeedNotificationController : MonoBehaviour
 			}
 			else
 			{
-				gtFileManager.LoadExternalTexture("NPC",npc.Id.ToString(),delegate(Texture2D obj){
-					SetAvata(AppUtility.CreateSpriteByTexture2D(obj));
+				gtFileManager.LoadExternalTexture("NPC",npc.Id.ToString(),delegate(Texture2D texture){
+					SetAvata(AppUtility.CreateSpriteByTexture2D(texture));
 					// Kept so OnDestroy can free the texture behind the avatar sprite.
-					tex = obj;
+					tex = texture;
 				},delegate{
 					SetAvata(Resources.Load<Sprite>("Image/player_default_thumbnail"));
 				}, ".png");
@@ -299,14 +299,14 @@ public class FeedNotificationController : MonoBehaviour
 	/// Dos swipe object.
 	/// </summary>
 	/// <param name="time">Time.</param>
-	/// <param name="obj">Object.</param>
-	/// <param name="des">Des.</param>
+	/// <param name="target">Target.</param>
+	/// <param name="destination">Destination.</param>
 	/// <param name="type">Type.</param>
 	/// <param name="onFinish">On finish.</param>
-	private void DoSwipeObject(float time, GameObject obj, Vector3 des, EaseType type, Action onFinish)
+	private void DoSwipeObject(float time, GameObject target, Vector3 destination, EaseType type, Action onFinish)
 	{
-		HOTween.To(obj.transform, time, new TweenParms()
-		           .Prop("localPosition",des)
+		HOTween.To(target.transform, time, new TweenParms()
+		           .Prop("localPosition",destination)
 		           .Ease(type)
 		           .OnComplete(delegate{
 			if(onFinish != null) {
