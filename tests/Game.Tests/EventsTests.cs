@@ -78,7 +78,7 @@ namespace Game.Tests
 			Assert.Single(Regex.Matches(GameHarness.Log.ToString(), "SetShopInviteCallStatus id: 1 , status: 10"));
 			GameHarness.Play("link Gift box", "frames 60");
 			Assert.NotNull(GameHarness.Find<GiftBoxDialogController>());
-			Assert.DoesNotContain("[Exception]", GameHarness.Log.ToString());
+			SocialTests.NoException();
 			Assert.DoesNotContain("[web view]", GameHarness.Screen());
 		}
 

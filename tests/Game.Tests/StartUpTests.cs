@@ -32,7 +32,7 @@ namespace Game.Tests
 			Assert.False(GameHarness.Start(maxFrames: 300, keepServerState: true));
 			Assert.Contains("server error", GameHarness.Log.ToString() + GameHarness.Screen());
 			// It stops at the error: the error's answer is not read as the player.
-			Assert.DoesNotContain("[Exception]", GameHarness.Log.ToString());
+			SocialTests.NoException();
 		}
 
 		[Fact]
