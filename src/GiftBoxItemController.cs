@@ -98,9 +98,9 @@ public class GiftBoxItemController : MonoBehaviour
         else
         {
             fromPlayerName.text = _giftData.SenderName;
-            PlayerThumbnailManager.Instance.GetThumbnail(_giftData.To.ToString(), _giftData.ThumbLast, (Sprite playerThumbnail) => {
+            KwGameManager.BeginCoroutine(PlayerThumbnailManager.Instance.GetThumbnail(_giftData.From.ToString(), _giftData.ThumbLast, (Sprite playerThumbnail) => {
                 fromPlayerImage.sprite = playerThumbnail;
-            });
+            }));
             giftSendBackButtonView.gameObject.SetActive(true);
 
             // A nonzero ReturnId means a return gift was already sent.

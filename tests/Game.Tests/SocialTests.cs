@@ -38,6 +38,8 @@ namespace Game.Tests
 			GameHarness.Play("tap TopHudController.OnClickPopOptionDialog", "frames 30", "tap OptionDialogController.OnClickShowGiftBox", "frames 60");
 			Assert.Contains("giftBoxNumberUI/baseObject/numberText: 2", GameHarness.Screen());
 			Assert.Contains(Row + "1/fromPlayerMessage: Beaさんからプレゼントが届きました", GameHarness.Screen());
+			// The rows' pictures are the sender's.
+			Assert.Contains(GameHarness.Server.Log, l => l.EndsWith("/a/user/" + bea.Uid));
 
 			GameHarness.Play("tap " + Row + "1 GiftBoxItemController.OnClickReceiveButton", "frames 30", "tap GiftReceivedPopupController.OnClickOK", "frames 30");
 			Assert.Contains(Row + "1/giftReceiveButtonView/buttonText: 受け取り済み", GameHarness.Screen());
