@@ -495,9 +495,11 @@ public class PhotoBoothScreenController : MonoBehaviour {
 
 	/// <summary>
 	/// Builds partner buttons. The relation list and the data list are read in step by index, so
-	/// both must have the same order and length; a shorter data list throws.
+	/// both must have the same order and length; a shorter data list throws. lastClickButton is
+	/// cleared first, as in InitBGPoseAllButton, so the replay of the stored partner selects it.
 	/// </summary>
 	private void InitPartnerAllButton() {
+		lastClickButton = null;
 		UpdateMessage ();
 		//パートナーデータを取得
 		PhotoBoothDataList photoBoothDataList = PhotoBoothDataManager.Instance.GetDataList(nowCategory);

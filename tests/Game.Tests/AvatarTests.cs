@@ -117,6 +117,15 @@ namespace Game.Tests
 			Assert.Equal(coin, KwGameManager.Instance.PlayerInfo.Coin);
 			Assert.False(PlayerPhotoBoothDataManager.Instance.CheckIsOwn(2));
 			Assert.Single(System.IO.Directory.GetFiles(Application.temporaryCachePath, "SavedPhoto_*.jpg"));
+
+			// A partner (Ken) stays chosen after a look at the backgrounds.
+			GameHarness.Play("tap HudController/modalDialog ModalDialogController.OnClickOKButton", "frames 30",
+				"tap PhotoBoothScreenController.OnClickTab character", "frames 60",
+				"tap customizeScreen/photoBooth/contentListController/2 PhotoBoothListButtonController.OnClickButton", "frames 30");
+			Assert.True(KwGameManager.Instance.MaleNPCCache.activeSelf);
+			GameHarness.Play("tap PhotoBoothScreenController.OnClickTab background", "frames 60", "tap PhotoBoothScreenController.OnClickTab character", "frames 60");
+			Assert.True(KwGameManager.Instance.MaleNPCCache.activeSelf);
+			SocialTests.NoException();
 		}
 	}
 }
