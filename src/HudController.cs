@@ -969,7 +969,7 @@ public class HudController : MonoBehaviour
 		inputUserNameDialog.Show(isFirstTime, onSuccess, onCancel);
 	}
 
-	public void ShowErrorMsgDialog(KwServerResponse response)
+	public void ShowErrorMsgDialog(KwServerResponse response, ModalDialogController.ButtonClicked okButtonCallback = null)
 	{
 		string message = "通信エラーが発生しました";
 		if (response != null)
@@ -981,17 +981,17 @@ public class HudController : MonoBehaviour
 			}
 			message += "\n(エラーコード：" + response.HttpCode + "-" + response.ErrorCode + ")";
 		}
-		ShowModalDialog("エラー", message, null, null, "はい");
+		ShowModalDialog("エラー", message, okButtonCallback, null, "はい");
 	}
 
-	public void ShowExceptionMsgDialog(Exception exception)
+	public void ShowExceptionMsgDialog(Exception exception, ModalDialogController.ButtonClicked okButtonCallback = null)
 	{
 		string message = "通信エラーが発生しました";
 		if (exception != null)
 		{
 			message += "\n" + exception.Message;
 		}
-		ShowModalDialog("エラー", message, null, null, "はい");
+		ShowModalDialog("エラー", message, okButtonCallback, null, "はい");
 	}
 
 	public void ShowLoadingDialog(string title, string message)

@@ -486,7 +486,7 @@ public class TopSceneCharacterMakerController : MonoBehaviour
 		});
 	}
 	/// <summary>
-	/// On error or exception this calls itself again, with no delay or limit. onFinish runs only
+	/// On error or exception the error dialog shows, and its OK tries again. onFinish runs only
 	/// after a success.
 	/// </summary>
 	void SaveAvartarDataInServer(Action onFinish)
@@ -550,13 +550,13 @@ public class TopSceneCharacterMakerController : MonoBehaviour
 			{
 				HudController.GetInstance().LoadingObj.SetActive(false);
 				gtLogger.Log("TopScene", "PutAvatarData error");
-				SaveAvartarDataInServer(onFinish);
+				HudController.GetInstance().ShowErrorMsgDialog(err, (dialogData) => SaveAvartarDataInServer(onFinish));
 			},
 			(err) =>
 			{
 				HudController.GetInstance().LoadingObj.SetActive(false);
 				gtLogger.Log("TopScene", "PutAvatarData Exception");
-				SaveAvartarDataInServer(onFinish);
+				HudController.GetInstance().ShowExceptionMsgDialog(err, (dialogData) => SaveAvartarDataInServer(onFinish));
 			},
 			true);
 	}

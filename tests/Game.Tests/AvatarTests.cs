@@ -77,6 +77,22 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AFirstAvatarSaveTheServerRefusesShowsTheErrorAndItsOKSavesIt()
+		{
+			StartOnANewDevice();
+			GameHarness.Play(GameHarness.ToTheFirstRoom.Take(4).ToArray());
+			object tops = GameHarness.Find<TopSceneCharacterMakerController>().topCtrl.avatarData["tops"];
+			int calls = GameHarness.Server.Log.Count;
+			GameHarness.WhileServerFails(() => GameHarness.Play("tap TopSceneCharacterMakerController.OnClickButtonStartGame", "frames 60"));
+			// Tried once, not again at each frame.
+			Assert.Single(GameHarness.Server.Log.Skip(calls), l => l.Contains("avatar/wearing"));
+			Assert.Contains("通信エラーが発生しました", GameHarness.Screen());
+			GameHarness.Play("tap HudController/modalDialog ModalDialogController.OnClickOKButton", "frames 400");
+			Assert.Equal(System.Convert.ToInt32(tops), GameHarness.PlayerOnServer().Wearing["tops"]);
+			Assert.Contains("Welcome to your new room!", GameHarness.Screen());
+		}
+
+		[Fact]
 		public void PlayerChangesClothesAndGreetingInTheDressingRoom()
 		{
 			StartOnANewDevice();
