@@ -167,8 +167,10 @@ namespace pellaNo.Manager
             if (audioSources.TryGetValue(audioKeyName, out audio) && !pausedSources.Contains(audio.audioSource))
             {
                 // UnpauseAll also reaches this finished source, but a finished sound is not
-                // paused, so it stays stopped.
-                audio.AddCallback(EAudioEvent_Type.AudioComplete, UnpauseAll);
+                // paused, so it stays stopped. A kept (destroy false) sound raises its completion
+                // every frame, so only the first one resumes the others.
+                bool resumed = false;
+                audio.AddCallback(EAudioEvent_Type.AudioComplete, (gtEvent pEvent) => { if (!resumed) { resumed = true; UnpauseAll(pEvent); } });
             }
             else
             {
