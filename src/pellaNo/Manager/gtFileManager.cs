@@ -629,7 +629,7 @@ namespace pellaNo.Manager
 
 			System.Threading.Thread extractThread = new System.Threading.Thread(delegate() {
 				ICSharpCode.SharpZipLib.Zip.FastZip fastZip = new ICSharpCode.SharpZipLib.Zip.FastZip();
-				fastZip.ExtractZip(zippath, path, string.Empty);
+				fastZip.ExtractZip(zippath, Path.GetDirectoryName(zippath), string.Empty);
 				File.Delete(zippath);
 
 				lock(threadList) {
