@@ -326,7 +326,8 @@ namespace pellaNo.Manager
                 if (Time.realtimeSinceStartup - lastTime > 5f) break;
             }
 
-			if (string.IsNullOrEmpty(www.error))
+			// A download cut off by the wait is no data: LoadExternalFile then tries again.
+			if (www.isDone && string.IsNullOrEmpty(www.error))
 			{
 				byteArray = www.bytes;
 				System.Threading.Thread writeThread = new System.Threading.Thread(delegate() { 
